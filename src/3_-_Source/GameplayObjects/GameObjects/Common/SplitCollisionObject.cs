@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SplitCollisionObject : MonoBehaviour
+{
+    public int _numberCollisionPerObject = 8;
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class WorkstationTransformationChoiceDisplay : UIFocusPiece
+{
+  public WorkstationTransformationChoiceDisplay.Controls _controls;
+  [AssertType(typeof (ObjectSelectorPiece<WorkstationRecipeInfo>))]
+  public SelectorPiece _transformationSelector;
+  public BaseRaycaster _mouseRaycaster;
+  public InputPromptControllerPiece _promptController;
+  [HideInInspector]
+  public WorkstationRecipeTable _recipeTable;
+  public string _actionSound = "Action";
+  public string _closeSound = "Close";
+  public string _invalidActionSound = "Invalid_Action";
+  private ObjectSelectorPiece<WorkstationRecipeInfo> _castedSelector;
+  public Action<List<ItemData>> TransformationChosen;
+
+  private void Awake()
+  {
+    this.EnsureInitialized();
+    this.Hide();
+    this.UnFocus();
+  }
+
+  protected override void Init()
+  {
+    base.Init();
+    this._castedSelector = this._transformationSelector as ObjectSelectorPiece<WorkstationRecipeInfo>;
+    this._castedSelector.EnsureInitialized();
+    this._promptController.Focus(this.activeController);
+  }
+
+  protected override void UpdateFocused()
+  {
+    base.UpdateFocused();
+    if ((double) Time.realtimeSinceStartup < (double) this.realTimeOpened + 0.17000000178813934 + 0.20000000298023224)
+      return;
+    string identifier = "StartMenu";
+    if (this._controls.back.GetInputPositive(this.activeController, true) || (UnityEngine.Object) LevelTransitioner.GetInstance().CurrentLevel == (UnityEngine.Object) null || LevelTransitioner.GetInstance().CurrentLevel.IsLevel(in identifier))
+    {
+      AudioManager.PlaySound("UI", this._closeSound);
+      this.Hide();
+      return;
+    }
+    bool flag = false;
+    if (Input.GetMouseButtonDown(0))
+      flag = (UnityEngine.Object) this.activeController.GetMousedOverComponent<SelectableWorkstationTransformationPiece>(this._mouseRaycaster) != (UnityEngine.Object) null;
+    if (!this.visible || !(this._controls.confirm.GetInputPositive(this.activeController, true) | flag) || this._castedSelector.selectedObject == null)
+      return;
+    if (this._castedSelector.selectedObject.CanCraft((IEnumerable<ItemData>) GameUtil.MainInventory))
+    {
+      foreach (ItemData itemData in this._castedSelector.selectedObject.itemsToCollect)
+        GameUtil.MainInventory.RemoveItem(itemData, 1, false);
+      if ((UnityEngine.Object) this._recipeTable != (UnityEngine.Object) null)
+        this._castedSelector.Set(this.GetTransformationsList(this._recipeTable));
+      this.TransformationChosen(this._castedSelector.selectedObject.itemsToCollect);
+      this.Hide();
+    }
+    else
+      AudioManager.PlaySound("UI", this._invalidActionSound);
+  }
+
+  protected override void OnShown()
+  {
+    if (!((UnityEngine.Object) this._recipeTable != (UnityEngine.Object) null))
+      return;
+    this._castedSelector.Set(this.GetTransformationsList(this._recipeTable));
+  }
+
+  public List<WorkstationRecipeInfo> GetTransformationsList(
+    WorkstationRecipeTable recipeTable)
+  {
+    List<WorkstationRecipeInfo> workstationRecipeInfoList = new List<WorkstationRecipeInfo>();
+    foreach (WorkstationRecipe recipe in recipeTable._recipes)
+    {
+      if (recipe._craftCondition.Evaluate())
+        workstationRecipeInfoList.Add(new WorkstationRecipeInfo(recipe._requiredItems, recipe.reward.GetItemDatas(), recipe._craftCondition));
+    }
+    return workstationRecipeInfoList;
+  }
+
+  protected override void OnHidden()
+  {
+    base.OnHidden();
+    if (!((UnityEngine.Object) this._promptController != (UnityEngine.Object) null))
+      return;
+    this._promptController.ResetSettings();
+  }
+
+  protected override void OnFocused()
+  {
+    InputPromptControllerPiece.InputPromptSetting setting1 = new InputPromptControllerPiece.InputPromptSetting();
+    setting1.visible = true;
+    setting1.promptText = (string) this._controls.backPrompt;
+    this._promptController.SetSettings(this._controls.back.inputType, setting1);
+    InputPromptControllerPiece.InputPromptSetting setting2 = new InputPromptControllerPiece.InputPromptSetting();
+    setting2.visible = true;
+    setting2.promptText = (string) this._controls.confirmPrompt;
+    this._promptController.SetSettings(this._controls.confirm.inputType, setting2);
+    base.OnFocused();
+    this._castedSelector.Focus(this.activeController);
+    this._promptController.Focus(this.activeController);
+  }
+
+  protected override void OnFocusLost()
+  {
+    base.OnFocusLost();
+    this._castedSelector.UnFocus();
+    this._promptController.UnFocus();
+  }
+
+  [Serializable]
+  public class Controls
+  {
+    public ConfigurableInput confirm;
+    public LocalizedString confirmPrompt;
+    public ConfigurableInput back;
+    public LocalizedString backPrompt;
+  }
+}

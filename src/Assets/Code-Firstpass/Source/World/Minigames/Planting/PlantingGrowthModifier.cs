@@ -1,0 +1,12 @@
+using System;
+
+[Serializable]
+public class PlantingGrowthModifier
+{
+    public float multiplier;
+
+    public PlantingGrowthModifier(float aMultiplier)
+    {
+        multiplier = aMultiplier;
+    }
+}

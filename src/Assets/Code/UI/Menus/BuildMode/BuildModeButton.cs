@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BuildModeButton : MonoBehaviour
+{
+    private void Start()
+    {
+    }
+
+    private void Update()
+    {
+    }
+}

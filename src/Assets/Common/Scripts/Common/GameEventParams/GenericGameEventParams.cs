@@ -1,0 +1,9 @@
+public class GenericGameEventParams : IGameEventParams
+{
+    public string info;
+
+    public GenericGameEventParams(string aInfo)
+    {
+        info = aInfo;
+    }
+}

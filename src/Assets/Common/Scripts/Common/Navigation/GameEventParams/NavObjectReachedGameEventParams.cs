@@ -1,0 +1,9 @@
+public class NavObjectReachedGameEventParams : IGameEventParams
+{
+    public NavObject navObject;
+
+    public NavObjectReachedGameEventParams(NavObject aNavObject)
+    {
+        navObject = aNavObject;
+    }
+}

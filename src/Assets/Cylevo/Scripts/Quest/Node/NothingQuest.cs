@@ -1,0 +1,9 @@
+using UnityEngine;
+
+using XNode;
+
+
+[NodeWidth (240)]
+public class NothingQuest : BaseQuest
+{
+}

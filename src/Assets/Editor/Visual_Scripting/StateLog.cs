@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StateLog : MonoBehaviour
+{
+    private void OnDisable()
+    {
+        Debug.Log("trace");
+    }
+}

@@ -1,0 +1,7 @@
+public class MusicNoteEventParams : IGameEventParams {
+    public Note note;
+    
+    public MusicNoteEventParams(Note note) {
+        this.note = note;
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class CharacterLayerZoneTransition : MonoBehaviour
+{
+    public CharacterLayerZone _characterLayerZone;
+
+    public bool _onlyApplyZOffset;
+
+    private void OnTriggerEnter2D(Collider2D collision) {
+        if (collision.attachedRigidbody != null) {
+            _characterLayerZone.EnterZone(collision.attachedRigidbody, _onlyApplyZOffset);
+        }
+    }
+
+    private void OnTriggerExit2D(Collider2D collision) {
+        if (collision.attachedRigidbody != null) {
+            _characterLayerZone.ExitZone(collision.attachedRigidbody, _onlyApplyZOffset);
+        }
+    }
+
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public enum ColorChangeTag
+{
+    SKY_TOP_COLOR = 00,
+    SUN_SPRITE = 10, SUN_GLOW_1 = 11, SUN_GLOW_2 = 12, SUN_GLOW_3 = 13,
+    MOON_SPRITE = 20, MOON_GLOW_1 = 21, MOON_GLOW_2 = 22, STARS = 23,
+    CONSTELLATION_LINES = 24,
+    CLOUDS_VERY_FAR_1 = 30, CLOUDS_VERY_FAR_2 = 31, CLOUDS_VERY_FAR_3 = 32,
+    CLOUDS_FAR_1 = 33, CLOUDS_FAR_2 = 34, CLOUDS_FAR_3 = 35, CLOUDS_MID_FAR = 36,
+    BOAT_FRONT_WAVE = 50,
+}
+
+public enum CategoryType
+{
+    DEFAULT = 00,
+    UI = 01,
+}

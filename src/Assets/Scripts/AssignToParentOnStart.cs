@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AssignToParentOnStart : MonoBehaviour
+{
+	public ObjectTarget _target;
+	
+	void Start()
+	{
+		transform.parent = _target.GetClosestTarget(transform, float.MaxValue).transform;
+	}
+}

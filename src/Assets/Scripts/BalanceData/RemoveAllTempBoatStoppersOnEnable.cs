@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RemoveAllTempBoatStoppersOnEnable : MonoBehaviour
+{
+    void OnEnable()
+    {
+        GameUtil.BoatStopperManager.RemoveAllTempBoatStoppers();
+    }
+}

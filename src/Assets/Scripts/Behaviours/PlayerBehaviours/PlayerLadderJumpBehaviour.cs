@@ -1,0 +1,53 @@
+using UnityEngine;
+
+public class PlayerLadderJumpBehaviour : PlayerJumpBehaviour
+{
+	public float _maxInitialSideSpeedRatio = 0.75f;
+
+	protected override void InitiateInternal()
+	{
+		base.InitiateInternal();
+		_priority = _initialPriority;
+	}
+
+	protected override void ExecuteInternal()
+	{
+		if (!_manager.physicsManager.IsTouching(LayerType.LADDER, true) || _rbProxy.velocity.y <= 0f)
+		{
+			_priority = _priorityWhenUsed;
+		}
+		base.ExecuteInternal();
+		if (_manager.physicsManager.isGrounded && _isExecuting)
+		{
+			Terminate();
+		}
+	}
+
+	protected override void SetInitialSpeed()
+	{
+		float x = controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
+		float num = Mathf.Sign(x) * (float)_sidewaySpeed * _maxInitialSideSpeedRatio;
+		float num2 = (float)_jumpSpeed / _rbProxy.gravityScale;
+		if (x == 0f)
+		{
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(_rbProxy.velocity.x, num2), propagate: false);
+		}
+		else if (Mathf.Sign(x) != Mathf.Sign(_rbProxy.velocity.x))
+		{
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(num, num2), propagate: false);
+		}
+		else
+		{
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(Mathf.Max(Mathf.Abs(num), Mathf.Abs(_rbProxy.velocity.x)) * Mathf.Sign(x), num2), propagate: false);
+		}
+	}
+
+	public override bool CanExecute()
+	{
+		if (controller.GetActionStart(InputType.JUMP) && _manager.physicsManager.IsTouching(LayerType.LADDER, true) && controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y > -0.6f)
+		{
+			return true;
+		}
+		return false;
+	}
+}

@@ -1,0 +1,4 @@
+public enum BehaviourEventType
+{
+    PLAYER_REFRESH_DOUBLE_JUMP = 30,
+}

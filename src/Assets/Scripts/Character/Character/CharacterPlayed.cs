@@ -1,0 +1,5 @@
+public enum CharacterPlayed
+{
+    STELLA = 0,
+    DAFFODIL = 1,
+}

@@ -1,0 +1,6 @@
+public enum CharacterType
+{
+    Player = 0,
+    NPC = 1,
+    AdditionalPlayer = 2,
+}

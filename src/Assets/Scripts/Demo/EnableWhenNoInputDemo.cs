@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class EnableWhenNoInputDemo : EnableWhenNoInput {
+
+	protected override void Update ()
+	{
+		base.Update ();
+	}
+
+}

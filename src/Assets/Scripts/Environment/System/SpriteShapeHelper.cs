@@ -1,0 +1,11 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.Rendering;
+using UnityEngine.U2D;
+
+[ExecuteInEditMode] 
+public class SpriteShapeHelper : MonoBehaviour
+{
+
+
+}

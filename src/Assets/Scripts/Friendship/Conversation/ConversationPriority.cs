@@ -1,0 +1,18 @@
+public enum ConversationPriority
+{
+    FALLBACK = 0,
+    DEFAULT = 1000,
+    HIGH = 2000,
+    HIGHER = 2250,
+    VERY_HIGH = 2500,
+    IMPORTANT = 3000,
+    VERY_IMPORTANT = 3500,
+    CRITICAL = 4000,
+
+    // Last Voyage Priorities
+    LAST_VOYAGE_LOW = 4500,
+    LAST_VOYAGE_MEDIUM = 5000,
+    LAST_VOYAGE_HIGH = 5500,
+    LAST_VOYAGE_VERY_HIGH = 6000,
+    LAST_VOYAGE_HIGHEST = 6500,
+}

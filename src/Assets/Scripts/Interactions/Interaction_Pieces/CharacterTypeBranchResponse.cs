@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class CharacterTypeBranchResponse : MonoBehaviour
+{
+	void Start()
+	{
+		
+	}
+
+	void Update()
+	{
+		
+	}
+}

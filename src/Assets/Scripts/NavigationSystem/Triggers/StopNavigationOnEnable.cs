@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StopNavigationOnEnable : MonoBehaviour
+{
+    void OnEnable()
+    {
+        GameUtil.NavSystem.StopNavigation();
+    }
+}

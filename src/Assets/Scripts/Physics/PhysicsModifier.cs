@@ -1,0 +1,29 @@
+using System;
+using UnityEngine;
+
+public class PhysicsModifier : MonoBehaviour
+{
+    private PhysicsManager _physicsManager;
+    public float _speedModifier = 1f;
+    public float _internalImpulseModifier = 1f;
+    public float _externalImpulseModifier = 1f;
+    public float _maxSpeedChange;
+
+    protected virtual void OnEnable()
+    {
+        if((UnityEngine.Object)this._physicsManager == (UnityEngine.Object)null)
+        {
+            this._physicsManager = this.GetComponentInParent<PhysicsManager>();
+        }
+        this._physicsManager.AddModifier(this);
+    }
+
+    protected virtual void OnDisable()
+    {
+        if(!((UnityEngine.Object)this._physicsManager != (UnityEngine.Object)null))
+        {
+            return;
+        }
+        this._physicsManager.RemoveModifier(this);
+    }
+}

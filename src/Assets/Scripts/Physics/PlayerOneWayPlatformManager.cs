@@ -1,0 +1,38 @@
+using System;
+using UnityEngine;
+
+public class PlayerOneWayPlatformManager : OneWayPlatformManager
+{
+    public int _dropdownPriority = 20;
+    public int _dropdownSubPriority = -1;
+    public bool _automaticPassthrough;
+    private BehaviourManager _playerBehaviourManager;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        this._playerBehaviourManager = this._physicsManager.GetComponentInChildren<BehaviourManager>(true);
+    }
+
+    protected override void FixedUpdate()
+    {
+        bool flag = false;
+        if((UnityEngine.Object)this._playerBehaviourManager._lastBehaviour != (UnityEngine.Object)null)
+        {
+            if(this._playerBehaviourManager._lastBehaviour._priority > this._dropdownPriority)
+            {
+                flag = true;
+            }
+            else if(this._playerBehaviourManager._lastBehaviour._priority == this._dropdownPriority && this._playerBehaviourManager._lastBehaviour._subPriority > this._dropdownSubPriority)
+            {
+                flag = true;
+            }
+        }
+        this._ignoreAllPassthrough = this._automaticPassthrough;
+        if(!this._ignoreAllPassthrough & flag && ((UnityEngine.Object)this._playerBehaviourManager._controller != (UnityEngine.Object)null && (double)this._playerBehaviourManager._controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y <= -0.699999988079071 && this._playerBehaviourManager._controller.GetAction(InputType.JUMP)))
+        {
+            this._ignoreAllPassthrough = true;
+        }
+        base.FixedUpdate();
+    }
+}

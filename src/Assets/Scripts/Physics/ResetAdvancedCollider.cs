@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ResetAdvancedCollider : MonoBehaviour
+{
+    public AdvancedCollider _advancedCollider;
+
+    private void OnEnable()
+    {
+        this._advancedCollider.ResetColliders();
+    }
+}

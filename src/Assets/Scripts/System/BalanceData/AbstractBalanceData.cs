@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class AbstractBalanceData : ScriptableObject
+{
+    public abstract float GetValue(string id);
+}

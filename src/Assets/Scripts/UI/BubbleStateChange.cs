@@ -1,0 +1,6 @@
+public enum BubbleStateChange
+{
+    NONE = 00,
+    SHOW = 10,
+    HIDE = 20,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SaveOptionsOnDisable : MonoBehaviour
+{
+	void OnDisable ()
+	{
+		SaveManager.GetInstance().SaveOptionsFile();
+	}
+}

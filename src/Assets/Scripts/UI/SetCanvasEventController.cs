@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SetCanvasEventController : MonoBehaviour
+{
+	void Start() 
+    {
+		GetComponent<Canvas>().worldCamera = GameUtil.UICamera;
+    }
+}

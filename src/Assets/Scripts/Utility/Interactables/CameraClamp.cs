@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface CameraClamp
+{
+    Vector2 topRightCameraClamp { get; }
+    Vector2 bottomLeftCameraClamp { get; }
+    bool isValid { get; }
+}

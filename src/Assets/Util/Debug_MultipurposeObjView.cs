@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Debug_MultipurposeObjView : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

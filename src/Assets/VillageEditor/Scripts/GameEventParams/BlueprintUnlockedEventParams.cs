@@ -1,0 +1,9 @@
+public class BlueprintUnlockedEventParams : IGameEventParams
+{
+    public BoatComponentData data;
+
+    public BlueprintUnlockedEventParams(BoatComponentData data)
+    {
+        this.data = data;
+    }
+}

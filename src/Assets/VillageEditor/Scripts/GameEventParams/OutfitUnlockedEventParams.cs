@@ -1,0 +1,9 @@
+public class OutfitUnlockedEventParams : IGameEventParams
+{
+    public BaseOutfitPresetData data;
+
+    public OutfitUnlockedEventParams(BaseOutfitPresetData data)
+    {
+        this.data = data;
+    }
+}

@@ -1,0 +1,9 @@
+public class RecipeUnlockedEventParams : IGameEventParams
+{
+    public RecipeKnowledge data;
+
+    public RecipeUnlockedEventParams(RecipeKnowledge data)
+    {
+        this.data = data;
+    }
+}

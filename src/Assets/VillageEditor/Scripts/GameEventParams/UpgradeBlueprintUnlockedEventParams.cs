@@ -1,0 +1,9 @@
+public class UpgradeBlueprintUnlockedEventParams : IGameEventParams
+{
+    public BoatStructureDecorationKnowledge data;
+
+    public UpgradeBlueprintUnlockedEventParams(BoatStructureDecorationKnowledge data)
+    {
+        this.data = data;
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public enum DefaultMusicPriority
+{
+    DEFAULT = 0,
+    EVENT_ATMOSPHERIC = 2900,
+    BUILDING_MUSIC = 2925,
+    EVENT_ONION_MONKEY = 2950,
+    EVENT_STANDARD = 3000,
+    ISLAND = 10000,
+    MUSIC_MINIGAME = 15000,
+    NARRATIVE_MUSIC = 20000
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+
+
+public enum FlagState
+{
+    COMPLETE   = 0,
+    INCOMPLETE = 10
+}

@@ -1,0 +1,30 @@
+using TMPro;
+using UnityEngine;
+
+public class GridDailyQuestSelectorPiece : GridObjectSelectorPiece<DailyQuestDisplay.DailyQuestInfo>
+{
+
+    private void Awake()
+    {
+        SelectedObjectChanged += OnSelectedObjectChanged;
+    }
+
+    private void OnDestroy()
+    {
+        SelectedObjectChanged -= OnSelectedObjectChanged;
+    }
+
+    private void OnSelectedObjectChanged()
+    {
+        if (!_firstSelect)
+        {
+            if (selectedPiece != null)
+            {
+                if (selectedPiece.state == SelectablePiece.SelectionState.Pressed || selectedPiece.state == SelectablePiece.SelectionState.Hovered)
+                {
+                    AudioManager.PlaySound("UI", "Select");
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+
+public class RecipeBookDisplay : InteractionResponse {
+	public RecipeTable _recipeTable;
+
+	[AssertType(typeof(ObjectSelectorPiece<RecipeKnowledge>))]
+	public SelectorPiece _recipeSelector;
+
+	public InputPromptControllerPiece _promptController;
+
+	private ObjectSelectorPiece<RecipeKnowledge> _castedSelector;
+
+	private void Awake() {
+		this._castedSelector = this._recipeSelector as ObjectSelectorPiece<RecipeKnowledge>;
+	}
+
+	protected override void OnInteractionEnd() {
+		this._recipeSelector.Hide();
+		this._promptController.UnFocus();
+		this._recipeSelector.UnFocus();
+	}
+
+	protected override void OnInteractionStart() {
+		this._promptController.Focus(base.interactingCharacter._controller);
+		this._recipeSelector.Show();
+		this._recipeSelector.Focus(base.interactingCharacter._controller);
+		List<RecipeKnowledge> recipes = new List<RecipeKnowledge>(this._recipeTable._recipes);
+		bool flag = !GameFlagManager.GetInstance().HasFlag(GameFlag.UNLOCK_DLC1);
+		if (flag) {
+			recipes.RemoveAll((RecipeKnowledge a) => a._stages[0].output.properties.Contains(ItemProperty.DLC1));
+		}
+		recipes.Sort(delegate (RecipeKnowledge a, RecipeKnowledge b) {
+			int num = RecipeBookDisplay.GetSortingValue(a._stages[0].output);
+			int value = RecipeBookDisplay.GetSortingValue(b._stages[0].output);
+			return num.CompareTo(value);
+		});
+		this._castedSelector.Set(recipes);
+		this._castedSelector.EnableAll();
+		foreach (RecipeKnowledge recipeKnowledge in this._recipeTable._recipes) {
+			if (recipeKnowledge.Status != KnowledgeStatus.DISCOVERED) {
+				this._castedSelector.DisableOption(recipeKnowledge);
+			}
+		}
+	}
+
+	public static int GetSortingValue(ItemData item) {
+		int num = item.glimValue;
+		if (!item.properties.Contains(ItemProperty.EDIBLE) || item.properties.Contains(ItemProperty.DISGUSTING)) {
+			num += 1000000;
+		}
+		return num;
+	}
+}

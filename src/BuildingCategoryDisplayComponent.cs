@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class BuildingCategoryDisplayComponent : DisplayComponent
+{
+	public Image _enabledSprite, _selectedSprite, _notification;
+}

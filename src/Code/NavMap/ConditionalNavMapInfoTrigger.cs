@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ConditionalNavMapInfoTrigger : StandaloneNavMapInfoTrigger
+{
+    public EventCondition _condition;
+
+    public override bool CanShow()
+    {
+        return _condition.Evaluate();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LoadNavDestination : MonoBehaviour
+{
+    public NavDestination _destination;
+}

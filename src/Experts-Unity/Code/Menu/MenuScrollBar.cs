@@ -1,0 +1,127 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class MenuScrollBar : Scrollbar, ICancelHandler, IEventSystemHandler
+{
+    public GameObject _border;
+    [Header("Base Variables")]
+    public ButtonData _transitionData;
+	public bool _overrideTargetGraphic;
+	public bool _useImageSelector = true;
+	public bool _useTextSelector = true;
+
+    protected BaseMenuSelector _selector;
+    protected AudioManager _audioManager;
+    protected string _selectSound;
+    protected string _submitSound;
+    protected string _cycleSound;
+    protected string _cancelSound;
+    protected float _enableTime;
+	protected PauseScreen _pauseScreen;
+
+    protected override void Start()
+    {
+        base.Start();
+
+        if (!_transitionData)
+            return;
+
+        _selectSound = _transitionData.selectSound;
+        _submitSound = _transitionData.actionSound;
+        _cycleSound = _transitionData.cycleSound;
+        _cancelSound = _transitionData.cancelSound;
+
+        transition = _transitionData.transition;
+
+        if (!_overrideTargetGraphic)
+        {
+            targetGraphic = GetComponent<Image>();
+        }
+
+        ColorBlock colorBlock = new ColorBlock
+        {
+            normalColor = _transitionData.normalColor,
+            highlightedColor = _transitionData.highlightedColor,
+            pressedColor = _transitionData.pressedColor,
+            disabledColor = _transitionData.disabledColor,
+            selectedColor = _transitionData.selectedColor,
+            colorMultiplier = _transitionData.colorMultiplier,
+            fadeDuration = _transitionData.fadeDuration
+        };
+
+        colors = colorBlock;
+
+        SpriteState spriteState = new SpriteState
+        {
+            highlightedSprite = _transitionData.highlightedSprite,
+            pressedSprite = _transitionData.pressedSprite,
+            disabledSprite = _transitionData.disabledSprite
+        };
+
+        this.spriteState = spriteState;
+
+		if( PauseScreen.GetInstance() )
+		{
+			_audioManager = PauseScreen.GetInstance()._audioManager;	
+		}		
+    }
+	
+	protected override void OnEnable()
+	{
+		base.OnEnable();
+				
+		if( Application.isPlaying )
+		{
+            _selector = GetComponentInParent<Canvas>().GetComponentsInChildren<BaseMenuSelector>(true)[0];
+            _pauseScreen = PauseScreen.GetInstance();
+			_audioManager = _pauseScreen.GetComponentsInChildren<AudioManager>(true)[0];
+			_enableTime = Time.realtimeSinceStartup;          			
+		}
+	}
+
+	public override void OnSelect(BaseEventData eventData)
+    {
+		if (_selector == null)
+        {
+            _selector = GetComponentInParent<Canvas>().GetComponentInChildren<BaseMenuSelector>();
+        }
+
+        if (_selector is ChangeTextStyleMenuSelector )
+        {
+            _selector.SelectMenuAction(gameObject, _useTextSelector, _useImageSelector);
+        }
+        else
+        {
+            _selector.SelectMenuAction(gameObject);
+        }
+
+        if (Time.realtimeSinceStartup-_enableTime > 0.2f && _pauseScreen._lastSelectedGameObject != gameObject )
+        {
+			_audioManager.PlaySound(_selectSound);
+		}
+		
+		_pauseScreen._lastSelectedGameObject = gameObject;
+		
+        if ( _border )
+            _border.SetActive(true);
+
+		base.OnSelect(eventData);
+	}
+
+    public override void OnDeselect(BaseEventData eventData)
+    {
+        base.OnDeselect(eventData);
+
+        if (_border)
+            _border.SetActive(false);
+    }
+	
+    void ICancelHandler.OnCancel(BaseEventData eventData)
+    {
+        BackEventHandler backEventHandler = GetComponentInParent<BackEventHandler>();
+
+        if( backEventHandler != null )
+            backEventHandler.Cancel(eventData);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ShowCredits : MonoBehaviour
+{
+    void OnEnable()
+    {
+        PauseScreen.GetInstance().ShowCredits();
+    }
+}

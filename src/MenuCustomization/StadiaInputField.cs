@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.TextCore;
+using UnityEngine.UI; 
+
+public class StadiaInputField : MenuInputField
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Critter_Systems : MonoBehaviour 
+{
+	public Critter_SeagullLandingPoints _seagullLandingPoints;
+}

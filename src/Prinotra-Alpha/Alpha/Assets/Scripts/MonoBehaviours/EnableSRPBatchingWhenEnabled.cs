@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+
+
+public class EnableSRPBatchingWhenEnabled : MonoBehaviour {
+
+  private void OnEnable() {
+    GraphicsSettings.useScriptableRenderPipelineBatching = true;
+  }
+
+  private void OnDisable() {
+    GraphicsSettings.useScriptableRenderPipelineBatching = false;
+  }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CategoryNotificationPiece : MonoBehaviour
+{
+    public GameObject graphic;
+}

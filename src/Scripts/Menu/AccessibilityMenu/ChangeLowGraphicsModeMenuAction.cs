@@ -1,0 +1,65 @@
+using TMPro;
+using UnityEngine;
+
+public class ChangeLowGraphicsModeMenuAction : BaseMenuAction
+{
+	public TextMeshProUGUI _uiText;
+
+	public LocalizedString _enabledString;
+
+	public LocalizedString _disabledString;
+
+	private bool _enabled;
+
+	protected override void Awake()
+	{
+		base.Awake();
+
+		if (_uiText == null)
+		{
+			_uiText = GetComponentInChildren<TextMeshProUGUI>();
+		}
+	}
+
+	protected override void Start()
+	{
+		base.Start();
+		_enabled = (GameUtil.GraphicsQualitySetting == GraphicsQuality.HIGH ? 0 : 1) != 0;
+		UpdateText();
+	}
+
+	private void OnEnable()
+	{
+		_enabled = (GameUtil.GraphicsQualitySetting == GraphicsQuality.HIGH ? 0 : 1) != 0;
+		UpdateText();
+	}
+
+	public override void Activate()
+	{
+		CycleRight();
+	}
+
+	public override void CycleRight()
+	{
+		_enabled = !_enabled;
+		UpdateText();
+		base.CycleRight();
+	}
+
+	public override void CycleLeft()
+	{
+		_enabled = !_enabled;
+		UpdateText();
+		base.CycleLeft();
+	}
+
+	private void UpdateText()
+	{
+		if (_uiText != null)
+		{
+			_uiText.text = (string)(_enabled ? _enabledString : _disabledString);
+		}
+	}
+
+	public bool isEnabled => _enabled;
+}

@@ -1,0 +1,64 @@
+using TMPro;
+using UnityEngine;
+
+public class ChangeRunInBackgroundMenuAction : BaseMenuAction
+{
+	public TextMeshProUGUI _uiText;
+
+	public LocalizedString _enabledString;
+
+	public LocalizedString _disabledString;
+
+	private bool _enabled;
+
+	protected override void Awake()
+	{
+		base.Awake();
+
+		if (_uiText == null)
+		{
+			_uiText = GetComponentInChildren<TextMeshProUGUI>();
+		}
+	}
+
+	protected override void Start()
+	{
+		base.Start();
+		_enabled = Application.runInBackground;
+		UpdateText();
+	}
+
+	private void OnEnable()
+	{
+		UpdateText();
+	}
+
+	public override void Activate()
+	{
+		CycleRight();
+	}
+
+	public override void CycleRight()
+	{
+		_enabled = !_enabled;
+		UpdateText();
+		base.CycleRight();
+	}
+
+	public override void CycleLeft()
+	{
+		_enabled = !_enabled;
+		UpdateText();
+		base.CycleLeft();
+	}
+
+	private void UpdateText()
+	{
+		if (_uiText != null)
+		{
+			_uiText.text = (string)(_enabled ? _enabledString : _disabledString);
+		}
+	}
+
+	public bool isEnabled => _enabled;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ChangeLanguageOnStart : MonoBehaviour
+{
+    public string _language = "en-us";
+
+    private void Start()
+    {
+        Localization.LoadLocale(_language);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class RenderGameBeforeUI : MonoBehaviour
+{
+    void OnPreRender()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ResetRotationOnUpdate : MonoBehaviour
+{
+    void LateUpdate()
+    {
+        transform.rotation = Quaternion.identity;
+    }
+}

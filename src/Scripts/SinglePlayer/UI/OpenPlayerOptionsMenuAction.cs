@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class OpenPlayerOptionsMenuAction : BaseMenuAction
+{
+    public override void Activate()
+    {
+        base.Activate();
+        PlatformManager.Instance.ShowUserProfile();
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class PS4InputField : MenuInputField
+{
+
+    public LocalizedUIText InputFieldName;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EnumSelectionFieldAttribute : PropertyAttribute
+{
+    public string buttonName;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class SetSortingOrderOnTargets : MonoBehaviour
+{
+    public int _sortingOrder;
+    public GameObject[] _targets;
+}

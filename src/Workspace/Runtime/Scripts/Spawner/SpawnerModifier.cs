@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SpawnerModifier : MonoBehaviour
+{
+    public virtual void ModifySpawnedObject(GameObject spawnedObject)
+    {
+
+    }
+}

@@ -1,0 +1,5 @@
+public enum GlimValueReference
+{
+	SELL,
+	BUY = 10
+}

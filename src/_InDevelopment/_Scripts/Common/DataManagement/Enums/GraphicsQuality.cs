@@ -1,0 +1,5 @@
+public enum GraphicsQuality
+{
+	LOW,
+	HIGH
+}

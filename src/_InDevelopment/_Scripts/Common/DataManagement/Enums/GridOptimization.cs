@@ -1,0 +1,5 @@
+public enum GridOptimization
+{
+	None,
+	Streaming
+}

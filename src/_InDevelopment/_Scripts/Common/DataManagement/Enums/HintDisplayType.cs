@@ -1,0 +1,5 @@
+public enum HintDisplayType
+{
+	GLOBAL,
+	WORLD
+}

@@ -1,0 +1,7 @@
+public enum HungerState
+{
+	HUNGER_FULL = 10,
+	HUNGER_ACCEPT_FOOD = 20,
+	HUNGER_HUNGRY = 30,
+	HUNGER_STARVING = 40
+}

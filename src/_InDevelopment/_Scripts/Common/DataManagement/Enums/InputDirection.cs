@@ -1,0 +1,8 @@
+public enum InputDirection
+{
+	NONE,
+	DOWN,
+	LEFT,
+	RIGHT,
+	UP
+}

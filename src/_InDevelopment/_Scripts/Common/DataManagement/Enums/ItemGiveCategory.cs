@@ -1,0 +1,7 @@
+public enum ItemGiveCategory
+{
+	FOOD,
+	MATERIAL,
+	MEDECINE,
+	GIFT
+}

@@ -1,0 +1,6 @@
+public enum KeyboardLayoutType
+{
+	DEFAULT,
+	DVORAK,
+	AZERTY
+}

@@ -1,0 +1,6 @@
+public enum KnowledgeStatus
+{
+	UNDISCOVERED,
+	DISCOVERED = 10,
+	OBSOLETE = 20
+}

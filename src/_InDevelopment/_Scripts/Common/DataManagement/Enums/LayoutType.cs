@@ -1,0 +1,5 @@
+public enum LayoutType
+{
+	DEFAULT,
+	INVERSED = 2
+}

@@ -1,0 +1,4 @@
+public static class LocalizationSettingsRegistration
+{
+	public const string SettingsWindowPath = "Project/Localization";
+}

@@ -1,0 +1,12 @@
+public enum LutLayerType
+{
+	LUT_ADDITIONAL_ONLY = -10,
+	LUT_BACKGROUND = -5,
+	LUT_WATER = 0,
+	LUT_MISC_1 = 20,
+	LUT_MISC_2 = 21,
+	LUT_MISC_3 = 22,
+	LUT_BOAT = 30,
+	LUT_NONE = 35,
+	LUT_CHARACTER = 40
+}

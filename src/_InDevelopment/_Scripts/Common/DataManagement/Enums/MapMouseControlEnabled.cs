@@ -1,0 +1,6 @@
+public enum MapMouseControlEnabled
+{
+	UNDEFINED,
+	ENABLED,
+	DISABLED
+}

@@ -1,0 +1,5 @@
+public enum MoodChangeType
+{
+	ADD,
+	REMOVE
+}

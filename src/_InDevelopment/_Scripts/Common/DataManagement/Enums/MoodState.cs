@@ -1,0 +1,9 @@
+public enum MoodState
+{
+	MOOD_INVALID = 0,
+	MOOD_VERY_SAD = 5,
+	MOOD_SAD = 10,
+	MOOD_CONTENT = 20,
+	MOOD_HAPPY = 30,
+	MOOD_ECSTATIC = 40
+}

@@ -1,0 +1,5 @@
+public enum NavDestinationTriggerType
+{
+	CLOSE,
+	FAR
+}

@@ -1,0 +1,9 @@
+public enum NavVisibility
+{
+	HIDDEN = -10,
+	HINTED = 0,
+	KNOWN = 1,
+	REVEALED = 2,
+	DISCOVERED = 4,
+	VISITED = 5
+}

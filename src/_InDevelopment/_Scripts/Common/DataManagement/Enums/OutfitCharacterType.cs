@@ -1,0 +1,5 @@
+public enum OutfitCharacterType
+{
+	STELLA,
+	CAT
+}

@@ -1,0 +1,10 @@
+public enum OutfitPresetType
+{
+	HAT,
+	TOP,
+	PANTS,
+	FULL_OUTFIT,
+	HAIR,
+	SHOES,
+	FUR
+}

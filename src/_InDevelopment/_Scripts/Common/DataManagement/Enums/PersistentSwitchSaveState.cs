@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public struct PersistentSwitchSaveState
+{
+	public bool _switchState;
+
+	public bool _initialized;
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public struct QuestionAnswer
+{
+	public Conversation conversation;
+
+	public string effectId;
+}

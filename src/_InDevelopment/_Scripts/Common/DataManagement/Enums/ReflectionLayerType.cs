@@ -1,0 +1,6 @@
+public enum ReflectionLayerType
+{
+	REFLECTION_BACKGROUND,
+	REFLECTION_BOAT = 80,
+	REFLECTION_NONE = 100
+}

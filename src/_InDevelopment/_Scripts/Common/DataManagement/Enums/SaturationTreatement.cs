@@ -1,0 +1,6 @@
+public enum SaturationTreatement
+{
+	LOW_FIRST,
+	HIGH_FIRST,
+	CLOSEST
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public struct SaveCooldown
+{
+	public float cooldownStartTime;
+
+	public string timeDefineState;
+
+	public bool cooldownStopped;
+}

@@ -1,0 +1,5 @@
+public enum SnailType
+{
+	NORMAL = 1,
+	SPECIAL
+}

@@ -1,0 +1,8 @@
+public enum SoundSlider
+{
+	MASTER,
+	MUSIC,
+	SFX,
+	AMBIENCE,
+	VOICEOVERS
+}

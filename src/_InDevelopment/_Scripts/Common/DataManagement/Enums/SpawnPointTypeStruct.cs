@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public struct SpawnPointTypeStruct
+{
+	public SpawnPointType type;
+
+	public SpiritType spiritType;
+}

@@ -1,0 +1,6 @@
+public enum SplineWalkerMode
+{
+	Once,
+	Loop,
+	PingPong
+}

@@ -1,0 +1,4 @@
+public interface IAdditionalLoader
+{
+	bool IsAdditionalLoadingDone();
+}

@@ -1,0 +1,6 @@
+public interface IAgendaCondition
+{
+	bool IsConditionMet(Agenda agenda);
+
+	void UpdateCondition();
+}

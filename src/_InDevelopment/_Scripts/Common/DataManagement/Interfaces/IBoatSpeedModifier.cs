@@ -1,0 +1,4 @@
+public interface IBoatSpeedModifier
+{
+	float boatSpeedModifier { get; }
+}

@@ -1,0 +1,8 @@
+public interface IBoatStopper
+{
+	bool IsValid();
+
+	bool IsDestroyed();
+
+	bool IsTemp();
+}

@@ -1,0 +1,4 @@
+public interface ICategorizable
+{
+	Category GetCategory();
+}

@@ -1,0 +1,6 @@
+public interface IFlagListener
+{
+	void FlagChanged(GameFlag flag, bool hasFlag);
+
+	bool IsTemporary();
+}

@@ -1,0 +1,8 @@
+public interface IIndependentBubbleController
+{
+	string GetConversationText();
+
+	bool ShouldStop();
+
+	Conversation GetSourceConversation();
+}

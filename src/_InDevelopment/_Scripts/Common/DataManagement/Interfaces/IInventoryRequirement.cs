@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+public interface IInventoryRequirement
+{
+	List<ItemStack> GetItemRequirements();
+
+	int GetGlimCost();
+}

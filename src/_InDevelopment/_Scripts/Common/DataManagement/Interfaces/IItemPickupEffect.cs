@@ -1,0 +1,4 @@
+public interface IItemPickupEffect
+{
+	void OnItemPickup(ItemData item);
+}

@@ -1,0 +1,6 @@
+public interface IItemStack
+{
+	ItemData Item { get; }
+
+	int Quantity { get; }
+}

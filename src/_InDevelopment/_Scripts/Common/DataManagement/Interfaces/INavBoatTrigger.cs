@@ -1,0 +1,8 @@
+public interface INavBoatTrigger
+{
+	void NavOnTriggerEnter();
+
+	void NavOnTriggerExit();
+
+	bool NavBoatTriggerIsActive();
+}

@@ -1,0 +1,4 @@
+public interface INavLoader
+{
+	string sceneToLoad { get; }
+}

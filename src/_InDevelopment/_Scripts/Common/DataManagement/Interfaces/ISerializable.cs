@@ -1,0 +1,8 @@
+public interface ISerializable
+{
+	byte[] Serialize();
+
+	void Deserialize(byte[] data);
+
+	void NewSerializable();
+}

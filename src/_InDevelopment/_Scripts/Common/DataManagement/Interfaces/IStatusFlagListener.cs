@@ -1,0 +1,4 @@
+public interface IStatusFlagListener
+{
+	void StatusFlagChanged(SpiritType type, StatusFlag flag, bool hasFlag);
+}

@@ -1,0 +1,4 @@
+public interface ITimeSlicedClass
+{
+	void ExecuteTimeSlice();
+}

@@ -1,0 +1,4 @@
+public interface ITradePriceModifier
+{
+	int ModifyPrice(ItemData item, int currentValue);
+}

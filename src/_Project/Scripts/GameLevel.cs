@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GameLevel 
+{
+	public const string START_MENU = "StartMenu";
+
+}

@@ -1,0 +1,128 @@
+public class CylevoActivityLog : ActivityLog
+{
+    public ItemCollectActivityMessage _itemCollectMessagePrefab;
+
+    public QuestStatusActivityMessage _questStatusMessagePrefab;
+
+    public GlimCollectActivityMessage _glimCollectMessagePrefab;
+
+    public ActivityLogMessage _debugMessagePrefab;
+
+    private System.Collections.Generic.Dictionary<ItemData, ItemCollectActivityMessage> _activeItemMessages = new System.Collections.Generic.Dictionary<ItemData, ItemCollectActivityMessage>();
+
+    private GlimCollectActivityMessage _activeGlimMessage;
+
+    private void Awake()
+    {
+        GameUtil.ActivityLog = this;
+    }
+
+    private void Start()
+    {
+        GameUtil.CurrencyManager.CurrencyChanged += new CurrencyManager.CurrencyChangedHandler(this.SentCurrencyChangedMessage);
+    }
+
+    private void OnDestroy()
+    {
+        GameUtil.CurrencyManager.CurrencyChanged -= new CurrencyManager.CurrencyChangedHandler(this.SentCurrencyChangedMessage);
+    }
+
+    public void SentCurrencyChangedMessage(int quantity)
+    {
+        this.SendGlimCollectMessage(quantity, false);
+    }
+
+    public void DebugDisplayMessage(string text)
+    {
+        ActivityLogMessage activityLogMessage = UnityEngine.Object.Instantiate<ActivityLogMessage>(this._debugMessagePrefab);
+        activityLogMessage.GetComponentInChildren<TMPro.TMP_Text>(true).text = text;
+        this.DisplayMessage(activityLogMessage);
+    }
+
+    public void SendGlimCollectMessage(int quantity, bool includeNegativeValues = false)
+    {
+        if (quantity <= 0 && (!includeNegativeValues || quantity >= 0))
+        {
+            return;
+        }
+        if (this._activeGlimMessage == null)
+        {
+            this._activeGlimMessage = UnityEngine.Object.Instantiate<GlimCollectActivityMessage>(this._glimCollectMessagePrefab);
+            this._activeGlimMessage.SetDisplay(quantity);
+            this.DisplayMessage(this._activeGlimMessage);
+            return;
+        }
+        this._activeGlimMessage.SetDisplay(quantity);
+        if (this._activeGlimMessage.gameObject.activeSelf)
+        {
+            this._activeGlimMessage.RefreshExpiry();
+            return;
+        }
+        this._activeGlimMessage.ResetCount();
+        this._activeGlimMessage.gameObject.SetActive(true);
+        this.DisplayMessage(this._activeGlimMessage);
+    }
+
+    public void SendItemCollectMessage(ItemData item, int quantity = 1)
+    {
+        if (item.hideLogMessage)
+        {
+            return;
+        }
+        if (this._activeItemMessages.ContainsKey(item))
+        {
+            ItemCollectActivityMessage itemCollectActivityMessage = this._activeItemMessages[item];
+            itemCollectActivityMessage.SetDisplay(item, itemCollectActivityMessage.currentCount + quantity);
+            itemCollectActivityMessage.RefreshExpiry();
+            return;
+        }
+        ItemCollectActivityMessage itemCollectActivityMessage2 = UnityEngine.Object.Instantiate<ItemCollectActivityMessage>(this._itemCollectMessagePrefab);
+        itemCollectActivityMessage2.SetDisplay(item, quantity);
+        itemCollectActivityMessage2.Expired += new System.Action<ActivityLogMessage>(this.MessageExpiredCallback);
+        this._activeItemMessages[item] = itemCollectActivityMessage2;
+        this.DisplayMessage(itemCollectActivityMessage2);
+    }
+
+    private void QuestStartedCallback(IGameEventParams eventParams)
+    {
+        BaseQuest quest = (eventParams as QuestGameEventParams).quest;
+        if (quest == null)
+        {
+            return;
+        }
+        QuestStatusActivityMessage questStatusActivityMessage = UnityEngine.Object.Instantiate<QuestStatusActivityMessage>(this._questStatusMessagePrefab);
+        questStatusActivityMessage.SetDisplay(QuestStatusActivityMessage.MessageType.STARTED, quest);
+        this.DisplayMessage(questStatusActivityMessage);
+    }
+
+    private void QuestProgressCallback(IGameEventParams eventParams)
+    {
+        BaseQuest quest = (eventParams as QuestGameEventParams).quest;
+        if (quest == null)
+        {
+            return;
+        }
+        QuestStatusActivityMessage questStatusActivityMessage = UnityEngine.Object.Instantiate<QuestStatusActivityMessage>(this._questStatusMessagePrefab);
+        questStatusActivityMessage.SetDisplay(QuestStatusActivityMessage.MessageType.PROGRESS, quest);
+        this.DisplayMessage(questStatusActivityMessage);
+    }
+
+    private void QuestCompletedCallback(IGameEventParams eventParams)
+    {
+        BaseQuest quest = (eventParams as QuestGameEventParams).quest;
+        if (quest == null)
+        {
+            return;
+        }
+        QuestStatusActivityMessage questStatusActivityMessage = UnityEngine.Object.Instantiate<QuestStatusActivityMessage>(this._questStatusMessagePrefab);
+        questStatusActivityMessage.SetDisplay(QuestStatusActivityMessage.MessageType.COMPLETED, quest);
+        this.DisplayMessage(questStatusActivityMessage);
+    }
+
+    private void MessageExpiredCallback(ActivityLogMessage msg)
+    {
+        ItemCollectActivityMessage itemCollectActivityMessage = msg as ItemCollectActivityMessage;
+        this._activeItemMessages.Remove(itemCollectActivityMessage.currentlyDisplaying);
+        msg.Expired -= new System.Action<ActivityLogMessage>(this.MessageExpiredCallback);
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TeleportNode : MonoBehaviour
+{
+    public Transform from;
+    public Transform to;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UpdatePathfindingOnEnable : MonoBehaviour 
+{
+    void OnEnable()
+    {
+        GameUtil.PathfinderManager.UpdatePathfinding();
+    }
+}
