@@ -1,4 +1,3 @@
-using GalaxyShared;
 using UnityEngine;
 using Sirenix.OdinInspector;
 

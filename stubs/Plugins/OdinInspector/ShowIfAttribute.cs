@@ -1,0 +1,17 @@
+// Stand-in for Odin Inspector (Sirenix.OdinInspector): inspector attributes, which change nothing at run time.
+using System;
+
+namespace Sirenix.OdinInspector
+{
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
+    public class ShowIfAttribute : Attribute
+    {
+        public ShowIfAttribute(string condition, bool animate = true)
+        {
+        }
+
+        public ShowIfAttribute(string condition, object optionalValue, bool animate = true)
+        {
+        }
+    }
+}

@@ -1,0 +1,214 @@
+// The host part of the Unity engine stand-in: what Unity's player does and scripts never call. The
+// start and the tests step the frame loop through it, in Unity's order: Start, FixedUpdate (with the
+// physics step), Update, invokes and coroutines, LateUpdate, end of frame, then pending destroys.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class EngineHost
+    {
+        internal struct PendingInvoke
+        {
+            public MonoBehaviour Owner;
+            public string Method;
+            public float At;
+            public float Repeat;
+        }
+
+        static readonly List<MonoBehaviour> s_Enabled = new List<MonoBehaviour>();
+        static readonly List<MonoBehaviour> s_StartQueue = new List<MonoBehaviour>();
+        internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
+        internal static readonly List<PendingInvoke> s_Invokes = new List<PendingInvoke>();
+        static readonly List<(Object obj, float at)> s_Destroys = new List<(Object, float)>();
+        static float s_FixedAccumulator;
+
+        // Other parts of the stand-in (physics) hook their per-step work here.
+        internal static event Action FixedStep;
+
+        // The length of one simulated frame, in unscaled seconds.
+        public static float FrameTime { get; set; } = 1f / 60f;
+
+        // Every line that Debug writes, with its type, for the start and the tests to read.
+        public static event Action<string, LogType> Logged;
+
+        internal static void RaiseLogged(string message, LogType type) => Logged?.Invoke(message, type);
+
+        internal static void Register(MonoBehaviour behaviour)
+        {
+            if (!s_Enabled.Contains(behaviour))
+            {
+                s_Enabled.Add(behaviour);
+            }
+            if (!behaviour.m_Started && !s_StartQueue.Contains(behaviour))
+            {
+                s_StartQueue.Add(behaviour);
+            }
+        }
+
+        internal static void Unregister(MonoBehaviour behaviour)
+        {
+            s_Enabled.Remove(behaviour);
+        }
+
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        {
+            s_Invokes.Add(new PendingInvoke { Owner = owner, Method = method, At = Time.time + time, Repeat = repeat });
+        }
+
+        internal static void ScheduleDestroy(Object obj, float delay)
+        {
+            s_Destroys.Add((obj, Time.time + delay));
+        }
+
+        // Steps the frame loop the given number of frames.
+        public static void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                StepFrame();
+            }
+        }
+
+        // Steps frames until the given simulated seconds of game time have passed.
+        public static void Run(float seconds)
+        {
+            float end = Time.time + seconds;
+            while (Time.time < end)
+            {
+                StepFrame();
+            }
+        }
+
+        static void StepFrame()
+        {
+            Time.BeginFrame(FrameTime);
+            RunStarts();
+            s_FixedAccumulator += Time.deltaTime;
+            while (s_FixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
+            {
+                s_FixedAccumulator -= Time.fixedDeltaTime;
+                Time.inFixedTimeStep = true;
+                Time.fixedTime += Time.fixedDeltaTime;
+                CallAll("FixedUpdate");
+                FixedStep?.Invoke();
+                ResumeCoroutines(ResumePhase.FixedUpdate);
+                Time.inFixedTimeStep = false;
+            }
+            RunStarts();
+            CallAll("Update");
+            RunInvokes();
+            ResumeCoroutines(ResumePhase.Update);
+            CallAll("LateUpdate");
+            ResumeCoroutines(ResumePhase.EndOfFrame);
+            RunDestroys();
+        }
+
+        static void RunStarts()
+        {
+            while (s_StartQueue.Count > 0)
+            {
+                List<MonoBehaviour> queue = s_StartQueue.ToList();
+                s_StartQueue.Clear();
+                foreach (MonoBehaviour mb in queue)
+                {
+                    if (mb != null && !mb.m_Started && mb.isActiveAndEnabled)
+                    {
+                        mb.m_Started = true;
+                        mb.Call("Start");
+                    }
+                }
+            }
+        }
+
+        static void CallAll(string message)
+        {
+            foreach (MonoBehaviour mb in s_Enabled.ToList())
+            {
+                if (mb != null && mb.m_Started && mb.isActiveAndEnabled)
+                {
+                    mb.Call(message);
+                }
+            }
+        }
+
+        static void RunInvokes()
+        {
+            foreach (PendingInvoke invoke in s_Invokes.ToList())
+            {
+                if (invoke.At > Time.time)
+                {
+                    continue;
+                }
+                s_Invokes.Remove(invoke);
+                if (invoke.Owner == null)
+                {
+                    continue;
+                }
+                if (invoke.Repeat >= 0f)
+                {
+                    s_Invokes.Add(new PendingInvoke { Owner = invoke.Owner, Method = invoke.Method, At = invoke.At + Math.Max(invoke.Repeat, 0.0001f), Repeat = invoke.Repeat });
+                }
+                if (invoke.Owner.gameObject.activeInHierarchy && !invoke.Owner.CallMessage(invoke.Method, null))
+                {
+                    Debug.LogError($"Trying to Invoke method: {invoke.Owner.GetType().Name}.{invoke.Method} couldn't be called.");
+                }
+            }
+        }
+
+        static void ResumeCoroutines(ResumePhase phase)
+        {
+            foreach (Coroutine c in s_Coroutines.ToList())
+            {
+                if (c.Ready(phase))
+                {
+                    c.Advance();
+                }
+            }
+            s_Coroutines.RemoveAll(c => c.m_Finished);
+        }
+
+        static void RunDestroys()
+        {
+            foreach (var (obj, at) in s_Destroys.ToList())
+            {
+                if (at <= Time.time)
+                {
+                    s_Destroys.Remove((obj, at));
+                    if (obj != null)
+                    {
+                        obj.DestroyNow();
+                    }
+                }
+            }
+        }
+
+        // Destroys every object in every scene, clears the loop's queues and sets time back to zero:
+        // a fresh player, for the start and for each test.
+        public static void Reset()
+        {
+            foreach (GameObject root in SceneManagement.SceneManager.AllRoots().ToList())
+            {
+                root.DestroyNow();
+            }
+            foreach (ScriptableObject so in ScriptableObject.s_Live.ToList())
+            {
+                so.DestroyNow();
+            }
+            ScriptableObject.s_Live.Clear();
+            s_Enabled.Clear();
+            s_StartQueue.Clear();
+            s_Coroutines.Clear();
+            s_Invokes.Clear();
+            s_Destroys.Clear();
+            s_FixedAccumulator = 0f;
+            Time.ResetClock();
+            SceneManagement.SceneManager.ResetScenes();
+            Reseted?.Invoke();
+        }
+
+        // Other parts of the stand-in (physics, input) clear their own state here.
+        internal static event Action Reseted;
+    }
+}
