@@ -62,6 +62,13 @@ namespace UnityEngine
             s_Destroys.Add((obj, Time.time + delay));
         }
 
+        // A prefab: an asset GameObject outside every scene, whose scripts don't run; Instantiate makes
+        // live copies of it, as it does of the prefabs that a scene's fields point at.
+        public static GameObject CreatePrefab(string name)
+        {
+            return new GameObject(name, true, true) { m_IsAsset = true };
+        }
+
         // Steps the frame loop the given number of frames.
         public static void Step(int frames = 1)
         {

@@ -20,6 +20,7 @@ namespace UnityEngine
         internal Transform m_Transform;
         bool m_ActiveSelf = true;
         internal Scene m_Scene;
+        internal bool m_IsAsset;
         string m_Tag = "Untagged";
 
         public GameObject() : this("New Game Object")
@@ -67,7 +68,7 @@ namespace UnityEngine
 
         public bool activeSelf => m_ActiveSelf;
 
-        public bool activeInHierarchy => !m_Destroyed && m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => !m_Destroyed && !m_IsAsset && m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public bool CompareTag(string tag) => m_Tag == tag;
 
@@ -223,7 +224,6 @@ namespace UnityEngine
         {
             var component = (Component)Activator.CreateInstance(type, true);
             component.m_GameObject = this;
-            component.name = name;
             if (component is Transform t && m_Transform != null)
             {
                 t.CopyLocal(m_Transform);

@@ -15,10 +15,21 @@ namespace UnityEngine
         string m_Name = "";
         internal bool m_Destroyed;
 
+        // A component's name is its GameObject's.
         public string name
         {
-            get => m_Name;
-            set => m_Name = value ?? "";
+            get => this is Component c && c.m_GameObject != null ? c.m_GameObject.name : m_Name;
+            set
+            {
+                if (this is Component c && c.m_GameObject != null)
+                {
+                    c.m_GameObject.name = value;
+                }
+                else
+                {
+                    m_Name = value ?? "";
+                }
+            }
         }
 
         public HideFlags hideFlags { get; set; }
