@@ -220,7 +220,7 @@ namespace UnityEngine
             map[source] = clone;
             clone.tag = source.tag;
             clone.layer = source.layer;
-            Transform from = source.transform, to = clone.transform;
+            Transform from = source.transform, to = from.GetType() == typeof(Transform) ? clone.transform : (Transform)clone.AttachComponent(from.GetType());
             map[from] = to;
             to.CopyLocal(from);
             CopySerialized(from, to, map);
@@ -262,7 +262,7 @@ namespace UnityEngine
                             {
                                 continue;
                             }
-                            if ((f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) && t.Assembly != typeof(Object).Assembly)
+                            if ((f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) && (t.Assembly != typeof(Object).Assembly || f.IsDefined(typeof(SerializeField))))
                             {
                                 list.Add(f);
                             }
@@ -300,6 +300,10 @@ namespace UnityEngine
             if (map.TryGetValue(value, out object seen))
             {
                 return seen;
+            }
+            if (value is Events.UnityEventBase unityEvent)
+            {
+                return map[value] = unityEvent.CloneFor(o => !ReferenceEquals(o, null) && map.TryGetValue(o, out object m) ? (Object)m : o);
             }
             if (value is Array array)
             {
