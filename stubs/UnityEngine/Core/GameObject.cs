@@ -224,6 +224,7 @@ namespace UnityEngine
         {
             var component = (Component)Activator.CreateInstance(type, true);
             component.m_GameObject = this;
+            FillSerializedDefaults(component);
             if (component is Transform t && m_Transform != null)
             {
                 t.CopyLocal(m_Transform);

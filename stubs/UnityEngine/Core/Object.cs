@@ -352,6 +352,44 @@ namespace UnityEngine
             return value;
         }
 
+        // What Unity's serializer does for a new script or asset: null strings, arrays, lists and
+        // [Serializable] objects in serialized fields become empty ones.
+        internal static void FillSerializedDefaults(object target, int depth = 0)
+        {
+            if (depth > 7)
+            {
+                return;
+            }
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                if (f.GetValue(target) != null)
+                {
+                    continue;
+                }
+                Type type = f.FieldType;
+                if (type == typeof(string))
+                {
+                    f.SetValue(target, "");
+                }
+                else if (type.IsArray && type.GetArrayRank() == 1)
+                {
+                    f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+                }
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    f.SetValue(target, Activator.CreateInstance(type));
+                }
+                else if (type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false)
+                    && !type.ContainsGenericParameters && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    && !f.IsDefined(typeof(SerializeReference)))
+                {
+                    object value = Activator.CreateInstance(type, true);
+                    f.SetValue(target, value);
+                    FillSerializedDefaults(value, depth + 1);
+                }
+            }
+        }
+
         internal static void CallAfterDeserialize(object value)
         {
             if (value is ISerializationCallbackReceiver receiver)

@@ -13,6 +13,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
+            FillSerializedDefaults(so);
             s_Live.Add(so);
             Call(so, "Awake");
             Call(so, "OnEnable");
