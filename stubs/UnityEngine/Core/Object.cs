@@ -256,6 +256,7 @@ namespace UnityEngine
             return clone;
         }
 
+        static readonly HashSet<Type> s_EngineBases = new HashSet<Type> { typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(ScriptableObject) };
         static readonly Dictionary<Type, FieldInfo[]> s_SerializedFields = new Dictionary<Type, FieldInfo[]>();
 
         internal static FieldInfo[] SerializedFields(Type type)
@@ -269,11 +270,10 @@ namespace UnityEngine
                     {
                         foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         {
-                            if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute)))
-                            {
-                                continue;
-                            }
-                            if ((f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) && (t.Assembly != typeof(Object).Assembly || f.IsDefined(typeof(SerializeField))))
+                            // The engine's and plug-ins' own components keep their whole state, as Unity's native side does.
+                            bool engineState = (t.Assembly == typeof(Object).Assembly || t.Assembly.GetName().Name == "Plugins") && !s_EngineBases.Contains(t) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute));
+                            if (engineState || (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))
+                                && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference)))))
                             {
                                 list.Add(f);
                             }
