@@ -210,7 +210,7 @@ public class DailyQuestManager : SerializableObject
             }
 
             _timeLastQuestCompleted = GameUtil.DayScheduleManager._currentTime;
-            if (quest._flagWhenCompleted != GameFlag.UNDEFINED)
+            if (quest._flagWhenCompleted != GameFlag.NONE)
             {
                 GameFlagManager.GetInstance().AddFlag(quest._flagWhenCompleted);
             }

@@ -547,7 +547,7 @@ public class OutfitCondition
 
         // Get saved colors based on character type
         List<ColorPreset> savedData = new List<ColorPreset>();
-        if (outfit._outfitCharacterType == OutfitCharacterType.HUMAN)
+        if (outfit._outfitCharacterType == OutfitCharacterType.STELLA)
         {
             savedData = GameUtil.OutfitModifierManager.OutfitSaveData.savedColors;
         }

@@ -119,7 +119,7 @@ public class LoadBoat : MonoBehaviour, IAdditionalLoader
             }
         }
 
-        BoatType boatUpgrade = GameUtil.BoatManager.CurrentBoatType == BoatType.NONE ? _initialBoatType : GameUtil.BoatManager.CurrentBoatType;
+        BoatType boatUpgrade = GameUtil.BoatManager.CurrentBoatType == BoatType.UNDEFINED ? _initialBoatType : GameUtil.BoatManager.CurrentBoatType;
         BoatData boat = GameUtil.DataManager.GetBoatData(boatUpgrade);
         if (boat)
         {

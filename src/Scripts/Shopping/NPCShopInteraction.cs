@@ -1,5 +1,4 @@
 using System.Collections;
-using GameUtil;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -34,7 +33,7 @@ public class NPCShopInteraction : InteractionResponse
     {
         if(_purchasableItems == null || _purchasableItems.Count == 0)
         {
-            _availableItems = DataManager._itemDataTable.GetDatas();
+            _availableItems = GameUtil.DataManager._itemDataTable.GetDatas();
         }
         else
         {
@@ -80,7 +79,7 @@ public class NPCShopInteraction : InteractionResponse
                     // if onlyShopItemsSeenByPlayer is true, filter the list to contain items that are seen by Player in his collection
                     if(selectedShopperToItem.onlyShopItemsSeenByPlayer)
                     {
-                        itemList = itemList.FindAll(p => GameUtil.GameUtil.CollectionsManager.HasItemBeenInInventory(p));
+                        itemList = itemList.FindAll(p => GameUtil.CollectionsManager.HasItemBeenInInventory(p));
                         if(itemList.Count == 0)
                         {
                             itemList = new List<ItemData>(selectedShopperToItem.defaultItems);

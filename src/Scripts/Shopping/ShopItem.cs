@@ -1,5 +1,4 @@
 using System.Collections;
-using GameUtil;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -29,7 +28,7 @@ public class ShopItem : MonoBehaviour
 
         _spiritType = GetComponentInParent<SpiritManager>()._type;
 
-        _availableItems = DataManager._itemDataTable.GetDatas();       
+        _availableItems = GameUtil.DataManager._itemDataTable.GetDatas();       
     }
 
     private void OnEnable()
@@ -41,7 +40,7 @@ public class ShopItem : MonoBehaviour
         // if _onlyShopItemsSeenByPlayer is true, filter the list to contain items that are seen by Player in his collection ONLY 
         if (_onlyShopItemsSeenByPlayer)
         {
-            itemList = itemList.FindAll(p => GameUtil.GameUtil.CollectionsManager.HasItemBeenInInventory(p));
+            itemList = itemList.FindAll(p => GameUtil.CollectionsManager.HasItemBeenInInventory(p));
             if (itemList.Count == 0)
             {
                 itemList = new List<ItemData>(_defaultItems);

@@ -7,7 +7,7 @@ public class ChangeOutfitOnEnable : MonoBehaviour
     public void OnEnable()
     {
         PaletteSwap paletteSwap;
-        if (outfit._outfitCharacterType == CharacterType.PLAYER)
+        if (outfit._outfitCharacterType == OutfitCharacterType.STELLA)
         {
             paletteSwap = GameUtil.OutfitModifierManager._paletteSwap;
         } else

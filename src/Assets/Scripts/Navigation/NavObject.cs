@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 
-public enum BoatPositionType { LEFT, MIDDLE, RIGHT }
-
 public class NavObject : BlockableNavEntity
 {
     public SceneField _navObjectScene;

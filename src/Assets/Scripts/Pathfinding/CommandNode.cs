@@ -1,4 +1,4 @@
-using Pathfinder;
+using static Pathfinder;
 using UnityEngine;
 
 public class CommandNode : MonoBehaviour, NavigationGraph.IExternalSurfaceConnection

@@ -1,4 +1,3 @@
-using Pathfinder;
 using UnityEngine;
 
 public class DynamicSurface : MonoBehaviour, NavigationGraph.ISurfaceModifier

@@ -54,7 +54,7 @@ public class RenderingLayerMaskUpdater : MonoBehaviour
         this.needsContinuousUpdate = needsContinuousUpdate;
     }
 
-    public static void SetupFor(GameObject gameObject, bool needsContinuousUpdate, bool onlyDirtyIfZChanged = false)
+    public static void SetupFor(GameObject gameObject, bool needsContinuousUpdate = false, bool onlyDirtyIfZChanged = false)
     {
         RenderingLayerMaskUpdater renderingLayerMaskUpdater = gameObject.GetComponent<RenderingLayerMaskUpdater>();
         bool alreadyHadUpdater = renderingLayerMaskUpdater != null;

@@ -69,7 +69,7 @@ public class FX_VolumeLightPostProcess : MonoBehaviour
         var aVolumeLightRenderer = _cameraLutLayerManager ? _cameraLutLayerManager.GetComponent<CameraLutLayerManagerRenderer>() : null;
         if (aVolumeLightRenderer != null && aVolumeLightRenderer.disableSunVFXInLowQualityMode)
         {
-            if (GameUtil.GraphicsQualitySetting == GameUtil.QualitySetting.Low)
+            if (GameUtil.GraphicsQualitySetting == GraphicsQuality.LOW)
                 return;
         }
 

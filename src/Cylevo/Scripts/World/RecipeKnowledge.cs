@@ -180,7 +180,7 @@ public class RecipeKnowledge : Knowledge
     }
     public void GetDrawableElements(out Sprite icon, out string displayName, out string recipe, out string description, out List<string> likes)
     {
-        if (this.Status != KnowledgeStatus.UNKNOWN)
+        if (this.Status != KnowledgeStatus.UNDISCOVERED)
         {
             icon = this.recipeSprite;
             displayName = this._stages[0].output.displayName;
@@ -197,7 +197,7 @@ public class RecipeKnowledge : Knowledge
             likes = new List<string>();
             for(int i = 0; i < this._relatedKnowledges.Count; i++)
             {
-                if (this._relatedKnowledges[i].knowledge.Status != KnowledgeStatus.UNKNOWN)
+                if (this._relatedKnowledges[i].knowledge.Status != KnowledgeStatus.UNDISCOVERED)
                 {
                     likes.Add($"{this._relatedKnowledges[i]._spirit.ToString()} {this._relatedKnowledges[i]._relation.ToString()}");
                 }

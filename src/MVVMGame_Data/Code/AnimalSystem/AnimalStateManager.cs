@@ -243,7 +243,7 @@ public class AnimalStateManager : SerializableObject, IDelayedLoadingSerializabl
 
 	public void FeedAnimal(ItemData item, ItemGiveCategory category)
 	{
-		if (category == ItemGiveCategory.Food && _state.hunger >= _data._acceptFoodThreshold)
+		if (category == ItemGiveCategory.FOOD && _state.hunger >= _data._acceptFoodThreshold)
 		{
 			float fillValue = 0;
 

@@ -3,7 +3,7 @@ using Rewired;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using Pathfinder;
+using static Pathfinder;
 using UnityEngine.EventSystems;
 
 [Obsolete("Please upgrade to new pathfinding system")]
@@ -62,7 +62,7 @@ public class AIController : BaseController
 	protected float _lastInputForCommand;
 	protected Agent agent = null;
 
-	protected virtual Pathfinder.Pathfinder pathfinder => GameUtil.PathfinderManager.Pathfinder;
+	protected virtual Pathfinder pathfinder => GameUtil.PathfinderManager.Pathfinder;
 
 	protected virtual void Awake()
 	{
@@ -193,7 +193,7 @@ public class AIController : BaseController
 
 									var previousWaypoint = _pathToFollow[_waypointIndex - 1];
 									float distanceToWaypoint = 0f;
-									while(keepTryingNextWaypoint && _pathToFollow[_waypointIndex].type == Pathfinder.ConnectionType.Walk)
+									while(keepTryingNextWaypoint && _pathToFollow[_waypointIndex].type == Pathfinder.ConnectionType.PhysicallyConnected)
 									{
 										keepTryingNextWaypoint = false;
 										waypointsDirection = _pathToFollow[_waypointIndex].position - _pathToFollow[_waypointIndex - 1].position;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Pathfinder;
 
 public class FlyerAIController : AIController
 {
@@ -8,7 +7,7 @@ public class FlyerAIController : AIController
 	private PlayerOneWayPlatformManager _platformManager;
 	private bool _shouldFly;
 
-	protected override Pathfinder.Pathfinder pathfinder => GameUtil.PathfinderManager.FlyingPathfinder;
+	protected override Pathfinder pathfinder => GameUtil.PathfinderManager.FlyingPathfinder;
 
     protected override void Awake()
 	{

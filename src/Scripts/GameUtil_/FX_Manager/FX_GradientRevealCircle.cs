@@ -79,8 +79,8 @@ public class LightRenderZone : MonoBehaviour
     void UpdateLightRenderZone()
     {
         //get dimensions for render texture
-        int width = GameUtil.GraphicsQualitySetting == GameUtil.QualitySetting.Low ? _rendertextureWidth / 2 : _rendertextureWidth;
-        int height = GameUtil.GraphicsQualitySetting == GameUtil.QualitySetting.Low ? _rendertextureHeight / 2 : _rendertextureHeight;
+        int width = GameUtil.GraphicsQualitySetting == GraphicsQuality.LOW ? _rendertextureWidth / 2 : _rendertextureWidth;
+        int height = GameUtil.GraphicsQualitySetting == GraphicsQuality.LOW ? _rendertextureHeight / 2 : _rendertextureHeight;
 
         if (_seekOpacityGoal)
             _beamOpacity = Mathf.Lerp(_beamOpacity, _beamOpacityGoal, Time.deltaTime * _opacitySeekRate);

@@ -82,7 +82,7 @@ public class FoodData
         {
             if(_reactions[i].condition.Evaluate())
             {
-                if (_reactions[i].foodType !=  ItemProperty.ItemProperty_None)
+                if (_reactions[i].foodType !=  ItemProperty.NONE)
                 {
                     bool hasItemProperty = item.properties.Contains(_reactions[i].foodType) || dynamicProperties.Contains(_reactions[i].foodType); 
                     if ((hasItemProperty && _reactions[i].checkProperty) || (!hasItemProperty && !_reactions[i].checkProperty))
@@ -125,7 +125,7 @@ public class FoodData
     /// <returns>Hunger State</returns>
     public HungerState GetHungerState(ItemData lastFoodEaten, float lastEatTime)
     {
-        var currentRealTime = GameUtil.GameUtil.DayScheduleManager._currentTime;
+        var currentRealTime = GameUtil.DayScheduleManager._currentTime;
 
         // Get the real time when it's due to be eaten/starve
         var remainingFillValue = lastEatTime;

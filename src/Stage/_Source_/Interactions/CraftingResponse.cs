@@ -742,7 +742,7 @@ public class CraftingResponse : InteractionResponse
 
     private void CheckAndUpdateKnowledgeStatus()
     {
-        if (_activeTransformation.currentStage == 1 && _activeTransformation.recipe.Status == KnowledgeStatus.UNKNOWN)
+        if (_activeTransformation.currentStage == 1 && _activeTransformation.recipe.Status == KnowledgeStatus.UNDISCOVERED)
         {
             _activeTransformation.recipe.SetStatus(KnowledgeStatus.DISCOVERED, true);
         }

@@ -147,7 +147,7 @@ public class CommentManager : MonoBehaviour, IIndependentBubbleController
 				List<ItemData> items = (param as CraftItemsGameEventParams).items;
 				foreach (ItemData item in items)
 				{
-					if (!commentTriggerDefine._craftedItemFilter.Pass(new ItemStack(item)))
+					if (!commentTriggerDefine._craftedItemFilter.Pass(new ItemStack(item, 1)))
 					{
 						flag = false;
 						break;
@@ -188,7 +188,7 @@ public class CommentManager : MonoBehaviour, IIndependentBubbleController
 			Character componentInParent = other.transform.GetComponentInParent<Character>();
 			if (currentNextConversation._commentType == CommentType.ON_MAIN_PLAYER_CLOSE)
 			{
-				if (componentInParent != null && componentInParent._characterType == CharacterType.PlayerCharacter && (!currentNextConversation._onlyCommentWhenSpiritNotMoving || (currentNextConversation._onlyCommentWhenSpiritNotMoving && (_conversationManager._behaviourManager == null || _conversationManager._behaviourManager.physicsManager.currentVelocity == Vector2.zero))))
+				if (componentInParent != null && componentInParent._characterType == CharacterType.Player && (!currentNextConversation._onlyCommentWhenSpiritNotMoving || (currentNextConversation._onlyCommentWhenSpiritNotMoving && (_conversationManager._behaviourManager == null || _conversationManager._behaviourManager.physicsManager.currentVelocity == Vector2.zero))))
 				{
 					flag = true;
 				}
@@ -200,7 +200,7 @@ public class CommentManager : MonoBehaviour, IIndependentBubbleController
 					flag = true;
 				}
 			}
-			else if (currentNextConversation._commentType == CommentType.ON_ANY_PLAYER_CLOSE && componentInParent != null && (componentInParent._characterType == CharacterType.PlayerCharacter || componentInParent._characterType == CharacterType.AdditionalPlayer) && (!currentNextConversation._onlyCommentWhenSpiritNotMoving || (currentNextConversation._onlyCommentWhenSpiritNotMoving && (_conversationManager._behaviourManager == null || _conversationManager._behaviourManager.physicsManager.currentVelocity == Vector2.zero))))
+			else if (currentNextConversation._commentType == CommentType.ON_ANY_PLAYER_CLOSE && componentInParent != null && (componentInParent._characterType == CharacterType.Player || componentInParent._characterType == CharacterType.AdditionalPlayer) && (!currentNextConversation._onlyCommentWhenSpiritNotMoving || (currentNextConversation._onlyCommentWhenSpiritNotMoving && (_conversationManager._behaviourManager == null || _conversationManager._behaviourManager.physicsManager.currentVelocity == Vector2.zero))))
 			{
 				flag = true;
 			}

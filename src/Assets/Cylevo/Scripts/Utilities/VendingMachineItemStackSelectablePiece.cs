@@ -46,7 +46,7 @@ public class VendingMachineItemStackSelectablePiece : SelectableObjectPiece<Vend
             soldOutDisplayImage.gameObject.SetActive(false);
             undiscoveredDisplayImage.gameObject.SetActive(false);
         }
-        else if (vendingMachineItem.quest.questStatus >= QuestStatus.COMPLETED)
+        else if (vendingMachineItem.quest.questStatus >= QuestStatus.COMPLETE)
         {
             soldOutIndicator.SetActive(true);
             soldOutDisplayImage.gameObject.SetActive(true);

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Rendering;
 
-using GameUtil;
+using static GameUtil;
 
 public class NavigationGraph : MonoBehaviour
 {
@@ -580,7 +580,7 @@ public class NavigationGraph : MonoBehaviour
                                 continue;
                             }
 
-                            if (BoatManager.IsPointInConstructibleZone(ref75) && ref75.y > -1) // Also check if it in the constructible zone
+                            if (GameUtil.BoatManager.IsPointInConstructibleZone(ref75) && ref75.y > -1) // Also check if it in the constructible zone
                             {
                                 if (!points.Contains(ref75))
                                 {
@@ -605,8 +605,8 @@ public class NavigationGraph : MonoBehaviour
             }
         }
 
-        Vector2 botLeft = BoatManager.CurrentBoat.ConstructibleBotLeft;
-        Vector2 botRight = new Vector2(BoatManager.CurrentBoat.ConstructibleTopRight.x, botLeft.y);
+        Vector2 botLeft = GameUtil.BoatManager.CurrentBoat.ConstructibleBotLeft;
+        Vector2 botRight = new Vector2(GameUtil.BoatManager.CurrentBoat.ConstructibleTopRight.x, botLeft.y);
         float distance = botRight.x - botLeft.x;
         Vector2 center = new Vector2(botRight.x - distance / 2, botLeft.y);
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Random=UnityEngine.Random;
-using GameUtil;
 
 public abstract class BaseSawingState : BaseWoodcuttingMinigameState
 {
@@ -92,7 +91,7 @@ public abstract class BaseSawingState : BaseWoodcuttingMinigameState
         _lastSawMotion = SawMotion.Neutral;
         woodcuttingMinigame.mainCharacter._animator.Pause();
         woodcuttingMinigame.otherCharacter._animator.Play(_catIdleClip);
-        DynamicHintSystem.ActivateHint(HintType.WOODCUTTING_TUTORIAL);
+        GameUtil.DynamicHintSystem.ActivateHint(HintType.WOODCUTTING_TUTORIAL);
     }
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
@@ -102,7 +101,7 @@ public abstract class BaseSawingState : BaseWoodcuttingMinigameState
         _currentSawXOffset = 0.0f;
         woodcuttingMinigame.currentTension = 0.0f;
         UpdateVisuals();
-        DynamicHintSystem.CancelHint(HintType.WOODCUTTING_TUTORIAL);
+        GameUtil.DynamicHintSystem.CancelHint(HintType.WOODCUTTING_TUTORIAL);
     }
 
     private SawAction GetInverseSawAction(SawAction action)
@@ -317,7 +316,7 @@ public abstract class BaseSawingState : BaseWoodcuttingMinigameState
             if (Mathf.Abs(_currentSawXOffset - _lastStrokeXOffset) > _strokeDistance)
             {
                 woodcuttingMinigame._tree.SawStep(_lastSawMotion == SawMotion.Left ? 1 : -1);
-                DynamicHintSystem.CancelHint(HintType.WOODCUTTING_TUTORIAL);
+                GameUtil.DynamicHintSystem.CancelHint(HintType.WOODCUTTING_TUTORIAL);
             }
             if (_sawAtMaxRange)
             {

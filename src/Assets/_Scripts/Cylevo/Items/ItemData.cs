@@ -173,27 +173,6 @@ public class ItemData : ItemCreator, ICategorizable
     }
 }
 
-public enum ItemProperty
-{
-    // Note: ALL -1 = DON'T EDIT
-    ALL = -1, NONE, 
-
-    EDIBLE, EDIBLE_CROP,
-    
-    COOKING_INGREDIENT,
-    COOKING_FOOD,
-    RECIPE,
-    SPOON,
-
-    ANIMAL_FOOD,
-    ANIMAL_RAW_EDIBLE,
-
-    ORGANIC,
-
-    CONSUMABLE,
-
-    PLANT, PLANT_RAW,
-}
 
 public enum Taste
 {

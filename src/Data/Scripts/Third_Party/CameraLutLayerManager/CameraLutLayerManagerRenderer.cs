@@ -515,7 +515,7 @@ public class CameraLutLayerManagerRenderer : MonoBehaviour
                             DisableLuts(bufferScoper.cmd, true);
                     }
                     else
-                        layerManager.DisableLuts();
+                        layerManager.DisableLuts(true);
                 }
                 else
                 {
@@ -526,7 +526,7 @@ public class CameraLutLayerManagerRenderer : MonoBehaviour
                             EnableLuts(bufferScoper.cmd, false);
                     }
                     else
-                        layerManager.EnableLuts();
+                        layerManager.EnableLuts(false);
 
                     // Update LUTS
                     layerManager._lutGenerator.intensity = cameraLutDefine.curve.Evaluate(layerManager._lerpValue);

@@ -36,7 +36,7 @@ public class KnowledgeQuest : BaseQuest
             int index = _questSetup.knowledges[i].id;
             if (GameUtil.KnowledgeManager._knowledges.ContainsKey(index))
             {
-                if (GameUtil.KnowledgeManager._knowledges[index]._status != Knowledge.Knowledges.NOT_POSSESSED)
+                if (GameUtil.KnowledgeManager._knowledges[index]._status != KnowledgeStatus.UNDISCOVERED)
                 {
                     count++;
                 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameUtil;
 
 /// <summary>
 /// Enables and disables GameObject and applies flag according to spirit mood state.
@@ -58,7 +57,7 @@ public class MoodToggleSwitch : MonoBehaviour
 
         foreach(var hungerDefine in _hungerDefines)
         {
-            bool evaluation = GameUtil.GameUtil.UseComparisonOperator((int)hungerState, (int)hungerDefine.state, hungerDefine.comparisonOperator);
+            bool evaluation = GameUtil.UseComparisonOperator((int)hungerState, (int)hungerDefine.state, hungerDefine.comparisonOperator);
             foreach (GameObject go in hungerDefine.stateObjects)
             {
                 go.SetActive(evaluation);
@@ -84,7 +83,7 @@ public class MoodToggleSwitch : MonoBehaviour
 
         foreach( MoodToggleSwitchDefine define in _defines)
         {
-            bool evaluation = GameUtil.GameUtil.UseComparisonOperator((int)moodState, (int)define.state, define.comparisonOperator);
+            bool evaluation = GameUtil.UseComparisonOperator((int)moodState, (int)define.state, define.comparisonOperator);
             foreach (GameObject go in define.stateObjects)
             {
                 go.SetActive(evaluation);

@@ -160,7 +160,7 @@ public class HugInteractionResponse : SyncWithPlayerInteractionResponse
             if (_endWithIdleAnimation)
             {
                 // end up with Idle_passive if the player is doing it here
-                if (interactingCharacter == GameUtil.GameUtil.PlayerCharacter && interactingCharacter._animator.CurrentClip.name.StartsWith("Idle"))
+                if (interactingCharacter == GameUtil.PlayerCharacter && interactingCharacter._animator.CurrentClip.name.StartsWith("Idle"))
                 {
                     interactingCharacter._animator.Play("Idle_Passive");
                 }

@@ -54,7 +54,7 @@ public class BoatStructureDecoration : SerializableObject, IInventoryRequirement
                 sprite.gameObject.SetActive(true);
             }
             _decoration.SetActive(true);
-            if (this.data != null && this.data._addFlag != GameFlag.DEFAULT && !GameFlagManager.GetInstance().HasFlag(this.data._addFlag))
+            if (this.data != null && this.data._addFlag != GameFlag.NONE && !GameFlagManager.GetInstance().HasFlag(this.data._addFlag))
                 GameFlagManager.GetInstance().AddFlag(this.data._addFlag, false);
         }
         else

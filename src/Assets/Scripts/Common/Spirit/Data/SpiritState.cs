@@ -199,7 +199,7 @@ public class SpiritState
             {
                 Debug.LogError("Null mood buff data with id " + _appliedMoodBuffs[i].id);
             }
-            else if (_appliedMoodBuffs[i].data._category == category && category != MoodCategory.NO_CATEGORY)
+            else if (_appliedMoodBuffs[i].data._category == category && category != MoodCategory.NONE)
             {
                 return true;
             }
@@ -256,7 +256,7 @@ public class SpiritState
                 else
                 {
                     // Remove and add buff again (in case of stacked buffs that should not be added) so the timer gets renewed
-                    MoodBuff existingSimilarCategorizedMoodBuff = _appliedMoodBuffs.Find((p) => p.data._category == buffData._category && buffData._category != MoodCategory.NO_CATEGORY);
+                    MoodBuff existingSimilarCategorizedMoodBuff = _appliedMoodBuffs.Find((p) => p.data._category == buffData._category && buffData._category != MoodCategory.NONE);
                     _appliedMoodBuffs.Remove(existingSimilarCategorizedMoodBuff);
                     _appliedMoodBuffs.Add(new MoodBuff(buffData));
                     ActionDelegateOverride.Invoke(SpiritMoodChanged, CalculateMood(), MoodBuffStateChange.RENEWAL);

@@ -192,7 +192,7 @@ public class Conversation : ScriptableObject
 		}
 	}
 
-	public CharacterLookAt lookAt => (_activeLookAt != CharacterLookAt.NONE) ? _activeLookAt : _lookAt;
+	public CharacterLookAt lookAt => (_activeLookAt != CharacterLookAt.UNDEFINED) ? _activeLookAt : _lookAt;
 
 	public bool isQuestion => _isQuestion && _questionCondition.Evaluate();
 

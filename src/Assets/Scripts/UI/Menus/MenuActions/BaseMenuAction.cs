@@ -17,7 +17,7 @@ public class BaseMenuAction : MonoBehaviour
 
   public virtual void CycleLeft()
   {
-    ActionDelegateOverride.Invoke<System.Action>(Cycled);
+    ActionDelegateOverride.Invoke(Cycled);
     if ((bool) _button)
       _button.OnSelect(null);
     if (!(_audioManager != null) || !(_button != null) || string.IsNullOrEmpty(_button.SelectSound))
@@ -27,7 +27,7 @@ public class BaseMenuAction : MonoBehaviour
 
   public virtual void CycleRight()
   {
-    ActionDelegateOverride.Invoke<System.Action>(Cycled);
+    ActionDelegateOverride.Invoke(Cycled);
     if ((bool) _button)
       _button.OnSelect(null);
     if (!(_audioManager != null) || !(_button != null) || string.IsNullOrEmpty(_button.SelectSound))

@@ -22,7 +22,7 @@ public class GrowthModifierInteractionResponse : InteractionResponse
         _waterIcon.SetActive(false);
         _grower.growingSeed.AddGrowthModifier(_growthModifier);
         StartCoroutine(InInteraction(_timeToStayInInteraction));
-        StartCoroutine(PlayerMusicBehaviour.AnimatePlants(_grower._progressSpriteRenderers, _plantProgressSpriteAnimationParams));
+        StartCoroutine(PlayerMusicBehaviour.AnimatePlants(_grower._progressSpriteRenderers, _plantProgressSpriteAnimationParams, 0f));
         StartCoroutine(PlayerMusicBehaviour.AnimatePlants(_grower._animateWithMusic, _earthPlantAnimationParams, 0.3f));
     }
 

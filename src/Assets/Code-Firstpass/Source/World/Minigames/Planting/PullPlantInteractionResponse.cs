@@ -173,7 +173,7 @@ public class PullPlantInteractionResponse : InteractionResponse
             _technical.phases[breakpoint].spawner.SpawnGroup(spawn);
         }
 
-        if (interactingCharacter._characterType == CharacterType.PLAYER)
+        if (interactingCharacter._characterType == CharacterType.Player)
         {
             var knockback = _technical.phases[breakpoint].knockback;
             if (interactingCharacter._animator.Sprite.FlipX)
