@@ -332,12 +332,16 @@ namespace UnityEngine
 
         public void LookAt(Transform target) => LookAt(target.position);
 
-        public void LookAt(Vector3 worldPosition)
+        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
+
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 direction = worldPosition - position;
             if (direction != Vector3.zero)
             {
-                rotation = Quaternion.LookRotation(direction);
+                rotation = Quaternion.LookRotation(direction, worldUp);
             }
         }
     }
