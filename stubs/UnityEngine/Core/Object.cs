@@ -258,11 +258,12 @@ namespace UnityEngine
                     {
                         foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         {
-                            if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute)))
+                            bool odin = Array.Exists(f.GetCustomAttributes(false), a => a.GetType().Name == "OdinSerializeAttribute");
+                            if (f.IsInitOnly || (f.IsDefined(typeof(NonSerializedAttribute)) && !odin) || f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute)))
                             {
                                 continue;
                             }
-                            if ((f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) && t.Assembly != typeof(Object).Assembly)
+                            if ((odin || f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) && t.Assembly != typeof(Object).Assembly)
                             {
                                 list.Add(f);
                             }
