@@ -272,8 +272,9 @@ namespace UnityEngine
                         {
                             // The engine's and plug-ins' own components keep their whole state, as Unity's native side does.
                             bool engineState = (t.Assembly == typeof(Object).Assembly || t.Assembly.GetName().Name == "Plugins") && !s_EngineBases.Contains(t) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute));
-                            if (engineState || (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))
-                                && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference)))))
+                            bool odin = Array.Exists(f.GetCustomAttributes(false), a => a.GetType().Name == "OdinSerializeAttribute");
+                            if (engineState || (!f.IsInitOnly && (!f.IsDefined(typeof(NonSerializedAttribute)) || odin) && !f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))
+                                && (odin || f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference)))))
                             {
                                 list.Add(f);
                             }
