@@ -1,0 +1,186 @@
+// Stand-in for UnityEngine.Graphics, GL, Gizmos, GUI, ColorUtility and Gradient (Unity engine): drawing
+// calls do nothing; colour conversion and gradient evaluation are real.
+using System;
+using UnityEngine.Rendering;
+
+namespace UnityEngine
+{
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest)
+        {
+        }
+
+        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
+        {
+        }
+
+        public static void CopyTexture(Texture src, Texture dst)
+        {
+        }
+
+        public static void ExecuteCommandBuffer(CommandBuffer buffer) => buffer.Execute();
+    }
+
+    public static class GL
+    {
+        public const int LINES = 1;
+
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f)
+        {
+        }
+
+        public static void PushMatrix()
+        {
+        }
+
+        public static void PopMatrix()
+        {
+        }
+
+        public static void MultMatrix(Matrix4x4 m)
+        {
+        }
+
+        public static void Begin(int mode)
+        {
+        }
+
+        public static void End()
+        {
+        }
+
+        public static void Color(Color c)
+        {
+        }
+
+        public static void Vertex(Vector3 v)
+        {
+        }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+
+        public static void DrawLine(Vector3 from, Vector3 to)
+        {
+        }
+
+        public static void DrawSphere(Vector3 center, float radius)
+        {
+        }
+
+        public static void DrawWireSphere(Vector3 center, float radius)
+        {
+        }
+
+        public static void DrawWireCube(Vector3 center, Vector3 size)
+        {
+        }
+    }
+
+    public static class GUI
+    {
+        public static bool enabled { get; set; } = true;
+
+        public static void Label(Rect position, string text)
+        {
+        }
+
+        public static void Label(Rect position, string text, GUIStyle style)
+        {
+        }
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor { get; set; } = Color.black;
+    }
+
+    public class GUIStyle
+    {
+        public GUIStyleState normal { get; set; } = new GUIStyleState();
+
+        public int fontSize { get; set; }
+
+        public TextAnchor alignment { get; set; }
+    }
+
+    public struct FrameTiming
+    {
+    }
+
+    public static class ColorUtility
+    {
+        public static string ToHtmlStringRGB(Color color)
+        {
+            Color32 c = color;
+            return $"{c.r:X2}{c.g:X2}{c.b:X2}";
+        }
+    }
+
+    [Serializable]
+    public struct GradientColorKey
+    {
+        public Color color;
+        public float time;
+
+        public GradientColorKey(Color col, float time)
+        {
+            color = col;
+            this.time = time;
+        }
+    }
+
+    [Serializable]
+    public struct GradientAlphaKey
+    {
+        public float alpha;
+        public float time;
+
+        public GradientAlphaKey(float alpha, float time)
+        {
+            this.alpha = alpha;
+            this.time = time;
+        }
+    }
+
+    [Serializable]
+    public class Gradient
+    {
+        public GradientColorKey[] colorKeys { get; set; } = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+
+        public GradientAlphaKey[] alphaKeys { get; set; } = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+
+        public Color Evaluate(float time)
+        {
+            Color c = Sample(colorKeys, k => k.time, k => k.color, time, Color.white);
+            c.a = Sample(alphaKeys, k => k.time, k => new Color(0f, 0f, 0f, k.alpha), time, Color.white).a;
+            return c;
+        }
+
+        static Color Sample<T>(T[] keys, Func<T, float> timeOf, Func<T, Color> colorOf, float time, Color fallback)
+        {
+            if (keys == null || keys.Length == 0)
+            {
+                return fallback;
+            }
+            T[] sorted = (T[])keys.Clone();
+            Array.Sort(sorted, (a, b) => timeOf(a).CompareTo(timeOf(b)));
+            if (time <= timeOf(sorted[0]))
+            {
+                return colorOf(sorted[0]);
+            }
+            for (int i = 1; i < sorted.Length; i++)
+            {
+                if (time <= timeOf(sorted[i]))
+                {
+                    float t0 = timeOf(sorted[i - 1]), t1 = timeOf(sorted[i]);
+                    return Color.Lerp(colorOf(sorted[i - 1]), colorOf(sorted[i]), t1 > t0 ? (time - t0) / (t1 - t0) : 1f);
+                }
+            }
+            return colorOf(sorted[sorted.Length - 1]);
+        }
+    }
+}
