@@ -27,6 +27,9 @@ namespace UnityEngine
         // Other parts of the stand-in (physics) hook their per-step work here.
         internal static event Action FixedStep;
 
+        // Raised at the end of each frame (animators step, input clears its one-frame states).
+        internal static event Action FrameEnded;
+
         // The length of one simulated frame, in unscaled seconds.
         public static float FrameTime { get; set; } = 1f / 60f;
 
@@ -103,6 +106,7 @@ namespace UnityEngine
             CallAll("LateUpdate");
             ResumeCoroutines(ResumePhase.EndOfFrame);
             RunDestroys();
+            FrameEnded?.Invoke();
         }
 
         static void RunStarts()

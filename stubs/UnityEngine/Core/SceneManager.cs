@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement (Unity engine): scenes are not written here, so loading a
 // scene by name makes an empty scene of that name, filled by the code the host registered for it, if
-// any; a single load destroys everything that is not under DontDestroyOnLoad.
+// any; a single load destroys everything that is not under DontDestroyOnLoad. Async loads and unloads
+// happen at the end of the next frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -166,8 +167,17 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(int sceneBuildIndex) => LoadScene(s_BuildSettings[sceneBuildIndex], LoadSceneMode.Single);
 
+        // A scene is loaded over the next frame; a path names the scene by its file name.
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => AsyncOperation.Schedule(() => LoadScene(sceneName, mode));
+
+        public static AsyncOperation UnloadSceneAsync(Scene scene) => AsyncOperation.Schedule(() => UnloadNow(scene));
+
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
+            if (sceneName != null && (sceneName.Contains("/") || sceneName.EndsWith(".unity")))
+            {
+                sceneName = System.IO.Path.GetFileNameWithoutExtension(sceneName);
+            }
             if (mode == LoadSceneMode.Single)
             {
                 foreach (SceneData old in s_Scenes.Values.Where(s => s.Loaded && s.Handle != s_DontDestroy.m_Handle).ToList())
