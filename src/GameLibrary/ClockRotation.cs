@@ -1,4 +1,3 @@
-using Cylevo.Inspector;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using Cylevo.Inspector;
 using UnityEngine;
 
 public class ScheduleAnimation : MonoBehaviour

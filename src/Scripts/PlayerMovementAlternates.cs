@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using FullSerializer;
 
 public class FlipIdle : PlayerIdleBehaviour
 {

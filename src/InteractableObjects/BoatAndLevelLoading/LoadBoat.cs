@@ -1,4 +1,3 @@
-using GalaxyShared;
 using I2.Loc;
 using System;
 using System.Collections;

@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ControllerLayout;
 using Sirenix.OdinInspector;
-using TellusRMAP;
-using XboxCtrlrInput;
 
 #pragma warning disable CS0612
 public class QuestManager : SerializableObject {

@@ -1,4 +1,3 @@
-using GalaxyShared;
 using I2.Loc;
 using UnityEngine;
 using Sirenix.OdinInspector;

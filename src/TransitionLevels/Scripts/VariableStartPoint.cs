@@ -1,4 +1,3 @@
-using GalaxyShared;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ScriptableEvent;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Kamgam.UGUIWorldSpaceLine;
 
 public class Character : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using TMPro;
 using Rewired;
 using Sirenix.Serialization;
-using Drawing;
 
 public class EventOnTriggerSpecificCharacter : EventOnTrigger
 {

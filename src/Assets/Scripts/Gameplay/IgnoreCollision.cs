@@ -4,7 +4,6 @@ using Rewired;
 using BehaviorDesigner.Runtime;
 using UnityEngine.Events;
 using Sirenix.Serialization;
-using Drawing;
 
 public class IgnoreCollision : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using UnityEngine.Playables;
 using Sirenix.OdinInspector;
 using TMPro;
 using Rewired;
-using Drawing;
 using BehaviorDesigner.Runtime;
 
 public class IncreaseGravityScaleWhenInTrigger : MonoBehaviour

@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;
 using Rewired;
-using Drawing;
 
 public class MatchAnimSpeedWithVelocity : MonoBehaviour
 {

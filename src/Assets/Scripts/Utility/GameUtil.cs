@@ -1,5 +1,4 @@
 using Rewired;
-using WelteTec.Kanhanji;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +9,6 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
-using AnimationEventUtil;
 
 public class GameUtil {
 

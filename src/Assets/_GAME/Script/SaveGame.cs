@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using KaimiraGames;
 using Rewired;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;

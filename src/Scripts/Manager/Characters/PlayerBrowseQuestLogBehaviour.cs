@@ -1,4 +1,3 @@
-using DevionGames.UIWidgets;
 using UnityEngine;
 
 public class PlayerBrowseQuestLogBehaviour : BaseBehaviour

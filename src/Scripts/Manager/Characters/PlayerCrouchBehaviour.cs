@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DevionGames.UIWidgets;
 using UnityEngine;
 
 public class PlayerCrouchBehaviour : BaseBehaviour

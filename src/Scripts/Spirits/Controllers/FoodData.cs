@@ -1,9 +1,6 @@
 using UnityEngine;
-using MiscUtil.Collections.Extensions;
-using MiscUtil.Conversion;
 using System;
 using System.Collections.Generic;
-using Assets.Spirits.Quests.Goals.Implementation;
 
 [System.Serializable]
 public class FoodReactionDefine {

@@ -1,5 +1,4 @@
 using System;
-using Platforms;
 using Rewired;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using TimelineExtension;
 using UnityEngine;
 
 public class ItemPickup : MonoBehaviour

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using Helpers;
 
 public class MainInventoryQuest : BaseQuest, IInventoryRequirement
 {

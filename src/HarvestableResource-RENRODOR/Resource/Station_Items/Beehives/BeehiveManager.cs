@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using obtetec;
-using obtetec.managers;
 using UnityEngine;
 
 public class BeehiveManager : SerializableObject, IFlagListener

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using SoG;
 using TMPro;
 
 public class ColorMenuDisplay : MonoBehaviour

@@ -1,5 +1,4 @@
 using System;
-using SoG;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Febucci.UI.Examples;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

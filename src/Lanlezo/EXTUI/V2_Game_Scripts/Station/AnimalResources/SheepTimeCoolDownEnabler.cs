@@ -1,4 +1,3 @@
-using obtetec;
 using UnityEngine;
 
 public class SheepTimeCooldownEnabler : StoppableTimeCooldownEnabler

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using obtetec;
 using UnityEngine;
 
 public class UpgradeCowOnEnable : MonoBehaviour

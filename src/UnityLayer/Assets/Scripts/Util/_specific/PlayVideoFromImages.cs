@@ -1,5 +1,4 @@
 using UnityEngine;
-using MD.Game.CutsceneSystem;
 
 public class PlayVideoFromImages : MonoBehaviour
 {

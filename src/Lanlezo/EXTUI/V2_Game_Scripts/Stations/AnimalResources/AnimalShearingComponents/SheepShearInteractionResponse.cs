@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using obtetec;
 using UnityEngine;
 using UnityEngine.Events;
 using Sirenix.OdinInspector;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using CylevoShared;
 using TMPro;
 using UnityEngine.EventSystems;
 
