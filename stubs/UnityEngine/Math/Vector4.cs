@@ -51,6 +51,11 @@ namespace UnityEngine
             return new Vector4(v.x, v.y, v.z, 0f);
         }
 
+        public static implicit operator Vector4(Vector2 v)
+        {
+            return new Vector4(v.x, v.y, 0f, 0f);
+        }
+
         public bool Equals(Vector4 other)
         {
             return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
