@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using System;
-using GameUtil;
+using static GameUtil;
 
 public class CurrencyAccumulator : SerializableObject
 {

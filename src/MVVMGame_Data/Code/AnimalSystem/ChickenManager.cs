@@ -6,28 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.Rendering;
 
 
-[Serializable]
-public class AnimalParams
-{
-    // Add new fields with default values for new/modified levels
-    public ID serializationId = new StringID("empty");
-	public AnimalID animalID = AnimalID.NONE;
-    public SaveCooldown cooldownSave;
-	public List<StatusFlag> statusFlags = new List<StatusFlag>();
-	public float hunger = 100.0f;
-
-    public AnimalParams(AnimalID animalID, float hunger, List<StatusFlag> statusFlags, SaveCooldown cooldownSave, ID serializationId)
-    {
-        this.animalID = animalID;
-        this.hunger = hunger;
-        this.statusFlags = statusFlags;
-        this.cooldownSave = cooldownSave;
-        this.serializationId = serializationId;
-    }
-}
-
-
-
 public class ChickenManager : SerializableObject
 {
     private ChickenData chickenData = new ChickenData();

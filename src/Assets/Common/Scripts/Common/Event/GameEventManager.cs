@@ -12,7 +12,7 @@ public class GameEventManager : MonoBehaviour
     private Dictionary<GameEventType, ActionDelegate<Action<GameEventType, IGameEventParams>>> _callbacks = new Dictionary<GameEventType, ActionDelegate<Action<GameEventType, IGameEventParams>>>();
     public Stack<Tuple<GameEventType, float, string>> _callstack = new Stack<Tuple<GameEventType, float, string>>();
 
-    public void FireEvent(GameEventType gameEvent, IGameEventParams eventParams)
+    public void FireEvent(GameEventType gameEvent, IGameEventParams eventParams = null)
     {
         if (_callbacks.ContainsKey(gameEvent))
         {

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Inspector search field for a GameFlag: no effect while playing.
+public class GameFlagQueryAttribute : PropertyAttribute
+{
+}

@@ -1,0 +1,5 @@
+// An element that WeightedSample picks with a probability proportional to its weight.
+public interface IWeighted
+{
+	float GetWeight();
+}

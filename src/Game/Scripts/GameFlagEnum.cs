@@ -1,0 +1,4 @@
+public static class GameFlagEnum
+{
+	public const GameFlag NONE = GameFlag.NONE;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public struct TimeCooldownEnablerData
+{
+    public float startTime;
+    public float endTime;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class StatusFlagCondition
+{
+	public StatusFlag flag;
+	public FlagState state;
+}
