@@ -6,8 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.Rendering;
 
 
-
-
 public class ChickenManager : SerializableObject
 {
     private ChickenData chickenData = new ChickenData();
