@@ -89,7 +89,7 @@ public class CelebrationLog : ActivityLog, IAttentionSeeker
         DestinationVisiblityGameEventParams p = e as DestinationVisiblityGameEventParams;
         if (p == null) return;
         if (p.byExploration) return;
-        if (p.visibility != NavVisibility.NORMAL && p.visibility != NavVisibility.KNOWN) return;
+        if (p.visibility != NavVisibility.HINTED && p.visibility != NavVisibility.KNOWN) return;
 
         var msg = Instantiate(_destinationMessageTemplate);
         msg.Set(p.destination);

@@ -14,7 +14,7 @@ public class DestinationLearnedMessage : ActivityLogMessage
     public void Set(NavDestination destination)
     {
         currentKnowledge = destination;
-        if (destination._state.visibility == DestinationState.DestinationVisibility.HINTED)
+        if (destination._state.visibility == NavVisibility.HINTED)
         {
             _destinationNameText.text = (string)_locHintedText;
         }

@@ -20,11 +20,28 @@ public class CylevoActivityLog : ActivityLog
     private void Start()
     {
         GameUtil.CurrencyManager.CurrencyChanged += new CurrencyManager.CurrencyChangedHandler(this.SentCurrencyChangedMessage);
+        GameUtil.EventManager.SubscribeToEvent(GameEventType.QUEST_STARTED_CELEBRATION, this.QuestCelebrationCallback);
+        GameUtil.EventManager.SubscribeToEvent(GameEventType.QUEST_COMPLETED_CELEBRATION, this.QuestCelebrationCallback);
     }
 
     private void OnDestroy()
     {
         GameUtil.CurrencyManager.CurrencyChanged -= new CurrencyManager.CurrencyChangedHandler(this.SentCurrencyChangedMessage);
+        if (GameUtil.EventManager)
+        {
+            GameUtil.EventManager.UnsubscribeToEvent(GameEventType.QUEST_STARTED_CELEBRATION, this.QuestCelebrationCallback);
+            GameUtil.EventManager.UnsubscribeToEvent(GameEventType.QUEST_COMPLETED_CELEBRATION, this.QuestCelebrationCallback);
+        }
+    }
+
+    private void QuestCelebrationCallback(GameEventType gameEventType, IGameEventParams eventParams)
+    {
+        if (gameEventType == GameEventType.QUEST_STARTED_CELEBRATION)
+        {
+            this.QuestStartedCallback(eventParams);
+            return;
+        }
+        this.QuestCompletedCallback(eventParams);
     }
 
     public void SentCurrencyChangedMessage(int quantity)

@@ -4,5 +4,6 @@ public enum QuestCelebrationBehaviour
 	AUTOMATIC = 0,
 	STANDARD = 10,
 	SUBQUEST = 20,
-	CELEBRATE_IF_NOT_LOADING = 30
+	CELEBRATE_IF_NOT_LOADING = 30,
+	TOAST = 40
 }
