@@ -274,7 +274,7 @@ namespace UnityEngine
                             bool engineState = (t.Assembly == typeof(Object).Assembly || t.Assembly.GetName().Name == "Plugins") && !s_EngineBases.Contains(t) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute));
                             bool odin = Array.Exists(f.GetCustomAttributes(false), a => a.GetType().Name == "OdinSerializeAttribute");
                             if (engineState || (!f.IsInitOnly && (!f.IsDefined(typeof(NonSerializedAttribute)) || odin) && !f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))
-                                && (odin || f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference)))))
+                                && (odin || f.IsDefined(typeof(SerializeReference)) || ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializable(f.FieldType)))))
                             {
                                 list.Add(f);
                             }
@@ -284,6 +284,25 @@ namespace UnityEngine
                 }
                 return fields;
             }
+        }
+
+        // The field types Unity's serializer keeps: others stay as the new object's constructor left them.
+        static bool IsSerializable(Type type)
+        {
+            if (typeof(Delegate).IsAssignableFrom(type))
+            {
+                return false;
+            }
+            if (type.IsArray)
+            {
+                return type.GetArrayRank() == 1 && !type.GetElementType().IsArray && IsSerializable(type.GetElementType());
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return IsSerializable(type.GetGenericArguments()[0]);
+            }
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
+                || type.Assembly == typeof(Object).Assembly || (type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly);
         }
 
         internal static void CopySerialized(object from, object to, Dictionary<object, object> map)
