@@ -6,5 +6,6 @@ using UnityEngine.Events;
 public enum FlagState
 {
     COMPLETE   = 0,
+    ENABLED    = COMPLETE,
     INCOMPLETE = 10
 }

@@ -1,0 +1,4 @@
+// Agenda entry whose target the character reaches by teleporting (AgendaTeleportBehaviour) instead of walking.
+public class TeleportAgendaEntry : BaseAgendaEntry
+{
+}
