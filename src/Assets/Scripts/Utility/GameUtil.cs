@@ -1031,7 +1031,7 @@ public class GameUtil {
                     GlyphsManager.Glyph glyph = GlyphsManager.GetGlyph(playerId, inputType, axisRange);
                     //---- handling when there is no axis range 
                     if (glyph == null) {
-                        glyph = GlyphsManager.GetGlyph(playerId, inputType, axisRange, invert: false, pole: Pole.Positive);
+                        glyph = GlyphsManager.GetGlyph(playerId, inputType, axisRange, testAxisContribution: false, axisContribution: Pole.Positive);
                     }
                     if (glyph.spriteAsset == null && !string.IsNullOrEmpty(glyph.keyboardLetter)) {
                         text = text.Replace("$" + keyCommandName + "$", glyph.keyboardLetter);
