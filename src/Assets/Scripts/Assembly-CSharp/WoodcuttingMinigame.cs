@@ -144,7 +144,7 @@ public class WoodcuttingMinigame : BaseMulticharacterActivity
             LeaveActivity(character);
         }
 
-        if (character._characterType == Character.Type.MAIN)
+        if (character._characterType == CharacterType.Player)
         {
             if (toggleEmergencyLerp != null) // Some things just don't have emergency lerp
             {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "Data", menuName = "Cylevo/Item/LootTable/PriorityLootSelectionTable", order = 1)]
-public class PriorityLootSelectionTable : ItemCreator
+public class ConditionalLootSelectionTable : ItemCreator
 {
     [Serializable]
     public class ConditionalLootTable

@@ -2,6 +2,7 @@ public enum QuestStatus
 {
 	DISABLED = -1,
 	INACTIVE = 0,
+	DISCOVERED = 1,
 	TRACKING = 2,
 	INTRODUCTION = 5,
 	ACTIVE = 10,
