@@ -1,0 +1,41 @@
+using UnityEngine;
+using Xunit;
+
+// The game's scripts that drive the plug-ins, run on their stand-ins.
+public class PluginScriptsTests
+{
+    public PluginScriptsTests()
+    {
+        EngineHost.Reset();
+    }
+
+    [Fact]
+    public void EnabledSpriteReplaysItsDefaultClipFromTheFirstFrameAtTheClipsRate()
+    {
+        var library = new GameObject("Library").AddComponent<tk2dSpriteAnimation>();
+        var frames = new tk2dSpriteAnimationFrame[4];
+        for (int i = 0; i < frames.Length; i++)
+        {
+            frames[i] = new tk2dSpriteAnimationFrame { spriteId = 10 + i };
+        }
+        library.clips = new[] { new tk2dSpriteAnimationClip { name = "Idle", fps = 10f, frames = frames, wrapMode = tk2dSpriteAnimationClip.WrapMode.Once } };
+        var critter = new GameObject("Critter");
+        critter.SetActive(false);
+        critter.AddComponent<tk2dSprite>();
+        var animator = critter.AddComponent<tk2dSpriteAnimator>();
+        animator.Library = library;
+        var player = critter.AddComponent<Tk2dPlayAnimationWhenEnabled>();
+        player._animator = animator;
+        bool completed = false;
+        animator.AnimationCompleted = (a, clip) => completed = true;
+
+        critter.SetActive(true);
+        Assert.Equal(0, animator.CurrentFrame);
+        EngineHost.Run(0.25f);
+        Assert.Equal(2, animator.CurrentFrame);
+        Assert.False(completed);
+        EngineHost.Run(0.3f);
+        Assert.True(completed);
+        Assert.Equal(13, critter.GetComponent<tk2dSprite>().spriteId);
+    }
+}
