@@ -328,7 +328,7 @@ public class GridObjectSelectorPiece<T> : ObjectSelectorPiece<T>, GridSelectorUt
             if (_displayPieces.Count > 0)
             {
                 var newPos = GridSelectorUtility.GetItemPosition(0, _gridSettings);
-                var diffPos = oldPos - newPos;
+                Vector3 diffPos = oldPos - newPos;
                 _gridSettings.content.position += diffPos;
             }
             else
@@ -625,7 +625,7 @@ public class GridObjectSelectorPiece<T> : ObjectSelectorPiece<T>, GridSelectorUt
 
         _displayOffest -= _gridSettings.orientationConstraint;
 
-        var cellSize = _gridSettings.cellSize + _gridSettings.cellPadding;
+        Vector3 cellSize = _gridSettings.cellSize + _gridSettings.cellPadding;
         cellSize = _gridSettings.content.TransformVector(cellSize);
 
         cellSize.x = _gridSettings.orientation == GridSelectorUtility.Orientation.Horizontal ? cellSize.x : 0f;
@@ -643,7 +643,7 @@ public class GridObjectSelectorPiece<T> : ObjectSelectorPiece<T>, GridSelectorUt
 
         _displayOffest += _gridSettings.orientationConstraint;
 
-        var cellSize = _gridSettings.cellSize + _gridSettings.cellPadding;
+        Vector3 cellSize = _gridSettings.cellSize + _gridSettings.cellPadding;
         cellSize = _gridSettings.content.TransformVector(cellSize);
 
         cellSize.x = _gridSettings.orientation == GridSelectorUtility.Orientation.Horizontal ? cellSize.x : 0f;

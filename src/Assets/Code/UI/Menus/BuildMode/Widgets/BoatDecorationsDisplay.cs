@@ -82,7 +82,7 @@ public class BoatDecorationsDisplay : UIFocusPiece
     protected override void OnFocused()
     {
         ClearExistingContainers();
-        _promptController.Focus(_controller: activeController);
+        _promptController.Focus(activeController);
         RefreshAll();
         gameObject.SetActive(true);
         open = true;

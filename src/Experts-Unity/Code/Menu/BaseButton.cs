@@ -1,11 +1,16 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public class MenuButton : Button, ICancelHandler, IEventSystemHandler
+public class BaseButton : Button, ICancelHandler, IEventSystemHandler
 {
     public string _actionSound = "ActionSound";    
+    public string _selectSound = "SelectSound";
+    public UnityEvent _onNormal = new UnityEvent();
+    public ActionDelegate<System.Action> OnSelected = new ActionDelegate<System.Action>();
+    public string SelectSound => _selectSound;
     protected BaseMenuSelector _selector;
     protected AudioManager _audioManager;
     protected float _enableTime;
@@ -55,12 +60,19 @@ public class MenuButton : Button, ICancelHandler, IEventSystemHandler
         
         if (Time.realtimeSinceStartup-_enableTime > 0.2f && _pauseScreen._lastSelectedGameObject != gameObject )
         {
-            _audioManager.PlaySound("SelectSound");
+            _audioManager.PlaySound(_selectSound);
 		}
 
 		_pauseScreen._lastSelectedGameObject = gameObject;
 
         base.OnSelect(eventData);
+        ActionDelegateOverride.Invoke(OnSelected);
+    }
+
+    public override void OnDeselect(BaseEventData eventData)
+    {
+        base.OnDeselect(eventData);
+        _onNormal.Invoke();
     }
 
     public override void OnSubmit(BaseEventData eventData)
@@ -76,7 +88,17 @@ public class MenuButton : Button, ICancelHandler, IEventSystemHandler
 			Select();
 	}
 
-	private void Activate()
+	protected void Activate()
+    {
+        if (CanActivate())
+        {
+            OnActivate();
+        }
+    }
+
+    protected virtual bool CanActivate() => true;
+
+    protected virtual void OnActivate()
     {
         BaseMenuAction[] actions = GetComponents<BaseMenuAction>();
 

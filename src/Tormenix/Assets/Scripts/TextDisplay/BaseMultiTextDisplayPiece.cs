@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// Piece showing a set of texts; the subclass decides how once they are set.
+public abstract class BaseMultiTextDisplayPiece : MonoBehaviour
+{
+    public List<string> _texts = new List<string>();
+
+    public void SetTexts(IEnumerable<string> texts)
+    {
+        _texts = new List<string>(texts);
+        if (_texts.Count > 0 && isActiveAndEnabled)
+        {
+            OnTextsSet();
+        }
+    }
+
+    protected virtual void OnEnable()
+    {
+        if (_texts.Count > 0)
+        {
+            OnTextsSet();
+        }
+    }
+
+    public abstract void OnTextsSet();
+}
