@@ -563,6 +563,8 @@ public class GameUtil {
         _spiritManagers.Remove((int)spiritManager._type);
     }
 
+    public static readonly int layerGround = 1 << (int)LayerType.NAVIGATION;
+
     public static int GetLayerMaskFromLayer(int layer) {
         return Physics2D.GetLayerCollisionMask(layer);
     }

@@ -197,7 +197,7 @@ public class AIController : BaseController
 									{
 										keepTryingNextWaypoint = false;
 										waypointsDirection = _pathToFollow[_waypointIndex].position - _pathToFollow[_waypointIndex - 1].position;
-										_toWaypoint = _pathToFollow[_waypointIndex].position - _pathfindingWaypointProximityCenter.position;
+										_toWaypoint = _pathToFollow[_waypointIndex].position - (Vector2)_pathfindingWaypointProximityCenter.position;
 										distanceToWaypoint = _toWaypoint.magnitude;
 										if(Vector2.Distance(previousWaypoint.position, _pathToFollow[_waypointIndex].position) <= _waypointMergeRange)
 										{
@@ -219,7 +219,7 @@ public class AIController : BaseController
 									}
 
 									waypointsDirection = _pathToFollow[_waypointIndex].position - _pathToFollow[_waypointIndex - 1].position;
-									_toWaypoint = _pathToFollow[_waypointIndex].position - _pathfindingWaypointProximityCenter.position;
+									_toWaypoint = _pathToFollow[_waypointIndex].position - (Vector2)_pathfindingWaypointProximityCenter.position;
 									distanceToWaypoint = _toWaypoint.magnitude;
 
 									_smallestDistanceToWaypoint = Mathf.Min(_smallestDistanceToWaypoint, distanceToWaypoint);

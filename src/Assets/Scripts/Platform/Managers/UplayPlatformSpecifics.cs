@@ -1,3 +1,4 @@
+#define Uplay
 #if Uplay
 using Uplay;
 

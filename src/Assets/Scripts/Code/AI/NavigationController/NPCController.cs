@@ -422,7 +422,7 @@ public class NPCController : BaseController, BasePathfinder.IAgent {
 		    newPath = true;
 	    }
 	    else if (currentlyFollowing.current.incomingConnection == null ||
-	             currentlyFollowing.current.incomingConnection.type == NavigationGraph.SurfaceConnection.Type.Walk) {
+	             currentlyFollowing.current.incomingConnection.type == NavigationGraph.SurfaceConnection.Type.Physical) {
 		    yield return StartCoroutine(MoveToCurrentNode());
 			if (newPath)
 				yield break;
