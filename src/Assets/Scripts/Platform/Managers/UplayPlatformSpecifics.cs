@@ -1,4 +1,3 @@
-#define Uplay
 #if Uplay
 using Uplay;
 
