@@ -154,11 +154,11 @@ public class PlayerJumpBehaviour : PlayerAirBehaviour
 		float x = controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
 		if (Mathf.Abs(_rbProxy.velocity.x) >= Mathf.Abs((float)_sidewaySpeed) || x == 0f)
 		{
-			_manager.physicsManager.ApplyInternalImpulse(new Vector2(_rbProxy.velocity.x, (float)_jumpSpeed), propagate: false);
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(_rbProxy.velocity.x, (float)_jumpSpeed), ignoreExternalForce: false);
 		}
 		else
 		{
-			_manager.physicsManager.ApplyInternalImpulse(new Vector2(Mathf.Sign(x) * (float)_sidewaySpeed, (float)_jumpSpeed), propagate: false);
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(Mathf.Sign(x) * (float)_sidewaySpeed, (float)_jumpSpeed), ignoreExternalForce: false);
 		}
 	}
 

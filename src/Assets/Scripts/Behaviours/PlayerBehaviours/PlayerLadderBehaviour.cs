@@ -85,7 +85,7 @@ public class PlayerLadderBehaviour : BaseBehaviour
 	{
 		_lastActiveDirection = (_direction = controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL));
 		bool flag = _direction.y >= 0f;
-		int num = _manager.physicsManager.GetCurrentlyTouchingColliders(LayerType.LADDER, checkTriggers: true, ladderColliders);
+		int num = _manager.physicsManager.GetCurrentlyTouchingColliders(LayerType.LADDER, includeTriggers: true, ladderColliders);
 		float num2 = float.MinValue;
 		Collider2D collider2D = null;
 		for (int i = 0; i < num; i++)
@@ -168,7 +168,7 @@ public class PlayerLadderBehaviour : BaseBehaviour
 					{
 						_rbProxy.position = vector;
 						_platformManager.DisablePassthrough(groundContactPoint.collider);
-						_manager.physicsManager.CheckGroundedEvent(force: true);
+						_manager.physicsManager.CheckGroundedEvent(forceGrounded: true);
 						Terminate();
 					}
 				}
@@ -266,7 +266,7 @@ public class PlayerLadderBehaviour : BaseBehaviour
 	{
 		if (_manager.physicsManager.IsTouching(LayerType.LADDER, true))
 		{
-			int currentlyTouchingColliders = _manager.physicsManager.GetCurrentlyTouchingColliders(LayerType.LADDER, checkTriggers: true, ladderColliders);
+			int currentlyTouchingColliders = _manager.physicsManager.GetCurrentlyTouchingColliders(LayerType.LADDER, includeTriggers: true, ladderColliders);
 			for (int i = 0; i < currentlyTouchingColliders; i++)
 			{
 				Collider2D collider2D = ladderColliders[i];

@@ -30,15 +30,15 @@ public class PlayerLadderJumpBehaviour : PlayerJumpBehaviour
 		float num2 = (float)_jumpSpeed / _rbProxy.gravityScale;
 		if (x == 0f)
 		{
-			_manager.physicsManager.ApplyInternalImpulse(new Vector2(_rbProxy.velocity.x, num2), propagate: false);
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(_rbProxy.velocity.x, num2), ignoreExternalForce: false);
 		}
 		else if (Mathf.Sign(x) != Mathf.Sign(_rbProxy.velocity.x))
 		{
-			_manager.physicsManager.ApplyInternalImpulse(new Vector2(num, num2), propagate: false);
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(num, num2), ignoreExternalForce: false);
 		}
 		else
 		{
-			_manager.physicsManager.ApplyInternalImpulse(new Vector2(Mathf.Max(Mathf.Abs(num), Mathf.Abs(_rbProxy.velocity.x)) * Mathf.Sign(x), num2), propagate: false);
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(Mathf.Max(Mathf.Abs(num), Mathf.Abs(_rbProxy.velocity.x)) * Mathf.Sign(x), num2), ignoreExternalForce: false);
 		}
 	}
 

@@ -793,7 +793,7 @@ public class BenchMinigame : InteractionResponse
 
         foreach (ItemData itemData in itemDatas)
         {
-            ItemController controller = _components.itemSpawner.Spawn(itemData, 1);
+            ItemPickup controller = _components.itemSpawner.Spawn(itemData, 1);
             controller.forcedPickupCharacter = interactingCharacter;
         }
 
