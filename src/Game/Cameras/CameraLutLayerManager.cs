@@ -328,7 +328,7 @@ public partial class CameraLutLayerManager : MonoBehaviour {
 
 				if (i == _cameraLutDefines.Count - 1 || _cameraLutDefines[i + 1]._startingZ != cameraLutDefine._startingZ) {
 
-				if (cameraLutDefine._debugDisable || ((cameraLutDefine._disableOnLowGraphics && GameUtil.GraphicsQualitySetting == GameGraphicsQualitySetting.LOW))) {
+				if (cameraLutDefine._debugDisable || ((cameraLutDefine._disableOnLowGraphics && GameUtil.GraphicsQualitySetting == GraphicsQuality.LOW))) {
 					continue;
 				}
 

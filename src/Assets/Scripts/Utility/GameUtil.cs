@@ -358,9 +358,9 @@ public class GameUtil {
 
     public static VibrationManager VibrationManager { get => _vibrationManager; set => _vibrationManager = value; }
 
-    private static VignetteManager _vignetteManager;
+    private static CameraVignetteManager _vignetteManager;
 
-    public static VignetteManager VignetteManager { get => _vignetteManager; set => _vignetteManager = value; }
+    public static CameraVignetteManager VignetteManager { get => _vignetteManager; set => _vignetteManager = value; }
 
     private static GlyphsManager _glyphsManager;
 

@@ -33,6 +33,7 @@ public class CameraVignetteManager : MonoBehaviour
 
     void Awake()
     {
+        GameUtil.VignetteManager = this;
         _vignette = GetComponent<VignetteAndChromaticAberration>();
         _vignetteStack.Add(new VignetteSetup(_vignette.intensity, _vignette.vignetteColor, -1f));
         UpdateStartLerpSetup();
