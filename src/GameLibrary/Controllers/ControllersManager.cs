@@ -8,6 +8,7 @@ public class ControllersManager : MonoBehaviour
     public enum ControllerType : int
     {
         JOYSTICK = 0,
+        GAMEPAD = JOYSTICK,
         KEYBOARD,
         NONE,
         COUNT

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Text;
 using UnityEngine;
@@ -7,6 +8,10 @@ using UnityEngine;
 public abstract class SerializableObject : MonoBehaviour, ISerializable
 {
     private bool _isRegistered;
+
+    public bool isLoaded { get; private set; }
+
+    public event Action Loaded;
 
     protected virtual void Awake()
     {
@@ -116,7 +121,9 @@ public abstract class SerializableObject : MonoBehaviour, ISerializable
         {
             NewSerializable();
         }
+        isLoaded = true;
         OnLoaded();
+        Loaded?.Invoke();
     }
 
     protected virtual void OnLoaded()

@@ -31,6 +31,12 @@ namespace Rewired
 
         public bool GetButtonDown(int actionId) => Read(actionId)?.down == true;
 
+        public bool GetButton(int actionId) => (Read(actionId)?.value ?? 0f) != 0f;
+
+        public bool GetButtonUp(int actionId) => Read(actionId)?.up == true;
+
+        public float GetAxis(int actionId) => Read(actionId)?.value ?? 0f;
+
         public bool GetButtonDown(string actionName) => ReInput.FindAction(actionName) is ReInput.ActionInfo action && GetButtonDown(action.id);
 
         public bool GetButtonRepeating(string actionName)

@@ -3,6 +3,7 @@
 //   DefineAction(id, name, categoryId, key, joystickElement, mouseElement)  an action and its default bindings (used to build maps)
 //   SetPlayerCount(count)                       number of players, before first use (default 2; player 0 starts with keyboard and mouse)
 //   SetButton(playerId, action name or id, pressed, source)  an action's state for a player (source: the controller it comes from)
+//   SetAxis(playerId, actionId, value, source)  an axis action's value for a player
 //   SetElement(controller, elementId, value), SetKey(key, pressed)  raw device elements, seen by polling and GetAnyButtonDown
 //   ConnectJoystick(name, hardwareTypeGuid), DisconnectJoystick(joystick)  raise the controller events
 //   GetVibration(joystick, motor)               the motor level the game set, 0 once its duration has passed
@@ -265,15 +266,18 @@ namespace Rewired
                 SetButton(playerId, info.id, pressed, source);
             }
 
-            public static void SetButton(int playerId, int actionId, bool pressed, Controller source = null)
+            public static void SetButton(int playerId, int actionId, bool pressed, Controller source = null) => SetAxis(playerId, actionId, pressed ? 1f : 0f, source);
+
+            public static void SetAxis(int playerId, int actionId, float value, Controller source = null)
             {
+                bool pressed = value != 0f;
                 Player player = players.GetPlayer(playerId) ?? throw new ArgumentException("Rewired: no player " + playerId);
                 GetAction(actionId);
                 if (!player.m_Actions.TryGetValue(actionId, out Latch latch))
                 {
                     player.m_Actions[actionId] = latch = new Latch();
                 }
-                latch.Set(pressed ? 1f : 0f);
+                latch.Set(value);
                 if (pressed)
                 {
                     latch.source = source ?? (Controller)player.controllers.Joysticks.FirstOrDefault() ?? controllers.Keyboard;
@@ -337,6 +341,8 @@ namespace Rewired
         internal float value => Time.frameCount >= frame ? m_Value : m_Prev;
 
         internal bool down => Time.frameCount == frame && m_Value != 0f && m_Prev == 0f;
+
+        internal bool up => Time.frameCount == frame && m_Value == 0f && m_Prev != 0f;
 
         internal void Set(float v)
         {

@@ -133,6 +133,10 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
     public bool IsPlaying(string name) => m_Playing && m_Clip != null && m_Clip.name == name;
 
+    public bool IsPlaying(tk2dSpriteAnimationClip clip) => m_Playing && m_Clip != null && m_Clip == clip;
+
+    public int GetClipIdByName(string name) => m_Library != null ? m_Library.GetClipIdByName(name) : -1;
+
     void Start()
     {
         if (playAutomatically && m_Clip == null)

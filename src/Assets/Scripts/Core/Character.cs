@@ -171,7 +171,7 @@ public class Character : MonoBehaviour
         AutoCollectComponents();
         CollectAttachPoints();
 
-        RenderingLayerMaskUpdater.SetupFor(this.gameObject, setupChildren:true);
+        RenderingLayerMaskUpdater.SetupFor(this.gameObject);
 
         if(_lerp == null)
         {

@@ -79,7 +79,7 @@ public class NavOnionMonkeyLocation : MonoBehaviour
             SpiritType spirit;
             if (!blocked)
             {
-                for (int spiritIndex = 0; spiritIndex < SpiritsStateManager.GetInstance().GetCurrentSpirits().Length; ++spiritIndex)
+                for (int spiritIndex = 0; spiritIndex < SpiritsStateManager.GetInstance().GetCurrentSpirits().Count; ++spiritIndex)
                 {
                     spirit = SpiritsStateManager.GetInstance().GetCurrentSpirits()[spiritIndex];
 

@@ -41,7 +41,7 @@ public class RotateToMatchVelocity : MonoBehaviour
             {
                 if((double)Vector2.Dot(this._rigidbody.velocity, this._baseDirection) < 0.0)
                 {
-                    quaternion = Quaternion.FromToRotation((Vector3) -this._baseDirection, (Vector3) this._rigidbody.velocity);
+                    quaternion = Quaternion.FromToRotation((Vector3) (-this._baseDirection), (Vector3) this._rigidbody.velocity);
                     if(this._flipWhenDirectionOpposed)
                     {
                         this._sprite.FlipX = true;

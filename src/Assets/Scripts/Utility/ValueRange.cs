@@ -9,6 +9,8 @@ public struct ValueRange
 
     public float random => UnityEngine.Random.Range(start, end);
 
+    public bool Contains(float value) => value >= start && value <= end;
+
     public ValueRange(float start, float end)
     {
         this.start = start;

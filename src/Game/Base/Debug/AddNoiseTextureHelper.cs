@@ -49,7 +49,7 @@ public class AddNoiseTextureHelper : MonoBehaviour
                     if (_originals[index].Item1 == sr)
                     {
                         sr.sharedMaterial = _originals[index].Item2;
-                        sr.color = _originals[index].Item3;
+                        (sr as SpriteRenderer).color = _originals[index].Item3;
                     }
                     
                     _originals.RemoveAt(index);

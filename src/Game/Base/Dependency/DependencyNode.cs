@@ -147,7 +147,7 @@ public class DependencyNode : Node
 
 					if (newCompleted.Count == 0)
 					{
-						Debug.Log("Dependencies requirements might be wrong");
+						UnityEngine.Debug.Log("Dependencies requirements might be wrong");
 						break;
 					}
 

@@ -26,7 +26,7 @@ public class FlyerAIController : AIController
 
 			if(_aiDirection != Vector2.zero && _toWaypoint.y < GameConstants.verticallyDistantWaypointsTreshold)
 			{
-				_shouldFly = _aiDirection.y > 0.1f || (_aiDirection.y >= 0f && _physicsManager.GetGroundContactPoint().collider == null);
+				_shouldFly = _aiDirection.y > 0.1f || (_aiDirection.y >= 0f && _physicsManager.GetGroundContactPoint(10f, 1f).collider == null);
 			}
 			else
 			{

@@ -875,7 +875,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 				if ((bool)destinationTrigger)
 				{
 					float destinationProgress = (_raycastHits[i].collider.OverlapPoint(destination) ? 1f : _raycastHits[i].fraction);
-					if (destinationTrigger._triggerType == NavTravelNodeType.DESTINATION_CLOSE)
+					if (destinationTrigger._triggerType == NavDestinationTriggerType.CLOSE)
 					{
 						navTravelNodes.RemoveAll((NavTravelNode p) => p.destination == destinationTrigger._destination);
 						navTravelNodes.Add(new NavTravelNode(destinationProgress, destinationTrigger._destination, destinationTrigger._triggerType));

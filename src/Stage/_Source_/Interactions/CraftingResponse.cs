@@ -603,7 +603,7 @@ public class CraftingResponse : InteractionResponse
 		int yield = _activeTransformation.GetYieldQuantity(index);
 		if (_isUpgraded && _technical.isShelf)
 		{
-			yield = NumString.G_FloatString.ToInt(yield * (float)_technical.upgradedYieldMultiplier);
+			yield = Tayx.Graphy.Utils.NumString.G_FloatString.ToInt(yield * (float)_technical.upgradedYieldMultiplier);
 		}
         _technical.outputInventory.AddItem(_activeTransformation.recipe._stages[index].output, yield, false);
         if (_activeInventory != _technical.outputInventory)

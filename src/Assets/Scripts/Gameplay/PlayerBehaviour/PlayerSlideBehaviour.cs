@@ -24,7 +24,7 @@ public class PlayerSlideBehaviour : BaseBehaviour
         _platformManager._automaticPassthrough = true;
         _manager.physicsManager._snapToGround = true;
 
-        RaycastHit2D contact = _manager.physicsManager.GetGroundContactPoint(distance: 10);
+        RaycastHit2D contact = _manager.physicsManager.GetGroundContactPoint(10, 1f);
 
         _platformManager._ignoreAllPassthroughException = contact.collider;
 

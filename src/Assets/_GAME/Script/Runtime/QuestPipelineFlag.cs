@@ -7,5 +7,7 @@ public enum FlagState
 {
     COMPLETE   = 0,
     ENABLED    = COMPLETE,
-    INCOMPLETE = 10
+    HAS_FLAG   = COMPLETE,
+    INCOMPLETE = 10,
+    DISABLED   = INCOMPLETE
 }

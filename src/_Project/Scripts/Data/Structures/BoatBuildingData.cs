@@ -2,7 +2,7 @@
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "Data", menuName = "Cylevo/Structures/BoatBuildingData", order = 1)]
-public class BoatBuildingData : BoatComponentData
+public class BoatBuildingData : BoatStructureData, ICategorizable
 {
     public static class Availability
     {
@@ -11,4 +11,7 @@ public class BoatBuildingData : BoatComponentData
 
     public BuildingType type = BuildingType.NORMAL;
     public int capacity = 1;
+    public Category category;
+
+    public Category GetCategory() => category;
 }

@@ -109,7 +109,7 @@ public class BoatStructure : BoatComponent
 
         UpdateFloorpoints();
 
-        RenderingLayerMaskUpdater.SetupFor(gameObject, useObjectIDType: false, updateChildSpriteRenderers: true);
+        RenderingLayerMaskUpdater.SetupFor(gameObject);
     }
 
     public virtual void MoveStructure(Vector3 toPosition, CameraController camController = null)

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public enum AnimalID
 {
+    NONE = 0,
     SHEEP_A2_SIDEB = 1,
     SHEEP_AR1_FIELD01 = 2,
     SHEEP_C4_BILLBOARDS = 3,

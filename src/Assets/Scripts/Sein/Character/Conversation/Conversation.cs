@@ -339,7 +339,7 @@ public class Conversation : ScriptableObject
 					List<ItemStack> filteredItems = inventoryBySpiritType.GetFilteredItems(conversationEffect.transferFilter);
 					if ((bool)inventoryBySpiritType2)
 					{
-						inventoryBySpiritType2.AddItems(filteredItems, dropOnOverflow: false);
+						inventoryBySpiritType2.AddItems(filteredItems);
 						if (inventoryBySpiritType2 == GameUtil.MainInventory)
 						{
 							foreach (ItemStack item in filteredItems)

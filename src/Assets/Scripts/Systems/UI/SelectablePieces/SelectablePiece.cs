@@ -98,6 +98,7 @@ public class SelectablePiece : UIPiece
 	public enum SelectionState
 	{
 		Normal,
+		Idle = Normal,
 		Hovered,
 		Pressed,
 		Used

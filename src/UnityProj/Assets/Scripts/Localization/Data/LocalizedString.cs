@@ -83,4 +83,9 @@ public class LocalizedString
     {
         return localizedString?.ToString();
     }
+
+    public static implicit operator LocalizedString(string value)
+    {
+        return new LocalizedString(value);
+    }
 }

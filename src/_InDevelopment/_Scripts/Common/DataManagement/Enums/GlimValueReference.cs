@@ -1,5 +1,6 @@
 public enum GlimValueReference
 {
 	SELL,
-	BUY = 10
+	BUY = 10,
+	DISTANCE = 20
 }

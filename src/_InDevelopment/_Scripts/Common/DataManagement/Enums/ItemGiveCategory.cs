@@ -3,5 +3,6 @@ public enum ItemGiveCategory
 	FOOD,
 	MATERIAL,
 	MEDECINE,
-	GIFT
+	GIFT,
+	NORMAL
 }

@@ -2,5 +2,6 @@ public enum MapMouseControlEnabled
 {
 	UNDEFINED,
 	ENABLED,
-	DISABLED
+	DISABLED,
+	APPLICATION_DEFAULT = UNDEFINED
 }

@@ -1,5 +1,7 @@
 public enum NavDestinationTriggerType
 {
 	CLOSE,
-	FAR
+	FAR,
+	FOG_OF_WAR,
+	STANDARD = CLOSE
 }

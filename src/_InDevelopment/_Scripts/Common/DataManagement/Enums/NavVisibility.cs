@@ -1,6 +1,7 @@
 public enum NavVisibility
 {
 	HIDDEN = -10,
+	UNSEEN = HIDDEN,
 	HINTED = 0,
 	KNOWN = 1,
 	REVEALED = 2,

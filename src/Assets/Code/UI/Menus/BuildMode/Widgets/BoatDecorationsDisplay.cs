@@ -68,7 +68,7 @@ public class BoatDecorationsDisplay : UIFocusPiece
             }
             else if (decoration.data._knownByDefault)
             {
-                decoration.data.SetStatus(KnowledgeStatus.DISCOVERED, setDirty: false);
+                decoration.data.SetStatus(KnowledgeStatus.DISCOVERED);
                 _currentDecorations.Add(decoration);
             }
         }

@@ -16,7 +16,7 @@ public class BoatFigureHeadsDisplay : BoatDecorationsDisplay
             }
             else if(decoration.data._knownByDefault)
             {
-                decoration.data.SetStatus(KnowledgeStatus.DISCOVERED, setDirty: false);
+                decoration.data.SetStatus(KnowledgeStatus.DISCOVERED);
                 _currentDecorations.Add(decoration);
             }
         }

@@ -11,6 +11,6 @@ public class FieldHarvestInteractionResponse : BaseHarvestInteractionResponse
 
 	protected override void OnHarvestCompleted()
 	{
-		_grower._targetInventory.RemoveItem(_grower.growingSeed.fromItem, 1, writeToSave: false);
+		_grower._targetInventory.RemoveItem(_grower.growingSeed.fromItem, 1);
 	}
 }

@@ -12,6 +12,18 @@ public partial class SelectableObjectPiece<TObject> : SelectablePiece
 		private set;
 	}
 
+	public void SetObject(TObject newObject)
+	{
+		TObject oldObject = target;
+		target = newObject;
+		foreach (GameObject go in enabledWhileObjectPresent)
+		{
+			go.SetActive(newObject != null);
+		}
+		OnObjectChanged(oldObject, newObject);
+		ObjectChanged.Invoke(this, oldObject, newObject);
+	}
+
 	public void ForceUpdate(TObject oldObject, TObject newObject)
 	{
 		OnObjectChanged(oldObject, newObject);

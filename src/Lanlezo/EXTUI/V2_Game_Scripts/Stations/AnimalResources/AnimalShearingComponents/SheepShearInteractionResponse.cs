@@ -32,7 +32,7 @@ public class SheepShearInteractionResponse : InteractionResponse
         this._behaviourManager._controller.enabled = false;
         var position = this._behaviourManager.lastActiveDirection.x >= 0
             ? (Vector2) this._goToPositionRight.position
-            : this._goToPosition.position;
+            : (Vector2) this._goToPosition.position;
 
         if (this._sheepState._resourceState == AnimalResourceState.SHEEP_FUR)
         {

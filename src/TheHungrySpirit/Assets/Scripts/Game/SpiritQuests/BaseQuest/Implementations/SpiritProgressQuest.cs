@@ -72,7 +72,7 @@ public class SpiritProgressQuest : BaseQuest, IStatusFlagListener
             for (int i = 0; i < _alternativeStatusFlags.Count; ++i)
             {
                 HashSet<SpiritType> currentAlternateSpirits
-                    = SpiritsStateManager.GetInstance().GetSpiritsWithFlagState(_alternativeStatusFlags[i], _onlyIncludeWelcomedPassengers);
+                    = new HashSet<SpiritType>(SpiritsStateManager.GetInstance().GetSpiritsWithFlagState(_alternativeStatusFlags[i], _onlyIncludeWelcomedPassengers));
 
                 foreach (SpiritType spirit in currentAlternateSpirits)
                 {
