@@ -2,6 +2,7 @@
 // Unity would load it from the scene file (scenes themselves are not written), then steps the frame
 // loop for the number of frames given on the command line and lets the scripts log what they do.
 using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -12,6 +13,31 @@ public static class Program
     // The game's persistent managers, in the order of the first scene's PersistentObjectSpawnManagers.
     public static readonly Type[] PersistentManagers =
     {
+        typeof(GameFlagManager),
+        typeof(SpiritsStateManager),
+        typeof(LevelTransitioner),
+        typeof(GameEventManager),
+        typeof(UpdateManager),
+        typeof(TimeSliceManager),
+        typeof(MainThreadDispatcherManager),
+        typeof(SeenObjectsManager),
+        typeof(GameStatsRecorder),
+        typeof(ScheduleManager),
+        typeof(CurrencyManager),
+        typeof(AttentionManager),
+        typeof(CylevoActivityLog),
+        typeof(PinnedBuildingQuestManager),
+        typeof(MusicManager),
+        typeof(VoiceoverManager),
+        typeof(QuestManager),
+        typeof(DataManager),
+        typeof(KnowledgeManager),
+        typeof(ControllersManager),
+        typeof(GlyphsManager),
+        typeof(VibrationManager),
+        typeof(CollectionsManager),
+        typeof(DocumentManager),
+        typeof(DailyQuestManager),
         typeof(SceImeDialogManager),
     };
 
@@ -34,15 +60,37 @@ public static class Program
 
     static void BuildFirstScene()
     {
+        var camera = new GameObject("Main Camera", typeof(Camera), typeof(tk2dCamera)) { tag = "MainCamera" };
+        camera.transform.position = new Vector3(0f, 0f, -10f);
+        var inventory = new GameObject("MainInventory") { tag = "MainInventory" };
+        inventory.SetActive(false);
+        LinkAssets(inventory.AddComponent<MainInventory>());
+        inventory.SetActive(true);
+
         var managers = new GameObject[PersistentManagers.Length];
         for (int i = 0; i < managers.Length; i++)
         {
             managers[i] = EngineHost.CreatePrefab(PersistentManagers[i].Name);
-            managers[i].AddComponent(PersistentManagers[i]);
+            LinkAssets(managers[i].AddComponent(PersistentManagers[i]));
         }
+        managers[Array.IndexOf(PersistentManagers, typeof(MusicManager))].tag = "MusicManager";
         var spawner = new GameObject("PersistentObjectSpawnManagers");
         spawner.SetActive(false);
         spawner.AddComponent<PersistentObjectSpawnManagers>()._managers = managers;
         spawner.SetActive(true);
+    }
+
+    // The data assets that a scene's objects point at are not written here: each asset field gets an
+    // empty asset of its type, as a scene whose assets hold no entries yet.
+    public static void LinkAssets(Component component)
+    {
+        foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField));
+            if (serialized && typeof(ScriptableObject).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && field.GetValue(component) == null)
+            {
+                field.SetValue(component, ScriptableObject.CreateInstance(field.FieldType));
+            }
+        }
     }
 }

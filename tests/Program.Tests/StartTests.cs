@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -13,22 +12,26 @@ public class StartTests
     }
 
     [Fact]
-    public void FirstSceneSpawnsPersistentManagersThatOutliveASceneLoad()
+    public void FirstSceneSpawnsPersistentManagersThatRunAndOutliveASceneLoad()
     {
         Program.LoadFirstScene();
-        EngineHost.Step(2);
+        float clock = GameUtil.DayScheduleManager._currentTime;
+        EngineHost.Step(30);
 
         foreach (System.Type type in Program.PersistentManagers)
         {
             var manager = (MonoBehaviour)Object.FindObjectOfType(type);
-            Assert.NotNull(manager);
             Assert.Equal(type.Name + "(Clone)", manager.name);
         }
+        Assert.Same(Object.FindObjectOfType<GameEventManager>(), GameUtil.EventManager);
+        Assert.Same(Object.FindObjectOfType<GameFlagManager>(), GameFlagManager.GetInstance());
+        Assert.True(GameUtil.DayScheduleManager._currentTime > clock);
 
         SceneManager.LoadScene("Next");
         EngineHost.Step();
 
         Assert.Null(Object.FindObjectOfType<PersistentObjectSpawnManagers>());
         Assert.All(Program.PersistentManagers, type => Assert.Single(Object.FindObjectsOfType(type)));
+        Assert.Same(Object.FindObjectOfType<LevelTransitioner>(), LevelTransitioner.GetInstance());
     }
 }

@@ -47,7 +47,8 @@ namespace UnityEngine
             set => s_PersistentDataPath = value;
         }
 
-        public static string streamingAssetsPath => Path.Combine(Path.GetTempPath(), "UnityPlayer", "StreamingAssets");
+        // Beside the program, as in a Unity build; the host may point it elsewhere.
+        public static string streamingAssetsPath { get; set; } = Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets");
 
         public static bool isQuitting { get; private set; }
 

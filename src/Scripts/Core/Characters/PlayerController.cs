@@ -12,6 +12,14 @@ public class PlayerController : BaseController
         get { return ReInput.players.GetPlayer(_playerId); }
     }
 
+    protected virtual void Awake()
+    {
+        if (_playerId == 0)
+        {
+            GameUtil.MainPlayerController = this;
+        }
+    }
+
     protected virtual void Update()
     {
         Controller last = player.controllers.GetLastActiveController();
