@@ -60,6 +60,11 @@ public static class Program
 
     static void BuildFirstScene()
     {
+        // The audio mixer's groups, which the scene's audio setup hands to GameUtil.
+        GameUtil.audioMusic = new UnityEngine.Audio.AudioMixerGroup();
+        GameUtil.audioSFX = new UnityEngine.Audio.AudioMixerGroup();
+        GameUtil.audioAmbience = new UnityEngine.Audio.AudioMixerGroup();
+        GameUtil.audioSubtitle = new UnityEngine.Audio.AudioMixerGroup();
         var camera = new GameObject("Main Camera", typeof(Camera), typeof(tk2dCamera)) { tag = "MainCamera" };
         camera.transform.position = new Vector3(0f, 0f, -10f);
         var inventory = new GameObject("MainInventory") { tag = "MainInventory" };

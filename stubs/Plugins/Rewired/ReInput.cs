@@ -394,9 +394,37 @@ namespace Rewired.Integration.UnityUI
     {
         public float inputActionsPerSecond { get; set; } = 10f;
 
-        // The game's menus read the players' actions themselves; the module sends no UI events of its own.
+        // Turns the players' UI actions (Rewired's default names) into move, submit and cancel events for the
+        // selected object, once per press.
         public override void Process()
         {
+            UnityEngine.EventSystems.EventSystem system = eventSystem;
+            GameObject selected = system != null ? system.currentSelectedGameObject : null;
+            if (selected == null)
+            {
+                return;
+            }
+            foreach (Player player in ReInput.players.Players)
+            {
+                float x = Axis(player, "UIHorizontal"), y = Axis(player, "UIVertical");
+                if ((player.GetButtonDown("UIHorizontal") && x != 0f) || (player.GetButtonDown("UIVertical") && y != 0f))
+                {
+                    var move = new UnityEngine.EventSystems.AxisEventData(system);
+                    move.moveDir = Mathf.Abs(x) >= Mathf.Abs(y) ? (x > 0f ? UnityEngine.EventSystems.MoveDirection.Right : UnityEngine.EventSystems.MoveDirection.Left)
+                        : (y > 0f ? UnityEngine.EventSystems.MoveDirection.Up : UnityEngine.EventSystems.MoveDirection.Down);
+                    UnityEngine.EventSystems.ExecuteEvents.Execute(selected, move, UnityEngine.EventSystems.ExecuteEvents.moveHandler);
+                }
+                if (player.GetButtonDown("UISubmit"))
+                {
+                    UnityEngine.EventSystems.ExecuteEvents.Execute(selected, new UnityEngine.EventSystems.BaseEventData(system), UnityEngine.EventSystems.ExecuteEvents.submitHandler);
+                }
+                if (player.GetButtonDown("UICancel"))
+                {
+                    UnityEngine.EventSystems.ExecuteEvents.Execute(selected, new UnityEngine.EventSystems.BaseEventData(system), UnityEngine.EventSystems.ExecuteEvents.cancelHandler);
+                }
+            }
         }
+
+        static float Axis(Player player, string action) => ReInput.FindAction(action) is ReInput.ActionInfo info ? player.GetAxis(info.id) : 0f;
     }
 }
