@@ -78,6 +78,7 @@ public static class Program
         spawner.SetActive(false);
         spawner.AddComponent<PersistentObjectSpawnManagers>()._managers = managers;
         spawner.SetActive(true);
+        Characters.Build();
     }
 
     // The data assets that a scene's objects point at are not written here: each asset field gets an

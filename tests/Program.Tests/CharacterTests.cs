@@ -1,0 +1,223 @@
+using System.Collections.Generic;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+// The player as the start creates it: Rewired input read by its PlayerController, behaviours chosen by its
+// BehaviourManager, and interactions answered by the game's InteractionResponses.
+public class CharacterTests
+{
+    public CharacterTests()
+    {
+        EngineHost.Reset();
+    }
+
+    // The first scene, with a floor under the characters' feet.
+    static BehaviourManager StartOnGround()
+    {
+        Program.LoadFirstScene();
+        var ground = new GameObject("Ground") { layer = (int)LayerType.LEVEL_BOUND };
+        ground.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
+        ground.transform.position = new Vector3(0f, -1.3f, 0f);
+        EngineHost.Step(5);
+        return GameUtil.PlayerCharacter._behaviourManager;
+    }
+
+    static void Press(InputType action, bool pressed = true)
+    {
+        ReInput.Host.SetButton(0, (int)action, pressed);
+    }
+
+    static List<BaseBehaviour> Record(BehaviourManager manager)
+    {
+        var started = new List<BaseBehaviour>();
+        manager.BehaviourChanged += started.Add;
+        return started;
+    }
+
+    [Fact]
+    public void PlayerDrivenByInputMovesJumpsAndDashesThroughItsBehaviours()
+    {
+        BehaviourManager manager = StartOnGround();
+        Transform player = GameUtil.PlayerCharacter.transform;
+        Assert.Same(player.GetComponent<PlayerController>(), GameUtil.MainPlayerController);
+        Assert.Equal(1, ((PlayerController)GameUtil.CatCharacter._controller)._playerId);
+        Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
+        List<BaseBehaviour> started = Record(manager);
+
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Step(6);
+        Assert.IsType<PlayerMoveBehaviour>(manager._lastBehaviour);
+        Assert.True(player.position.x > 0.2f);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        EngineHost.Step(2);
+
+        float floor = player.position.y;
+        Press(InputType.JUMP);
+        EngineHost.Step(10);
+        Assert.IsType<PlayerJumpBehaviour>(manager._lastBehaviour);
+        Assert.True(player.position.y > floor + 1f);
+
+        float x = player.position.x;
+        Press(InputType.DASH);
+        EngineHost.Step(10);
+        Assert.IsType<PlayerDashBehaviour>(manager._lastBehaviour);
+        Assert.True(player.position.x > x + 1.5f);
+        EngineHost.Run(0.5f);
+        Assert.IsNotType<PlayerDashBehaviour>(manager._lastBehaviour);
+
+        Assert.Equal(new[] { typeof(PlayerMoveBehaviour), typeof(PlayerIdleBehaviour), typeof(PlayerJumpBehaviour), typeof(PlayerDashBehaviour) },
+            started.GetRange(0, 4).ConvertAll(b => b.GetType()));
+    }
+
+    [Fact]
+    public void PlayerInteractsAndTheResponseRunsToItsEnd()
+    {
+        BehaviourManager manager = StartOnGround();
+        // Tall objects block interactions only with each other (the project's layer collision matrix).
+        for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
+        {
+            Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
+        }
+        var loom = new GameObject("Loom") { layer = (int)LayerType.INTERACTABLE };
+        loom.SetActive(false);
+        loom.transform.position = new Vector3(0.5f, 0f, 0f);
+        loom.AddComponent<BoxCollider2D>().isTrigger = true;
+        var response = loom.AddComponent<PlayAnimationsInteractionResponse>();
+        response._animations = new List<string> { "Interact" };
+        var interaction = loom.AddComponent<InputInteraction>();
+        loom.SetActive(true);
+        int ended = 0;
+        response.InteractionEnded += () => ended++;
+        EngineHost.Run(0.3f);
+        Assert.False(response.running);
+
+        Press(InputType.INTERACT);
+        EngineHost.Step(2);
+        Assert.IsType<PlayerInteractBehaviour>(manager._lastBehaviour);
+        Assert.True(response.running);
+        Assert.Same(interaction, GameUtil.PlayerCharacter._currentInteraction);
+        Assert.Equal("Interact", GameUtil.PlayerCharacter._animator.CurrentClip.name);
+
+        EngineHost.Run(0.6f);
+        Assert.Equal(1, ended);
+        Assert.False(response.running);
+        Assert.False(interaction._running);
+        Assert.Null(GameUtil.PlayerCharacter._currentInteraction);
+        Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
+    }
+
+    [Fact]
+    public void DashWaitsForTheEverlightCooldownAndJumpNeedsGround()
+    {
+        BehaviourManager manager = StartOnGround();
+        List<BaseBehaviour> started = Record(manager);
+        player().GetComponent<EverlightCooldown>()._cooldown = 1f;
+
+        Press(InputType.DASH);
+        EngineHost.Run(0.5f);
+        Press(InputType.DASH, false);
+        EngineHost.Step();
+        Press(InputType.DASH);
+        EngineHost.Run(0.2f);
+        Assert.Single(started.FindAll(b => b is PlayerDashBehaviour));
+        Press(InputType.DASH, false);
+        EngineHost.Run(0.5f);
+        Press(InputType.DASH);
+        EngineHost.Step(2);
+        Assert.Equal(2, started.FindAll(b => b is PlayerDashBehaviour).Count);
+
+        player().position = new Vector3(0f, 5f, 0f);
+        EngineHost.Run(0.3f);
+        Press(InputType.JUMP);
+        EngineHost.Step(3);
+        Assert.DoesNotContain(started, b => b is PlayerJumpBehaviour);
+
+        static Transform player() => GameUtil.PlayerCharacter.transform;
+    }
+
+    class Scripted : BaseBehaviour
+    {
+        public bool can;
+        public bool interruptible = true;
+        public int initiated;
+
+        public bool running => _isExecuting;
+
+        protected override void InitiateInternal() => initiated++;
+
+        public override bool CanExecute() => can;
+
+        public override bool CanBeInterrupted() => interruptible;
+    }
+
+    [Fact]
+    public void ManagerRunsTheHighestPriorityBehaviourAndRespectsUninterruptibleOnes()
+    {
+        var root = new GameObject("NPC");
+        root.SetActive(false);
+        root.AddComponent<BaseController>();
+        var manager = root.AddComponent<BehaviourManager>();
+        Scripted Add(int priority, int sub)
+        {
+            var b = root.AddComponent<Scripted>();
+            b._priority = priority;
+            b._subPriority = sub;
+            return b;
+        }
+        Scripted idle = Add(0, 0), walk = Add(2, 0), talk = Add(2, 1), hug = Add(5, 0);
+        idle.can = true;
+        root.SetActive(true);
+        EngineHost.Step();
+        Assert.Same(idle, manager._lastBehaviour);
+
+        talk.can = walk.can = true;
+        EngineHost.Step();
+        Assert.Same(talk, manager._lastBehaviour);
+        Assert.False(idle.running);
+        EngineHost.Step(3);
+        Assert.Equal(0, walk.initiated);
+
+        talk.interruptible = false;
+        hug.can = true;
+        EngineHost.Step(3);
+        Assert.Same(talk, manager._lastBehaviour);
+        Assert.Equal(0, hug.initiated);
+
+        talk.interruptible = true;
+        EngineHost.Step();
+        Assert.Same(hug, manager._lastBehaviour);
+        Assert.False(talk.running);
+    }
+
+    [Fact]
+    public void CancelWhileLockedWaitsForUnlockAndUncancelableResponsesIgnoreIt()
+    {
+        BehaviourManager manager = StartOnGround();
+        Character player = GameUtil.PlayerCharacter;
+        var statue = new GameObject("Statue");
+        statue.SetActive(false);
+        var response = statue.AddComponent<FlagBehaviourInteractionResponse>();
+        response._characterToGiveBehaviourTo = player;
+        var interaction = statue.AddComponent<Interaction>();
+        statue.SetActive(true);
+
+        interaction.StartInteraction(player);
+        Assert.True(manager.HasBehaviourFlags(BehaviourFlag.TRADE));
+        response.Lock();
+        Press(InputType.ACTION_CANCEL);
+        EngineHost.Step(2);
+        Assert.True(response.running);
+        response.Unlock();
+        Assert.False(response.running);
+        Assert.False(manager.HasBehaviourFlags(BehaviourFlag.TRADE));
+
+        response._cancelable = false;
+        interaction.StartInteraction(player);
+        Press(InputType.ACTION_CANCEL, false);
+        EngineHost.Step();
+        Press(InputType.ACTION_CANCEL);
+        EngineHost.Step(2);
+        Assert.True(response.running);
+    }
+}
