@@ -90,14 +90,18 @@ public class MenuTests : System.IDisposable
 
         EventSystem events = EventSystem.current;
         vibration.GetComponent<BaseButton>().ConditionalSelect();
-        ExecuteEvents.Execute(events.currentSelectedGameObject, new AxisEventData(events) { moveDir = MoveDirection.Down }, ExecuteEvents.moveHandler);
-        EngineHost.Step();
+        ReInput.Host.DefineAction(1001, "UIVertical");
+        ReInput.Host.DefineAction(1002, "UISubmit");
+        ReInput.Host.SetAxis(0, 1001, -1f);
+        EngineHost.Step(2);
+        ReInput.Host.SetAxis(0, 1001, 0f);
         Assert.Same(glyphs, events.currentSelectedGameObject);
         Assert.Same(glyphs, pause._lastSelectedGameObject);
         Assert.Equal("AUTO", glyphAction._uiText.text);
 
-        ExecuteEvents.Execute(events.currentSelectedGameObject, new BaseEventData(events), ExecuteEvents.submitHandler);
-        EngineHost.Step();
+        ReInput.Host.SetButton(0, 1002, true);
+        EngineHost.Step(2);
+        ReInput.Host.SetButton(0, 1002, false);
 
         Assert.Equal("XBOX", glyphAction._uiText.text);
         Assert.Equal("XBOX", SaveManager.GetInstance().GetSaveOptions.forcedGlyphPlayer1);
