@@ -40,13 +40,18 @@ public class BoatComponentData : Knowledge, IInventoryRequirement
         GameUtil.EventManager.FireEvent(GameEventType.BLUEPRINT_UNLOCKED, new BlueprintUnlockedEventParams(this));
     }
 
+    // The first one of a first-one-free piece costs nothing
     public int GetGlimCost()
     {
-        return _glimCost;
+        return IsNextOneFree() ? 0 : _glimCost;
     }
 
     public List<ItemStack> GetItemRequirements()
     {
+        if (IsNextOneFree())
+        {
+            return new List<ItemStack>();
+        }
         if (Application.isPlaying)
         {
             foreach (var stack in _conditionalRequirements)
@@ -69,6 +74,11 @@ public class BoatComponentData : Knowledge, IInventoryRequirement
     public List<ItemStack> GetPreviousItemRequirements()
     {
         return WasBuiltForFree() ? new List<ItemStack>() : GetItemRequirements();
+    }
+
+    private bool IsNextOneFree()
+    {
+        return _isFirstOneFree && GameUtil.BoatManager != null && !GameUtil.BoatManager.HasBuildingBeenBuiltBefore(scene.Name);
     }
 
     private bool WasBuiltForFree()

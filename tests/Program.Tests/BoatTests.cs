@@ -1,0 +1,277 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Rewired;
+using Rewired.Integration.UnityUI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class BoatTests
+{
+    public BoatTests()
+    {
+        EngineHost.Reset();
+        // A new game in the first save slot; the slot's save system is made once, as the platform manager
+        // that makes it lives for the whole session.
+        SaveManager.GetInstance().GetSaveGame(0);
+        SaveManager.GetInstance().ClearSaveFile(0);
+    }
+
+    static BoatBuildingData Building(string scene, int glim, ItemData item, int quantity)
+    {
+        var data = ScriptableObject.CreateInstance<BoatBuildingData>();
+        data.name = scene;
+        data.scene = (SceneField)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SceneField));
+        Set(data.scene, "path", "Assets/Scenes/Boat/" + scene);
+        data._glimCost = glim;
+        Set<BoatComponentData>(data, "_itemsRequirement", new List<ItemStack> { new ItemStack(item, quantity) });
+        return data;
+    }
+
+    // A serialized field the inspector sets.
+    static void Set<T>(T target, string field, object value)
+    {
+        typeof(T).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+    }
+
+    static T Make<T>(string name, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent);
+        }
+        return go.AddComponent<T>();
+    }
+
+    // The building's own scene, as BuildModeDisplay loads it additively: a 2x2 house on the build grid.
+    static void BuildHouseScene()
+    {
+        var go = new GameObject("House");
+        go.SetActive(false);
+        var house = go.AddComponent<BoatBuilding>();
+        house._gridCellSize = new BalanceDataProperty(1f);
+        var part = Make<BoatStructurePart>("Part", go.transform);
+        part._boundingBox = part.gameObject.AddComponent<BoxCollider2D>();
+        part._boundingBox.size = new Vector2(2f, 2f);
+        part._boundingBox.offset = new Vector2(1f, 1f);
+        house._structureParts.Add(part);
+        house._internalHolder = new GameObject("Inside").transform;
+        house._internalHolder.SetParent(go.transform);
+        house._externalHolder = new GameObject("Outside").transform;
+        house._externalHolder.SetParent(go.transform);
+        go.SetActive(true);
+    }
+
+    static BuildModeActivity BuildModeScene(out PlayerController player)
+    {
+        var boat = new GameObject("Boat");
+        boat.SetActive(false);
+        var hull = boat.AddComponent<Boat>();
+        hull._constructibleBotLeft = new GameObject("BotLeft");
+        hull._constructibleTopRight = new GameObject("TopRight");
+        hull._constructibleTopRight.transform.position = new Vector3(10f, 6f, 0f);
+        boat.SetActive(true);
+
+        var playerObject = new GameObject("Stella") { tag = "Player" };
+        playerObject.AddComponent<Character>();
+        player = playerObject.AddComponent<PlayerController>();
+        var cat = new GameObject("Cat") { tag = "Cat" };
+        cat.SetActive(false);
+        cat.AddComponent<BehaviourManager>();
+        cat.AddComponent<Character>();
+        cat.SetActive(true);
+        var lut = new GameObject("Lut");
+        lut.SetActive(false);
+        GameUtil.LutManager = lut.AddComponent<CameraLutLayerManager>();
+        new GameObject("GridCamera", typeof(Camera)) { tag = "GridCamera" };
+        new GameObject("BuildModeCamera", typeof(Camera), typeof(tk2dCamera)) { tag = "BuildModeCamera" };
+        new GameObject("EventSystem", typeof(EventSystem), typeof(RewiredStandaloneInputModule));
+
+        var display = EngineHost.CreatePrefab("BuildModeDisplay").AddComponent<BuildModeDisplay>();
+        display._tabsInfo.Add(new TabInfo { _data = new List<BoatComponentData>() });
+        display._tabsHolder = Make<RectTransform>("Tabs", display.transform);
+        display._elementsHolder = Make<RectTransform>("Elements", display.transform);
+        display._elementsHolder.gameObject.AddComponent<GridLayoutGroup>();
+        display._requirementsHolder = Make<RectTransform>("Requirements", display.transform);
+        display._requirementsUniqueText = new GameObject("Unique");
+        display._requirementsUniqueText.transform.SetParent(display.transform);
+        display._glimIcon = new GameObject("Glim");
+        display._glimIcon.transform.SetParent(display.transform);
+        display._glimCostText = Make<TextMeshProUGUI>("Cost", display.transform);
+        display._elementName = Make<TextMeshProUGUI>("Name", display.transform);
+        display._elementDescription = Make<TextMeshProUGUI>("Description", display.transform);
+        display._gridScrollRect = Make<SnapScrollRect>("Scroll", display.transform);
+        display._promptsController = Make<InputPromptControllerPiece>("Prompts", display.transform);
+
+        var go = new GameObject("BuildMode");
+        go.SetActive(false);
+        var activity = go.AddComponent<BuildModeActivity>();
+        activity._buildSmoke = Make<ParticleSystem>("Smoke");
+        activity._newBuildSmoke = Make<ParticleSystem>("NewSmoke");
+        activity._improveSmoke = Make<ParticleSystem>("ImproveSmoke");
+        activity._displayTemplate = display;
+        activity._customizationDisplayTemplate = EngineHost.CreatePrefab("Customize").AddComponent<StructureCustomizationDisplay>();
+        activity._upgradeDisplayTemplate = EngineHost.CreatePrefab("Upgrade").AddComponent<UIFocusPiece>();
+        activity._destroyBuildingDisplayTemplate = EngineHost.CreatePrefab("Destroy").AddComponent<ConfirmDestroyBuildingDisplay>();
+        activity._buildingNameDisplay = Make<SimpleTextDisplay>("BuildingName");
+        activity._photoMode = Make<PhotoModeController>("PhotoMode");
+        activity._photoModeCameraBounds = Make<CameraBounds>("PhotoBounds").gameObject;
+        activity._quad = new GameObject("Quad");
+        activity._buildModeMaterial = new Material(Shader.Find("Sprites/Default"));
+        activity._accept = InputType.ACTION_ACCEPT;
+        activity._cancel = InputType.ACTION_CANCEL;
+        activity._delete = InputType.CONTEXTUAL_ACTION;
+        activity._cellSize = new BalanceDataProperty(1f);
+        activity._buildPointerSpeed = new BalanceDataProperty(10f);
+        activity._buildPointerMaxRange = new BalanceDataProperty(10f);
+        activity._buildPointer = new GameObject("Pointer");
+        activity._buildPointerSprite = activity._buildPointer.AddComponent<SpriteRenderer>();
+        activity._buildPosition = new GameObject("BuildPosition");
+        activity._buildGrid = new GameObject("Grid");
+        activity._showGridSequence = new GameObject("ShowGrid");
+        activity._hideGridSequence = new GameObject("HideGrid");
+        activity._cursorCameraBounds = new GameObject("CursorBounds");
+        activity._placingCameraBounds = new GameObject("PlacingBounds");
+        activity._customizeCameraBounds = Make<CameraBounds>("CustomizeBounds");
+        activity._promptController = Make<InputPromptControllerPiece>("Prompts");
+        activity._editPrompts = new GameObject("EditPrompts");
+        activity._buildingSelectedPrompts = new GameObject("SelectedPrompts");
+        activity._photoModePrompts = new GameObject("PhotoPrompts");
+        activity._buildShake = Make<ScreenShake>("Shake");
+        go.SetActive(true);
+        return activity;
+    }
+
+    // The first scene, a boat manager and the house known to the data manager, in build mode on the boat.
+    static BuildModeActivity EnterBuildMode(BoatBuildingData house, out BoatManager boatManager)
+    {
+        Program.LoadFirstScene();
+        boatManager = new GameObject("BoatManager").AddComponent<BoatManager>();
+        house.id = 1;
+        house.SetStatus(KnowledgeStatus.DISCOVERED, false);
+        GameUtil.DataManager._boatBuildingDataTable._datas.Add(house);
+        SceneManager.RegisterScene("House", BuildHouseScene);
+        var activity = BuildModeScene(out PlayerController player);
+        EngineHost.Step();
+        activity.StartActivity(null, player.gameObject.AddComponent<BehaviourManager>());
+        return activity;
+    }
+
+    // The picked building's scene loads as the build menu loads it; the player confirms where it stands.
+    static void PlaceHouse(BuildModeActivity activity)
+    {
+        SceneManager.LoadScene("House", LoadSceneMode.Additive);
+        EngineHost.Step();
+        var building = Object.FindObjectOfType<BoatBuilding>();
+        ActionDelegateOverride.Invoke(activity.GetComponentInChildren<BuildModeDisplay>(true).OnComponentSpawned, (BoatStructure)building);
+        EngineHost.Run(0.5f);
+        ReInput.Host.SetButton(0, (int)InputType.ACTION_ACCEPT, true);
+        EngineHost.Step(2);
+    }
+
+    [Fact]
+    public void BuildingPlacedInBuildModeIsPaidFromTheInventoryAndSavedAndLoadedBack()
+    {
+        var wood = ScriptableObject.CreateInstance<ItemData>();
+        var activity = EnterBuildMode(Building("House", 30, wood, 2), out BoatManager boatManager);
+        GameUtil.CurrencyManager.SetCurrencyNoEvents(100);
+        GameUtil.MainInventory.AddItem(wood, 5, false);
+
+        PlaceHouse(activity);
+
+        Assert.True(boatManager.HasBuilding("House"));
+        Assert.Equal(70, GameUtil.CurrencyManager.currency);
+        Assert.Equal(3, GameUtil.MainInventory.GetItemCount(wood));
+
+        SaveManager.GetInstance().SaveGame();
+        Object.DestroyImmediate(boatManager.gameObject);
+        GameUtil.CurrencyManager.SetCurrencyNoEvents(0);
+        SaveManager.GetInstance().LoadGameFile(0);
+        boatManager = new GameObject("BoatManager").AddComponent<BoatManager>();
+
+        Assert.True(boatManager.HasBuilding("House"));
+        Assert.True(boatManager.HasBuildingBeenBuiltBefore("House"));
+        Assert.Equal(70, GameUtil.CurrencyManager.currency);
+    }
+
+    [Fact]
+    public void BuildingThePlayerCannotAffordIsNeitherPlacedNorPaid()
+    {
+        var wood = ScriptableObject.CreateInstance<ItemData>();
+        var activity = EnterBuildMode(Building("House", 30, wood, 2), out BoatManager boatManager);
+        GameUtil.CurrencyManager.SetCurrencyNoEvents(100);
+        GameUtil.MainInventory.AddItem(wood, 1, false);
+
+        PlaceHouse(activity);
+
+        Assert.False(boatManager.HasBuilding("House"));
+        Assert.Equal(100, GameUtil.CurrencyManager.currency);
+        Assert.Equal(1, GameUtil.MainInventory.GetItemCount(wood));
+    }
+
+    [Fact]
+    public void FirstOneFreeIsPlacedWithoutPayingAndRefundsNothingUntilAnotherIsBuilt()
+    {
+        var wood = ScriptableObject.CreateInstance<ItemData>();
+        var house = Building("House", 30, wood, 2);
+        house._isFirstOneFree = true;
+        var activity = EnterBuildMode(house, out BoatManager boatManager);
+
+        PlaceHouse(activity);
+
+        Assert.True(boatManager.HasBuilding("House"));
+        Assert.Equal(0, GameUtil.CurrencyManager.currency);
+        Assert.Equal(0, house.GetPreviousGlimCost());
+        Assert.Empty(house.GetPreviousItemRequirements());
+
+        var second = new GameObject("SecondHouse").AddComponent<BoatComponent>();
+        second.originalScene = "House";
+        boatManager.AddBoatComponent(second);
+        var paid = Building("Shop", 30, wood, 2);
+
+        Assert.Equal(30, house.GetPreviousGlimCost());
+        Assert.Equal(30, paid.GetPreviousGlimCost());
+    }
+
+    [Fact]
+    public void BlockerUpgradeIsPurchasedOnceItsFlagIsSet()
+    {
+        Program.LoadFirstScene();
+        var icebreaker = ScriptableObject.CreateInstance<BoatBlockerUpgradeData>();
+        icebreaker.flagToSet = GameFlag.BOAT_UPGRADE_ICEBREAKER;
+        var rockbreaker = ScriptableObject.CreateInstance<BoatBlockerUpgradeData>();
+        rockbreaker.flagToSet = GameFlag.BOAT_UPGRADE_ROCKBREAKER;
+
+        Assert.False(icebreaker.purchased);
+        GameFlagManager.GetInstance().AddFlag(GameFlag.BOAT_UPGRADE_ICEBREAKER);
+
+        Assert.True(icebreaker.purchased);
+        Assert.False(rockbreaker.purchased);
+    }
+
+    [Fact]
+    public void BuildMenuOrdersKnownFirstThenCheaperThenByNameAndEmptySlotsLast()
+    {
+        Program.LoadFirstScene();
+        var wood = ScriptableObject.CreateInstance<ItemData>();
+        var unknownCheap = Building("Unknown", 1, wood, 1);
+        unknownCheap.id = 10;
+        var expensive = Building("Expensive", 50, wood, 1);
+        var cheapB = Building("B", 10, wood, 1);
+        var cheapA = Building("A", 10, wood, 1);
+        foreach (var known in new[] { expensive, cheapB, cheapA })
+        {
+            known.id = 11;
+        }
+        cheapA.SetStatus(KnowledgeStatus.DISCOVERED, false);
+        var menu = new List<BoatComponentData> { unknownCheap, null, expensive, cheapB, cheapA };
+
+        menu.Sort(new BoatComponentDataComparer());
+
+        Assert.Equal(new BoatComponentData[] { cheapA, cheapB, expensive, unknownCheap, null }, menu);
+    }
+}
