@@ -1,6 +1,6 @@
 // The start's characters: the player (Stella, tagged "Player") and the cat (tagged "Cat"), built as the
 // game's scenes hold them: a root with its body (Rigidbody2D, collider, PhysicsManager, one-way platform
-// manager), Character and controller, a "Sprite" child with the tk2d sprite and animator, and a
+// manager) and Character, a "Controller" child with its controller, a "Sprite" child with the tk2d sprite and animator, and a
 // "Behaviours" child with the BehaviourManager and the player behaviours it chooses between.
 using System.Reflection;
 using Rewired;
@@ -23,11 +23,11 @@ public static class Characters
         tk2dSpriteAnimation library = Library();
 
         GameObject player = Character("Stella", "Player", CharacterType.Player, library, new Vector3(0f, 0f, 0f));
-        player.AddComponent<PlayerController>()._playerId = 0;
+        Child(player, "Controller").AddComponent<PlayerController>()._playerId = 0;
         player.SetActive(true);
 
         GameObject cat = Character("Cat", "Cat", CharacterType.AdditionalPlayer, library, new Vector3(-1.5f, 0f, 0f));
-        var catController = cat.AddComponent<AdditionalPlayerController>();
+        var catController = Child(cat, "Controller").AddComponent<AdditionalPlayerController>();
         catController._playerId = 1;
         catController._backupController = Child(cat, "Backup").AddComponent<BaseController>();
         catController._enableIfPlayerControlled = new GameObject[0];

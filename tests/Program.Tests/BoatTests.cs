@@ -76,14 +76,7 @@ public class BoatTests
         hull._constructibleTopRight.transform.position = new Vector3(10f, 6f, 0f);
         boat.SetActive(true);
 
-        var playerObject = new GameObject("Stella") { tag = "Player" };
-        playerObject.AddComponent<Character>();
-        player = playerObject.AddComponent<PlayerController>();
-        var cat = new GameObject("Cat") { tag = "Cat" };
-        cat.SetActive(false);
-        cat.AddComponent<BehaviourManager>();
-        cat.AddComponent<Character>();
-        cat.SetActive(true);
+        player = GameUtil.MainPlayerController;
         var lut = new GameObject("Lut");
         lut.SetActive(false);
         GameUtil.LutManager = lut.AddComponent<CameraLutLayerManager>();
@@ -157,7 +150,7 @@ public class BoatTests
         SceneManager.RegisterScene("House", BuildHouseScene);
         var activity = BuildModeScene(out PlayerController player);
         EngineHost.Step();
-        activity.StartActivity(null, player.gameObject.AddComponent<BehaviourManager>());
+        activity.StartActivity(null, player.GetComponentInParent<Character>()._behaviourManager);
         return activity;
     }
 

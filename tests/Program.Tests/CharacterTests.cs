@@ -40,7 +40,7 @@ public class CharacterTests
     {
         BehaviourManager manager = StartOnGround();
         Transform player = GameUtil.PlayerCharacter.transform;
-        Assert.Same(player.GetComponent<PlayerController>(), GameUtil.MainPlayerController);
+        Assert.Same(GameUtil.PlayerCharacter._controller, GameUtil.MainPlayerController);
         Assert.Equal(1, ((PlayerController)GameUtil.CatCharacter._controller)._playerId);
         Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
         List<BaseBehaviour> started = Record(manager);
