@@ -1,0 +1,149 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The activity log of the first scene's managers (CylevoActivityLog) and the pinned building quests, as the game joins them.
+public class ActivityLogTests
+{
+    public ActivityLogTests()
+    {
+        EngineHost.Reset();
+        Program.LoadFirstScene();
+        EngineHost.Step();
+        CylevoActivityLog log = GameUtil.ActivityLog;
+        log._itemCollectMessagePrefab = EngineHost.CreatePrefab("ItemMessage").AddComponent<ItemCollectActivityMessage>();
+        log._questStatusMessagePrefab = EngineHost.CreatePrefab("QuestMessage").AddComponent<QuestStatusActivityMessage>();
+        log._glimCollectMessagePrefab = EngineHost.CreatePrefab("GlimMessage").AddComponent<GlimCollectActivityMessage>();
+    }
+
+    static ItemData Item(string name)
+    {
+        var item = ScriptableObject.CreateInstance<ItemData>();
+        item.name = name;
+        item.displayName = new LocalizedString(name);
+        item._knowledges = new KnowledgeChange[0];
+        item.AdditionalData = new ScriptableObject[0];
+        return item;
+    }
+
+    static T[] Shown<T>() where T : ActivityLogMessage
+    {
+        return GameUtil.ActivityLog.GetComponentsInChildren<T>().Where(m => !m.expired).ToArray();
+    }
+
+    [Fact]
+    public void PickingUpAnItemPutsItInTheMainInventoryAndLogsItsMessage()
+    {
+        var player = new GameObject("Player") { tag = "Player" };
+        player.SetActive(false);
+        player.AddComponent<Character>()._useMainInventory = true;
+        new GameObject("Sprite", typeof(tk2dSpriteAnimator)).transform.SetParent(player.transform);
+        new GameObject("Sparkles", typeof(ParticleSystem)).transform.SetParent(player.transform);
+        player.AddComponent<EverlightFXController>();
+        player.SetActive(true);
+
+        ItemData shell = Item("Shell");
+        var pickupObject = new GameObject("Pickup", typeof(Rigidbody2D));
+        pickupObject.SetActive(false);
+        var graphics = new GameObject("Graphics").transform;
+        graphics.SetParent(pickupObject.transform);
+        var pickup = pickupObject.AddComponent<ItemPickup>();
+        pickup._item = shell;
+        pickup._quantity = 2;
+        pickup._sprite = new GameObject("Sprite").AddComponent<SpriteRenderer>();
+        pickup._sprite.transform.SetParent(graphics);
+        pickup._spriteBackground = new GameObject("Background").AddComponent<SpriteRenderer>();
+        pickup.defaultSlurpCurve = ScriptableObject.CreateInstance<CurveData>();
+        pickup.defaultSlurpCurve.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        pickup.forcedPickupCharacter = player.GetComponent<Character>();
+        pickupObject.SetActive(true);
+
+        EngineHost.Run(1f);
+
+        Assert.Equal(2, GameUtil.MainInventory.GetItemCount(shell));
+        ItemCollectActivityMessage message = Assert.Single(Shown<ItemCollectActivityMessage>());
+        Assert.Same(shell, message.currentlyDisplaying);
+        Assert.Equal(2, message.currentCount);
+        Assert.True(pickupObject == null);
+    }
+
+    [Fact]
+    public void AQuestStartingAndCompletingShowsBothStatusesInTheLog()
+    {
+        var graph = ScriptableObject.CreateInstance<QuestGraph>();
+        BaseQuest quest = graph.AddNode<BaseQuest>();
+        quest.id = 12;
+        quest._descriptionLOC = new LocalizedString("Find the lost cat");
+
+        // A plain quest has nothing left to do once active, so the QuestManager completes it at once.
+        GameUtil.QuestManager.ForceChangeQuestStatus(quest, false, true, QuestStatus.ACTIVE, false);
+
+        QuestStatusActivityMessage[] messages = Shown<QuestStatusActivityMessage>();
+        Assert.Equal(new[] { QuestStatusMessage.MessageType.STARTED, QuestStatusMessage.MessageType.COMPLETED }, messages.Select(m => m.messageType));
+        Assert.All(messages, m => Assert.Same(quest, m.quest));
+    }
+
+    [Fact]
+    public void MessagesExpireAfterTheirDurationAndTheOldestGoBeyondTheMaximumShown()
+    {
+        CylevoActivityLog log = GameUtil.ActivityLog;
+        log._maxDisplayedMessages = 2;
+        ItemData shell = Item("Shell"), rope = Item("Rope"), plank = Item("Plank");
+
+        log.SendItemCollectMessage(shell);
+        log.SendItemCollectMessage(rope);
+        log.SendItemCollectMessage(plank);
+        Assert.Equal(new[] { rope, plank }, Shown<ItemCollectActivityMessage>().Select(m => m.currentlyDisplaying));
+
+        EngineHost.Run(log._itemCollectMessagePrefab._displayDuration - 1f);
+        log.SendItemCollectMessage(rope, 3);
+        EngineHost.Run(1.5f);
+        ItemCollectActivityMessage kept = Assert.Single(Shown<ItemCollectActivityMessage>());
+        Assert.Equal(4, kept.currentCount);
+
+        EngineHost.Run(log._itemCollectMessagePrefab._displayDuration + log._itemCollectMessagePrefab._fadeOutDuration);
+        Assert.Empty(log.GetComponentsInChildren<ActivityLogMessage>(true));
+        log.SendItemCollectMessage(rope);
+        Assert.Equal(1, Assert.Single(Shown<ItemCollectActivityMessage>()).currentCount);
+    }
+
+    [Fact]
+    public void GlimGainsAddUpInOneMessageThatIsReusedOnceItHasGone()
+    {
+        CurrencyManager glim = GameUtil.CurrencyManager;
+        glim.currency += 5;
+        glim.currency += 3;
+        glim.currency -= 4;
+        GlimCollectActivityMessage message = Assert.Single(Shown<GlimCollectActivityMessage>());
+        Assert.Equal(8, message.currentCount);
+
+        EngineHost.Run(message._displayDuration + message._fadeOutDuration + 0.1f);
+        Assert.False(message.gameObject.activeSelf);
+
+        glim.currency += 2;
+        Assert.Same(message, Assert.Single(Shown<GlimCollectActivityMessage>()));
+        Assert.Equal(2, message.currentCount);
+    }
+
+    [Fact]
+    public void APinnedBuildingQuestIsDroppedWhenItCompletes()
+    {
+        new GameObject("BoatManager").AddComponent<BoatManager>();
+        var kitchen = ScriptableObject.CreateInstance<BoatBuildingData>();
+        kitchen._componentNameLOC = new LocalizedString("Kitchen");
+        PinnedBuildingQuestManager pins = GameUtil.PinnedBuildingQuestManager;
+
+        pins.CreatePinnedBuildingQuest("Kitchen", kitchen);
+        BaseQuest quest = pins._questGraph.nodes.OfType<PinnedBuildingQuest>().Single();
+        Assert.Equal(QuestStatus.ACTIVE, GameUtil.QuestManager.GetQuestStatus(quest));
+        EngineHost.Step(2);
+        Assert.True(pins.HasPinnedQuest("Kitchen"));
+
+        GameUtil.QuestManager.ForceChangeQuestStatus(quest, false, true, QuestStatus.COMPLETE, false);
+        EngineHost.Step();
+
+        Assert.False(pins.HasPinnedQuest("Kitchen"));
+        Assert.Empty(pins._questGraph.nodes);
+        Assert.Null(GameUtil.QuestManager.GetQuestById(quest.id));
+    }
+}
