@@ -199,9 +199,13 @@ namespace UnityEngine
         // a fresh player, for the start and for each test.
         public static void Reset()
         {
-            foreach (GameObject root in SceneManagement.SceneManager.AllRoots().ToList())
+            // What the destroyed objects' OnDisable/OnDestroy create (a singleton's Instance) goes too.
+            for (int pass = 0; pass < 8 && SceneManagement.SceneManager.AllRoots().Any(); pass++)
             {
-                root.DestroyNow();
+                foreach (GameObject root in SceneManagement.SceneManager.AllRoots().ToList())
+                {
+                    root.DestroyNow();
+                }
             }
             foreach (ScriptableObject so in ScriptableObject.s_Live.ToList())
             {

@@ -80,7 +80,16 @@ public class MusicManager : MonoBehaviour
                     l.fadingOut.Add(l.source);
                     l.source = null;
                 }
-                if (wanted != null && wanted._clip != null)
+                // A level change withdraws the old level's music before the next one asks: the same clip, still
+                // fading out, is taken back rather than started again.
+                AudioSource same = wanted != null ? l.fadingOut.Find(s => s.clip == wanted._clip) : null;
+                if (same != null)
+                {
+                    l.fadingOut.Remove(same);
+                    l.source = same;
+                    l.source.loop = wanted._loop;
+                }
+                else if (wanted != null && wanted._clip != null)
                 {
                     l.source = GetSource();
                     l.source.clip = wanted._clip;

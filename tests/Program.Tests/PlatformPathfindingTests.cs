@@ -1,0 +1,201 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The platform's specifics chosen by the PlatformManager for save slots and the user, and an NPC's A* pathfinder
+// over the navigation graph that the NavigationGraph builds from the level's edge colliders.
+public class PlatformPathfindingTests : IDisposable
+{
+    static readonly string StreamingAssets = Application.streamingAssetsPath;
+    static readonly string PersistentData = Application.persistentDataPath;
+    readonly string _saves = Path.Combine(Path.GetTempPath(), "PlatformPathfindingTests", Guid.NewGuid().ToString("N"));
+
+    public PlatformPathfindingTests()
+    {
+        EngineHost.Reset();
+        FreshProcess();
+        Application.persistentDataPath = _saves;
+    }
+
+    // The platform is chosen once a process, and the save slots are kept by a static SaveManager: each test (and
+    // the tests after these) starts as a new process would, with no platform chosen and no slot loaded.
+    static void FreshProcess()
+    {
+        typeof(SaveManager).Assembly.GetType("PlatformManager").GetField("s_EverInialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        SaveManager.GetInstance().ResetSaveManager();
+        Application.streamingAssetsPath = StreamingAssets;
+        Application.persistentDataPath = PersistentData;
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        FreshProcess();
+        if (Directory.Exists(_saves))
+        {
+            Directory.Delete(_saves, true);
+        }
+    }
+
+    // The first scene, whose main inventory reads the current save through the platform the PlatformManager picks.
+    static void Start()
+    {
+        Program.LoadFirstScene();
+        EngineHost.Step();
+    }
+
+    static SaveGame SaveSlot(int slot, float playedTime)
+    {
+        SaveManager saves = SaveManager.GetInstance();
+        saves.LoadGameFile(slot);
+        saves.CurrentSaveGame._realPlayedTime = playedTime;
+        saves.SaveGame(slot);
+        saves.ResetSaveManager();
+        saves.LoadGameFile(slot);
+        return saves.CurrentSaveGame;
+    }
+
+    [Fact]
+    public void DrmFreePlatformSavesASlotAndLoadsItBack()
+    {
+        Start();
+        SaveManager saves = SaveManager.GetInstance();
+        saves.LoadUserInfo();
+        saves.LoadGameFile(2);
+        SaveGame saved = saves.CurrentSaveGame;
+        saved._realPlayedTime = 42f;
+        saved._currentLevel = "Harbour";
+        saves.SaveGame(2);
+
+        saves.ResetSaveManager();
+        saves.LoadUserInfo();
+        saves.LoadGameFile(2);
+
+        Assert.True(File.Exists(Path.Combine(_saves, "SF_SAVE_GAME2.sav")));
+        Assert.NotSame(saved, saves.CurrentSaveGame);
+        Assert.Equal(42f, saves.CurrentSaveGame._realPlayedTime);
+        Assert.Equal("Harbour", saves.CurrentSaveGame._currentLevel);
+        Assert.True(saves.GetUserInfoData.SaveGameExist(2));
+        Assert.False(saves.GetUserInfoData.SaveGameExist(1));
+    }
+
+    [Fact]
+    public void SlotWhoseFileIsCorruptLoadsThePreviousSaveFromTheBackup()
+    {
+        Start();
+        SaveSlot(0, 10f);
+        SaveSlot(0, 20f);
+        File.WriteAllBytes(Path.Combine(_saves, "SF_SAVE_GAME0.sav"), new byte[] { 9, 9, 9 });
+
+        SaveManager.GetInstance().ResetSaveManager();
+        SaveManager.GetInstance().LoadGameFile(0);
+
+        Assert.Equal(10f, SaveManager.GetInstance().CurrentSaveGame._realPlayedTime);
+    }
+
+    [Fact]
+    public void SteamWithoutItsServiceRunningFallsBackToNoSignedInUserButStillSaves()
+    {
+        string streaming = Path.Combine(_saves, "StreamingAssets");
+        Directory.CreateDirectory(Path.Combine(streaming, "Localization", "en"));
+        File.Copy(Path.Combine(StreamingAssets, "Localization", "en", "info.json"), Path.Combine(streaming, "Localization", "en", "info.json"));
+        File.WriteAllText(Path.Combine(streaming, "Platform.info"), "STEAM\n");
+        Application.streamingAssetsPath = streaming;
+        Start();
+
+        var signedIn = new GameObject("SignedIn");
+        var signedOut = new GameObject("SignedOut");
+        var toggle = new GameObject("ToggleWhenUserActive");
+        toggle.SetActive(false);
+        toggle.AddComponent<ToggleWhenUserActive>()._enableIfActive = signedIn;
+        toggle.GetComponent<ToggleWhenUserActive>()._enableIfInactive = signedOut;
+        toggle.SetActive(true);
+
+        Assert.False(signedIn.activeSelf);
+        Assert.True(signedOut.activeSelf);
+        Assert.Equal(7f, SaveSlot(1, 7f)._realPlayedTime);
+    }
+
+    // An agent standing on one edge collider and heading for a point on another, as an NPC projects itself
+    // and its target onto the graph.
+    class Walker : BasePathfinder.IAgent
+    {
+        public Vector3 position, destination;
+        public Collider2D on, target;
+
+        static NavigationGraph Graph => GameUtil.PathfinderManager.globalNavigationGraph;
+
+        public Vector3 CurrentPositionOnGraph() => position;
+        public Vector3 CurrentDestinationOnGraph() => destination;
+        public NavigationGraph.Surface CurrentSurface() => Graph.GetSurfaceFromCollider(on);
+        public NavigationGraph.Surface CurrentDestinationSurface() => Graph.GetSurfaceFromCollider(target);
+        public IFilterer<NavigationGraph.SurfaceConnection> SurfaceConnectionFilter() => null;
+    }
+
+    static EdgeCollider2D Edge(string name, Vector2 from, Vector2 to)
+    {
+        var go = new GameObject(name) { layer = (int)LayerType.NAVIGATION };
+        var edge = go.AddComponent<EdgeCollider2D>();
+        edge.points = new[] { from, to };
+        return edge;
+    }
+
+    // A ground, a ramp up to a ledge, and an island that nothing joins; the level's PathfinderManager holds the
+    // graph, and an NPC its A* pathfinder.
+    static AStarPathfinder Level(out EdgeCollider2D ground, out EdgeCollider2D ramp, out EdgeCollider2D ledge, out EdgeCollider2D island)
+    {
+        ground = Edge("Ground", new Vector2(0f, 0f), new Vector2(10f, 0f));
+        ramp = Edge("Ramp", new Vector2(10f, 0f), new Vector2(15f, 3f));
+        ledge = Edge("Ledge", new Vector2(15f, 3f), new Vector2(25f, 3f));
+        island = Edge("Island", new Vector2(40f, 0f), new Vector2(50f, 0f));
+
+        var pathfinding = new GameObject("Pathfinding");
+        pathfinding.SetActive(false);
+        var graph = pathfinding.AddComponent<NavigationGraph>();
+        graph._parameters.navigationLayer = LayerType.NAVIGATION;
+        graph._parameters.physicalOverlapThreshold = 0.1f;
+        pathfinding.AddComponent<PathfinderManager>().globalNavigationGraph = graph;
+        pathfinding.SetActive(true);
+
+        var npc = new GameObject("Npc");
+        AStarPathfinder pathfinder = npc.AddComponent<AStarPathfinder>();
+        EngineHost.Step();
+        return pathfinder;
+    }
+
+    [Fact]
+    public void NpcPathfinderFindsItsWayFromTheGroundUpTheRampToTheLedge()
+    {
+        AStarPathfinder pathfinder = Level(out EdgeCollider2D ground, out EdgeCollider2D ramp, out EdgeCollider2D ledge, out _);
+        var walker = new Walker { position = new Vector3(2f, 0f), on = ground, destination = new Vector3(20f, 3f), target = ledge };
+
+        pathfinder.StartPathfinding(walker);
+        EngineHost.Step(5);
+
+        Assert.False(pathfinder.searching);
+        BasePathfinder.Path path = pathfinder.currentPath;
+        Assert.Same(ground, path.first.surface.collider);
+        Assert.Same(ledge, path.last.surface.collider);
+        Assert.Equal(new Vector3(20f, 3f), path.last.position);
+        Assert.Equal(new Collider2D[] { ground, ramp, ledge }, path.Select(w => (Collider2D)w.surface.collider).Distinct());
+    }
+
+    [Fact]
+    public void NpcPathfinderReportsNoPathToASurfaceNothingJoins()
+    {
+        AStarPathfinder pathfinder = Level(out EdgeCollider2D ground, out _, out _, out EdgeCollider2D island);
+        var walker = new Walker { position = new Vector3(2f, 0f), on = ground, destination = new Vector3(45f, 0f), target = island };
+        bool recomputed = false;
+        pathfinder.PathRecomputed += () => recomputed = true;
+
+        pathfinder.StartPathfinding(walker);
+        EngineHost.Step(5);
+
+        Assert.True(recomputed);
+        Assert.False(pathfinder.searching);
+        Assert.Null(pathfinder.currentPath);
+    }
+}

@@ -1,0 +1,148 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The music manager and the camera controller, run in the first scene's managers over levels loaded by the LevelTransitioner.
+public class SoundCameraTests
+{
+    public SoundCameraTests()
+    {
+        EngineHost.Reset();
+        Program.LoadFirstScene();
+        EngineHost.Step();
+    }
+
+    static AudioClip Clip(string name) => new AudioClip { name = name, length = 120f };
+
+    static ManagedMusic Music(string name, AudioClip clip)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        var music = go.AddComponent<ManagedMusic>();
+        music._clip = clip;
+        music._fadeTime = 1f;
+        go.SetActive(true);
+        return music;
+    }
+
+    static void LoadLevel(string level, float seconds)
+    {
+        LevelTransitioner.GetInstance().CleanLoadLevel(level);
+        EngineHost.Run(seconds);
+    }
+
+    static AudioSource[] Playing() => GameUtil.MusicManager.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying).ToArray();
+
+    // A level as the scene loads it: the player (his static camera bounds a child) and the camera rig, the
+    // CameraController on the parent of the MainCamera's tk2dCamera, all awakened together.
+    static GameObject PlayerAndCamera()
+    {
+        var level = new GameObject("Level");
+        level.SetActive(false);
+        var player = new GameObject("Player") { tag = "Player" };
+        player.transform.SetParent(level.transform, false);
+        var bounds = new GameObject("StaticCameraBounds") { tag = "StaticCameraBounds" };
+        bounds.transform.SetParent(player.transform, false);
+        bounds.AddComponent<CameraBounds>();
+        var rig = new GameObject("CameraRig");
+        rig.transform.SetParent(level.transform, false);
+        rig.transform.position = new Vector3(0f, 0f, -10f);
+        rig.AddComponent<CameraController>();
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.transform.SetParent(rig.transform, false);
+        camera.AddComponent<Camera>();
+        camera.AddComponent<tk2dCamera>();
+        level.SetActive(true);
+        return player;
+    }
+
+    [Fact]
+    public void LevelChangeSwitchesToTheNewLevelsMusicAndFadesTheOldOneOut()
+    {
+        AudioClip meadow = Clip("Meadow"), harbour = Clip("Harbour");
+        SceneManager.RegisterScene("Meadow", () => Music("MeadowMusic", meadow));
+        SceneManager.RegisterScene("Harbour", () => Music("HarbourMusic", harbour));
+
+        LoadLevel("Meadow", 2f);
+        AudioSource meadowSource = Assert.Single(Playing());
+        Assert.Same(meadow, meadowSource.clip);
+        Assert.Equal(1f, meadowSource.volume, 3);
+
+        LoadLevel("Harbour", 2f);
+        AudioSource harbourSource = Assert.Single(Playing());
+        Assert.Same(harbour, harbourSource.clip);
+        Assert.Equal(1f, harbourSource.volume, 3);
+        Assert.False(meadowSource.isPlaying);
+    }
+
+    [Fact]
+    public void SameClipInTheNextLevelKeepsPlayingWithoutRestarting()
+    {
+        AudioClip theme = Clip("Theme");
+        SceneManager.RegisterScene("Meadow", () => Music("MeadowMusic", theme));
+        SceneManager.RegisterScene("Harbour", () => Music("HarbourMusic", theme));
+        LoadLevel("Meadow", 2f);
+        AudioSource source = Assert.Single(Playing());
+        float time = source.time;
+
+        LoadLevel("Harbour", 2f);
+
+        Assert.Same(source, Assert.Single(Playing()));
+        Assert.True(source.time > time);
+        Assert.Equal(1f, source.volume, 3);
+    }
+
+    [Fact]
+    public void LatestRequestOfALayerIsHeardAndWithdrawingItFallsBackToTheEarlierOne()
+    {
+        AudioClip theme = Clip("Theme"), cave = Clip("Cave");
+        Music("LevelMusic", theme);
+        ManagedMusic caveMusic = Music("CaveMusic", cave);
+        EngineHost.Run(2f);
+        Assert.Same(cave, Assert.Single(Playing()).clip);
+
+        caveMusic.gameObject.SetActive(false);
+        EngineHost.Run(2f);
+        Assert.Same(theme, Assert.Single(Playing()).clip);
+    }
+
+    [Fact]
+    public void CameraFollowsThePlayerOfTheLoadedLevel()
+    {
+        GameObject player = null;
+        SceneManager.RegisterScene("Harbour", () => player = PlayerAndCamera());
+        LoadLevel("Harbour", 1f);
+
+        player.transform.position = new Vector3(8f, 3f, 0f);
+        EngineHost.Run(3f);
+
+        Vector3 camera = GameUtil.ExplorationCamera.transform.position;
+        Assert.Equal(8f, camera.x, 1);
+        Assert.Equal(3f, camera.y, 1);
+    }
+
+    [Fact]
+    public void PlayerRunningFasterThanTheCameraFollowsIsKeptOnScreenWhileForced()
+    {
+        GameObject player = null;
+        SceneManager.RegisterScene("Harbour", () => player = PlayerAndCamera());
+        LoadLevel("Harbour", 1f);
+        var controller = Object.FindObjectOfType<CameraController>();
+
+        for (int frame = 0; frame < 30; frame++)
+        {
+            player.transform.position += new Vector3(3f, 0f, 0f);
+            EngineHost.Step();
+            Assert.True(controller.IsObjectInCamera(player.transform, false));
+        }
+
+        controller.forcePlayerInCamera = false;
+        for (int frame = 0; frame < 30; frame++)
+        {
+            player.transform.position += new Vector3(3f, 0f, 0f);
+            EngineHost.Step();
+        }
+        Assert.False(controller.IsObjectInCamera(player.transform, false));
+    }
+}
