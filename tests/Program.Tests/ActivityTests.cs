@@ -1,0 +1,366 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Workstations, trade and activities, run through the game's own classes as a scene joins them.
+public class ActivityTests : System.IDisposable
+{
+    readonly List<string> _errors = new List<string>();
+
+    public ActivityTests()
+    {
+        EngineHost.Reset();
+        EngineHost.Logged += OnLogged;
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Logged -= OnLogged;
+    }
+
+    void OnLogged(string message, LogType type)
+    {
+        if (type == LogType.Exception)
+        {
+            _errors.Add(message);
+        }
+    }
+
+    static ItemData Item(string name, int glim = 1, params ScriptableObject[] data)
+    {
+        var item = ScriptableObject.CreateInstance<ItemData>();
+        item.name = name;
+        item.relativeGlimValue = glim;
+        item.AdditionalData = data;
+        return item;
+    }
+
+    static T Part<T>(GameObject parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.SetParent(parent.transform);
+        return go.AddComponent<T>();
+    }
+
+    // A character as the game builds one: its sprite animator on a child under the root.
+    static Character Person(GameObject root, params tk2dSpriteAnimationClip[] clips)
+    {
+        var sprite = new GameObject("Sprite", typeof(tk2dSprite), typeof(tk2dSpriteAnimation), typeof(tk2dSpriteAnimator));
+        sprite.GetComponent<tk2dSpriteAnimation>().clips = clips;
+        sprite.GetComponent<tk2dSpriteAnimator>().Library = sprite.GetComponent<tk2dSpriteAnimation>();
+        sprite.transform.SetParent(root.transform);
+        new GameObject("Everlight", typeof(tk2dSprite)).transform.SetParent(sprite.transform);
+        return root.AddComponent<Character>();
+    }
+
+    static BaseProgressIndicator Indicator(GameObject parent, string name)
+    {
+        var indicator = Part<AnimatedProgressIndicator>(parent, name);
+        var library = indicator.gameObject.AddComponent<tk2dSpriteAnimation>();
+        library.clips = new[] { new tk2dSpriteAnimationClip { frames = new tk2dSpriteAnimationFrame[2] } };
+        indicator._animator = indicator.gameObject.AddComponent<tk2dSpriteAnimator>();
+        indicator._animator.Library = library;
+        indicator.gameObject.SetActive(true);
+        return indicator;
+    }
+
+    [Fact]
+    public void SmelterMeltsTheOreWithItsCoalIntoIngots()
+    {
+        Program.LoadFirstScene();
+        Person(new GameObject("Player") { tag = "Player" });
+        EngineHost.Step();
+        ItemData ingot = Item("Ingot");
+        var melt = ScriptableObject.CreateInstance<SmelterMinigameData>();
+        melt.ingotForged = ingot;
+        melt.coalConsumed = 2;
+        melt.forgingHeatRange = new ValueRange(0f, 1f);
+        melt.meltingRate = 1f;
+        ItemData ore = Item("Ore", 1, melt);
+        ItemData coal = Item("Coal");
+
+        var smelter = new GameObject("Smelter");
+        smelter.SetActive(false);
+        var transformer = smelter.AddComponent<SmelterTransformer>();
+        var parts = new SmelterTransformer.Components
+        {
+            oreContainer = Part<Inventory>(smelter, "Ore"),
+            coalContainer = Part<Inventory>(smelter, "Coal"),
+            outputInventory = Part<Inventory>(smelter, "Output"),
+            smelterMinigame = smelter.AddComponent<SmelterMinigame>(),
+            loadOreSequence = Part<PlaySequence>(smelter, "LoadOre"),
+            depositIngotSequence = Part<PlaySequence>(smelter, "DepositIngot"),
+            heatLowerBoundIndicator = Indicator(smelter, "Low"),
+            heatUpperBoundIndicator = Indicator(smelter, "High"),
+            progressIndicator = Indicator(smelter, "Progress"),
+        };
+        parts.oreContainer.gameObject.SetActive(true);
+        parts.coalContainer.gameObject.SetActive(true);
+        parts.outputInventory.gameObject.SetActive(true);
+        transformer._components = parts;
+        transformer._toggles = new SmelterTransformer.Toggles
+        {
+            enabledWhileForgeOccupied = new List<GameObject>(), enabledWhileForgeAvailable = new List<GameObject>(),
+            enabledWhileOreForging = new List<GameObject>(), enabledWhileOreNotForging = new List<GameObject>(),
+            enabledWhileOreMelted = new List<GameObject>(), enabledWhileOreNotMelted = new List<GameObject>(),
+            enabledWhileOverHeating = new List<GameObject>(), enabledWhileNotOverHeating = new List<GameObject>(),
+            enabledWhileMeltingDown = new List<GameObject>(), enabledWhileNotMeltingDown = new List<GameObject>(),
+        };
+        smelter.SetActive(true);
+        EngineHost.Step();
+
+        parts.coalContainer.AddItem(coal, 3);
+        parts.oreContainer.AddItem(ore, 2);
+        Assert.True(transformer.activeTransformation.running);
+        EngineHost.Run(0.5f);
+        Assert.Equal(0, parts.outputInventory.GetItemCount(ingot));
+        EngineHost.Run(0.7f);
+
+        Assert.Null(transformer.activeTransformation);
+        Assert.Equal(2, parts.outputInventory.GetItemCount(ingot));
+        Assert.True(parts.oreContainer.IsEmpty());
+        Assert.Equal(1, parts.coalContainer.GetItemCount(coal));
+        Assert.Empty(_errors);
+    }
+
+    static ConfigurableInput Press(InputType action)
+    {
+        return new ConfigurableInput { type = ConfigurableInput.Type.Action, action = action };
+    }
+
+    static S Selector<S, T>(GameObject parent, string name, SelectableObjectPiece<T> template) where S : LayoutGroupObjectSelectorPiece<T>
+    {
+        var selector = Part<S>(parent, name);
+        selector._layoutGroup = new GameObject(name + "Layout", typeof(RectTransform)).GetComponent<RectTransform>();
+        template.enabledWhileObjectPresent = new List<GameObject>();
+        // The slot prefab's rect transform, as the editor serializes it.
+        typeof(UIPiece).GetField("_cachedRectTransform", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .SetValue(template, template.transform);
+        selector._selectableTemplate = template;
+        selector.defaultSelect = true;
+        selector.moveRight = new ConfigurableInput();
+        selector.moveLeft = new ConfigurableInput();
+        selector.moveUp = new ConfigurableInput();
+        selector.moveDown = new ConfigurableInput();
+        selector.gameObject.SetActive(true);
+        return selector;
+    }
+
+    static LayoutGroupItemStackSelectorPiece ItemSelector(GameObject parent, string name)
+    {
+        var slot = Part<ItemStackSelectablePiece>(parent, name + "Slot");
+        slot.displayImage = slot.gameObject.AddComponent<UnityEngine.UI.Image>();
+        return Selector<LayoutGroupItemStackSelectorPiece, ItemStack>(parent, name, slot);
+    }
+
+    // A shop: its inventory traded through a purchase handler, and a buyer whose buy/sell window is the
+    // game's trade window, pressed through the buyer's controller.
+    static (InventoryTradeInteractionResponse shop, Character buyer) Shop(string name, ItemData ware, int stock)
+    {
+        var buyer = new GameObject(name + "Buyer");
+        buyer.SetActive(false);
+        buyer.AddComponent<Inventory>();
+        var controller = buyer.AddComponent<BaseController>();
+        controller.useVirtualInput = true;
+        var window = Part<SimplePlayerTradeUI>(buyer, "BuySell");
+        window._promptController = Part<InputPromptControllerPiece>(window.gameObject, "Prompts");
+        window._controls = new SimplePlayerTradeUI.Controls
+        {
+            back = Press(InputType.ACTION_CANCEL),
+            moveItem = Press(InputType.ACTION_ACCEPT),
+            commitTrade = Press(InputType.UI_COMMIT_TRADE),
+        };
+        window._components = new SimplePlayerTradeUI.Components
+        {
+            itemStackSelector = ItemSelector(window.gameObject, "Wares"),
+            tradeTargetItemStackSelector = ItemSelector(window.gameObject, "Basket"),
+            windowTitle = Part<TMPro.TextMeshProUGUI>(window.gameObject, "Title"),
+            originalCategoryDisplay = new GameObject("Category"),
+            overrideCategoryDisplay = new GameObject("CategoryOverride"),
+        };
+        Character character = Person(buyer);
+        character._buySellDisplay = window;
+        buyer.SetActive(true);
+
+        var shop = new GameObject(name);
+        shop.SetActive(false);
+        var stall = shop.AddComponent<Inventory>();
+        stall._startingItems.Add(new ItemStack(ware, stock));
+        shop.AddComponent<PurchaseTradeHandler>()._uiType = TradeHandler.UIType.BuySell;
+        var response = shop.AddComponent<InventoryTradeInteractionResponse>();
+        response._inventory = stall;
+        shop.SetActive(true);
+        return (response, character);
+    }
+
+    static void PressOnce(Character character, InputType input)
+    {
+        character._controller.PressVirtualAction(input);
+        EngineHost.Step();
+    }
+
+    [Fact]
+    public void ShopSellsAWareIntoTheBuyersInventoryForItsGlim()
+    {
+        Program.LoadFirstScene();
+        EngineHost.Step();
+        ItemData lamp = Item("Lamp", 5);
+        var (shop, buyer) = Shop("Shop", lamp, 3);
+        GameUtil.CurrencyManager.SetCurrencyNoEvents(12);
+
+        shop.InteractStart(buyer, null);
+        EngineHost.Run(0.3f);
+        PressOnce(buyer, InputType.ACTION_ACCEPT);
+
+        Assert.Equal(1, buyer._inventory.GetItemCount(lamp));
+        Assert.Equal(2, shop._inventory.GetItemCount(lamp));
+        Assert.Equal(7, GameUtil.CurrencyManager.currency);
+
+        PressOnce(buyer, InputType.ACTION_CANCEL);
+        Assert.False(buyer._buySellDisplay.visible);
+        Assert.False(shop.running);
+        Assert.Empty(_errors);
+    }
+
+    [Fact]
+    public void ShopRefusesAWareTheBuyerCanNoLongerAfford()
+    {
+        Program.LoadFirstScene();
+        EngineHost.Step();
+        ItemData lamp = Item("Lamp", 5);
+        var (shop, buyer) = Shop("PoorShop", lamp, 3);
+        GameUtil.CurrencyManager.SetCurrencyNoEvents(12);
+        shop.InteractStart(buyer, null);
+        EngineHost.Run(0.3f);
+
+        // Glim spent elsewhere while the window is open: the window still offers the lamp.
+        GameUtil.CurrencyManager.SetCurrencyNoEvents(4);
+        PressOnce(buyer, InputType.ACTION_ACCEPT);
+
+        Assert.Equal(0, buyer._inventory.GetItemCount(lamp));
+        Assert.Equal(3, shop._inventory.GetItemCount(lamp));
+        Assert.Equal(4, GameUtil.CurrencyManager.currency);
+        Assert.Empty(_errors);
+    }
+
+    [Fact]
+    public void ContainerStacksNoMoreThanItsMaxStackSize()
+    {
+        Program.LoadFirstScene();
+        EngineHost.Step();
+        ItemData coal = Item("Coal");
+        var hopper = new GameObject("Hopper");
+        hopper.SetActive(false);
+        var container = hopper.AddComponent<Container>();
+        container._maxStackSize = 5;
+        hopper.SetActive(true);
+
+        Assert.True(container.AddItem(coal, 3));
+        Assert.True(container.AddItem(coal, 4));
+        Assert.Equal(5, container.GetItemCount(coal));
+        Assert.False(container.AddItem(coal, 1));
+        Assert.Equal(5, container.GetItemCount(coal));
+    }
+
+    [Fact]
+    public void VendingMachineSellsItsItemOnlyWhileTheItemsQuestIsActive()
+    {
+        Program.LoadFirstScene();
+        EngineHost.Step();
+        ItemData scrap = Item("Scrap");
+        var cost = ScriptableObject.CreateInstance<ComponentCost>();
+        cost._itemRequirements.Add(new ItemStack(scrap, 2));
+        ItemData upgrade = Item("Upgrade", 1, cost);
+        var quest = ScriptableObject.CreateInstance<ItemBoughtQuest>();
+        GameUtil.MainInventory.AddItem(scrap, 5);
+
+        var machine = new GameObject("VendingMachine");
+        machine.SetActive(false);
+        var slot = Part<VendingMachineItemStackSelectablePiece>(machine, "Slot");
+        slot.displayImage = Part<UnityEngine.UI.Image>(slot.gameObject, "Image");
+        slot.undiscoveredDisplayImage = Part<UnityEngine.UI.Image>(slot.gameObject, "Undiscovered");
+        slot.soldOutDisplayImage = Part<UnityEngine.UI.Image>(slot.gameObject, "SoldOutImage");
+        slot.soldOutIndicator = new GameObject("SoldOut");
+        var display = machine.AddComponent<VendingMachineDisplay>();
+        display._itemSelector = Selector<LayoutGroupObjectSelectorPiece<VendingMachineItemStack>, VendingMachineItemStack>(machine, "Items", slot);
+        display._items.Add(new VendingMachineItemStack { itemStack = new ItemStack(upgrade, 1), quest = quest });
+        var controller = new GameObject("Controller").AddComponent<BaseController>();
+        controller.useVirtualInput = true;
+        display.Show();
+        display.Focus(controller);
+        EngineHost.Step();
+
+        void Buy()
+        {
+            controller.PressVirtualAction(InputType.ACTION_ACCEPT);
+            EngineHost.Step();
+        }
+
+        Buy();
+        Assert.Equal(0, GameUtil.MainInventory.GetItemCount(upgrade));
+
+        quest.questStatus = QuestStatus.ACTIVE;
+        Buy();
+        Assert.Equal(1, GameUtil.MainInventory.GetItemCount(upgrade));
+        Assert.Equal(3, GameUtil.MainInventory.GetItemCount(scrap));
+        Assert.Equal(QuestStatus.COMPLETE, quest.questStatus);
+
+        Buy();
+        Assert.Equal(1, GameUtil.MainInventory.GetItemCount(upgrade));
+        Assert.Equal(3, GameUtil.MainInventory.GetItemCount(scrap));
+        Assert.Empty(_errors);
+    }
+
+    [Fact]
+    public void SawingActivityHoldsACancelWhileLockedAndEndsOnceUnlocked()
+    {
+        Program.LoadFirstScene();
+        EngineHost.Step();
+        var exit = new tk2dSpriteAnimationClip { name = "Saw_Exit", wrapMode = tk2dSpriteAnimationClip.WrapMode.Once, fps = 10f };
+        exit.frames = new[] { new tk2dSpriteAnimationFrame(), new tk2dSpriteAnimationFrame() };
+        Character player = Person(new GameObject("SawPlayer"), exit);
+        player._characterType = CharacterType.Player;
+        Character cat = Person(new GameObject("SawCat"), exit);
+        cat._characterType = CharacterType.AdditionalPlayer;
+
+        var site = new GameObject("Woodcutting");
+        site.SetActive(false);
+        var saw = site.AddComponent<WoodcuttingMinigame>();
+        saw._cancelAnimation = exit.name;
+        saw._AIPushPullCurve = new AnimationCurve();
+        saw.rewards = new List<WoodcuttingMinigame.RewardGroup> { new WoodcuttingMinigame.RewardGroup { itemCreator = Item("Log") } };
+        saw._stateMachineAnimator = site.AddComponent<Animator>();
+        saw._tree = Part<WoodcuttingTree>(site, "Tree");
+        saw._tree._audioManager = saw._tree.gameObject.AddComponent<AudioManager>();
+        Program.LinkAssets(saw._tree._audioManager);
+        saw._tree.gameObject.SetActive(true);
+        saw.toggleEmergencyLerp = new GameObject("EmergencyLerp");
+        saw._screenShake = Part<ScreenShake>(site, "Shake");
+        saw._sawDustParticles = site.AddComponent<ParticleSystem>();
+        var playerSide = Part<MulticharacterActivityInteractionResponse>(site, "PlayerSide");
+        var catSide = Part<MulticharacterActivityInteractionResponse>(site, "CatSide");
+        playerSide._multicharacterActivity = catSide._multicharacterActivity = saw;
+        playerSide.gameObject.SetActive(true);
+        catSide.gameObject.SetActive(true);
+        site.SetActive(true);
+        EngineHost.Step();
+
+        playerSide.InteractStart(player, null);
+        catSide.InteractStart(cat, null);
+        Assert.Equal(BaseMulticharacterActivity.ActivityState.Running, saw.state);
+
+        saw.locked = true;
+        playerSide.InteractCancel();
+        EngineHost.Run(0.5f);
+        Assert.Equal(BaseMulticharacterActivity.ActivityState.Running, saw.state);
+        Assert.True(playerSide.running);
+
+        saw.locked = false;
+        EngineHost.Run(0.5f);
+        Assert.Equal(BaseMulticharacterActivity.ActivityState.Ended, saw.state);
+        Assert.False(playerSide.running);
+        Assert.DoesNotContain(player, saw.interactingCharacters);
+        Assert.Empty(_errors);
+    }
+}
