@@ -1,6 +1,6 @@
 // The start's characters: the player (Stella, tagged "Player") and the cat (tagged "Cat"), built as the
 // game's scenes hold them: a root with its body (Rigidbody2D, collider, PhysicsManager, one-way platform
-// manager) and Character, a "Controller" child with its controller, a "Sprite" child with the tk2d sprite and animator, and a
+// manager, everlight sparkles) and Character, a "Controller" child with its controller, a "Sprite" child with the tk2d sprite and animator, and a
 // "Behaviours" child with the BehaviourManager and the player behaviours it chooses between.
 using System.Reflection;
 using Rewired;
@@ -48,8 +48,12 @@ public static class Characters
         // The contact filters as PhysicsManager.OnValidate wrote them into the scene.
         typeof(PhysicsManager).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(physics, null);
         root.AddComponent<PlayerOneWayPlatformManager>();
+        Child(root, "Sparkles").AddComponent<ParticleSystem>();
+        root.AddComponent<EverlightFXController>();
         root.AddComponent<EverlightCooldown>();
-        root.AddComponent<Character>()._characterType = type;
+        var character = root.AddComponent<Character>();
+        character._characterType = type;
+        character._useMainInventory = true;
 
         GameObject sprite = Child(root, "Sprite");
         sprite.AddComponent<tk2dSprite>();

@@ -79,6 +79,12 @@ public static class Program
             LinkAssets(managers[i].AddComponent(PersistentManagers[i]));
         }
         managers[Array.IndexOf(PersistentManagers, typeof(MusicManager))].tag = "MusicManager";
+        // The activity log's message prefabs.
+        var log = managers[Array.IndexOf(PersistentManagers, typeof(CylevoActivityLog))].GetComponent<CylevoActivityLog>();
+        log._itemCollectMessagePrefab = EngineHost.CreatePrefab("ItemCollectMessage").AddComponent<ItemCollectActivityMessage>();
+        log._questStatusMessagePrefab = EngineHost.CreatePrefab("QuestStatusMessage").AddComponent<QuestStatusActivityMessage>();
+        log._glimCollectMessagePrefab = EngineHost.CreatePrefab("GlimCollectMessage").AddComponent<GlimCollectActivityMessage>();
+        log._debugMessagePrefab = EngineHost.CreatePrefab("DebugMessage").AddComponent<ActivityLogMessage>();
         var spawner = new GameObject("PersistentObjectSpawnManagers");
         spawner.SetActive(false);
         spawner.AddComponent<PersistentObjectSpawnManagers>()._managers = managers;

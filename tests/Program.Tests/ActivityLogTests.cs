@@ -7,13 +7,9 @@ public class ActivityLogTests
 {
     public ActivityLogTests()
     {
-        EngineHost.Reset();
+        NewRun.Start();
         Program.LoadFirstScene();
         EngineHost.Step();
-        CylevoActivityLog log = GameUtil.ActivityLog;
-        log._itemCollectMessagePrefab = EngineHost.CreatePrefab("ItemMessage").AddComponent<ItemCollectActivityMessage>();
-        log._questStatusMessagePrefab = EngineHost.CreatePrefab("QuestMessage").AddComponent<QuestStatusActivityMessage>();
-        log._glimCollectMessagePrefab = EngineHost.CreatePrefab("GlimMessage").AddComponent<GlimCollectActivityMessage>();
     }
 
     static ItemData Item(string name)
@@ -34,14 +30,6 @@ public class ActivityLogTests
     [Fact]
     public void PickingUpAnItemPutsItInTheMainInventoryAndLogsItsMessage()
     {
-        var player = new GameObject("Player") { tag = "Player" };
-        player.SetActive(false);
-        player.AddComponent<Character>()._useMainInventory = true;
-        new GameObject("Sprite", typeof(tk2dSpriteAnimator)).transform.SetParent(player.transform);
-        new GameObject("Sparkles", typeof(ParticleSystem)).transform.SetParent(player.transform);
-        player.AddComponent<EverlightFXController>();
-        player.SetActive(true);
-
         ItemData shell = Item("Shell");
         var pickupObject = new GameObject("Pickup", typeof(Rigidbody2D));
         pickupObject.SetActive(false);
@@ -55,7 +43,7 @@ public class ActivityLogTests
         pickup._spriteBackground = new GameObject("Background").AddComponent<SpriteRenderer>();
         pickup.defaultSlurpCurve = ScriptableObject.CreateInstance<CurveData>();
         pickup.defaultSlurpCurve.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        pickup.forcedPickupCharacter = player.GetComponent<Character>();
+        pickup.forcedPickupCharacter = GameUtil.PlayerCharacter;
         pickupObject.SetActive(true);
 
         EngineHost.Run(1f);

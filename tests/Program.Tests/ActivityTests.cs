@@ -9,7 +9,7 @@ public class ActivityTests : System.IDisposable
 
     public ActivityTests()
     {
-        EngineHost.Reset();
+        NewRun.Start();
         EngineHost.Logged += OnLogged;
     }
 

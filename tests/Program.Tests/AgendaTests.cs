@@ -8,7 +8,7 @@ public class AgendaTests
 {
     public AgendaTests()
     {
-        EngineHost.Reset();
+        NewRun.Start();
     }
 
     // A spirit holding an agenda whose entries (child objects, first has priority) are built before the agenda wakes.

@@ -13,7 +13,7 @@ public class BoatTests
 {
     public BoatTests()
     {
-        EngineHost.Reset();
+        NewRun.Start();
         // A new game in the first save slot; the slot's save system is made once, as the platform manager
         // that makes it lives for the whole session.
         SaveManager.GetInstance().GetSaveGame(0);

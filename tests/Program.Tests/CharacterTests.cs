@@ -9,7 +9,7 @@ public class CharacterTests
 {
     public CharacterTests()
     {
-        EngineHost.Reset();
+        NewRun.Start();
     }
 
     // The first scene, with a floor under the characters' feet.

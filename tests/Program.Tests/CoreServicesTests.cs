@@ -6,37 +6,13 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The game's core services: flags, level changes, saves and the clock and purse they keep.
-public class CoreServicesTests : IDisposable
+public class CoreServicesTests
 {
-    readonly string _savePath = Path.Combine(Path.GetTempPath(), "CoreServicesTests", Guid.NewGuid().ToString("N"));
-    readonly string _previousPath = Application.persistentDataPath;
+    static string Saves => Application.persistentDataPath;
 
     public CoreServicesTests()
     {
-        Application.persistentDataPath = _savePath;
-        NewRun();
-    }
-
-    // A new run of the player: EngineHost.Reset clears the engine, but the process's statics stay, so the
-    // save games held in memory are dropped and PlatformManager (which creates the save systems) is let
-    // initialise again: it refuses a second start in one process, as Steam's API would.
-    static void NewRun()
-    {
-        EngineHost.Reset();
-        typeof(SaveManager).Assembly.GetType("PlatformManager").GetField("s_EverInialized", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
-        SaveManager.GetInstance().ResetSaveManager();
-        SaveManager.GetInstance().SetCurrentSave(0);
-    }
-
-    public void Dispose()
-    {
-        EngineHost.Reset();
-        SaveManager.GetInstance().ResetSaveManager();
-        Application.persistentDataPath = _previousPath;
-        if (Directory.Exists(_savePath))
-        {
-            Directory.Delete(_savePath, true);
-        }
+        NewRun.Start();
     }
 
     static ItemData Item(string name)
@@ -50,13 +26,6 @@ public class CoreServicesTests : IDisposable
     }
 
     // The scene's activity log shows glim gains with its message prefab (an asset the start leaves empty).
-    static GlimCollectActivityMessage LinkGlimMessage()
-    {
-        var message = EngineHost.CreatePrefab("GlimMessage").AddComponent<GlimCollectActivityMessage>();
-        GameUtil.ActivityLog._glimCollectMessagePrefab = message;
-        return message;
-    }
-
     [Fact]
     public void FlagSetIsReadAndHeardAndTempFlagsAreDroppedOnANewGame()
     {
@@ -122,14 +91,13 @@ public class CoreServicesTests : IDisposable
     {
         Program.LoadFirstScene();
         EngineHost.Step();
-        LinkGlimMessage();
         GameUtil.MainInventory.AddItem(Item("Plank"), 3);
         GameUtil.CurrencyManager.currency = 120;
         GameFlagManager.GetInstance().AddFlag(GameFlag.UNLOCK_DLC2);
         SaveManager.GetInstance().SaveGame();
-        Assert.True(File.Exists(Path.Combine(_savePath, "SF_SAVE_GAME0.sav")));
+        Assert.True(File.Exists(Path.Combine(Saves, "SF_SAVE_GAME0.sav")));
 
-        NewRun();
+        NewRun.Start(keepSaves: true);
         Program.LoadFirstScene();
         EngineHost.Step();
         ItemData plank = Item("Plank");
@@ -179,7 +147,7 @@ public class CoreServicesTests : IDisposable
         system.Save();
         system.GetData()._playerName = "Second";
         system.Save();
-        string main = Path.Combine(_savePath, "SLOT.sav");
+        string main = Path.Combine(Saves, "SLOT.sav");
         byte[] bytes = File.ReadAllBytes(main);
         File.WriteAllBytes(main, bytes[..(bytes.Length / 2)]);
 
@@ -219,7 +187,6 @@ public class CoreServicesTests : IDisposable
     {
         Program.LoadFirstScene();
         EngineHost.Step();
-        LinkGlimMessage();
         CurrencyManager purse = GameUtil.CurrencyManager;
         var changes = new List<int>();
         purse.CurrencyChanged += changes.Add;

@@ -6,7 +6,7 @@ public class EngineScriptsTests
 {
     public EngineScriptsTests()
     {
-        EngineHost.Reset();
+        NewRun.Start();
     }
 
     static GameObject Scene(string name, params System.Type[] components)

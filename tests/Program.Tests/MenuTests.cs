@@ -15,7 +15,7 @@ public class MenuTests : System.IDisposable
 
     public MenuTests()
     {
-        EngineHost.Reset();
+        NewRun.Start();
         EngineHost.Logged += OnLogged;
     }
 

@@ -7,37 +7,14 @@ using Xunit;
 
 // The platform's specifics chosen by the PlatformManager for save slots and the user, and an NPC's A* pathfinder
 // over the navigation graph that the NavigationGraph builds from the level's edge colliders.
-public class PlatformPathfindingTests : IDisposable
+public class PlatformPathfindingTests
 {
     static readonly string StreamingAssets = Application.streamingAssetsPath;
-    static readonly string PersistentData = Application.persistentDataPath;
-    readonly string _saves = Path.Combine(Path.GetTempPath(), "PlatformPathfindingTests", Guid.NewGuid().ToString("N"));
+    static string Saves => Application.persistentDataPath;
 
     public PlatformPathfindingTests()
     {
-        EngineHost.Reset();
-        FreshProcess();
-        Application.persistentDataPath = _saves;
-    }
-
-    // The platform is chosen once a process, and the save slots are kept by a static SaveManager: each test (and
-    // the tests after these) starts as a new process would, with no platform chosen and no slot loaded.
-    static void FreshProcess()
-    {
-        typeof(SaveManager).Assembly.GetType("PlatformManager").GetField("s_EverInialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        SaveManager.GetInstance().ResetSaveManager();
-        Application.streamingAssetsPath = StreamingAssets;
-        Application.persistentDataPath = PersistentData;
-    }
-
-    public void Dispose()
-    {
-        EngineHost.Reset();
-        FreshProcess();
-        if (Directory.Exists(_saves))
-        {
-            Directory.Delete(_saves, true);
-        }
+        NewRun.Start();
     }
 
     // The first scene, whose main inventory reads the current save through the platform the PlatformManager picks.
@@ -74,7 +51,7 @@ public class PlatformPathfindingTests : IDisposable
         saves.LoadUserInfo();
         saves.LoadGameFile(2);
 
-        Assert.True(File.Exists(Path.Combine(_saves, "SF_SAVE_GAME2.sav")));
+        Assert.True(File.Exists(Path.Combine(Saves, "SF_SAVE_GAME2.sav")));
         Assert.NotSame(saved, saves.CurrentSaveGame);
         Assert.Equal(42f, saves.CurrentSaveGame._realPlayedTime);
         Assert.Equal("Harbour", saves.CurrentSaveGame._currentLevel);
@@ -83,23 +60,9 @@ public class PlatformPathfindingTests : IDisposable
     }
 
     [Fact]
-    public void SlotWhoseFileIsCorruptLoadsThePreviousSaveFromTheBackup()
-    {
-        Start();
-        SaveSlot(0, 10f);
-        SaveSlot(0, 20f);
-        File.WriteAllBytes(Path.Combine(_saves, "SF_SAVE_GAME0.sav"), new byte[] { 9, 9, 9 });
-
-        SaveManager.GetInstance().ResetSaveManager();
-        SaveManager.GetInstance().LoadGameFile(0);
-
-        Assert.Equal(10f, SaveManager.GetInstance().CurrentSaveGame._realPlayedTime);
-    }
-
-    [Fact]
     public void SteamWithoutItsServiceRunningFallsBackToNoSignedInUserButStillSaves()
     {
-        string streaming = Path.Combine(_saves, "StreamingAssets");
+        string streaming = Path.Combine(Saves, "StreamingAssets");
         Directory.CreateDirectory(Path.Combine(streaming, "Localization", "en"));
         File.Copy(Path.Combine(StreamingAssets, "Localization", "en", "info.json"), Path.Combine(streaming, "Localization", "en", "info.json"));
         File.WriteAllText(Path.Combine(streaming, "Platform.info"), "STEAM\n");

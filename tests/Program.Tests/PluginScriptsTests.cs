@@ -6,7 +6,7 @@ public class PluginScriptsTests
 {
     public PluginScriptsTests()
     {
-        EngineHost.Reset();
+        NewRun.Start();
     }
 
     [Fact]

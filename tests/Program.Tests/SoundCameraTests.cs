@@ -8,7 +8,7 @@ public class SoundCameraTests
 {
     public SoundCameraTests()
     {
-        EngineHost.Reset();
+        NewRun.Start();
         Program.LoadFirstScene();
         EngineHost.Step();
     }

@@ -8,7 +8,7 @@ public class StartTests
 {
     public StartTests()
     {
-        EngineHost.Reset();
+        NewRun.Start();
     }
 
     [Fact]
