@@ -5,6 +5,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityStandardAssets.ImageEffects;
 
 public static class Program
 {
@@ -30,6 +31,7 @@ public static class Program
         typeof(MusicManager),
         typeof(VoiceoverManager),
         typeof(QuestManager),
+        typeof(BoatManager),
         typeof(DataManager),
         typeof(KnowledgeManager),
         typeof(ControllersManager),
@@ -65,8 +67,19 @@ public static class Program
         GameUtil.audioSFX = new UnityEngine.Audio.AudioMixerGroup();
         GameUtil.audioAmbience = new UnityEngine.Audio.AudioMixerGroup();
         GameUtil.audioSubtitle = new UnityEngine.Audio.AudioMixerGroup();
-        var camera = new GameObject("Main Camera", typeof(Camera), typeof(tk2dCamera)) { tag = "MainCamera" };
+        // The camera rig: the main camera with its vignette and LUT layers, the LUT and light cameras and the water's shader data.
+        var camera = new GameObject("Main Camera", typeof(Camera), typeof(tk2dCamera), typeof(VignetteAndChromaticAberration)) { tag = "MainCamera" };
+        camera.SetActive(false);
         camera.transform.position = new Vector3(0f, 0f, -10f);
+        camera.AddComponent<CameraVignetteManager>();
+        var layers = camera.AddComponent<CameraLutLayerManager>();
+        layers._lutCamera = new GameObject("LutCamera", typeof(Camera)).GetComponent<Camera>();
+        layers._lightCamera = new GameObject("LightCamera", typeof(Camera)).GetComponent<Camera>();
+        layers._lutCamera.transform.SetParent(camera.transform, false);
+        layers._lightCamera.transform.SetParent(camera.transform, false);
+        layers._waterShaderDataManager = camera.AddComponent<WaterShaderDataManager>();
+        layers._altBlitMaterial = new Material(Shader.Find("Hidden/BlitCopy"));
+        camera.SetActive(true);
         var inventory = new GameObject("MainInventory") { tag = "MainInventory" };
         inventory.SetActive(false);
         LinkAssets(inventory.AddComponent<MainInventory>());

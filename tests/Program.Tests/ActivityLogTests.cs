@@ -116,7 +116,6 @@ public class ActivityLogTests
     [Fact]
     public void APinnedBuildingQuestIsDroppedWhenItCompletes()
     {
-        new GameObject("BoatManager").AddComponent<BoatManager>();
         var kitchen = ScriptableObject.CreateInstance<BoatBuildingData>();
         kitchen._componentNameLOC = new LocalizedString("Kitchen");
         PinnedBuildingQuestManager pins = GameUtil.PinnedBuildingQuestManager;

@@ -143,7 +143,7 @@ public class BoatTests
     static BuildModeActivity EnterBuildMode(BoatBuildingData house, out BoatManager boatManager)
     {
         Program.LoadFirstScene();
-        boatManager = new GameObject("BoatManager").AddComponent<BoatManager>();
+        boatManager = GameUtil.BoatManager;
         house.id = 1;
         house.SetStatus(KnowledgeStatus.DISCOVERED, false);
         GameUtil.DataManager._boatBuildingDataTable._datas.Add(house);

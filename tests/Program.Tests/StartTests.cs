@@ -26,6 +26,8 @@ public class StartTests
         Assert.Same(Object.FindObjectOfType<GameEventManager>(), GameUtil.EventManager);
         Assert.Same(Object.FindObjectOfType<GameFlagManager>(), GameFlagManager.GetInstance());
         Assert.True(GameUtil.DayScheduleManager._currentTime > clock);
+        Assert.Same(GameUtil.PlayerCharacter._controller, GameUtil.MainPlayerController);
+        Assert.True(GameUtil.CatCharacter != null && GameUtil.VignetteManager != null && GameUtil.WaterShaderDataManager != null);
 
         SceneManager.LoadScene("Next");
         EngineHost.Step();
