@@ -7,11 +7,8 @@ public class ImprovementLearnedMessage : ActivityLogMessage
     public TextMeshProUGUI _improvementNameText;
     public Image _improvementSprite;
 
-    public BoatStructureDecorationKnowledge currentKnowledge { get; private set; }
-
     public void Set(BoatStructureDecorationKnowledge improvement)
     {
-        currentKnowledge = improvement;
         _improvementNameText.text = improvement._nameLOC;
         _improvementSprite.sprite = improvement._sprite;
     }

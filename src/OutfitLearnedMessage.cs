@@ -7,11 +7,8 @@ public class OutfitLearnedMessage : ActivityLogMessage
     public TextMeshProUGUI _outfitNameText;
     public Image _outfitSprite;
 
-    public BaseOutfitPresetData currentKnowledge { get; private set; }
-
     public void Set(BaseOutfitPresetData outfit)
     {
-        currentKnowledge = outfit;
         _outfitNameText.text = outfit._name;
         _outfitSprite.sprite = outfit._sprite;
     }

@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class FX_EverlightRadius : MonoBehaviour
 {
-    public float _flashDuration = 0.5f;
-
     private Vector3 _flashTarget;
     private float _flashStartTime = float.NegativeInfinity;
 

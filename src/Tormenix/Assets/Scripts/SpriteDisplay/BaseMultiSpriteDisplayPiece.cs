@@ -6,15 +6,6 @@ public abstract class BaseMultiSpriteDisplayPiece : MonoBehaviour
 {
     public List<Sprite> _sprites = new List<Sprite>();
 
-    public void SetSprites(IEnumerable<Sprite> sprites)
-    {
-        _sprites = new List<Sprite>(sprites);
-        if (_sprites.Count > 0 && isActiveAndEnabled)
-        {
-            OnSpritesSet();
-        }
-    }
-
     protected virtual void OnEnable()
     {
         if (_sprites.Count > 0)

@@ -6,15 +6,6 @@ public abstract class BaseMultiTextDisplayPiece : MonoBehaviour
 {
     public List<string> _texts = new List<string>();
 
-    public void SetTexts(IEnumerable<string> texts)
-    {
-        _texts = new List<string>(texts);
-        if (_texts.Count > 0 && isActiveAndEnabled)
-        {
-            OnTextsSet();
-        }
-    }
-
     protected virtual void OnEnable()
     {
         if (_texts.Count > 0)
