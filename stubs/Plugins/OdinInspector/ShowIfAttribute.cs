@@ -9,9 +9,5 @@ namespace Sirenix.OdinInspector
         public ShowIfAttribute(string condition, bool animate = true)
         {
         }
-
-        public ShowIfAttribute(string condition, object optionalValue, bool animate = true)
-        {
-        }
     }
 }

@@ -57,10 +57,6 @@ namespace XNode
 
         public NodePort GetPort(string fieldName) => Ports.TryGetValue(fieldName, out NodePort port) ? port : null;
 
-        public NodePort GetInputPort(string fieldName) => GetPort(fieldName) is NodePort port && port.direction == NodePort.IO.Input ? port : null;
-
-        public NodePort GetOutputPort(string fieldName) => GetPort(fieldName) is NodePort port && port.direction == NodePort.IO.Output ? port : null;
-
         public T[] GetInputValues<T>(string fieldName, params T[] fallback)
         {
             NodePort port = GetPort(fieldName);
@@ -172,8 +168,6 @@ namespace XNode
         public IO direction { get; }
 
         public bool IsConnected => m_Connections.Count > 0;
-
-        public int ConnectionCount => m_Connections.Count;
 
         public List<NodePort> GetConnections() => new List<NodePort>(m_Connections);
 

@@ -30,8 +30,6 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-
         // The host may point it elsewhere (a test's own folder).
         public static string persistentDataPath
         {

@@ -13,12 +13,6 @@ namespace UnityEngine
 
         public Transform transform => m_GameObject?.transform;
 
-        public string tag
-        {
-            get => gameObject.tag;
-            set => gameObject.tag = value;
-        }
-
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
 
         internal override void DestroyNow()
@@ -48,59 +42,21 @@ namespace UnityEngine
             gameObject.RemoveComponent(this);
         }
 
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public Component GetComponent(string type) => gameObject.GetComponent(type);
-
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
-
-        public Component[] GetComponents(Type type) => gameObject.GetComponents(type);
-
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-
-        public void GetComponents<T>(List<T> results) => gameObject.GetComponents(results);
-
-        public Component GetComponentInChildren(Type type) => gameObject.GetComponentInChildren(type);
-
-        public Component GetComponentInChildren(Type type, bool includeInactive) => gameObject.GetComponentInChildren(type, includeInactive);
 
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 
         public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => gameObject.GetComponentsInChildren(type, includeInactive);
-
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
-        public void GetComponentsInChildren<T>(List<T> results) => gameObject.GetComponentsInChildren(results);
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => gameObject.GetComponentsInChildren(includeInactive, results);
 
-        public Component GetComponentInParent(Type type) => gameObject.GetComponentInParent(type);
-
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-
-        public T GetComponentInParent<T>(bool includeInactive) => gameObject.GetComponentInParent<T>(includeInactive);
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false) => gameObject.GetComponentsInParent(type, includeInactive);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
-
-        public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
-
-        public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
-
-        public void SendMessage(string methodName, SendMessageOptions options) => gameObject.SendMessage(methodName, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => gameObject.SendMessage(methodName, value, options);
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessageUpwards(methodName, value, options);
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.BroadcastMessage(methodName, parameter, options);
     }
 
     public class Behaviour : Component

@@ -14,8 +14,6 @@ namespace UnityEngine
         internal bool m_Started;
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; } = true;
-
         public static void print(object message) => Debug.Log(message);
 
         // ---- lifecycle ----
@@ -62,8 +60,6 @@ namespace UnityEngine
                 return method;
             }
         }
-
-        internal bool HasMethod(string name) => FindMethod(GetType(), name) != null;
 
         internal void Call(string name)
         {
@@ -184,8 +180,6 @@ namespace UnityEngine
         public void CancelInvoke() => EngineHost.s_Invokes.RemoveAll(i => i.Owner == this);
 
         public void CancelInvoke(string methodName) => EngineHost.s_Invokes.RemoveAll(i => i.Owner == this && i.Method == methodName);
-
-        public bool IsInvoking() => EngineHost.s_Invokes.Any(i => i.Owner == this);
 
         public bool IsInvoking(string methodName) => EngineHost.s_Invokes.Any(i => i.Owner == this && i.Method == methodName);
     }

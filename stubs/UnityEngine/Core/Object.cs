@@ -99,8 +99,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
 
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-
         public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
 
         public static Object FindObjectOfType(Type type, bool includeInactive) => FindObjectsOfType(type, includeInactive).FirstOrDefault();
@@ -140,16 +138,6 @@ namespace UnityEngine
         }
 
         // ---- instantiation ----
-
-        public static Object Instantiate(Object original) => Clone(original, null, null, null, true);
-
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, null, null, false);
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, null, null, instantiateInWorldSpace);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, position, rotation, true);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, position, rotation, true);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null, true);
 

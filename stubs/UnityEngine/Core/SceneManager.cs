@@ -19,15 +19,11 @@ namespace UnityEngine.SceneManagement
     {
         internal int m_Handle;
 
-        public int handle => m_Handle;
-
         internal SceneManager.SceneData Data => SceneManager.Get(m_Handle);
 
         public string name => Data?.Name;
 
         public string path => Data == null ? null : "Assets/Scenes/" + Data.Name + ".unity";
-
-        public int buildIndex => Data?.BuildIndex ?? -1;
 
         public bool isLoaded => Data != null && Data.Loaded;
 
@@ -36,12 +32,6 @@ namespace UnityEngine.SceneManagement
         public bool IsValid() => Data != null;
 
         public GameObject[] GetRootGameObjects() => Data == null ? new GameObject[0] : Data.Roots.Where(r => r != null).ToArray();
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            rootGameObjects.AddRange(GetRootGameObjects());
-        }
 
         public bool Equals(Scene other) => m_Handle == other.m_Handle;
 
@@ -119,7 +109,7 @@ namespace UnityEngine.SceneManagement
         }
 
         // Host part: the code that builds a named scene (scenes themselves are not written here), and
-        // the order of the build settings that buildIndex reads.
+        // the order of the build settings.
         public static void RegisterScene(string sceneName, Action build)
         {
             s_Builders[sceneName] = build;
@@ -130,8 +120,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => s_Scenes.Values.Count(s => s.Loaded && s.Handle != s_DontDestroy.m_Handle);
-
-        public static int sceneCountInBuildSettings => s_BuildSettings.Count;
 
         public static Scene GetActiveScene() => s_Active;
 
@@ -164,8 +152,6 @@ namespace UnityEngine.SceneManagement
         public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.MoveToScene(scene);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(s_BuildSettings[sceneBuildIndex], LoadSceneMode.Single);
 
         // A scene is loaded over the next frame; a path names the scene by its file name.
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => AsyncOperation.Schedule(() => LoadScene(sceneName, mode));

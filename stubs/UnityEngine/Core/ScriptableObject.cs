@@ -22,19 +22,6 @@ namespace UnityEngine
 
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type type = assembly.GetType(className);
-                if (type != null)
-                {
-                    return CreateInstance(type);
-                }
-            }
-            return null;
-        }
-
         internal override void DestroyNow()
         {
             if (!m_Destroyed)

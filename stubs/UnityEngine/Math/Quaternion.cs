@@ -157,11 +157,6 @@ namespace UnityEngine
             return FromBasis(r, u, f);
         }
 
-        public static Quaternion LookRotation(Vector3 forward)
-        {
-            return LookRotation(forward, Vector3.up);
-        }
-
         // Quaternion of the rotation matrix whose columns are the given orthonormal axes.
         private static Quaternion FromBasis(Vector3 right, Vector3 up, Vector3 forward)
         {
@@ -328,11 +323,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return ToString(null, null);
-        }
-
-        public string ToString(string format)
-        {
-            return ToString(format, null);
         }
 
         public string ToString(string format, IFormatProvider formatProvider)

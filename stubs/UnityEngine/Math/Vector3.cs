@@ -42,11 +42,6 @@ namespace UnityEngine
         /// <summary>This vector with magnitude 1, or zero when it is too small to normalize.</summary>
         public Vector3 normalized => Normalize(this);
 
-        public void Normalize()
-        {
-            this = Normalize(this);
-        }
-
         public void Scale(Vector3 scale)
         {
             x *= scale.x;
@@ -214,11 +209,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return ToString(null, null);
-        }
-
-        public string ToString(string format)
-        {
-            return ToString(format, null);
         }
 
         public string ToString(string format, IFormatProvider formatProvider)

@@ -76,11 +76,6 @@ namespace UnityEngine
             return ToString(null, null);
         }
 
-        public string ToString(string format)
-        {
-            return ToString(format, null);
-        }
-
         public string ToString(string format, IFormatProvider formatProvider)
         {
             if (string.IsNullOrEmpty(format))

@@ -176,12 +176,6 @@ namespace UnityEngine
         [SerializeField]
         GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            m_ColorKeys = colorKeys.OrderBy(k => k.time).ToArray();
-            m_AlphaKeys = alphaKeys.OrderBy(k => k.time).ToArray();
-        }
-
         public Color Evaluate(float time)
         {
             Color c = Blend(m_ColorKeys, k => k.time, k => k.color, time, Color.Lerp, Color.white);

@@ -171,13 +171,6 @@ namespace UnityEngine
         public static Resolution currentResolution => new Resolution { width = width, height = height };
 
         public static Resolution[] resolutions => new[] { currentResolution };
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-        }
     }
 
     public static class QualitySettings

@@ -84,10 +84,6 @@ namespace UnityEngine
     {
         public static bool enabled { get; set; } = true;
 
-        public static void Label(Rect position, string text)
-        {
-        }
-
         public static void Label(Rect position, string text, GUIStyle style)
         {
         }

@@ -27,8 +27,6 @@ namespace UnityEngine
         }
 
         internal float GetFloat(int id) => m_Values.TryGetValue(id, out object v) ? v is int i ? i : v is float f ? f : 0f : 0f;
-
-        internal int GetInt(int id) => m_Values.TryGetValue(id, out object v) ? v is float f ? (int)f : v is int i ? i : 0 : 0;
     }
 
     public class Material : Object
@@ -63,11 +61,7 @@ namespace UnityEngine
 
         public float GetFloat(string name) => m_Sheet.GetFloat(Shader.PropertyToID(name));
 
-        public float GetFloat(int nameID) => m_Sheet.GetFloat(nameID);
-
         public void SetInt(string name, int value) => m_Sheet.Set(Shader.PropertyToID(name), value);
-
-        public void SetInt(int nameID, int value) => m_Sheet.Set(nameID, value);
 
         public void SetColor(string name, Color value) => m_Sheet.Set(Shader.PropertyToID(name), value);
 
@@ -79,17 +73,11 @@ namespace UnityEngine
 
         public void SetVector(string name, Vector4 value) => m_Sheet.Set(Shader.PropertyToID(name), value);
 
-        public void SetVector(int nameID, Vector4 value) => m_Sheet.Set(nameID, value);
-
         public Vector4 GetVector(string name) => m_Sheet.Get<Vector4>(Shader.PropertyToID(name));
-
-        public Vector4 GetVector(int nameID) => m_Sheet.Get<Vector4>(nameID);
 
         public void SetTexture(string name, Texture value) => m_Sheet.Set(Shader.PropertyToID(name), value);
 
         public void SetTexture(int nameID, Texture value) => m_Sheet.Set(nameID, value);
-
-        public Texture GetTexture(string name) => m_Sheet.Get<Texture>(Shader.PropertyToID(name));
 
         public Texture GetTexture(int nameID) => m_Sheet.Get<Texture>(nameID);
 
@@ -136,11 +124,7 @@ namespace UnityEngine
 
         public float GetFloat(string name) => m_Sheet.GetFloat(Shader.PropertyToID(name));
 
-        public float GetFloat(int nameID) => m_Sheet.GetFloat(nameID);
-
         public void SetInt(string name, int value) => m_Sheet.Set(Shader.PropertyToID(name), value);
-
-        public void SetInt(int nameID, int value) => m_Sheet.Set(nameID, value);
 
         public void SetColor(string name, Color value) => m_Sheet.Set(Shader.PropertyToID(name), value);
 
@@ -152,15 +136,9 @@ namespace UnityEngine
 
         public Vector4 GetVector(string name) => m_Sheet.Get<Vector4>(Shader.PropertyToID(name));
 
-        public Vector4 GetVector(int nameID) => m_Sheet.Get<Vector4>(nameID);
-
         public void SetTexture(string name, Texture value) => m_Sheet.Set(Shader.PropertyToID(name), value);
 
-        public void SetTexture(int nameID, Texture value) => m_Sheet.Set(nameID, value);
-
         public Texture GetTexture(string name) => m_Sheet.Get<Texture>(Shader.PropertyToID(name));
-
-        public Texture GetTexture(int nameID) => m_Sheet.Get<Texture>(nameID);
 
         internal PropertySheet Sheet => m_Sheet;
     }
@@ -208,8 +186,6 @@ namespace UnityEngine
         public static void SetGlobalFloat(string name, float value) => s_Globals.Set(PropertyToID(name), value);
 
         public static void SetGlobalFloat(int nameID, float value) => s_Globals.Set(nameID, value);
-
-        public static float GetGlobalFloat(string name) => s_Globals.GetFloat(PropertyToID(name));
 
         public static float GetGlobalFloat(int nameID) => s_Globals.GetFloat(nameID);
 

@@ -37,12 +37,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3[] normals
-        {
-            get => (Vector3[])m_Normals.Clone();
-            set => m_Normals = (Vector3[])(value ?? new Vector3[0]).Clone();
-        }
-
         public Vector2[] uv
         {
             get => (Vector2[])m_Uv.Clone();

@@ -147,12 +147,6 @@ namespace UnityEngine
                 m_ConstantMax = max;
             }
 
-            public ParticleSystemCurveMode mode
-            {
-                get => m_Mode;
-                set => m_Mode = value;
-            }
-
             public float constant
             {
                 get => m_ConstantMax;

@@ -125,11 +125,7 @@ namespace UnityEngine.Rendering
 
         public void SetGlobalInt(int nameID, int value) => m_Commands.Add(() => Shader.SetGlobalInt(nameID, value));
 
-        public void SetGlobalInt(string name, int value) => SetGlobalInt(Shader.PropertyToID(name), value);
-
         public void SetGlobalVector(int nameID, Vector4 value) => m_Commands.Add(() => Shader.SetGlobalVector(nameID, value));
-
-        public void SetGlobalVector(string name, Vector4 value) => SetGlobalVector(Shader.PropertyToID(name), value);
 
         public void SetGlobalTexture(int nameID, RenderTargetIdentifier value) => m_Commands.Add(() => Shader.SetGlobalTexture(nameID, value.m_Texture));
 
@@ -401,19 +397,9 @@ namespace Unity.Collections
 
         public int Length => m_Array?.Length ?? 0;
 
-        public T this[int index]
-        {
-            get => m_Array[index];
-            set => m_Array[index] = value;
-        }
-
         public T[] ToArray() => (T[])(m_Array ?? new T[0]).Clone();
 
         public void CopyTo(T[] array) => Array.Copy(m_Array ?? new T[0], array, Length);
-
-        public void Dispose()
-        {
-        }
     }
 }
 

@@ -369,12 +369,6 @@ namespace UnityEngine.UI
         [SerializeField]
         ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick
-        {
-            get => m_OnClick;
-            set => m_OnClick = value;
-        }
-
         void Press()
         {
             if (IsActive() && IsInteractable())
@@ -469,36 +463,6 @@ namespace UnityEngine.UI
             set => m_OnValueChanged = value;
         }
 
-        public float minValue
-        {
-            get => m_MinValue;
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public float maxValue
-        {
-            get => m_MaxValue;
-            set
-            {
-                m_MaxValue = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public bool wholeNumbers
-        {
-            get => m_WholeNumbers;
-            set
-            {
-                m_WholeNumbers = value;
-                Set(m_Value, true);
-            }
-        }
-
         public virtual float value
         {
             get => m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value;
@@ -567,12 +531,6 @@ namespace UnityEngine.UI
         {
             get => m_OnValueChanged;
             set => m_OnValueChanged = value;
-        }
-
-        public Direction direction
-        {
-            get => m_Direction;
-            set => m_Direction = value;
         }
 
         public float value

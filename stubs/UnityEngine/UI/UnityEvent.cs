@@ -34,8 +34,6 @@ namespace UnityEngine.Events
 
         public int GetPersistentEventCount() => m_Persistent.Count;
 
-        public void RemoveAllListeners() => m_Runtime.Clear();
-
         internal void AddDelegate(Delegate d)
         {
             if (d != null)
