@@ -50,14 +50,12 @@ namespace UnityEngine.SceneManagement
         {
             public int Handle;
             public string Name;
-            public int BuildIndex;
             public bool Loaded;
             public readonly List<GameObject> Roots = new List<GameObject>();
         }
 
         static readonly Dictionary<int, SceneData> s_Scenes = new Dictionary<int, SceneData>();
         static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
-        static readonly List<string> s_BuildSettings = new List<string>();
         static int s_NextHandle = 1;
         static Scene s_Active;
         static Scene s_DontDestroy;
@@ -96,7 +94,7 @@ namespace UnityEngine.SceneManagement
 
         static Scene Create(string name)
         {
-            var data = new SceneData { Handle = s_NextHandle++, Name = name, BuildIndex = s_BuildSettings.IndexOf(name), Loaded = true };
+            var data = new SceneData { Handle = s_NextHandle++, Name = name, Loaded = true };
             s_Scenes[data.Handle] = data;
             return new Scene { m_Handle = data.Handle };
         }
@@ -108,15 +106,10 @@ namespace UnityEngine.SceneManagement
             s_Active = Create("Main");
         }
 
-        // Host part: the code that builds a named scene (scenes themselves are not written here), and
-        // the order of the build settings.
+        // Host part: the code that builds a named scene (scenes themselves are not written here).
         public static void RegisterScene(string sceneName, Action build)
         {
             s_Builders[sceneName] = build;
-            if (!s_BuildSettings.Contains(sceneName))
-            {
-                s_BuildSettings.Add(sceneName);
-            }
         }
 
         public static int sceneCount => s_Scenes.Values.Count(s => s.Loaded && s.Handle != s_DontDestroy.m_Handle);
