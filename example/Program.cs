@@ -56,6 +56,16 @@ public static class Program
         typeof(SceImeDialogManager),
     };
 
+    // The game's balance data: an entry for each value GameConst reads (gravity in units/s², speeds in characters/s, times in s).
+    static readonly (string id, float value)[] Balance =
+    {
+        ("WorldGravity", 30f), ("ConversationSpeed", 40f), ("FastConversationSpeed", 120f), ("IndependentConversationSpeed", 30f),
+        ("IntroConversationSpeed", 20f), ("PlantDryTime", 120f), ("PlantDryGrowthMultiplier", 0.5f), ("PlantRainMaxDryness", 0.5f),
+        ("ConversationSoundTimeCooldown", 0.08f), ("ConversationSoundLineCooldown", 3f), ("ConversationShakeAmplitudeX", 0.05f),
+        ("ConversationShakeAmplitudeY", 0.05f), ("ConversationShakeSpeedMin", 1f), ("ConversationShakeSpeedMax", 3f),
+        ("ConversationShakeAngleMin", 2f), ("ConversationShakeAngleMax", 5f),
+    };
+
     public static int Main(string[] args)
     {
         int frames = args.Length > 0 && int.TryParse(args[0], out int n) ? n : 600;
@@ -80,6 +90,11 @@ public static class Program
         GameUtil.audioSFX = new UnityEngine.Audio.AudioMixerGroup();
         GameUtil.audioAmbience = new UnityEngine.Audio.AudioMixerGroup();
         GameUtil.audioSubtitle = new UnityEngine.Audio.AudioMixerGroup();
+        GameUtil.globalBalanceData = ScriptableObject.CreateInstance<BalanceData>();
+        foreach ((string id, float value) in Balance)
+        {
+            GameUtil.globalBalanceData._data.Add(new BalanceData.BalanceElement { id = id, value = value });
+        }
         // The camera rig: the main camera with its vignette and LUT layers, the LUT and light cameras and the water's shader data.
         var camera = new GameObject("Main Camera", typeof(Camera), typeof(tk2dCamera), typeof(VignetteAndChromaticAberration)) { tag = "MainCamera" };
         camera.SetActive(false);
