@@ -1,6 +1,7 @@
 // The start's characters: the player (Stella, tagged "Player") and the cat (tagged "Cat"), built as the
-// game's scenes hold them: a root with its body (Rigidbody2D, collider, PhysicsManager, one-way platform
-// manager, everlight sparkles) and Character, a "Controller" child with its controller, a "Sprite" child with the tk2d sprite and animator, and a
+// game's scenes hold them: a persistent root with its body (Rigidbody2D, collider, PhysicsManager, one-way platform
+// manager, everlight sparkles) and Character, a "Controller" child with its controller, the player's camera bounds,
+// a "Sprite" child with the tk2d sprite, animator and everlight, and a
 // "Behaviours" child with the BehaviourManager and the player behaviours it chooses between.
 using System.Reflection;
 using Rewired;
@@ -14,7 +15,8 @@ public static class Characters
     // The Rewired actions the controllers read (the Rewired Input Manager's actions), by InputType.
     static readonly InputType[] Actions = { InputType.HORIZONTAL, InputType.VERTICAL, InputType.JUMP, InputType.DASH, InputType.INTERACT, InputType.ACTION_CANCEL };
 
-    public static void Build()
+    // Builds the player and the cat, both still inactive: the scene wakes them with its other objects.
+    public static (GameObject player, GameObject cat) Build()
     {
         foreach (InputType action in Actions)
         {
@@ -24,7 +26,7 @@ public static class Characters
 
         GameObject player = Character("Stella", "Player", CharacterType.Player, library, new Vector3(0f, 0f, 0f));
         Child(player, "Controller").AddComponent<PlayerController>()._playerId = 0;
-        player.SetActive(true);
+        Child(player, "CameraBounds").AddComponent<CameraBounds>().gameObject.tag = "StaticCameraBounds";
 
         GameObject cat = Character("Cat", "Cat", CharacterType.AdditionalPlayer, library, new Vector3(-1.5f, 0f, 0f));
         var catController = Child(cat, "Controller").AddComponent<AdditionalPlayerController>();
@@ -32,13 +34,14 @@ public static class Characters
         catController._backupController = Child(cat, "Backup").AddComponent<BaseController>();
         catController._enableIfPlayerControlled = new GameObject[0];
         catController._disableIfPlayerControlled = new GameObject[0];
-        cat.SetActive(true);
+        return (player, cat);
     }
 
     static GameObject Character(string name, string tag, CharacterType type, tk2dSpriteAnimation library, Vector3 position)
     {
         var root = new GameObject(name) { tag = tag, layer = (int)LayerType.PLAYER };
         root.SetActive(false);
+        root.AddComponent<PersistentObject>();
         root.transform.position = position;
         root.AddComponent<Rigidbody2D>().gravityScale = 0f; // the game's gravity is PhysicsManager's, from balance data no part of the start loads
         var body = root.AddComponent<CapsuleCollider2D>();
@@ -58,6 +61,7 @@ public static class Characters
         GameObject sprite = Child(root, "Sprite");
         sprite.AddComponent<tk2dSprite>();
         sprite.AddComponent<tk2dSpriteAnimator>().Library = library;
+        Child(sprite, "Everlight").AddComponent<tk2dSprite>();
 
         GameObject behaviours = Child(root, "Behaviours");
         behaviours.AddComponent<BehaviourManager>();

@@ -75,17 +75,21 @@ public static class Program
         return 0;
     }
 
-    // Registers the first scene's contents and loads it: a GameObject holding the game's own
-    // PersistentObjectSpawnManagers, whose _managers are the persistent managers' prefabs.
+    // Registers the scenes and loads the first one. Boot holds the persistent objects (the game's own
+    // PersistentObjectSpawnManagers, whose _managers are the persistent managers' prefabs, the characters,
+    // the camera rig and the main inventory) and the PlatformManager, which, once the platform is ready,
+    // enables the loading of the options and saves, then the level change to the start menu.
     public static void LoadFirstScene()
     {
         SceneManager.RegisterScene(FirstScene, BuildFirstScene);
+        SceneManager.RegisterScene(GameLevel.START_MENU, Levels.BuildStartMenu);
+        SceneManager.RegisterScene(Levels.FirstLevel, Levels.BuildFirstLevel);
         SceneManager.LoadScene(FirstScene);
     }
 
     static void BuildFirstScene()
     {
-        // The audio mixer's groups, which the scene's audio setup hands to GameUtil.
+        // The audio mixer's groups and the balance data, which the scene's setup hands to GameUtil.
         GameUtil.audioMusic = new UnityEngine.Audio.AudioMixerGroup();
         GameUtil.audioSFX = new UnityEngine.Audio.AudioMixerGroup();
         GameUtil.audioAmbience = new UnityEngine.Audio.AudioMixerGroup();
@@ -95,23 +99,19 @@ public static class Program
         {
             GameUtil.globalBalanceData._data.Add(new BalanceData.BalanceElement { id = id, value = value });
         }
-        // The camera rig: the main camera with its vignette and LUT layers, the LUT and light cameras and the water's shader data.
-        var camera = new GameObject("Main Camera", typeof(Camera), typeof(tk2dCamera), typeof(VignetteAndChromaticAberration)) { tag = "MainCamera" };
-        camera.SetActive(false);
-        camera.transform.position = new Vector3(0f, 0f, -10f);
-        camera.AddComponent<CameraVignetteManager>();
-        var layers = camera.AddComponent<CameraLutLayerManager>();
-        layers._lutCamera = new GameObject("LutCamera", typeof(Camera)).GetComponent<Camera>();
-        layers._lightCamera = new GameObject("LightCamera", typeof(Camera)).GetComponent<Camera>();
-        layers._lutCamera.transform.SetParent(camera.transform, false);
-        layers._lightCamera.transform.SetParent(camera.transform, false);
-        layers._waterShaderDataManager = camera.AddComponent<WaterShaderDataManager>();
-        layers._altBlitMaterial = new Material(Shader.Find("Hidden/BlitCopy"));
-        camera.SetActive(true);
-        var inventory = new GameObject("MainInventory") { tag = "MainInventory" };
-        inventory.SetActive(false);
-        LinkAssets(inventory.AddComponent<MainInventory>());
-        inventory.SetActive(true);
+        var platform = new GameObject("PlatformManager");
+        platform.SetActive(false);
+        var loader = new GameObject("LoadOnStart");
+        loader.SetActive(false);
+        Type platformManager = typeof(GameUtil).Assembly.GetType("PlatformManager"); // internal to the game's assembly
+        platformManager.GetField("_enableWhenReady").SetValue(platform.AddComponent(platformManager), loader);
+        var loadStartMenu = new GameObject("LoadStartMenu");
+        loadStartMenu.SetActive(false);
+        loadStartMenu.transform.SetParent(loader.transform, false);
+        loadStartMenu.AddComponent<LoadLevel>()._levelToLoad = Levels.Scene(GameLevel.START_MENU);
+        var loading = loader.AddComponent<ComplexLoadOnStart>();
+        loading._loadOnAwake = false; // loads once the scene's objects have all woken
+        loading._enableWhenLoadingDone = loadStartMenu;
 
         var managers = new GameObject[PersistentManagers.Length];
         for (int i = 0; i < managers.Length; i++)
@@ -126,11 +126,35 @@ public static class Program
         log._questStatusMessagePrefab = EngineHost.CreatePrefab("QuestStatusMessage").AddComponent<QuestStatusActivityMessage>();
         log._glimCollectMessagePrefab = EngineHost.CreatePrefab("GlimCollectMessage").AddComponent<GlimCollectActivityMessage>();
         log._debugMessagePrefab = EngineHost.CreatePrefab("DebugMessage").AddComponent<ActivityLogMessage>();
+        EngineHost.CreatePrefab("Text").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(log._debugMessagePrefab.transform, false);
         var spawner = new GameObject("PersistentObjectSpawnManagers");
         spawner.SetActive(false);
         spawner.AddComponent<PersistentObjectSpawnManagers>()._managers = managers;
-        spawner.SetActive(true);
-        Characters.Build();
+
+        // The camera rig: the CameraController and the AudioListener, the main camera under them with its
+        // vignette and LUT layers, the LUT and light cameras and the water's shader data.
+        var rig = new GameObject("CameraRig");
+        rig.SetActive(false);
+        rig.AddComponent<PersistentObject>();
+        rig.AddComponent<CameraController>();
+        rig.AddComponent<AudioListener>();
+        var camera = new GameObject("Main Camera", typeof(Camera), typeof(tk2dCamera), typeof(VignetteAndChromaticAberration)) { tag = "MainCamera" };
+        camera.transform.SetParent(rig.transform, false);
+        rig.transform.position = new Vector3(0f, 0f, -10f);
+        camera.AddComponent<CameraVignetteManager>();
+        var layers = camera.AddComponent<CameraLutLayerManager>();
+        layers._lutCamera = new GameObject("LutCamera", typeof(Camera)).GetComponent<Camera>();
+        layers._lightCamera = new GameObject("LightCamera", typeof(Camera)).GetComponent<Camera>();
+        layers._lutCamera.transform.SetParent(camera.transform, false);
+        layers._lightCamera.transform.SetParent(camera.transform, false);
+        layers._waterShaderDataManager = camera.AddComponent<WaterShaderDataManager>();
+        layers._altBlitMaterial = new Material(Shader.Find("Hidden/BlitCopy"));
+        var inventory = new GameObject("MainInventory") { tag = "MainInventory" };
+        inventory.SetActive(false);
+        inventory.AddComponent<PersistentObject>();
+        LinkAssets(inventory.AddComponent<MainInventory>());
+        (GameObject player, GameObject cat) = Characters.Build();
+        EngineHost.ActivateTogether(platform, spawner, rig, inventory, player, cat);
     }
 
     // The data assets that a scene's objects point at are not written here: each asset field gets an

@@ -72,6 +72,20 @@ namespace UnityEngine
             return new GameObject(name, true, true) { m_IsAsset = true };
         }
 
+        // Activates inactive root objects as Unity activates a loaded scene's objects: all of them are active
+        // before the first one wakes, so that each finds the others in its Awake and OnEnable.
+        public static void ActivateTogether(params GameObject[] roots)
+        {
+            foreach (GameObject root in roots)
+            {
+                root.m_ActiveSelf = true;
+            }
+            foreach (GameObject root in roots)
+            {
+                root.Activate();
+            }
+        }
+
         // Steps the frame loop the given number of frames.
         public static void Step(int frames = 1)
         {

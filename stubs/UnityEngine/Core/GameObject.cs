@@ -18,7 +18,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_Components = new List<Component>();
         internal Transform m_Transform;
-        bool m_ActiveSelf = true;
+        internal bool m_ActiveSelf = true;
         internal Scene m_Scene;
         internal bool m_IsAsset;
         string m_Tag = "Untagged";
