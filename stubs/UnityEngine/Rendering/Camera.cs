@@ -162,6 +162,11 @@ namespace UnityEngine
 
     public static class Screen
     {
+        static Screen()
+        {
+            EngineHost.Reseted += () => SetResolution(1920, 1080, true);
+        }
+
         public static int width { get; private set; } = 1920;
 
         public static int height { get; private set; } = 1080;
@@ -171,6 +176,13 @@ namespace UnityEngine
         public static Resolution currentResolution => new Resolution { width = width, height = height };
 
         public static Resolution[] resolutions => new[] { currentResolution };
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            fullScreen = fullscreen;
+        }
     }
 
     public static class QualitySettings
