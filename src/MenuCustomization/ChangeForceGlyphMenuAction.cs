@@ -72,7 +72,7 @@ public class ChangeForceGlyphMenuAction : BaseMenuAction
             return;
         }
         _index = (_index + step + _glyphOptions.Count) % _glyphOptions.Count;
-        ForcedGlyph = _glyphOptions[_index].glyphName;
+        ForcedGlyph = _glyphOptions[_index].glyphName == AutoGlyph ? "" : _glyphOptions[_index].glyphName;
         SaveManager.GetInstance().SaveOptionsFile();
         UpdateText();
     }

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Rewired;
+using Rewired.Data.Mapping;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using Xunit;
 
@@ -56,28 +58,70 @@ public class MenuTests : System.IDisposable
         return audio;
     }
 
-    [Fact]
-    public void PlayerMovesDownTheOptionsMenuAndSubmitsTheGlyphOptionWhichTheOptionsFileKeeps()
+    const int UIVertical = 1001, UISubmit = 1002;
+
+    // The first scene, its options loaded, with the options menu open: the pause screen, the event system
+    // and the menu's canvas with its selector, where a test puts the option buttons.
+    static GameObject OptionsMenu()
     {
         Program.LoadFirstScene();
         EngineHost.Step();
-        Application.persistentDataPath = TempFolder();
-        GameUtil.audioMusic = new AudioMixerGroup();
         SaveManager.GetInstance().LoadOptionsFile();
         new GameObject("Player") { tag = "Player" };
         new GameObject("Cat") { tag = "Cat" };
         var pauseObject = new GameObject("PauseScreen");
         pauseObject.SetActive(false);
         Audio(pauseObject.transform);
-        var pause = pauseObject.AddComponent<PauseScreen>();
+        pauseObject.AddComponent<PauseScreen>();
         pauseObject.SetActive(true);
         new GameObject("EventSystem", typeof(EventSystem), typeof(Rewired.Integration.UnityUI.RewiredStandaloneInputModule));
+        ReInput.Host.DefineAction(UIVertical, "UIVertical", (int)CategoryType.UI);
+        ReInput.Host.DefineAction(UISubmit, "UISubmit", (int)CategoryType.UI);
 
         var canvas = new GameObject("OptionsCanvas", typeof(RectTransform), typeof(Canvas));
         UI("Selector", canvas.transform).AddComponent<BaseMenuSelector>().gameObject.SetActive(true);
-        GameObject vibration = UI("Vibration", canvas.transform, 0f);
+        return canvas;
+    }
+
+    // An option's object with the text showing its value.
+    static GameObject Option(string name, Transform parent, float y = 0f)
+    {
+        GameObject option = UI(name, parent, y);
+        UI("Value", option.transform).AddComponent<TextMeshProUGUI>().gameObject.SetActive(true);
+        return option;
+    }
+
+    // Player 0 presses a button for two frames and lets it go.
+    static void Press(int action)
+    {
+        ReInput.Host.SetButton(0, action, true);
+        EngineHost.Step(2);
+        ReInput.Host.SetButton(0, action, false);
+    }
+
+    // The game's locales as the player's streaming assets hold them: English and French, translating an option's label.
+    static string StreamingAssets()
+    {
+        string root = TempFolder();
+        string locales = Path.Combine(root, "Localization");
+        Directory.CreateDirectory(locales);
+        File.WriteAllText(Path.Combine(locales, Localization.KeyDatabaseFile), "1 menu/options.glyphs 1 3\n2 menu/options.vibration 1 3\n");
+        foreach ((string locale, string name, string text) in new[] { ("en", "English", "Button glyphs"), ("fr", "Français", "Icônes des boutons") })
+        {
+            Directory.CreateDirectory(Path.Combine(locales, locale, "menu"));
+            File.WriteAllText(Path.Combine(locales, locale, "info.json"), "{\"displayName\":\"" + name + "\"}");
+            File.WriteAllText(Path.Combine(locales, locale, "menu", "options.txt"), "key:1 menu/options.glyphs 1 3\n" + text + "\nkey:2 menu/options.vibration 0 3\n");
+        }
+        return root;
+    }
+
+    [Fact]
+    public void PlayerMovesDownTheOptionsMenuAndSubmitsTheGlyphOptionWhichTheOptionsFileKeeps()
+    {
+        GameObject menu = OptionsMenu();
+        GameObject vibration = UI("Vibration", menu.transform, 0f);
         vibration.AddComponent<BaseButton>();
-        GameObject glyphs = UI("Glyphs", canvas.transform, -60f);
+        GameObject glyphs = UI("Glyphs", menu.transform, -60f);
         glyphs.AddComponent<BaseButton>();
         var glyphAction = glyphs.AddComponent<ChangeForceGlyphMenuAction>();
         glyphAction._glyphOptions.Add(new ChangeForceGlyphMenuAction.GlyphOption { glyphName = ChangeForceGlyphMenuAction.AutoGlyph });
@@ -90,38 +134,134 @@ public class MenuTests : System.IDisposable
 
         EventSystem events = EventSystem.current;
         vibration.GetComponent<BaseButton>().ConditionalSelect();
-        ReInput.Host.DefineAction(1001, "UIVertical");
-        ReInput.Host.DefineAction(1002, "UISubmit");
-        ReInput.Host.SetAxis(0, 1001, -1f);
+        ReInput.Host.SetAxis(0, UIVertical, -1f);
         EngineHost.Step(2);
-        ReInput.Host.SetAxis(0, 1001, 0f);
+        ReInput.Host.SetAxis(0, UIVertical, 0f);
         Assert.Same(glyphs, events.currentSelectedGameObject);
-        Assert.Same(glyphs, pause._lastSelectedGameObject);
+        Assert.Same(glyphs, PauseScreen.GetInstance()._lastSelectedGameObject);
         Assert.Equal("AUTO", glyphAction._uiText.text);
 
-        ReInput.Host.SetButton(0, 1002, true);
-        EngineHost.Step(2);
-        ReInput.Host.SetButton(0, 1002, false);
+        Press(UISubmit);
 
         Assert.Equal("XBOX", glyphAction._uiText.text);
         Assert.Equal("XBOX", SaveManager.GetInstance().GetSaveOptions.forcedGlyphPlayer1);
         SaveManager.GetInstance().LoadOptionsFile();
         Assert.Equal("XBOX", SaveManager.GetInstance().GetSaveOptions.forcedGlyphPlayer1);
+
+        // Further down, the video options: the next resolution chosen, then applied.
+        GameObject resolution = Option("Resolution", menu.transform, -120f);
+        resolution.AddComponent<BaseButton>();
+        GameObject video = Option("VideoOptions", menu.transform, -180f);
+        var applyVideo = video.AddComponent<ApplyVideoSettingsMenuAction>();
+        applyVideo._resolution = resolution.AddComponent<ChangeResolutionMenuAction>();
+        applyVideo._screenMode = video.AddComponent<ChangeScreenModeMenuAction>();
+        applyVideo._vsync = video.AddComponent<ChangeVSyncMenuAction>();
+        applyVideo._textureQuality = video.AddComponent<ChangeTextureQualityMenuAction>();
+        applyVideo._lowGraphicMode = video.AddComponent<ChangeLowGraphicsModeMenuAction>();
+        applyVideo._framerateMenu = video.AddComponent<ChangeFramerateCapMenuAction>();
+        applyVideo._textureStreaming = video.AddComponent<ChangeTextureStreamingMenuAction>();
+        applyVideo._memoryBudget = video.AddComponent<ChangeMemoryBudgetMenuAction>();
+        applyVideo._activatePrompt = UI("Apply", video.transform);
+        applyVideo._disabledActivatePrompt = UI("NothingToApply", video.transform);
+        applyVideo.promptController = video.AddComponent<InputPromptControllerPiece>();
+        resolution.SetActive(true);
+        video.SetActive(true);
+        EngineHost.Step();
+        resolution.GetComponent<BaseButton>().ConditionalSelect();
+        Press(UISubmit);
+        Press((int)InputType.UI_COMMIT_TRADE);
+        Assert.Equal((800, 600), (Screen.width, Screen.height));
         Assert.Empty(_exceptions);
+    }
+
+    [Fact]
+    public void PlayerWithAnXboxPadSetsTheGlyphOptionBackToAutoAndSeesThePadsGlyph()
+    {
+        GameObject menu = OptionsMenu();
+        SaveManager.GetInstance().GetSaveOptions.forcedGlyphPlayer1 = "PS4";
+        GameObject glyphs = Option("Glyphs", menu.transform);
+        glyphs.AddComponent<BaseButton>();
+        var glyphAction = glyphs.AddComponent<ChangeForceGlyphMenuAction>();
+        glyphAction._glyphOptions.Add(new ChangeForceGlyphMenuAction.GlyphOption { glyphName = ChangeForceGlyphMenuAction.AutoGlyph });
+        glyphAction._glyphOptions.Add(new ChangeForceGlyphMenuAction.GlyphOption { glyphName = "PS4" });
+        glyphAction._uiText = glyphs.GetComponentInChildren<TextMeshProUGUI>(true);
+        glyphs.SetActive(true);
+        // The glyphs manager's entry for the Xbox pads, as its prefab holds it.
+        var xboxPad = ScriptableObject.CreateInstance<HardwareJoystickMap>();
+        xboxPad.Guid = Guid.NewGuid();
+        var xboxGlyphs = ScriptableObject.CreateInstance<TMP_SpriteAsset>();
+        Type entryType = typeof(GlyphsManager).GetNestedType("ControllerEntry", BindingFlags.NonPublic);
+        object xbox = Activator.CreateInstance(entryType);
+        entryType.GetField("name").SetValue(xbox, "XBOX");
+        entryType.GetField("joysticksGuid").SetValue(xbox, new List<HardwareJoystickMap> { xboxPad });
+        entryType.GetField("spriteAsset").SetValue(xbox, xboxGlyphs);
+        entryType.GetField("useDefaultForGlyphName").SetValue(xbox, false);
+        Array entries = Array.CreateInstance(entryType, 1);
+        entries.SetValue(xbox, 0);
+        typeof(GlyphsManager).GetField("_controllers", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GameUtil.GlyphsManager, entries);
+        ReInput.Host.ConnectJoystick("Xbox Controller", xboxPad.Guid);
+        EngineHost.Run(0.5f);
+
+        glyphs.GetComponent<BaseButton>().ConditionalSelect();
+        Press(UISubmit);
+        var prompt = UI("JumpPrompt", menu.transform);
+        prompt.AddComponent<TextMeshProUGUI>();
+        prompt.AddComponent<LocalizedUIText>()._localizedText = new LocalizedString("$JUMP$ Jump");
+        prompt.SetActive(true);
+
+        Assert.Equal("AUTO", glyphs.GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.Same(xboxGlyphs, prompt.GetComponent<TextMeshProUGUI>().spriteAsset);
+        Assert.Empty(_exceptions);
+    }
+
+    [Fact]
+    public void PlayerAppliesFrenchInTheLanguageOptionAndTheTextsAndFontsFollowNowAndOnTheNextRun()
+    {
+        Application.streamingAssetsPath = StreamingAssets();
+        GameObject menu = OptionsMenu();
+        menu.AddComponent<SaveOptionsOnDisable>();
+        var label = UI("Label", menu.transform, 60f);
+        label.AddComponent<TextMeshProUGUI>();
+        label.AddComponent<LocalizedUIText>()._localizedText = new LocalizedString("Glyphs") { TranslationKey = "menu/options.glyphs" };
+        GameObject language = Option("Language", menu.transform);
+        language.AddComponent<BaseButton>();
+        GameObject applyObject = UI("ApplyLanguage", menu.transform);
+        var apply = applyObject.AddComponent<ApplyLanguageMenuAction>();
+        apply._inputToApply = InputType.UI_COMMIT_TRADE;
+        apply.changeSubtitleLanguageMenuAction = language.AddComponent<ChangeSubtitleLanguageMenuAction>();
+        apply._activatePrompt = UI("Apply", applyObject.transform);
+        apply._disabledActivatePrompt = UI("NothingToApply", applyObject.transform);
+        apply.promptController = applyObject.AddComponent<InputPromptControllerPiece>();
+        int fontUpdates = 0;
+        GameUtil.FontManager.FontUpdated += () => fontUpdates++;
+        label.SetActive(true);
+        language.SetActive(true);
+        applyObject.SetActive(true);
+        EngineHost.Run(0.5f);
+        Assert.Equal("Button glyphs", label.GetComponent<TextMeshProUGUI>().text);
+
+        language.GetComponent<BaseButton>().ConditionalSelect();
+        Press(UISubmit);
+        Assert.Equal("Français", language.GetComponentInChildren<TextMeshProUGUI>().text);
+        Press((int)InputType.UI_COMMIT_TRADE);
+
+        Assert.Equal("fr", Localization.CurrentLocale);
+        Assert.Equal("Icônes des boutons", label.GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal(1, fontUpdates);
+        menu.SetActive(false);
+        Assert.Empty(_exceptions);
+
+        NewRun.Start(keepSaves: true);
+        Program.LoadFirstScene();
+        EngineHost.Step();
+        SaveManager.GetInstance().LoadOptionsFile();
+        Assert.Equal("fr", Localization.CurrentLocale);
     }
 
     [Fact]
     public void LocalizedTextShowsTheLoadedLocalesTranslationElseItsAuthoredText()
     {
-        string root = TempFolder();
-        File.WriteAllText(Path.Combine(root, Localization.KeyDatabaseFile), "1 menu/options.glyphs 1 3\n2 menu/options.vibration 1 3\n");
-        foreach ((string locale, string text) in new[] { ("en", "Button glyphs"), ("fr", "Icônes des boutons") })
-        {
-            Directory.CreateDirectory(Path.Combine(root, locale, "menu"));
-            File.WriteAllText(Path.Combine(root, locale, "info.json"), "{\"displayName\":\"" + locale + "\"}");
-            File.WriteAllText(Path.Combine(root, locale, "menu", "options.txt"), "key:1 menu/options.glyphs 1 3\n" + text + "\nkey:2 menu/options.vibration 0 3\n");
-        }
-        Localization.Initialize(root);
+        Localization.Initialize(Path.Combine(StreamingAssets(), "Localization"));
         Localization.LoadLocale("en");
 
         var label = new GameObject("Label", typeof(RectTransform));

@@ -83,6 +83,10 @@ public class SaveOptions
         {
             subtitleLanguage = "en";
         }
+        if (Localization.CurrentLocale != subtitleLanguage)
+        {
+            Localization.LoadLocale(subtitleLanguage);
+        }
     }
 
     public void ApplyVideoSettings(bool hasSavedOptions)
@@ -92,7 +96,7 @@ public class SaveOptions
         {
             return;
         }
-        Screen.fullScreen = fullScreenEnabled;
+        Screen.SetResolution(screenWidth, screenHeight, fullScreenEnabled);
         QualitySettings.vSyncCount = vsyncEnabled ? 1 : 0;
         Application.targetFrameRate = vsyncEnabled ? -1 : targetFramerate;
         QualitySettings.masterTextureLimit = useHalfSizeTexture ? 1 : 0;
