@@ -21,6 +21,8 @@ namespace UnityEngine
         bool m_ActiveSelf = true;
         internal Scene m_Scene;
         internal bool m_IsAsset;
+        // Whether this object's activation has run since it last became active: it runs once, as in Unity.
+        bool m_Activated;
         string m_Tag = "Untagged";
 
         public GameObject() : this("New Game Object")
@@ -47,6 +49,7 @@ namespace UnityEngine
             if (!detached)
             {
                 MoveToScene(SceneManager.GetActiveScene());
+                m_Activated = active;
             }
         }
 
@@ -129,10 +132,11 @@ namespace UnityEngine
         // Called when this object has just become active in the hierarchy: Awake then OnEnable, object by object.
         internal void Activate()
         {
-            if (!activeInHierarchy)
+            if (!activeInHierarchy || m_Activated)
             {
                 return;
             }
+            m_Activated = true;
             foreach (Component c in m_Components.ToList())
             {
                 if (c is MonoBehaviour mb && !m_Destroyed && activeInHierarchy)
@@ -159,6 +163,7 @@ namespace UnityEngine
 
         internal void Deactivate()
         {
+            m_Activated = false;
             foreach (Component c in m_Components.ToList())
             {
                 if (c is MonoBehaviour mb)
