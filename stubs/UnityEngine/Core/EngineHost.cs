@@ -1,6 +1,7 @@
 // The host part of the Unity engine stand-in: what Unity's player does and scripts never call. The
 // start and the tests step the frame loop through it, in Unity's order: Start, FixedUpdate (with the
-// physics step), Update, invokes and coroutines, LateUpdate, end of frame, then pending destroys.
+// physics step), Update, invokes and coroutines, LateUpdate, the cameras' render messages (nothing is
+// drawn), end of frame, then pending destroys.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -111,6 +112,7 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(ResumePhase.Update);
             CallAll("LateUpdate");
+            Render();
             ResumeCoroutines(ResumePhase.EndOfFrame);
             RunDestroys();
             FrameEnded?.Invoke();
@@ -140,6 +142,30 @@ namespace UnityEngine
                 if (mb != null && mb.m_Started && mb.isActiveAndEnabled)
                 {
                     mb.Call(message);
+                }
+            }
+        }
+
+        // Each enabled camera, by depth, sends its scripts the messages of its render, which draws nothing.
+        static void Render()
+        {
+            foreach (Camera camera in Camera.allCameras.Where(c => c.isActiveAndEnabled))
+            {
+                RenderTexture source = RenderTexture.GetTemporary(camera.scaledPixelWidth, camera.scaledPixelHeight, 24);
+                CallOn(camera, "OnPreRender");
+                CallOn(camera, "OnPostRender");
+                CallOn(camera, "OnRenderImage", source, camera.targetTexture);
+                RenderTexture.ReleaseTemporary(source);
+            }
+        }
+
+        static void CallOn(Camera camera, string message, params object[] args)
+        {
+            foreach (MonoBehaviour mb in camera.GetComponents<MonoBehaviour>())
+            {
+                if (mb.m_Started && mb.isActiveAndEnabled)
+                {
+                    mb.Call(message, args);
                 }
             }
         }

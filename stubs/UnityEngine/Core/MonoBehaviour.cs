@@ -61,12 +61,12 @@ namespace UnityEngine
             }
         }
 
-        internal void Call(string name)
+        internal void Call(string name, params object[] args)
         {
-            MethodInfo method = FindMethod(GetType(), name);
+            MethodInfo method = FindMethod(GetType(), name, args.Length);
             if (method != null)
             {
-                Run(method, null);
+                Run(method, args.Length == 0 ? null : args);
             }
         }
 
