@@ -24,6 +24,14 @@ public static class Characters
 
         GameObject player = Character("Stella", "Player", CharacterType.Player, library, new Vector3(0f, 0f, 0f));
         Child(player, "Controller").AddComponent<PlayerController>()._playerId = 0;
+        // The interaction outline: its zone with the camera it draws with, and the display prefab it shows the outline on.
+        GameObject outline = Child(player, "OutlineRenderZone");
+        Child(outline, "Camera").AddComponent<Camera>();
+        var zone = outline.AddComponent<OutlineRenderZone>();
+        zone.displayTemplate = EngineHost.CreatePrefab("OutlineDisplay");
+        zone.displayTemplate.AddComponent<UnityEngine.Rendering.SortingGroup>();
+        Child(zone.displayTemplate, "Line").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+        player.GetComponent<Character>()._outlineRenderZone = zone;
         player.SetActive(true);
 
         GameObject cat = Character("Cat", "Cat", CharacterType.AdditionalPlayer, library, new Vector3(-1.5f, 0f, 0f));

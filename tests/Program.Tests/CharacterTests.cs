@@ -28,6 +28,15 @@ public class CharacterTests
         ReInput.Host.SetButton(0, (int)action, pressed);
     }
 
+    // Tall objects block interactions only with each other (the project's layer collision matrix).
+    static void IgnoreTallObjects()
+    {
+        for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
+        {
+            Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
+        }
+    }
+
     static List<BaseBehaviour> Record(BehaviourManager manager)
     {
         var started = new List<BaseBehaviour>();
@@ -74,11 +83,7 @@ public class CharacterTests
     public void PlayerInteractsAndTheResponseRunsToItsEnd()
     {
         BehaviourManager manager = StartOnGround();
-        // Tall objects block interactions only with each other (the project's layer collision matrix).
-        for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
-        {
-            Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
-        }
+        IgnoreTallObjects();
         var loom = new GameObject("Loom") { layer = (int)LayerType.INTERACTABLE };
         loom.SetActive(false);
         loom.transform.position = new Vector3(0.5f, 0f, 0f);
@@ -105,6 +110,33 @@ public class CharacterTests
         Assert.False(interaction._running);
         Assert.Null(GameUtil.PlayerCharacter._currentInteraction);
         Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
+    }
+
+    [Fact]
+    public void WalkingUpToAnInteractableShowsItsOutline()
+    {
+        StartOnGround();
+        IgnoreTallObjects();
+        var barrel = new GameObject("Barrel") { layer = (int)LayerType.INTERACTABLE };
+        barrel.SetActive(false);
+        barrel.transform.position = new Vector3(2f, 0f, 0f);
+        barrel.AddComponent<BoxCollider2D>().isTrigger = true;
+        var outlinable = barrel.AddComponent<Outlinable>();
+        outlinable.OutlineColor = ScriptableObject.CreateInstance<ColorData>();
+        outlinable.outlineTheseRenderers = new Renderer[] { barrel.AddComponent<SpriteRenderer>() };
+        barrel.AddComponent<PlayAnimationsInteractionResponse>();
+        barrel.AddComponent<InputInteraction>();
+        barrel.SetActive(true);
+        EngineHost.Step(2);
+        // The zone makes its display at the first render (LutManager.BeforeRender), hidden while nothing is in reach.
+        MeshRenderer display = GameUtil.PlayerCharacter._outlineRenderZone.GetComponentInChildren<MeshRenderer>();
+        Assert.False(display.enabled);
+
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Run(0.3f);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        EngineHost.Step(2);
+        Assert.True(display.enabled);
     }
 
     [Fact]
