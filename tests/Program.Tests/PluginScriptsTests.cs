@@ -38,4 +38,36 @@ public class PluginScriptsTests
         Assert.True(completed);
         Assert.Equal(13, critter.GetComponent<tk2dSprite>().spriteId);
     }
+
+    // A quest graph made as the game makes one (QuestGraph.AddNode), its quests and effects wired through their xNode ports.
+    [Fact]
+    public void QuestWiredInItsGraphCompletesWhenItsRequiredQuestDoesAndAppliesItsEffects()
+    {
+        Program.LoadFirstScene();
+        EngineHost.Step();
+        var graph = ScriptableObject.CreateInstance<QuestGraph>();
+        BaseQuest find = graph.AddNode<BaseQuest>(), bring = graph.AddNode<BaseQuest>();
+        find.id = 1;
+        bring.id = 2;
+        var flag = graph.AddNode<AddFlagQuestEffect>();
+        flag._flag = GameFlag.UNLOCK_DLC0;
+        var achievement = graph.AddNode<AchievementQuestEffect>();
+        achievement._id = AchievementId.ALL_SPIRITS_RELEASED;
+        bring.GetPort("requirements").Connect(find.GetPort("self"));
+        bring.GetPort("effects").Connect(flag.GetPort("self"));
+        bring.GetPort("effects").Connect(achievement.GetPort("self"));
+        QuestManager quests = GameUtil.QuestManager;
+
+        quests.InitializeQuest(graph, find);
+        quests.InitializeQuest(graph, bring);
+        EngineHost.Step();
+        Assert.Equal(QuestStatus.ACTIVE, quests.GetQuestStatus(bring));
+        Assert.False(GameFlagManager.GetInstance().HasFlag(GameFlag.UNLOCK_DLC0));
+
+        find.NotifyQuestProgressChanged();
+        Assert.Equal(QuestStatus.COMPLETE, quests.GetQuestStatus(find));
+        Assert.Equal(QuestStatus.COMPLETE, quests.GetQuestStatus(bring));
+        Assert.True(GameFlagManager.GetInstance().HasFlag(GameFlag.UNLOCK_DLC0));
+        Assert.Contains(AchievementId.ALL_SPIRITS_RELEASED, GameUtil.GameStatsRecorder._gameStats.achievements);
+    }
 }

@@ -11,6 +11,7 @@ namespace XNode
     public abstract class Node : ScriptableObject
     {
         public NodeGraph graph;
+        [NonSerialized]
         Dictionary<string, NodePort> m_Ports;
 
         public enum ShowBackingValue
