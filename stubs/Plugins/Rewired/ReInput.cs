@@ -1,7 +1,7 @@
 // Stand-in for Rewired (Guavaman's input plug-in): ReInput, the entry point to players, controllers, maps and events.
 // The devices are not rebuilt; the HOST (the start, a test) drives input through ReInput.Host:
 //   DefineAction(id, name, categoryId, key, joystickElement, mouseElement)  an action and its default bindings (used to build maps)
-//   SetPlayerCount(count)                       number of players, before first use (default 2; player 0 starts with keyboard and mouse)
+//   SetPlayerCount(count)                       number of players, before first use (default 2; each starts with the keyboard, player 0 with the mouse too)
 //   SetButton(playerId, action name or id, pressed, source)  an action's state for a player (source: the controller it comes from)
 //   SetAxis(playerId, actionId, value, source)  an axis action's value for a player
 //   SetElement(controller, elementId, value), SetKey(key, pressed)  raw device elements, seen by polling and GetAnyButtonDown
@@ -92,10 +92,10 @@ namespace Rewired
                 for (int i = 0; i < s_PlayerCount; i++)
                 {
                     m_Players.Add(new Player(i, "Player" + i));
+                    m_Players[i].controllers.AddController(controllers.Keyboard, false);
                 }
                 if (m_Players.Count > 0)
                 {
-                    m_Players[0].controllers.AddController(controllers.Keyboard, false);
                     m_Players[0].controllers.AddController(controllers.Mouse, false);
                 }
             }
