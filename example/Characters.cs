@@ -40,7 +40,7 @@ public static class Characters
         var root = new GameObject(name) { tag = tag, layer = (int)LayerType.PLAYER };
         root.SetActive(false);
         root.transform.position = position;
-        root.AddComponent<Rigidbody2D>().gravityScale = 0f; // the game's gravity is PhysicsManager's, from balance data no part of the start loads
+        root.AddComponent<Rigidbody2D>().gravityScale = 1f; // the game's gravity: PhysicsManager's WorldGravity times this scale
         var body = root.AddComponent<CapsuleCollider2D>();
         body.size = new Vector2(0.6f, 1.6f);
         var physics = root.AddComponent<PhysicsManager>();

@@ -79,6 +79,7 @@ public static class Program
     // PersistentObjectSpawnManagers, whose _managers are the persistent managers' prefabs.
     public static void LoadFirstScene()
     {
+        Physics2D.gravity = Vector2.zero; // the project's 2D physics settings: the game's scripts apply their own gravity
         SceneManager.RegisterScene(FirstScene, BuildFirstScene);
         SceneManager.LoadScene(FirstScene);
     }

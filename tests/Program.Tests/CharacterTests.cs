@@ -136,6 +136,34 @@ public class CharacterTests
         static Transform player() => GameUtil.PlayerCharacter.transform;
     }
 
+    [Fact]
+    public void PlayerFallsLandsOnTheFloorAndJumpsAgainOnceLanded()
+    {
+        Program.LoadFirstScene();
+        var floor = new GameObject("Floor") { layer = (int)LayerType.LEVEL_BOUND };
+        floor.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
+        floor.transform.position = new Vector3(0f, -4f, 0f);
+        BehaviourManager manager = GameUtil.PlayerCharacter._behaviourManager;
+        List<BaseBehaviour> started = Record(manager);
+        Transform player = GameUtil.PlayerCharacter.transform;
+
+        EngineHost.Run(1f);
+        Assert.Equal(-2.7f, player.position.y, 2);
+        Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
+
+        Press(InputType.JUMP);
+        EngineHost.Step(10);
+        Assert.True(player.position.y > -1.7f);
+        Press(InputType.JUMP, false);
+        EngineHost.Run(1.5f);
+        Assert.Equal(-2.7f, player.position.y, 2);
+        Assert.Equal(new[] { typeof(PlayerJumpBehaviour), typeof(PlayerFallBehaviour), typeof(PlayerIdleBehaviour) }, started.ConvertAll(b => b.GetType()).GetRange(started.Count - 3, 3));
+
+        Press(InputType.JUMP);
+        EngineHost.Step(2);
+        Assert.IsType<PlayerJumpBehaviour>(manager._lastBehaviour);
+    }
+
     class Scripted : BaseBehaviour
     {
         public bool can;

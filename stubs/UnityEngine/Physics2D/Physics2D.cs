@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Physics2D (Unity engine): the 2D world's step (bodies moved by velocity and gravity,
-// then trigger and collision messages for the pairs that start, keep and stop touching) and its queries.
+// Stand-in for UnityEngine.Physics2D (Unity engine): the 2D world's step (bodies moved by velocity and gravity, dynamic
+// ones stopped against solid colliders, then trigger and collision messages for the pairs that start, keep and stop
+// touching) and its queries.
 // Host part: gravity, queriesHitTriggers and IgnoreLayerCollision set the project's physics settings.
 using System;
 using System.Collections.Generic;
@@ -127,10 +128,39 @@ namespace UnityEngine
                 if (!body.m_Destroyed && body.simulated && body.gameObject.activeInHierarchy && body.gameObject.scene.isLoaded)
                 {
                     body.Integrate(step);
+                    if (body.bodyType == RigidbodyType2D.Dynamic)
+                    {
+                        StopAgainstSolids(body);
+                    }
                 }
             }
             UpdateContacts();
             return true;
+        }
+
+        // The plainest contact handling: a dynamic body moved into a solid collider that its colliders collide with is
+        // pushed back out along the contact normal and loses the part of its velocity going into it, so that it rests on
+        // floors, stops at walls and slides along slopes. No solver: no friction, no restitution, the other side not pushed.
+        static void StopAgainstSolids(Rigidbody2D body)
+        {
+            var solids = s_Colliders.Where(c => c.IsLive && !c.isTrigger).ToList();
+            foreach (Collider2D mine in solids.Where(c => c.attachedRigidbody == body))
+            {
+                foreach (Collider2D other in solids.Where(c => c.attachedRigidbody != body))
+                {
+                    if (GetIgnoreLayerCollision(mine.gameObject.layer, other.gameObject.layer) || GetIgnoreCollision(mine, other) || !Near(other, Box(mine.WorldShapes())))
+                    {
+                        continue;
+                    }
+                    float depth = Separation(mine.WorldShapes(), other.WorldShapes(), out Vector2 normal);
+                    if (depth < 0f)
+                    {
+                        body.position += normal * -depth;
+                        float into = Vector2.Dot(body.velocity, normal);
+                        body.velocity -= normal * Mathf.Min(into, 0f);
+                    }
+                }
+            }
         }
 
         internal static (Vector2 min, Vector2 max) Box(List<Shape2D> shapes)

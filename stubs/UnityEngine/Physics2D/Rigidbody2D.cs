@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Rigidbody2D and its enums (Unity engine): a body that the 2D physics step moves by its
-// velocity, gravity, forces and MovePosition targets. There is no contact solver: bodies pass through each other.
+// velocity, gravity, forces and MovePosition targets; a dynamic one then stops against solid colliders (Physics2D).
 using System.Linq;
 
 namespace UnityEngine
