@@ -27,6 +27,14 @@ public static class Characters
         GameObject player = Character("Stella", "Player", CharacterType.Player, library, new Vector3(0f, 0f, 0f));
         Child(player, "Controller").AddComponent<PlayerController>()._playerId = 0;
         Child(player, "CameraBounds").AddComponent<CameraBounds>().gameObject.tag = "StaticCameraBounds";
+        // The interaction outline: its zone with the camera it draws with, and the display prefab it shows the outline on.
+        GameObject outline = Child(player, "OutlineRenderZone");
+        Child(outline, "Camera").AddComponent<Camera>();
+        var zone = outline.AddComponent<OutlineRenderZone>();
+        zone.displayTemplate = EngineHost.CreatePrefab("OutlineDisplay");
+        zone.displayTemplate.AddComponent<UnityEngine.Rendering.SortingGroup>();
+        Child(zone.displayTemplate, "Line").AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+        player.GetComponent<Character>()._outlineRenderZone = zone;
 
         GameObject cat = Character("Cat", "Cat", CharacterType.AdditionalPlayer, library, new Vector3(-1.5f, 0f, 0f));
         var catController = Child(cat, "Controller").AddComponent<AdditionalPlayerController>();
@@ -43,7 +51,7 @@ public static class Characters
         root.SetActive(false);
         root.AddComponent<PersistentObject>();
         root.transform.position = position;
-        root.AddComponent<Rigidbody2D>().gravityScale = 0f; // the game's gravity is PhysicsManager's, from balance data no part of the start loads
+        root.AddComponent<Rigidbody2D>().gravityScale = 1f; // the game's gravity: PhysicsManager's WorldGravity times this scale
         var body = root.AddComponent<CapsuleCollider2D>();
         body.size = new Vector2(0.6f, 1.6f);
         var physics = root.AddComponent<PhysicsManager>();

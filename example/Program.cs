@@ -81,6 +81,7 @@ public static class Program
     // enables the loading of the options and saves, then the level change to the start menu.
     public static void LoadFirstScene()
     {
+        Physics2D.gravity = Vector2.zero; // the project's 2D physics settings: the game's scripts apply their own gravity
         SceneManager.RegisterScene(FirstScene, BuildFirstScene);
         SceneManager.RegisterScene(GameLevel.START_MENU, Levels.BuildStartMenu);
         SceneManager.RegisterScene(Levels.FirstLevel, Levels.BuildFirstLevel);
