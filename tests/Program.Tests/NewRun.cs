@@ -1,9 +1,13 @@
+using System;
 using System.IO;
 using System.Reflection;
+using Rewired;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 // Each test starts as a new run of the player: a reset engine, no save game in memory, no platform chosen
-// yet (PlatformManager starts the platform once a process, as Steam's API allows) and an empty save folder.
+// yet (PlatformManager starts the platform once a process, as Steam's API allows), no pause screen and no
+// player input state kept from the last run, and an empty save folder.
 static class NewRun
 {
     static readonly string StreamingAssets = Application.streamingAssetsPath;
@@ -16,6 +20,8 @@ static class NewRun
         typeof(SaveManager).Assembly.GetType("PlatformManager").GetField("s_EverInialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         SaveManager.GetInstance().ResetSaveManager();
         SaveManager.GetInstance().SetCurrentSave(0);
+        typeof(PauseScreen).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(GameUtil).GetField("_playerInput", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         if (keepSaves)
         {
             return;
@@ -27,5 +33,29 @@ static class NewRun
         s_Saves = Path.Combine(Path.GetTempPath(), "ProgramTests", Path.GetRandomFileName());
         Application.persistentDataPath = s_Saves;
         Application.streamingAssetsPath = StreamingAssets;
+    }
+
+    // The start as a player meets it: boot, the start menu, then the players' UI submit on the first save
+    // slot, whose new game loads the first game level.
+    public static void NewGame()
+    {
+        Program.LoadFirstScene();
+        ReInput.Host.DefineAction((int)InputType.UI_SUBMIT, "UISubmit", (int)CategoryType.UI); // TEMP until the start defines it
+        StepUntil(() => InLevel(GameLevel.START_MENU));
+        ReInput.Host.SetButton(0, "UISubmit", true);
+        EngineHost.Step();
+        ReInput.Host.SetButton(0, "UISubmit", false);
+        StepUntil(() => InLevel(Levels.FirstLevel));
+    }
+
+    public static bool InLevel(string level) => SceneManager.GetActiveScene().name == level && !LevelTransitioner.GetInstance().isLoading;
+
+    static void StepUntil(Func<bool> done)
+    {
+        for (int frame = 0; frame < 600 && !done(); frame++)
+        {
+            EngineHost.Step();
+        }
+        EngineHost.Step();
     }
 }

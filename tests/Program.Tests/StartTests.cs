@@ -1,4 +1,6 @@
+using Rewired;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -35,5 +37,34 @@ public class StartTests
         Assert.Null(Object.FindObjectOfType<PersistentObjectSpawnManagers>());
         Assert.All(Program.PersistentManagers, type => Assert.Single(Object.FindObjectsOfType(type)));
         Assert.Same(Object.FindObjectOfType<LevelTransitioner>(), LevelTransitioner.GetInstance());
+    }
+
+    [Fact]
+    public void BootLoadsOptionsAndSavesThenTheStartMenuWhoseFirstSlotStartsANewGameInTheFirstLevel()
+    {
+        Program.LoadFirstScene();
+        ReInput.Host.DefineAction((int)InputType.UI_SUBMIT, "UISubmit", (int)CategoryType.UI); // TEMP until the start defines it
+        EngineHost.Run(2f);
+
+        Assert.Equal(GameLevel.START_MENU, SceneManager.GetActiveScene().name);
+        Assert.True(SaveManager.GetInstance().AreSaveOptionsReady);
+        Assert.True(PauseScreen.GetInstance()._mainMenu.activeInHierarchy);
+        Assert.Equal("SaveSlot1", EventSystem.current.currentSelectedGameObject.name);
+        Assert.False(GameUtil.Input.IsEnabled(0, CategoryType.DEFAULT));
+        Transform camera = GameUtil.mainCamera.transform;
+
+        ReInput.Host.SetButton(0, "UISubmit", true);
+        EngineHost.Step();
+        ReInput.Host.SetButton(0, "UISubmit", false);
+        EngineHost.Run(2f);
+
+        Assert.Equal(Levels.FirstLevel, SceneManager.GetActiveScene().name);
+        Assert.False(PauseScreen.GetInstance()._screen.activeSelf);
+        Assert.True(GameUtil.Input.IsEnabled(0, CategoryType.DEFAULT));
+        Assert.Same(camera, GameUtil.mainCamera.transform);
+        Assert.NotNull(GameObject.FindGameObjectWithTag("MainInventory"));
+        Assert.Equal(0f, GameUtil.PlayerObject.transform.position.x, 1);
+        Assert.True(GameUtil.PlayerCharacter._physicsManager.isGrounded);
+        Assert.Equal(-1.5f, GameUtil.CatObject.transform.position.x, 1);
     }
 }
