@@ -1,7 +1,8 @@
 // The start's characters: the player (Stella, tagged "Player") and the cat (tagged "Cat"), built as the
 // game's scenes hold them: a root with its body (Rigidbody2D, collider, PhysicsManager, one-way platform
-// manager, everlight sparkles) and Character, a "Controller" child with its controller, a "Sprite" child with the tk2d sprite and animator, and a
-// "Behaviours" child with the BehaviourManager and the player behaviours it chooses between.
+// manager, everlight sparkles and radius) and Character, a "Controller" child with its controller (the cat's holds the follower
+// that drives it while no second player plays), a "Sprite" child with the tk2d sprite and animator, and a "Behaviours" child with
+// the BehaviourManager and the player behaviours it chooses between. Build also defines the Rewired actions.
 using System.Reflection;
 using Rewired;
 using UnityEngine;
@@ -9,27 +10,43 @@ using UnityEngine;
 public static class Characters
 {
     // The clips of the characters' animation library, in the order of their ids.
-    public static readonly string[] Clips = { "Idle", "Run", "Turn", "Jump", "JumpEnd", "Fall", "Dash", "Interact" };
+    public static readonly string[] Clips = { "Idle", "Run", "Turn", "Jump", "JumpEnd", "Fall", "Dash", "Interact", "Glide", "GrabLedge", "Swim", "Dive", "Resurface", "Climb", "ClimbIdle", "Zipline", "Everlight" };
 
-    // The Rewired actions the controllers read (the Rewired Input Manager's actions), by InputType.
-    static readonly InputType[] Actions = { InputType.HORIZONTAL, InputType.VERTICAL, InputType.JUMP, InputType.DASH, InputType.INTERACT, InputType.ACTION_CANCEL };
+    // The clips that loop.
+    static readonly string[] Loops = { "Idle", "Run", "Fall", "Glide", "Swim", "Dive", "Climb", "ClimbIdle", "Zipline" };
 
     public static void Build()
     {
-        foreach (InputType action in Actions)
+        // The Rewired Input Manager's actions, one for each InputType; PAUSE and the UI actions are in the UI category, the
+        // UI actions under Rewired's default names, which its UI input module reads (UIHorizontal, UIVertical, UISubmit, ...).
+        foreach (InputType action in System.Enum.GetValues(typeof(InputType)))
         {
-            ReInput.Host.DefineAction((int)action, action.ToString());
+            string name = action.ToString();
+            bool ui = name.StartsWith("UI_");
+            ReInput.Host.DefineAction((int)action, ui ? "UI" + System.Globalization.CultureInfo.InvariantCulture.TextInfo.ToTitleCase(name.Substring(3).ToLowerInvariant()).Replace("_", "") : name,
+                (int)(ui || action == InputType.PAUSE ? CategoryType.UI : CategoryType.DEFAULT));
         }
         tk2dSpriteAnimation library = Library();
 
         GameObject player = Character("Stella", "Player", CharacterType.Player, library, new Vector3(0f, 0f, 0f));
         Child(player, "Controller").AddComponent<PlayerController>()._playerId = 0;
+        player.AddComponent<WorldAgendaTarget>().agendaTarget = AgendaTarget.PLAYER;
         player.SetActive(true);
 
+        // Without a second player the cat is the game's follower: an NPCController whose agenda follows Stella.
         GameObject cat = Character("Cat", "Cat", CharacterType.AdditionalPlayer, library, new Vector3(-1.5f, 0f, 0f));
-        var catController = Child(cat, "Controller").AddComponent<AdditionalPlayerController>();
+        GameObject controller = Child(cat, "Controller");
+        var catController = controller.AddComponent<AdditionalPlayerController>();
         catController._playerId = 1;
-        catController._backupController = Child(cat, "Backup").AddComponent<BaseController>();
+        GameObject follower = Child(controller, "Follower");
+        var npc = follower.AddComponent<NPCController>();
+        npc._components.agenda = follower.AddComponent<Agenda>();
+        npc._components.physicsManager = cat.GetComponent<PhysicsManager>();
+        npc._components.pathfinder = follower.AddComponent<AStarPathfinder>();
+        var follow = Child(follower, "Follow Stella").AddComponent<FollowTargetAgendaEntry>();
+        follow._target.target = AgendaTarget.PLAYER;
+        follow._followRange = 1.5f;
+        catController._backupController = npc;
         catController._enableIfPlayerControlled = new GameObject[0];
         catController._disableIfPlayerControlled = new GameObject[0];
         cat.SetActive(true);
@@ -89,6 +106,45 @@ public static class Characters
         dash._terminateOnAnimationEnd = true;
         dash._initialImpulseX = new BalanceDataProperty(15f);
         dash._initialImpulseY = new BalanceDataProperty(2f);
+        var doubleJump = Behaviour<PlayerDoubleJumpBehaviour>(behaviours, 8, "Jump");
+        doubleJump._subPriority = 1;
+        doubleJump._endAnimation = Animation("JumpEnd");
+        doubleJump._jumpSpeed = new BalanceDataProperty(12f);
+        doubleJump._jumpAttenuationSpeed = new BalanceDataProperty(40f);
+        doubleJump._sidewaySpeed = new BalanceDataProperty(5f);
+        doubleJump._sidewayAdjustSpeed = new BalanceDataProperty(30f);
+        var glide = Behaviour<PlayerGlideBehaviour>(behaviours, 3, "Glide");
+        glide._subPriority = 1;
+        glide._glideLoopAnimation = Animation("Glide");
+        glide._glideTurnAnimation = Animation("Turn");
+        glide._startLerpCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        glide._fallSpeed = new BalanceDataProperty(2f);
+        glide._sidewaySpeed = new BalanceDataProperty(5f);
+        glide._sidewayAdjustSpeed = new BalanceDataProperty(30f);
+        var ledge = Behaviour<PlayerGrabLedgeBehaviour>(behaviours, 5, "GrabLedge");
+        ledge._horizontalSpeed = new BalanceDataProperty(2f);
+        ledge._horiztonalAcceleration = new BalanceDataProperty(20f);
+        ledge._allowedGroundOverlap = new BalanceDataProperty(0.5f);
+        ledge._animationAdjustSpeed = new BalanceDataProperty(10f);
+        var ladder = Behaviour<PlayerLadderBehaviour>(behaviours, 5);
+        ladder._climbLeftAnimation = ladder._climbRightAnimation = Animation("Climb");
+        ladder._idleLeftAnimation = ladder._idleRightAnimation = Animation("ClimbIdle");
+        ladder._climbSpeed = new BalanceDataProperty(4f);
+        ladder._slideSpeed = new BalanceDataProperty(8f);
+        ladder._animationAdjustSpeed = new BalanceDataProperty(10f);
+        Behaviour<PlayerSwimBehaviour>(behaviours, 5, "Swim");
+        Behaviour<PlayerZiplineBehaviour>(behaviours, 5, "Zipline");
+        var dive = Behaviour<PlayerDiveBehaviour>(behaviours, 7);
+        dive._diveAnimation = Animation("Dive");
+        dive._resurfaceAnimation = dive._resurfaceWithTreasureAnimation = Animation("Resurface");
+        dive._diveTime = 1f;
+        dive._treaureCollisionLayer = LayerType.INTERACTABLE;
+        Behaviour<PlayerTeleportToOtherPlayerBehaviour>(behaviours, 7);
+        // The everlight grows a trigger around the character and shows its circle while it expands.
+        var everlight = Behaviour<PlayerExpandEverlightBehaviour>(behaviours, 7, "Everlight");
+        everlight._bodyCollider = Child(root, "EverlightRadius").AddComponent<CapsuleCollider2D>();
+        everlight._bodyCollider.isTrigger = true;
+        everlight._tempCircleSprite = Child(root, "EverlightCircle").AddComponent<SpriteRenderer>();
         return root;
     }
 
@@ -100,6 +156,17 @@ public static class Characters
         child.transform.SetParent(parent.transform, false);
         child.SetActive(true);
         return child;
+    }
+
+    static T Behaviour<T>(GameObject behaviours, int priority, string clip = null) where T : BaseBehaviour
+    {
+        T behaviour = behaviours.AddComponent<T>();
+        behaviour._priority = priority;
+        if (clip != null)
+        {
+            behaviour._animation = Animation(clip);
+        }
+        return behaviour;
     }
 
     static BehaviourAnimation Animation(string clip)
@@ -115,7 +182,7 @@ public static class Characters
         library.clips = new tk2dSpriteAnimationClip[Clips.Length];
         for (int i = 0; i < Clips.Length; i++)
         {
-            bool loops = Clips[i] == "Idle" || Clips[i] == "Run" || Clips[i] == "Fall";
+            bool loops = System.Array.IndexOf(Loops, Clips[i]) >= 0;
             var clip = new tk2dSpriteAnimationClip { name = Clips[i], fps = 12f, wrapMode = loops ? tk2dSpriteAnimationClip.WrapMode.Loop : tk2dSpriteAnimationClip.WrapMode.Once };
             clip.frames = new tk2dSpriteAnimationFrame[4];
             for (int f = 0; f < clip.frames.Length; f++)
@@ -126,6 +193,7 @@ public static class Characters
         }
         library.clips[System.Array.IndexOf(Clips, "JumpEnd")].frames[2] = new tk2dSpriteAnimationFrame { spriteId = 2, triggerEvent = true, eventInfo = "Apex" };
         library.clips[System.Array.IndexOf(Clips, "Dash")].frames[3] = new tk2dSpriteAnimationFrame { spriteId = 3, triggerEvent = true, eventInfo = "CanEnd" };
+        library.clips[System.Array.IndexOf(Clips, "GrabLedge")].frames[3] = new tk2dSpriteAnimationFrame { spriteId = 3, triggerEvent = true, eventInfo = "GrabEnd" };
         return library;
     }
 }

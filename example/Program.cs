@@ -126,6 +126,11 @@ public static class Program
         log._questStatusMessagePrefab = EngineHost.CreatePrefab("QuestStatusMessage").AddComponent<QuestStatusActivityMessage>();
         log._glimCollectMessagePrefab = EngineHost.CreatePrefab("GlimCollectMessage").AddComponent<GlimCollectActivityMessage>();
         log._debugMessagePrefab = EngineHost.CreatePrefab("DebugMessage").AddComponent<ActivityLogMessage>();
+        // The pathfinding manager's navigation graph, made from the levels' edge colliders on the Navigation layer.
+        GameObject pathfinding = managers[Array.IndexOf(PersistentManagers, typeof(PathfinderManager))];
+        var graph = pathfinding.GetComponent<PathfinderManager>().globalNavigationGraph = pathfinding.AddComponent<NavigationGraph>();
+        graph._parameters.navigationLayer = LayerType.NAVIGATION;
+        graph._parameters.physicalOverlapThreshold = 0.1f;
         var spawner = new GameObject("PersistentObjectSpawnManagers");
         spawner.SetActive(false);
         spawner.AddComponent<PersistentObjectSpawnManagers>()._managers = managers;

@@ -12,13 +12,14 @@ public class CharacterTests
         NewRun.Start();
     }
 
-    // The first scene, with a floor under the characters' feet.
+    // The first scene, with a floor under the characters' feet and its navigation edge.
     static BehaviourManager StartOnGround()
     {
         Program.LoadFirstScene();
         var ground = new GameObject("Ground") { layer = (int)LayerType.LEVEL_BOUND };
         ground.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
         ground.transform.position = new Vector3(0f, -1.3f, 0f);
+        new GameObject("Navigation") { layer = (int)LayerType.NAVIGATION }.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(-20f, -0.8f), new Vector2(20f, -0.8f) };
         EngineHost.Step(5);
         return GameUtil.PlayerCharacter._behaviourManager;
     }
@@ -68,6 +69,55 @@ public class CharacterTests
 
         Assert.Equal(new[] { typeof(PlayerMoveBehaviour), typeof(PlayerIdleBehaviour), typeof(PlayerJumpBehaviour), typeof(PlayerDashBehaviour) },
             started.GetRange(0, 4).ConvertAll(b => b.GetType()));
+    }
+
+    [Fact]
+    public void CatWithoutASecondPlayerFollowsStellaWhenSheRuns()
+    {
+        StartOnGround();
+        Transform player = GameUtil.PlayerCharacter.transform, cat = GameUtil.CatCharacter.transform;
+        Assert.NotNull(GameUtil.CatCharacter._controller.GetComponentInChildren<NPCController>());
+
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Run(1f);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        EngineHost.Run(2f);
+
+        Assert.True(player.position.x > 4f);
+        Assert.InRange(player.position.x - cat.position.x, 0f, 2.5f);
+    }
+
+    [Fact]
+    public void PlayerClimbsALadderTeleportsToTheCatAndExpandsHerEverlight()
+    {
+        // Double jump, glide and grab ledge need the characters' gravity and floor contacts, not part of the start yet.
+        BehaviourManager manager = StartOnGround();
+        Transform player = GameUtil.PlayerCharacter.transform;
+        var ladder = new GameObject("Ladder") { layer = (int)LayerType.LADDER };
+        ladder.transform.position = new Vector3(0.3f, 3f, 0f);
+        var rungs = ladder.AddComponent<BoxCollider2D>();
+        rungs.isTrigger = true;
+        rungs.size = new Vector2(1f, 8f);
+        List<BaseBehaviour> started = Record(manager);
+
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 1f);
+        EngineHost.Run(0.5f);
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 0f);
+        Assert.IsType<PlayerLadderBehaviour>(manager._lastBehaviour);
+        Assert.True(player.position.y > 1.5f);
+        Assert.Equal(0.3f, player.position.x, 2);
+
+        Press(InputType.TELEPORT_TO_PLAYER);
+        EngineHost.Step(2);
+        Assert.True(Vector2.Distance(GameUtil.CatCharacter.transform.position, player.position) < 0.01f);
+
+        Press(InputType.EXPAND_EVERLIGHT);
+        EngineHost.Step(5);
+        Assert.True(GameUtil.PlayerCharacter.transform.Find("EverlightCircle").gameObject.activeSelf);
+        EngineHost.Run(1f);
+        Assert.False(GameUtil.PlayerCharacter.transform.Find("EverlightCircle").gameObject.activeSelf);
+        Assert.Equal(new[] { typeof(PlayerLadderBehaviour), typeof(PlayerTeleportToOtherPlayerBehaviour), typeof(PlayerExpandEverlightBehaviour) },
+            started.FindAll(b => !(b is PlayerIdleBehaviour)).ConvertAll(b => b.GetType()));
     }
 
     [Fact]
@@ -131,7 +181,7 @@ public class CharacterTests
         EngineHost.Run(0.3f);
         Press(InputType.JUMP);
         EngineHost.Step(3);
-        Assert.DoesNotContain(started, b => b is PlayerJumpBehaviour);
+        Assert.DoesNotContain(started, b => b.GetType() == typeof(PlayerJumpBehaviour));
 
         static Transform player() => GameUtil.PlayerCharacter.transform;
     }

@@ -90,18 +90,16 @@ public class MenuTests : System.IDisposable
 
         EventSystem events = EventSystem.current;
         vibration.GetComponent<BaseButton>().ConditionalSelect();
-        ReInput.Host.DefineAction(1001, "UIVertical");
-        ReInput.Host.DefineAction(1002, "UISubmit");
-        ReInput.Host.SetAxis(0, 1001, -1f);
+        ReInput.Host.SetAxis(0, (int)InputType.UI_VERTICAL, -1f);
         EngineHost.Step(2);
-        ReInput.Host.SetAxis(0, 1001, 0f);
+        ReInput.Host.SetAxis(0, (int)InputType.UI_VERTICAL, 0f);
         Assert.Same(glyphs, events.currentSelectedGameObject);
         Assert.Same(glyphs, pause._lastSelectedGameObject);
         Assert.Equal("AUTO", glyphAction._uiText.text);
 
-        ReInput.Host.SetButton(0, 1002, true);
+        ReInput.Host.SetButton(0, (int)InputType.UI_SUBMIT, true);
         EngineHost.Step(2);
-        ReInput.Host.SetButton(0, 1002, false);
+        ReInput.Host.SetButton(0, (int)InputType.UI_SUBMIT, false);
 
         Assert.Equal("XBOX", glyphAction._uiText.text);
         Assert.Equal("XBOX", SaveManager.GetInstance().GetSaveOptions.forcedGlyphPlayer1);
