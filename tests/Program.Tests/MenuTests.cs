@@ -58,7 +58,7 @@ public class MenuTests : System.IDisposable
         return audio;
     }
 
-    const int UIVertical = 1001, UISubmit = 1002;
+    const int UIVertical = (int)InputType.UI_VERTICAL, UISubmit = (int)InputType.UI_SUBMIT;
 
     // The first scene, its options loaded, with the options menu open: the pause screen, the event system
     // and the menu's canvas with its selector, where a test puts the option buttons.
@@ -75,8 +75,6 @@ public class MenuTests : System.IDisposable
         pauseObject.AddComponent<PauseScreen>();
         pauseObject.SetActive(true);
         new GameObject("EventSystem", typeof(EventSystem), typeof(Rewired.Integration.UnityUI.RewiredStandaloneInputModule));
-        ReInput.Host.DefineAction(UIVertical, "UIVertical", (int)CategoryType.UI);
-        ReInput.Host.DefineAction(UISubmit, "UISubmit", (int)CategoryType.UI);
 
         var canvas = new GameObject("OptionsCanvas", typeof(RectTransform), typeof(Canvas));
         UI("Selector", canvas.transform).AddComponent<BaseMenuSelector>().gameObject.SetActive(true);
