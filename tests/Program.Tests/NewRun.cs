@@ -40,7 +40,6 @@ static class NewRun
     public static void NewGame()
     {
         Program.LoadFirstScene();
-        ReInput.Host.DefineAction((int)InputType.UI_SUBMIT, "UISubmit", (int)CategoryType.UI); // TEMP until the start defines it
         StepUntil(() => InLevel(GameLevel.START_MENU));
         ReInput.Host.SetButton(0, "UISubmit", true);
         EngineHost.Step();

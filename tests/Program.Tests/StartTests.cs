@@ -43,7 +43,6 @@ public class StartTests
     public void BootLoadsOptionsAndSavesThenTheStartMenuWhoseFirstSlotStartsANewGameInTheFirstLevel()
     {
         Program.LoadFirstScene();
-        ReInput.Host.DefineAction((int)InputType.UI_SUBMIT, "UISubmit", (int)CategoryType.UI); // TEMP until the start defines it
         EngineHost.Run(2f);
 
         Assert.Equal(GameLevel.START_MENU, SceneManager.GetActiveScene().name);
