@@ -39,13 +39,14 @@ namespace UnityEngine
 
         internal static void RaiseLogged(string message, LogType type) => Logged?.Invoke(message, type);
 
+        // By reference: a script's own Equals (SpawnPoint's) is not the engine's.
         internal static void Register(MonoBehaviour behaviour)
         {
-            if (!s_Enabled.Contains(behaviour))
+            if (!s_Enabled.Exists(b => ReferenceEquals(b, behaviour)))
             {
                 s_Enabled.Add(behaviour);
             }
-            if (!behaviour.m_Started && !s_StartQueue.Contains(behaviour))
+            if (!behaviour.m_Started && !s_StartQueue.Exists(b => ReferenceEquals(b, behaviour)))
             {
                 s_StartQueue.Add(behaviour);
             }
@@ -53,7 +54,7 @@ namespace UnityEngine
 
         internal static void Unregister(MonoBehaviour behaviour)
         {
-            s_Enabled.Remove(behaviour);
+            s_Enabled.RemoveAll(b => ReferenceEquals(b, behaviour));
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)

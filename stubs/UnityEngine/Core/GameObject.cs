@@ -290,7 +290,7 @@ namespace UnityEngine
 
         internal void RemoveComponent(Component component)
         {
-            m_Components.Remove(component);
+            m_Components.RemoveAll(c => ReferenceEquals(c, component));
         }
 
         public Component GetComponent(Type type) => m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_Destroyed);
