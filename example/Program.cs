@@ -42,6 +42,7 @@ public static class Program
         typeof(DailyQuestManager),
         typeof(SpawnPointsManager),
         typeof(PathfinderManager),
+        typeof(NavSystem),
         typeof(ParallaxManager),
         typeof(BoatMovementManager),
         typeof(BoatStopperManager),
@@ -120,6 +121,9 @@ public static class Program
             LinkAssets(managers[i].AddComponent(PersistentManagers[i]));
         }
         managers[Array.IndexOf(PersistentManagers, typeof(MusicManager))].tag = "MusicManager";
+        LinkNavigation(managers);
+        // The start's level: NavSystem loads its map over the current level and reads it on leaving it.
+        new GameObject("LevelSettings", typeof(LevelSettings));
         // The activity log's message prefabs.
         var log = managers[Array.IndexOf(PersistentManagers, typeof(CylevoActivityLog))].GetComponent<CylevoActivityLog>();
         log._itemCollectMessagePrefab = EngineHost.CreatePrefab("ItemCollectMessage").AddComponent<ItemCollectActivityMessage>();
@@ -131,6 +135,23 @@ public static class Program
         spawner.AddComponent<PersistentObjectSpawnManagers>()._managers = managers;
         spawner.SetActive(true);
         Characters.Build();
+    }
+
+    // The PathfinderManager prefab's pathfinders and its navigation graph over the levels' NAVIGATION edges; the
+    // NavSystem prefab's map scene, which it loads over each level.
+    static void LinkNavigation(GameObject[] managers)
+    {
+        var pathfinding = managers[Array.IndexOf(PersistentManagers, typeof(PathfinderManager))].GetComponent<PathfinderManager>();
+        foreach (string name in new[] { "_pathfinder", "_flyingPathfinder", "_jumpingPathfinder" })
+        {
+            FieldInfo field = typeof(PathfinderManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+            field.SetValue(pathfinding, pathfinding.gameObject.AddComponent(field.FieldType));
+        }
+        pathfinding.globalNavigationGraph = pathfinding.gameObject.AddComponent<NavigationGraph>();
+        pathfinding.globalNavigationGraph._parameters.navigationLayer = LayerType.NAVIGATION;
+        pathfinding.globalNavigationGraph._parameters.physicalOverlapThreshold = 0.1f;
+        managers[Array.IndexOf(PersistentManagers, typeof(NavSystem))].GetComponent<NavSystem>()._mapScene = NavigationMap.Scene();
+        SceneManager.RegisterScene(NavigationMap.Name, NavigationMap.Build);
     }
 
     // The data assets that a scene's objects point at are not written here: each asset field gets an

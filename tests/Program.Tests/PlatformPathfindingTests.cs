@@ -2,11 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Rewired;
 using UnityEngine;
 using Xunit;
 
-// The platform's specifics chosen by the PlatformManager for save slots and the user, and an NPC's A* pathfinder
-// over the navigation graph that the NavigationGraph builds from the level's edge colliders.
+// The platform's specifics chosen by the PlatformManager for save slots and the user, an NPC's A* pathfinder
+// over the navigation graph that the NavigationGraph builds from the level's edge colliders, and the start's
+// navigation: its pathfinding manager and the navigation map.
 public class PlatformPathfindingTests
 {
     static readonly string StreamingAssets = Application.streamingAssetsPath;
@@ -160,5 +162,61 @@ public class PlatformPathfindingTests
         Assert.True(recomputed);
         Assert.False(pathfinder.searching);
         Assert.Null(pathfinder.currentPath);
+    }
+
+    // The map's projector as a level holds it: interacting turns its switch on, whose object raises the flag that
+    // shows the navigation map; the map's closing ends the interaction. Then a bridge the level shows updates the
+    // pathfinding and joins the navigation graph.
+    [Fact]
+    public void PlayerOpensTheNavigationMapAtTheProjectorAndAShownBridgeJoinsTheGraph()
+    {
+        Program.LoadFirstScene();
+        var ground = new GameObject("Ground") { layer = (int)LayerType.LEVEL_BOUND };
+        ground.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
+        ground.transform.position = new Vector3(0f, -1.3f, 0f);
+        // Tall objects block interactions only with each other (the project's layer collision matrix).
+        for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
+        {
+            Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
+        }
+        var projector = new GameObject("Projector") { layer = (int)LayerType.INTERACTABLE };
+        projector.SetActive(false);
+        projector.AddComponent<BoxCollider2D>().isTrigger = true;
+        var shown = new GameObject("MapShown");
+        shown.transform.SetParent(projector.transform);
+        shown.AddComponent<TempFlagWhenEnabled>()._flag.flag = GameFlag.TEMP_STELLA_SHOW_NAVIGATION_MAP;
+        var response = projector.AddComponent<NavMapInteractionResponse>();
+        response._targetSwitch = projector.AddComponent<BaseSwitch>();
+        response._targetSwitch._enableWhenActive = new[] { shown };
+        response._toggleMode = ToggleSwitchInteractionResponse.ToggleMode.ON_OFF;
+        response._toggleOnInteractionEnd = true;
+        response._target = projector.AddComponent<LastInteractingCharacterTarget>();
+        response._target._interactionResponse = response;
+        projector.AddComponent<InputInteraction>();
+        projector.SetActive(true);
+        EngineHost.Run(0.3f);
+        NavMap map = GameUtil.NavSystem._navMap;
+
+        ReInput.Host.SetButton(0, (int)InputType.INTERACT, true);
+        EngineHost.Run(1f);
+        Assert.Equal(1f, map._canvasGroup.alpha);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Run(0.5f);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        Assert.True(map._cursor.transform.localPosition.x > 0.5f);
+
+        ReInput.Host.SetButton(0, (int)InputType.ACTION_CANCEL, true);
+        EngineHost.Run(1f);
+        Assert.Equal(0f, map._canvasGroup.alpha);
+        Assert.False(response.running);
+
+        var bridge = new GameObject("Bridge");
+        bridge.SetActive(false);
+        EdgeCollider2D deck = Edge("Deck", new Vector2(0f, 2f), new Vector2(6f, 2f));
+        deck.transform.SetParent(bridge.transform);
+        bridge.AddComponent<UpdatePathfindingOnEnable>();
+        bridge.SetActive(true);
+        EngineHost.Step();
+        Assert.NotNull(GameUtil.PathfinderManager.globalNavigationGraph.GetSurfaceFromCollider(deck));
     }
 }

@@ -15,8 +15,10 @@ public class SoundCameraTests
 
     static AudioClip Clip(string name) => new AudioClip { name = name, length = 120f };
 
+    // A level with its settings and its music.
     static ManagedMusic Music(string name, AudioClip clip)
     {
+        new GameObject("LevelSettings", typeof(LevelSettings));
         var go = new GameObject(name);
         go.SetActive(false);
         var music = go.AddComponent<ManagedMusic>();

@@ -1,0 +1,72 @@
+// The navigation map's scene, which NavSystem loads over each level (its _mapScene), built with the game's own
+// classes: the NavMap on a canvas whose alpha it fades, with its coordinates labels, info displays and input prompts,
+// the map camera, and a holder of map space with the cursor, the crosshair, the map's corners, the boat's
+// trajectory and the path of waypoints. A map with no destinations, zones or fog to reveal yet.
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using TMPro;
+using UnityEngine;
+using UnityEngine.U2D;
+
+public static class NavigationMap
+{
+    public const string Name = "NavMap";
+
+    // NavSystem's _mapScene: the scene's path under Assets/, as the SceneField's inspector stores it.
+    public static SceneField Scene()
+    {
+        var scene = (SceneField)RuntimeHelpers.GetUninitializedObject(typeof(SceneField));
+        typeof(SceneField).GetField("path", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(scene, "Scenes/" + Name);
+        return scene;
+    }
+
+    public static void Build()
+    {
+        var root = new GameObject("NavMap") { layer = (int)LayerType.MAP };
+        root.SetActive(false);
+        var map = root.AddComponent<NavMap>();
+        map._canvasGroup = Part<CanvasGroup>(root.transform, "Canvas");
+        Transform canvas = map._canvasGroup.transform;
+        map._xLabel = Part<TextMeshProUGUI>(canvas, "X");
+        map._yLabel = Part<TextMeshProUGUI>(canvas, "Y");
+        map._mapInfoDisplay = Part<MapInfoDisplay>(canvas, "MapInfo");
+        map._mapInfoDisplayEvents = Part<MapInfoDisplay>(canvas, "MapInfoEvents");
+        map._promptControllerPiece = Part<InputPromptControllerPiece>(canvas, "Prompts");
+        map._mapCamera = Part<Camera>(root.transform, "MapCamera").gameObject.AddComponent<tk2dCamera>();
+        map._destinationHolder = Child(root.transform, "Destinations");
+        map._cursor = Child(map._destinationHolder, "Cursor").gameObject;
+        map._cursorSpeed = AnimationCurve.Linear(0f, 3.5f, 1f, 7f);
+        map._bottomLeftCorner = Child(map._destinationHolder, "BottomLeft");
+        map._bottomLeftCorner.localPosition = new Vector3(-100f, -100f, 0f);
+        map._topRightCorner = Child(map._destinationHolder, "TopRight");
+        map._topRightCorner.localPosition = new Vector3(100f, 100f, 0f);
+        map.MapFXController = Part<FX_MapScreen>(root.transform, "Crosshair");
+        map.MapFXController._cursor = map._cursor.transform;
+        map.MapFXController._HorizontalLine = Child(map.MapFXController.transform, "Horizontal");
+        map.MapFXController._VerticalLine = Child(map.MapFXController.transform, "Vertical");
+        map._navTrajectoryPath = Part<FX_NavTrajectoryPath>(map._destinationHolder, "Path");
+
+        NavTrajectory trajectory = map._navTrajectory = Part<NavTrajectory>(map._destinationHolder, "Trajectory");
+        trajectory._boat = Part<SpriteRenderer>(trajectory.transform, "Boat");
+        map._boatIcon = trajectory._boatIcon = trajectory._boat.transform;
+        trajectory._lineRen = Part<SpriteShapeRenderer>(trajectory.transform, "Line");
+        trajectory._navTrajectoryLineSprite = Part<SpriteRenderer>(trajectory.transform, "LineSprite");
+        trajectory._markerPoint = Part<SpriteRenderer>(trajectory.transform, "Marker");
+        trajectory._markerPointPulse = Part<SpriteRenderer>(trajectory.transform, "MarkerPulse");
+        trajectory._onClickArrowRenderer = Part<SpriteRenderer>(trajectory.transform, "Arrow");
+        trajectory._onClickArrow = trajectory._onClickArrowRenderer.gameObject;
+        trajectory._flowIndicator = Part<SpriteRenderer>(trajectory.transform, "Flow");
+        trajectory._flowIndicatorOpacity = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+        trajectory._destinationClickParticles = Part<ParticleSystem>(trajectory.transform, "ClickParticles");
+        root.SetActive(true);
+    }
+
+    static Transform Child(Transform parent, string name)
+    {
+        var child = new GameObject(name) { layer = (int)LayerType.MAP }.transform;
+        child.SetParent(parent, false);
+        return child;
+    }
+
+    static T Part<T>(Transform parent, string name) where T : Component => Child(parent, name).gameObject.AddComponent<T>();
+}
