@@ -42,6 +42,7 @@ public static class Program
         typeof(DailyQuestManager),
         typeof(SpawnPointsManager),
         typeof(PathfinderManager),
+        typeof(NavSystem),
         typeof(ParallaxManager),
         typeof(BoatMovementManager),
         typeof(BoatStopperManager),
@@ -121,6 +122,9 @@ public static class Program
             LinkAssets(managers[i].AddComponent(PersistentManagers[i]));
         }
         managers[Array.IndexOf(PersistentManagers, typeof(MusicManager))].tag = "MusicManager";
+        LinkNavigation(managers);
+        // The start's level: NavSystem loads its map over the current level and reads it on leaving it.
+        new GameObject("LevelSettings", typeof(LevelSettings));
         // The activity log's message prefabs.
         var log = managers[Array.IndexOf(PersistentManagers, typeof(CylevoActivityLog))].GetComponent<CylevoActivityLog>();
         log._itemCollectMessagePrefab = EngineHost.CreatePrefab("ItemCollectMessage").AddComponent<ItemCollectActivityMessage>();
@@ -128,11 +132,6 @@ public static class Program
         log._glimCollectMessagePrefab = EngineHost.CreatePrefab("GlimCollectMessage").AddComponent<GlimCollectActivityMessage>();
         log._debugMessagePrefab = EngineHost.CreatePrefab("DebugMessage").AddComponent<ActivityLogMessage>();
         EngineHost.CreatePrefab("Text").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(log._debugMessagePrefab.transform, false);
-        // The pathfinding manager's navigation graph, made from the levels' edge colliders on the Navigation layer.
-        GameObject pathfinding = managers[Array.IndexOf(PersistentManagers, typeof(PathfinderManager))];
-        var graph = pathfinding.GetComponent<PathfinderManager>().globalNavigationGraph = pathfinding.AddComponent<NavigationGraph>();
-        graph._parameters.navigationLayer = LayerType.NAVIGATION;
-        graph._parameters.physicalOverlapThreshold = 0.1f;
         var spawner = new GameObject("PersistentObjectSpawnManagers");
         spawner.SetActive(false);
         spawner.AddComponent<PersistentObjectSpawnManagers>()._managers = managers;
@@ -161,6 +160,23 @@ public static class Program
         LinkAssets(inventory.AddComponent<MainInventory>());
         (GameObject player, GameObject cat) = Characters.Build();
         EngineHost.ActivateTogether(platform, spawner, rig, inventory, player, cat);
+    }
+
+    // The PathfinderManager prefab's pathfinders and its navigation graph over the levels' NAVIGATION edges; the
+    // NavSystem prefab's map scene, which it loads over each level.
+    static void LinkNavigation(GameObject[] managers)
+    {
+        var pathfinding = managers[Array.IndexOf(PersistentManagers, typeof(PathfinderManager))].GetComponent<PathfinderManager>();
+        foreach (string name in new[] { "_pathfinder", "_flyingPathfinder", "_jumpingPathfinder" })
+        {
+            FieldInfo field = typeof(PathfinderManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+            field.SetValue(pathfinding, pathfinding.gameObject.AddComponent(field.FieldType));
+        }
+        pathfinding.globalNavigationGraph = pathfinding.gameObject.AddComponent<NavigationGraph>();
+        pathfinding.globalNavigationGraph._parameters.navigationLayer = LayerType.NAVIGATION;
+        pathfinding.globalNavigationGraph._parameters.physicalOverlapThreshold = 0.1f;
+        managers[Array.IndexOf(PersistentManagers, typeof(NavSystem))].GetComponent<NavSystem>()._mapScene = Levels.Scene("Scenes/" + NavigationMap.Name);
+        SceneManager.RegisterScene(NavigationMap.Name, NavigationMap.Build);
     }
 
     // The data assets that a scene's objects point at are not written here: each asset field gets an
