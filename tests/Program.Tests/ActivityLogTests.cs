@@ -8,7 +8,7 @@ public class ActivityLogTests
     public ActivityLogTests()
     {
         NewRun.Start();
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
     }
 

@@ -68,7 +68,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void SmelterMeltsTheOreWithItsCoalIntoIngots()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         Person(new GameObject("Player") { tag = "Player" });
         EngineHost.Step();
         ItemData ingot = Item("Ingot");
@@ -203,7 +203,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void ShopSellsAWareIntoTheBuyersInventoryForItsGlim()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         ItemData lamp = Item("Lamp", 5);
         var (shop, buyer) = Shop("Shop", lamp, 3);
@@ -226,7 +226,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void ShopRefusesAWareTheBuyerCanNoLongerAfford()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         ItemData lamp = Item("Lamp", 5);
         var (shop, buyer) = Shop("PoorShop", lamp, 3);
@@ -247,7 +247,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void ContainerStacksNoMoreThanItsMaxStackSize()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         ItemData coal = Item("Coal");
         var hopper = new GameObject("Hopper");
@@ -266,7 +266,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void VendingMachineSellsItsItemOnlyWhileTheItemsQuestIsActive()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         ItemData scrap = Item("Scrap");
         var cost = ScriptableObject.CreateInstance<ComponentCost>();
@@ -315,7 +315,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void SawingActivityHoldsACancelWhileLockedAndEndsOnceUnlocked()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         var exit = new tk2dSpriteAnimationClip { name = "Saw_Exit", wrapMode = tk2dSpriteAnimationClip.WrapMode.Once, fps = 10f };
         exit.frames = new[] { new tk2dSpriteAnimationFrame(), new tk2dSpriteAnimationFrame() };

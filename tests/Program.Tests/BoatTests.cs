@@ -142,7 +142,7 @@ public class BoatTests
     // The first scene, a boat manager and the house known to the data manager, in build mode on the boat.
     static BuildModeActivity EnterBuildMode(BoatBuildingData house, out BoatManager boatManager)
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         boatManager = GameUtil.BoatManager;
         house.id = 1;
         house.SetStatus(KnowledgeStatus.DISCOVERED, false);
@@ -233,7 +233,7 @@ public class BoatTests
     [Fact]
     public void BlockerUpgradeIsPurchasedOnceItsFlagIsSet()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         var icebreaker = ScriptableObject.CreateInstance<BoatBlockerUpgradeData>();
         icebreaker.flagToSet = GameFlag.BOAT_UPGRADE_ICEBREAKER;
         var rockbreaker = ScriptableObject.CreateInstance<BoatBlockerUpgradeData>();
@@ -249,7 +249,7 @@ public class BoatTests
     [Fact]
     public void BuildMenuOrdersKnownFirstThenCheaperThenByNameAndEmptySlotsLast()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         var wood = ScriptableObject.CreateInstance<ItemData>();
         var unknownCheap = Building("Unknown", 1, wood, 1);
         unknownCheap.id = 10;

@@ -15,7 +15,7 @@ public class CharacterTests
     // The first scene, with a floor under the characters' feet and its navigation edge.
     static BehaviourManager StartOnGround()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         var ground = new GameObject("Ground") { layer = (int)LayerType.LEVEL_BOUND };
         ground.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
         ground.transform.position = new Vector3(0f, -1.3f, 0f);
@@ -221,7 +221,7 @@ public class CharacterTests
     [Fact]
     public void PlayerFallsLandsOnTheFloorAndJumpsAgainOnceLanded()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         var floor = new GameObject("Floor") { layer = (int)LayerType.LEVEL_BOUND };
         floor.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
         floor.transform.position = new Vector3(0f, -4f, 0f);

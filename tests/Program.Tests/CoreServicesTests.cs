@@ -29,7 +29,7 @@ public class CoreServicesTests
     [Fact]
     public void FlagSetIsReadAndHeardAndTempFlagsAreDroppedOnANewGame()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         var lamp = new GameObject("Lamp");
         var switcher = new GameObject("LampSwitch");
@@ -59,7 +59,7 @@ public class CoreServicesTests
     [Fact]
     public void LevelChangeLoadsTheNewSceneAndRaisesItsEventsInOrder()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         SceneManager.RegisterScene("Island", () => new GameObject("Level", typeof(LevelSettings)));
         LevelTransitioner transitioner = LevelTransitioner.GetInstance();
@@ -89,7 +89,7 @@ public class CoreServicesTests
     [Fact]
     public void SavedGameIsWrittenToItsFileAndLoadedBackInANewSession()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         GameUtil.MainInventory.AddItem(Item("Plank"), 3);
         GameUtil.CurrencyManager.currency = 120;
@@ -98,7 +98,7 @@ public class CoreServicesTests
         Assert.True(File.Exists(Path.Combine(Saves, "SF_SAVE_GAME0.sav")));
 
         NewRun.Start(keepSaves: true);
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         ItemData plank = Item("Plank");
         Assert.Equal(0, GameUtil.CurrencyManager.currency);
@@ -185,7 +185,7 @@ public class CoreServicesTests
     [Fact]
     public void CurrencyChangesRaiseTheirAmountButLoadingASaveDoesNot()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         CurrencyManager purse = GameUtil.CurrencyManager;
         var changes = new List<int>();

@@ -64,7 +64,7 @@ public class MenuTests : System.IDisposable
     // and the menu's canvas with its selector, where a test puts the option buttons.
     static GameObject OptionsMenu()
     {
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         SaveManager.GetInstance().LoadOptionsFile();
         new GameObject("Player") { tag = "Player" };
@@ -250,7 +250,7 @@ public class MenuTests : System.IDisposable
         Assert.Empty(_exceptions);
 
         NewRun.Start(keepSaves: true);
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
         SaveManager.GetInstance().LoadOptionsFile();
         Assert.Equal("fr", Localization.CurrentLocale);

@@ -9,7 +9,7 @@ public class SoundCameraTests
     public SoundCameraTests()
     {
         NewRun.Start();
-        Program.LoadFirstScene();
+        NewRun.NewGame();
         EngineHost.Step();
     }
 
