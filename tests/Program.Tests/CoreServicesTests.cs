@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -84,6 +86,46 @@ public class CoreServicesTests
         Assert.Null(UnityEngine.Object.FindObjectOfType<PersistentObjectSpawnManagers>());
         Assert.False(GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_SCENE_LOADING));
         Assert.True(transitioner.isFirstLevelLoaded);
+    }
+
+    // A boat level whose LoadSpiritAsync asks for the deer (its scene holds the spirit) and hands it the level's agenda entry.
+    [Fact]
+    public void LevelLoadsTheSpiritItsLoadSpiritAsyncAsksFor()
+    {
+        Program.LoadFirstScene();
+        EngineHost.Step();
+        var deer = ScriptableObject.CreateInstance<SpiritData>();
+        deer.general = new GeneralSpiritData { _type = SpiritType.DEER, _spiritScene = (SceneField)RuntimeHelpers.GetUninitializedObject(typeof(SceneField)) };
+        typeof(SceneField).GetField("path", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(deer.general._spiritScene, "Assets/Scenes/Deer.unity");
+        deer.mood = new MoodData { _hungryBuff = ScriptableObject.CreateInstance<MoodBuffData>(), _starvingBuff = ScriptableObject.CreateInstance<MoodBuffData>() };
+        GameUtil.DataManager._spiritDataTable._datas.Add(deer);
+        SceneManager.RegisterScene("Deer", () =>
+        {
+            var spirit = new GameObject("Deer", typeof(Rigidbody2D));
+            spirit.SetActive(false);
+            spirit.AddComponent<SpiritManager>()._type = SpiritType.DEER;
+            var agenda = new GameObject("Agenda");
+            agenda.transform.SetParent(spirit.transform);
+            spirit.AddComponent<Character>()._agenda = agenda.AddComponent<Agenda>();
+            new GameObject("Sprite", typeof(tk2dSprite), typeof(tk2dSpriteAnimator)).transform.SetParent(spirit.transform);
+            new GameObject("Spawn", typeof(UseSpawnPoint)).transform.SetParent(spirit.transform);
+            spirit.SetActive(true);
+        });
+        SceneManager.RegisterScene("Boat", () =>
+        {
+            new GameObject("Level", typeof(LevelSettings));
+            var load = new GameObject("LoadDeer");
+            load.SetActive(false);
+            load.AddComponent<LoadSpiritAsync>()._spiritToLoad = deer;
+            new GameObject("Wander", typeof(DoNothingAgendaEntry)).transform.SetParent(load.transform);
+            load.SetActive(true);
+        });
+
+        LevelTransitioner.GetInstance().CleanLoadLevel("Assets/Scenes/Boat.unity");
+        EngineHost.Step(10);
+
+        Agenda deerAgenda = GameUtil.GetSpiritManager(SpiritType.DEER).GetComponent<Character>()._agenda;
+        Assert.Equal("Wander", deerAgenda.activeEntry.name);
     }
 
     [Fact]

@@ -111,13 +111,11 @@ public class LevelTransitioner : MonoBehaviour
             {
                 yield return SceneManager.UnloadSceneAsync(scene);
             }
-            yield return SceneManager.LoadSceneAsync(level, LoadSceneMode.Additive);
         }
-        else
-        {
-            yield return SceneManager.LoadSceneAsync(level, LoadSceneMode.Single);
-        }
+        // Raised before the new level's objects start (a single load unloads the old level as it loads the new one),
+        // so that what they ask for in Start is kept for BeforeSecondAdditionalLevelLoad.
         AfterLevelUnload.Invoke();
+        yield return SceneManager.LoadSceneAsync(level, keepsLevels ? LoadSceneMode.Additive : LoadSceneMode.Single);
 
         Scene loaded = SceneManager.GetSceneByName(level);
         SceneManager.SetActiveScene(loaded);
