@@ -71,6 +71,26 @@ public class CharacterTests
     }
 
     [Fact]
+    public void PlayerRunningLeftTurnsToFaceLeftAndDashesLeft()
+    {
+        BehaviourManager manager = StartOnGround();
+        Character player = GameUtil.PlayerCharacter;
+
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, -1f);
+        EngineHost.Run(0.5f);
+        Assert.Equal("Run", player._animator.CurrentClip.name);
+        Assert.True(player._animator.Sprite.FlipX);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        EngineHost.Step(2);
+
+        float x = player.transform.position.x;
+        Press(InputType.DASH);
+        EngineHost.Step(10);
+        Assert.IsType<PlayerDashBehaviour>(manager._lastBehaviour);
+        Assert.True(player.transform.position.x < x - 1.5f);
+    }
+
+    [Fact]
     public void PlayerInteractsAndTheResponseRunsToItsEnd()
     {
         BehaviourManager manager = StartOnGround();

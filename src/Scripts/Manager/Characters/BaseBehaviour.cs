@@ -7,6 +7,7 @@ public class BaseBehaviour : MonoBehaviour
     public int _subPriority;
     public BehaviourAnimation _animation = new BehaviourAnimation();
     public bool _terminateOnAnimationEnd;
+    public string _turnAnimationName = "Turn";
 
     [HideInInspector]
     public BehaviourManager _manager;
@@ -104,7 +105,9 @@ public class BaseBehaviour : MonoBehaviour
         {
             return;
         }
-        if (CanTurn() && _direction.x != 0)
+        // A behaviour turning through its turn clip faces its new direction as the clip plays, and is done turning with it.
+        tk2dSpriteAnimationClip clip = _animator != null && _animation != null ? _animator.GetClipById(_animation.clipId) : null;
+        if ((CanTurn() || clip != null && clip.name == _turnAnimationName) && _direction.x != 0)
         {
             _lastActiveDirection = _direction;
         }

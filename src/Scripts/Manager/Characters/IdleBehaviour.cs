@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class IdleBehaviour : BaseBehaviour
 {
-    public string _turnAnimationName = "Turn";
-
     private BehaviourAnimation _mainAnimation;
 
     protected override void Awake()
