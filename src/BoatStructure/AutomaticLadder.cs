@@ -27,7 +27,7 @@ public class AutomaticLadder : MonoBehaviour
         float distance = -1f;
         for (int i = 0; i < count; i++)
         {
-            if (hits[i].collider.GetComponentInParent<BoatStructure>() != own && (distance < 0f || hits[i].distance < distance))
+            if ((own == null || hits[i].collider.GetComponentInParent<BoatStructure>() != own) && (distance < 0f || hits[i].distance < distance))
             {
                 distance = hits[i].distance;
             }

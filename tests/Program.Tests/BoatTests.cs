@@ -231,6 +231,22 @@ public class BoatTests
     }
 
     [Fact]
+    public void LadderOfNoStructureReachesTheFloorBelowIt()
+    {
+        Program.LoadFirstScene();
+        var floor = new GameObject("Floor") { layer = (int)LayerType.LEVEL_BOUND };
+        floor.AddComponent<BoxCollider2D>().size = new Vector2(10f, 1f);
+        floor.transform.position = new Vector3(0f, -3.5f, 0f);
+        var ladder = new GameObject("Ladder").AddComponent<BoatAutomaticLadder>();
+        ladder._climbZone = ladder.gameObject.AddComponent<BoxCollider2D>();
+        EngineHost.Step();
+
+        ladder.UpdateLadder();
+
+        Assert.Equal(3f + ladder._storyHeight, ladder._climbZone.size.y, 3);
+    }
+
+    [Fact]
     public void BlockerUpgradeIsPurchasedOnceItsFlagIsSet()
     {
         Program.LoadFirstScene();
