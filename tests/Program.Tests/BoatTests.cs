@@ -66,7 +66,7 @@ public class BoatTests
         go.SetActive(true);
     }
 
-    static BuildModeActivity BuildModeScene(out PlayerController player)
+    static BuildModeActivity BuildModeScene()
     {
         var boat = new GameObject("Boat");
         boat.SetActive(false);
@@ -75,8 +75,10 @@ public class BoatTests
         hull._constructibleTopRight = new GameObject("TopRight");
         hull._constructibleTopRight.transform.position = new Vector3(10f, 6f, 0f);
         boat.SetActive(true);
+        var deck = new GameObject("Deck") { layer = (int)LayerType.LEVEL_BOUND };
+        deck.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
+        deck.transform.position = new Vector3(0f, -1.3f, 0f);
 
-        player = GameUtil.MainPlayerController;
         var lut = new GameObject("Lut");
         lut.SetActive(false);
         GameUtil.LutManager = lut.AddComponent<CameraLutLayerManager>();
@@ -139,7 +141,8 @@ public class BoatTests
         return activity;
     }
 
-    // The first scene, a boat manager and the house known to the data manager, in build mode on the boat.
+    // The first scene, a boat manager and the house known to the data manager, in build mode on the boat: the
+    // player pressed INTERACT at the boat's build station.
     static BuildModeActivity EnterBuildMode(BoatBuildingData house, out BoatManager boatManager)
     {
         Program.LoadFirstScene();
@@ -148,9 +151,18 @@ public class BoatTests
         house.SetStatus(KnowledgeStatus.DISCOVERED, false);
         GameUtil.DataManager._boatBuildingDataTable._datas.Add(house);
         SceneManager.RegisterScene("House", BuildHouseScene);
-        var activity = BuildModeScene(out PlayerController player);
-        EngineHost.Step();
-        activity.StartActivity(null, player.GetComponentInParent<Character>()._behaviourManager);
+        var activity = BuildModeScene();
+        CharacterTests.TallObjectsBlockOnlyEachOther();
+        var station = new GameObject("BuildStation") { layer = (int)LayerType.INTERACTABLE };
+        station.SetActive(false);
+        station.AddComponent<BoxCollider2D>().isTrigger = true;
+        station.AddComponent<Interactable>()._activity = activity;
+        station.AddComponent<InputInteraction>();
+        station.SetActive(true);
+        EngineHost.Run(0.3f);
+        ReInput.Host.SetButton(0, (int)InputType.INTERACT, true);
+        EngineHost.Step(2);
+        ReInput.Host.SetButton(0, (int)InputType.INTERACT, false);
         return activity;
     }
 
@@ -189,6 +201,23 @@ public class BoatTests
         Assert.True(boatManager.HasBuilding("House"));
         Assert.True(boatManager.HasBuildingBeenBuiltBefore("House"));
         Assert.Equal(70, GameUtil.CurrencyManager.currency);
+    }
+
+    [Fact]
+    public void BuildModeEnteredAtTheBuildStationIsLeftWithCancelEndingTheInteraction()
+    {
+        BuildModeActivity activity = EnterBuildMode(Building("House", 30, ScriptableObject.CreateInstance<ItemData>(), 2), out _);
+        Assert.True(activity.running);
+        Assert.IsType<Interactable>(GameUtil.PlayerCharacter._currentInteraction._interactionResponse);
+
+        // The station's menu opens furnishing, as its button's event does in the scene.
+        activity.TransitionToState((int)BuildModeActivity.BuildModeState.CUSTOMIZE);
+        EngineHost.Run(0.5f);
+        ReInput.Host.SetButton(0, (int)InputType.ACTION_CANCEL, true);
+        EngineHost.Step(2);
+
+        Assert.False(activity.running);
+        Assert.Null(GameUtil.PlayerCharacter._currentInteraction);
     }
 
     [Fact]

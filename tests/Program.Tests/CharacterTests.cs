@@ -23,6 +23,15 @@ public class CharacterTests
         return GameUtil.PlayerCharacter._behaviourManager;
     }
 
+    // Tall objects block interactions only with each other (the project's layer collision matrix).
+    internal static void TallObjectsBlockOnlyEachOther()
+    {
+        for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
+        {
+            Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
+        }
+    }
+
     static void Press(InputType action, bool pressed = true)
     {
         ReInput.Host.SetButton(0, (int)action, pressed);
@@ -94,11 +103,7 @@ public class CharacterTests
     public void PlayerInteractsAndTheResponseRunsToItsEnd()
     {
         BehaviourManager manager = StartOnGround();
-        // Tall objects block interactions only with each other (the project's layer collision matrix).
-        for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
-        {
-            Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
-        }
+        TallObjectsBlockOnlyEachOther();
         var loom = new GameObject("Loom") { layer = (int)LayerType.INTERACTABLE };
         loom.SetActive(false);
         loom.transform.position = new Vector3(0.5f, 0f, 0f);
