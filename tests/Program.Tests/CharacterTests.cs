@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Rewired;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -130,6 +131,47 @@ public class CharacterTests
         Assert.False(interaction._running);
         Assert.Null(GameUtil.PlayerCharacter._currentInteraction);
         Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
+    }
+
+    // A spirit holding the talk response, its conversation manager and its speech bubble (a prefab).
+    [Fact]
+    public void SpiritTalkedToShowsItsConversationOneLineEachInteractThenEndsTheInteraction()
+    {
+        StartOnGround();
+        TallObjectsBlockOnlyEachOther();
+        var bubble = EngineHost.CreatePrefab("Bubble").AddComponent<ConversationBubble>();
+        bubble._text = bubble.gameObject.AddComponent<TextMeshPro>();
+        bubble._bubbleContainer = bubble._anchoredToTalker = bubble.transform;
+        bubble._activation = new GameObject("Open");
+        bubble._deactivation = new GameObject("Close");
+        bubble._boundary = bubble.gameObject.AddComponent<BoxCollider2D>();
+        var spirit = new GameObject("Spirit") { layer = (int)LayerType.INTERACTABLE };
+        spirit.SetActive(false);
+        spirit.transform.position = new Vector3(0.5f, 0f, 0f);
+        spirit.AddComponent<BoxCollider2D>().isTrigger = true;
+        var talk = spirit.AddComponent<QueryConversationResponse>();
+        talk._conversationManager = spirit.AddComponent<ConversationManager>();
+        talk._conversationManager._bubblePosition = spirit.transform;
+        talk._conversationManager._conversationBubbleTemplate = bubble;
+        talk._disableQuery = true;
+        talk._manualConversation = ScriptableObject.CreateInstance<Conversation>();
+        talk._manualConversation.locText = "Hello there\nA fine day\nFarewell";
+        spirit.AddComponent<InputInteraction>();
+        spirit.SetActive(true);
+        EngineHost.Run(0.3f);
+
+        var shown = new List<string>();
+        for (int i = 0; i < 4; i++)
+        {
+            Press(InputType.INTERACT);
+            EngineHost.Step(2);
+            Press(InputType.INTERACT, false);
+            EngineHost.Run(1f);
+            shown.Add(talk.running ? Object.FindObjectOfType<ConversationBubble>()._text.text : null);
+        }
+
+        Assert.Equal(new[] { "Hello there", "A fine day", "Farewell", null }, shown);
+        Assert.Null(GameUtil.PlayerCharacter._currentInteraction);
     }
 
     [Fact]
