@@ -80,7 +80,13 @@ public static class Program
     // PersistentObjectSpawnManagers, whose _managers are the persistent managers' prefabs.
     public static void LoadFirstScene()
     {
-        Physics2D.gravity = Vector2.zero; // the project's 2D physics settings: the game's scripts apply their own gravity
+        // The project's 2D physics settings: no engine gravity (the game's scripts apply their own), and tall
+        // objects collide only with each other (the layer collision matrix).
+        Physics2D.gravity = Vector2.zero;
+        for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
+        {
+            Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
+        }
         SceneManager.RegisterScene(FirstScene, BuildFirstScene);
         SceneManager.LoadScene(FirstScene);
     }

@@ -174,11 +174,6 @@ public class PlatformPathfindingTests
         var ground = new GameObject("Ground") { layer = (int)LayerType.LEVEL_BOUND };
         ground.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
         ground.transform.position = new Vector3(0f, -1.3f, 0f);
-        // Tall objects block interactions only with each other (the project's layer collision matrix).
-        for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
-        {
-            Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
-        }
         var projector = new GameObject("Projector") { layer = (int)LayerType.INTERACTABLE };
         projector.SetActive(false);
         projector.AddComponent<BoxCollider2D>().isTrigger = true;
