@@ -82,7 +82,13 @@ public static class Program
     // enables the loading of the options and saves, then the level change to the start menu.
     public static void LoadFirstScene()
     {
-        Physics2D.gravity = Vector2.zero; // the project's 2D physics settings: the game's scripts apply their own gravity
+        // The project's 2D physics settings: no engine gravity (the game's scripts apply their own), and tall
+        // objects collide only with each other (the layer collision matrix).
+        Physics2D.gravity = Vector2.zero;
+        for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
+        {
+            Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
+        }
         SceneManager.RegisterScene(FirstScene, BuildFirstScene);
         SceneManager.RegisterScene(GameLevel.START_MENU, Levels.BuildStartMenu);
         SceneManager.RegisterScene(Levels.FirstLevel, Levels.BuildFirstLevel);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Rewired;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -27,15 +28,6 @@ public class CharacterTests
     static void Press(InputType action, bool pressed = true)
     {
         ReInput.Host.SetButton(0, (int)action, pressed);
-    }
-
-    // Tall objects block interactions only with each other (the project's layer collision matrix).
-    static void IgnoreTallObjects()
-    {
-        for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
-        {
-            Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
-        }
     }
 
     static List<BaseBehaviour> Record(BehaviourManager manager)
@@ -130,10 +122,29 @@ public class CharacterTests
     }
 
     [Fact]
+    public void PlayerRunningLeftTurnsToFaceLeftAndDashesLeft()
+    {
+        BehaviourManager manager = StartOnGround();
+        Character player = GameUtil.PlayerCharacter;
+
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, -1f);
+        EngineHost.Run(0.5f);
+        Assert.Equal("Run", player._animator.CurrentClip.name);
+        Assert.True(player._animator.Sprite.FlipX);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        EngineHost.Step(2);
+
+        float x = player.transform.position.x;
+        Press(InputType.DASH);
+        EngineHost.Step(10);
+        Assert.IsType<PlayerDashBehaviour>(manager._lastBehaviour);
+        Assert.True(player.transform.position.x < x - 1.5f);
+    }
+
+    [Fact]
     public void PlayerInteractsAndTheResponseRunsToItsEnd()
     {
         BehaviourManager manager = StartOnGround();
-        IgnoreTallObjects();
         var loom = new GameObject("Loom") { layer = (int)LayerType.INTERACTABLE };
         loom.SetActive(false);
         loom.transform.position = new Vector3(0.5f, 0f, 0f);
@@ -162,11 +173,50 @@ public class CharacterTests
         Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
     }
 
+    // A spirit holding the talk response, its conversation manager and its speech bubble (a prefab).
+    [Fact]
+    public void SpiritTalkedToShowsItsConversationOneLineEachInteractThenEndsTheInteraction()
+    {
+        StartOnGround();
+        var bubble = EngineHost.CreatePrefab("Bubble").AddComponent<ConversationBubble>();
+        bubble._text = bubble.gameObject.AddComponent<TextMeshPro>();
+        bubble._bubbleContainer = bubble._anchoredToTalker = bubble.transform;
+        bubble._activation = new GameObject("Open");
+        bubble._deactivation = new GameObject("Close");
+        bubble._boundary = bubble.gameObject.AddComponent<BoxCollider2D>();
+        var spirit = new GameObject("Spirit") { layer = (int)LayerType.INTERACTABLE };
+        spirit.SetActive(false);
+        spirit.transform.position = new Vector3(0.5f, 0f, 0f);
+        spirit.AddComponent<BoxCollider2D>().isTrigger = true;
+        var talk = spirit.AddComponent<QueryConversationResponse>();
+        talk._conversationManager = spirit.AddComponent<ConversationManager>();
+        talk._conversationManager._bubblePosition = spirit.transform;
+        talk._conversationManager._conversationBubbleTemplate = bubble;
+        talk._disableQuery = true;
+        talk._manualConversation = ScriptableObject.CreateInstance<Conversation>();
+        talk._manualConversation.locText = "Hello there\nA fine day\nFarewell";
+        spirit.AddComponent<InputInteraction>();
+        spirit.SetActive(true);
+        EngineHost.Run(0.3f);
+
+        var shown = new List<string>();
+        for (int i = 0; i < 4; i++)
+        {
+            Press(InputType.INTERACT);
+            EngineHost.Step(2);
+            Press(InputType.INTERACT, false);
+            EngineHost.Run(1f);
+            shown.Add(talk.running ? Object.FindObjectOfType<ConversationBubble>()._text.text : null);
+        }
+
+        Assert.Equal(new[] { "Hello there", "A fine day", "Farewell", null }, shown);
+        Assert.Null(GameUtil.PlayerCharacter._currentInteraction);
+    }
+
     [Fact]
     public void WalkingUpToAnInteractableShowsItsOutline()
     {
         StartOnGround();
-        IgnoreTallObjects();
         var barrel = new GameObject("Barrel") { layer = (int)LayerType.INTERACTABLE };
         barrel.SetActive(false);
         barrel.transform.position = new Vector3(2f, 0f, 0f);
