@@ -80,9 +80,11 @@ public static class Program
     // PersistentObjectSpawnManagers, whose _managers are the persistent managers' prefabs.
     public static void LoadFirstScene()
     {
-        // The project's 2D physics settings: no engine gravity (the game's scripts apply their own), and tall
-        // objects collide only with each other (the layer collision matrix).
+        // The project's 2D physics settings: no engine gravity (the game's scripts apply their own); in the layer
+        // collision matrix, the players pass through each other (one teleports onto the other) and tall objects
+        // collide only with each other.
         Physics2D.gravity = Vector2.zero;
+        Physics2D.IgnoreLayerCollision((int)LayerType.PLAYER, (int)LayerType.PLAYER);
         for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
         {
             Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);
