@@ -54,8 +54,8 @@ public static class Levels
         pause._mainMenu = mainMenu;
         pause._pauseMenu = pauseMenu;
         pause._credits = credits;
-        pause._pauseInput.action = InputType.PAUSE;
-        pause._backInput.action = InputType.UI_CANCEL;
+        pause._pauseInput = new ConfigurableInput { type = ConfigurableInput.Type.Action, action = InputType.PAUSE };
+        pause._backInput = new ConfigurableInput { type = ConfigurableInput.Type.Action, action = InputType.UI_CANCEL };
         var menus = pauseObject.AddComponent<EnableOnLevelChanged>();
         menus._objectsToEnable = new[] { pauseMenu };
         menus._objectsToDisable = new[] { mainMenu };
@@ -63,13 +63,18 @@ public static class Levels
         new GameObject("MainMenuController", typeof(MainMenuController));
     }
 
-    // The first game level: its LevelSettings, a floor, and the spawn points the characters are placed at.
+    // The first game level: its LevelSettings, a floor with its navigation edge, and the spawn points the
+    // characters are placed at.
     public static void BuildFirstLevel()
     {
         new GameObject("Level", typeof(LevelSettings));
         var floor = new GameObject("Floor") { layer = (int)LayerType.LEVEL_BOUND };
         floor.AddComponent<BoxCollider2D>().size = new Vector2(60f, 1f);
         floor.transform.position = new Vector3(0f, -1.3f, 0f);
+        var navigation = new GameObject("Navigation") { layer = (int)LayerType.NAVIGATION };
+        navigation.transform.SetParent(floor.transform, false);
+        navigation.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(-30f, 0.5f), new Vector2(30f, 0.5f) };
+        navigation.AddComponent<UpdatePathfindingOnEnable>();
         foreach ((SpawnPointType type, GameObject character, float x) in new[] { (SpawnPointType.STELLA, GameUtil.PlayerObject, 0f), (SpawnPointType.CAT, GameUtil.CatObject, -1.5f) })
         {
             var point = new GameObject(type + "SpawnPoint");

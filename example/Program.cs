@@ -70,9 +70,11 @@ public static class Program
     public static int Main(string[] args)
     {
         int frames = args.Length > 0 && int.TryParse(args[0], out int n) ? n : 600;
+        SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"Scene '{scene.name}' loaded.");
         LoadFirstScene();
         EngineHost.Step(frames);
-        Console.WriteLine($"Ran {Time.frameCount} frames ({Time.time:0.00} s of game time) in scene '{SceneManager.GetActiveScene().name}'.");
+        bool menu = PauseScreen.GetInstance() != null && PauseScreen.GetInstance()._mainMenu.activeInHierarchy;
+        Console.WriteLine($"Ran {frames} frames ({Time.time:0.00} s of game time) in scene '{SceneManager.GetActiveScene().name}'{(menu ? ", the main menu shown" : "")}.");
         return 0;
     }
 
@@ -83,10 +85,12 @@ public static class Program
     public static void LoadFirstScene()
     {
         // The project's 2D physics settings: no engine gravity (the game's scripts apply their own); in the layer
-        // collision matrix, the players pass through each other (one teleports onto the other) and tall objects
-        // collide only with each other.
+        // collision matrix, the players pass through each other (one teleports onto the other), the environment
+        // (the characters' ground checks) leaves the characters out, and tall objects collide only with each other.
         Physics2D.gravity = Vector2.zero;
         Physics2D.IgnoreLayerCollision((int)LayerType.PLAYER, (int)LayerType.PLAYER);
+        Physics2D.IgnoreLayerCollision((int)LayerType.COLLIDE_ENVIRONMENT, (int)LayerType.PLAYER);
+        Physics2D.IgnoreLayerCollision((int)LayerType.COLLIDE_ENVIRONMENT, (int)LayerType.NPC);
         for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
         {
             Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);

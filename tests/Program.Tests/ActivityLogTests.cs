@@ -8,7 +8,7 @@ public class ActivityLogTests
     public ActivityLogTests()
     {
         NewRun.Start();
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
     }
 

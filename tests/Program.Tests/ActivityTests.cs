@@ -68,7 +68,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void SmelterMeltsTheOreWithItsCoalIntoIngots()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         Person(new GameObject("Player") { tag = "Player" });
         EngineHost.Step();
         ItemData ingot = Item("Ingot");
@@ -203,7 +203,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void ShopSellsAWareIntoTheBuyersInventoryForItsGlim()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         ItemData lamp = Item("Lamp", 5);
         var (shop, buyer) = Shop("Shop", lamp, 3);
@@ -226,7 +226,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void ShopRefusesAWareTheBuyerCanNoLongerAfford()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         ItemData lamp = Item("Lamp", 5);
         var (shop, buyer) = Shop("PoorShop", lamp, 3);
@@ -247,7 +247,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void ContainerStacksNoMoreThanItsMaxStackSize()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         ItemData coal = Item("Coal");
         var hopper = new GameObject("Hopper");
@@ -266,7 +266,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void VendingMachineSellsItsItemOnlyWhileTheItemsQuestIsActive()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         ItemData scrap = Item("Scrap");
         var cost = ScriptableObject.CreateInstance<ComponentCost>();
@@ -315,7 +315,7 @@ public class ActivityTests : System.IDisposable
     [Fact]
     public void SawingActivityHoldsACancelWhileLockedAndEndsOnceUnlocked()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         var exit = new tk2dSpriteAnimationClip { name = "Saw_Exit", wrapMode = tk2dSpriteAnimationClip.WrapMode.Once, fps = 10f };
         exit.frames = new[] { new tk2dSpriteAnimationFrame(), new tk2dSpriteAnimationFrame() };

@@ -47,7 +47,7 @@ public class AgendaTests
     [Fact]
     public void SpiritGoesToItsSpotOnceItsStatusFlagIsSetAndFlagsTheGameWhileThere()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         WorldAgendaTarget welcome = Spot(AgendaTarget.WELCOME, new Vector3(5f, 0f, 0f));
         var wait = Entry<IdleActionAgendaEntry>("Wait at welcome", AgendaTarget.WELCOME);
         var onBoard = wait.gameObject.AddComponent<StatusFlagAgendaCondition>();
@@ -83,7 +83,7 @@ public class AgendaTests
     [Fact]
     public void CooldownStartedOnTheActiveEntryHandsTheAgendaToTheNextEntryUntilItsTimeHasPassed()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         var sit = Entry<IdleActionAgendaEntry>("Sit");
         var cooldown = sit.gameObject.AddComponent<CooldownAgendaCondition>();
         cooldown._cooldown = 1f;
@@ -111,7 +111,7 @@ public class AgendaTests
     [Fact]
     public void TimerEndsTheEntryOnlyAfterTheSpiritHasStayedItsTime()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         var stay = Entry<IdleActionAgendaEntry>("Stay");
         stay.gameObject.AddComponent<TimerAgendaCondition>()._maxTimeToStayInAgendaEntry = 1f;
         var idle = Entry<DoNothingAgendaEntry>("Idle");
@@ -133,7 +133,7 @@ public class AgendaTests
     [Fact]
     public void ExclusiveSpotIsHeldByOneAgendaAndPassesToTheNextWhenReleased()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         WorldAgendaTarget chair = Spot(AgendaTarget.INTERACTABLE_CHAIR, Vector3.zero);
         var deerSit = Entry<IdleActionAgendaEntry>("Sit", AgendaTarget.INTERACTABLE_CHAIR);
         Agenda deer = Spirit(SpiritType.DEER, deerSit.gameObject, Entry<DoNothingAgendaEntry>("Idle").gameObject);
@@ -156,7 +156,7 @@ public class AgendaTests
     [Fact]
     public void AttentionGoesToOneSeekerAtATimeHighestPriorityFirst()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         AttentionManager manager = GameUtil.AttentionManager;
         Assert.Same(UnityEngine.Object.FindObjectOfType<AttentionManager>(), manager);
         var served = new List<string>();

@@ -14,10 +14,6 @@ public class BoatTests
     public BoatTests()
     {
         NewRun.Start();
-        // A new game in the first save slot; the slot's save system is made once, as the platform manager
-        // that makes it lives for the whole session.
-        SaveManager.GetInstance().GetSaveGame(0);
-        SaveManager.GetInstance().ClearSaveFile(0);
     }
 
     static BoatBuildingData Building(string scene, int glim, ItemData item, int quantity)
@@ -145,7 +141,7 @@ public class BoatTests
     // player pressed INTERACT at the boat's build station.
     static BuildModeActivity EnterBuildMode(BoatBuildingData house, out BoatManager boatManager)
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         boatManager = GameUtil.BoatManager;
         house.id = 1;
         house.SetStatus(KnowledgeStatus.DISCOVERED, false);
@@ -261,11 +257,9 @@ public class BoatTests
     [Fact]
     public void LadderOfNoStructureReachesTheFloorBelowIt()
     {
-        Program.LoadFirstScene();
-        var floor = new GameObject("Floor") { layer = (int)LayerType.LEVEL_BOUND };
-        floor.AddComponent<BoxCollider2D>().size = new Vector2(10f, 1f);
-        floor.transform.position = new Vector3(0f, -3.5f, 0f);
+        NewRun.StartGame();
         var ladder = new GameObject("Ladder").AddComponent<BoatAutomaticLadder>();
+        ladder.transform.position = new Vector3(3f, 2.2f, 0f); // 3 above the first level's floor
         ladder._climbZone = ladder.gameObject.AddComponent<BoxCollider2D>();
         EngineHost.Step();
 
@@ -277,7 +271,7 @@ public class BoatTests
     [Fact]
     public void BlockerUpgradeIsPurchasedOnceItsFlagIsSet()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         var icebreaker = ScriptableObject.CreateInstance<BoatBlockerUpgradeData>();
         icebreaker.flagToSet = GameFlag.BOAT_UPGRADE_ICEBREAKER;
         var rockbreaker = ScriptableObject.CreateInstance<BoatBlockerUpgradeData>();
@@ -293,7 +287,7 @@ public class BoatTests
     [Fact]
     public void BuildMenuOrdersKnownFirstThenCheaperThenByNameAndEmptySlotsLast()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         var wood = ScriptableObject.CreateInstance<ItemData>();
         var unknownCheap = Building("Unknown", 1, wood, 1);
         unknownCheap.id = 10;

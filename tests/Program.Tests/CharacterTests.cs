@@ -13,14 +13,10 @@ public class CharacterTests
         NewRun.Start();
     }
 
-    // The first scene, with a floor under the characters' feet and its navigation edge.
+    // A new game, the characters on the first level's floor.
     static BehaviourManager StartOnGround()
     {
-        NewRun.NewGame();
-        var ground = new GameObject("Ground") { layer = (int)LayerType.LEVEL_BOUND };
-        ground.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
-        ground.transform.position = new Vector3(0f, -1.3f, 0f);
-        new GameObject("Navigation") { layer = (int)LayerType.NAVIGATION }.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(-20f, -0.8f), new Vector2(20f, -0.8f) };
+        NewRun.StartGame();
         EngineHost.Step(5);
         return GameUtil.PlayerCharacter._behaviourManager;
     }
@@ -271,24 +267,22 @@ public class CharacterTests
     [Fact]
     public void PlayerFallsLandsOnTheFloorAndJumpsAgainOnceLanded()
     {
-        NewRun.NewGame();
-        var floor = new GameObject("Floor") { layer = (int)LayerType.LEVEL_BOUND };
-        floor.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
-        floor.transform.position = new Vector3(0f, -4f, 0f);
+        NewRun.StartGame();
         BehaviourManager manager = GameUtil.PlayerCharacter._behaviourManager;
         List<BaseBehaviour> started = Record(manager);
         Transform player = GameUtil.PlayerCharacter.transform;
+        player.position = new Vector3(0f, 2.7f, 0f);
 
         EngineHost.Run(1f);
-        Assert.Equal(-2.7f, player.position.y, 2);
+        Assert.Equal(0f, player.position.y, 2);
         Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
 
         Press(InputType.JUMP);
         EngineHost.Step(10);
-        Assert.True(player.position.y > -1.7f);
+        Assert.True(player.position.y > 1f);
         Press(InputType.JUMP, false);
         EngineHost.Run(1.5f);
-        Assert.Equal(-2.7f, player.position.y, 2);
+        Assert.Equal(0f, player.position.y, 2);
         Assert.Equal(new[] { typeof(PlayerJumpBehaviour), typeof(PlayerFallBehaviour), typeof(PlayerIdleBehaviour) }, started.ConvertAll(b => b.GetType()).GetRange(started.Count - 3, 3));
 
         Press(InputType.JUMP);

@@ -31,7 +31,7 @@ public class CoreServicesTests
     [Fact]
     public void FlagSetIsReadAndHeardAndTempFlagsAreDroppedOnANewGame()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         var lamp = new GameObject("Lamp");
         var switcher = new GameObject("LampSwitch");
@@ -61,7 +61,7 @@ public class CoreServicesTests
     [Fact]
     public void LevelChangeLoadsTheNewSceneAndRaisesItsEventsInOrder()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         SceneManager.RegisterScene("Island", () => new GameObject("Level", typeof(LevelSettings)));
         LevelTransitioner transitioner = LevelTransitioner.GetInstance();
@@ -92,7 +92,7 @@ public class CoreServicesTests
     [Fact]
     public void LevelLoadsTheSpiritItsLoadSpiritAsyncAsksFor()
     {
-        Program.LoadFirstScene();
+        NewRun.StartGame();
         EngineHost.Step();
         var deer = ScriptableObject.CreateInstance<SpiritData>();
         deer.general = new GeneralSpiritData { _type = SpiritType.DEER, _spiritScene = (SceneField)RuntimeHelpers.GetUninitializedObject(typeof(SceneField)) };
@@ -131,7 +131,7 @@ public class CoreServicesTests
     [Fact]
     public void SavedGameIsWrittenToItsFileAndLoadedBackInANewSession()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         GameUtil.MainInventory.AddItem(Item("Plank"), 3);
         GameUtil.CurrencyManager.currency = 120;
@@ -139,17 +139,16 @@ public class CoreServicesTests
         SaveManager.GetInstance().SaveGame();
         Assert.True(File.Exists(Path.Combine(Saves, "SF_SAVE_GAME0.sav")));
 
+        // The boot loads the save and the first slot continues it; the item is a data asset the start leaves
+        // out, so the save is read again once the data manager holds it.
         NewRun.Start(keepSaves: true);
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
-        ItemData plank = Item("Plank");
-        Assert.Equal(0, GameUtil.CurrencyManager.currency);
-        Assert.False(GameUtil.MainInventory.HasItem(plank));
-
-        SaveManager.GetInstance().LoadGameFile(0);
-
         Assert.Equal(120, GameUtil.CurrencyManager.currency);
         Assert.True(GameFlagManager.GetInstance().HasFlag(GameFlag.UNLOCK_DLC2));
+
+        ItemData plank = Item("Plank");
+        SaveManager.GetInstance().LoadGameFile(0);
         Assert.True(GameUtil.MainInventory.HasItemQuantity(plank, 3));
     }
 
@@ -227,7 +226,7 @@ public class CoreServicesTests
     [Fact]
     public void CurrencyChangesRaiseTheirAmountButLoadingASaveDoesNot()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         CurrencyManager purse = GameUtil.CurrencyManager;
         var changes = new List<int>();

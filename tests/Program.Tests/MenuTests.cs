@@ -60,21 +60,11 @@ public class MenuTests : System.IDisposable
 
     const int UIVertical = (int)InputType.UI_VERTICAL, UISubmit = (int)InputType.UI_SUBMIT;
 
-    // The first scene, its options loaded, with the options menu open: the pause screen, the event system
-    // and the menu's canvas with its selector, where a test puts the option buttons.
+    // The start menu (the options loaded, the pause screen with its event system and sounds) with the options
+    // menu open: the menu's canvas with its selector, where a test puts the option buttons.
     static GameObject OptionsMenu()
     {
-        NewRun.NewGame();
-        EngineHost.Step();
-        SaveManager.GetInstance().LoadOptionsFile();
-        new GameObject("Player") { tag = "Player" };
-        new GameObject("Cat") { tag = "Cat" };
-        var pauseObject = new GameObject("PauseScreen");
-        pauseObject.SetActive(false);
-        Audio(pauseObject.transform);
-        pauseObject.AddComponent<PauseScreen>();
-        pauseObject.SetActive(true);
-        new GameObject("EventSystem", typeof(EventSystem), typeof(Rewired.Integration.UnityUI.RewiredStandaloneInputModule));
+        NewRun.StartMenu();
 
         var canvas = new GameObject("OptionsCanvas", typeof(RectTransform), typeof(Canvas));
         UI("Selector", canvas.transform).AddComponent<BaseMenuSelector>().gameObject.SetActive(true);
@@ -250,7 +240,7 @@ public class MenuTests : System.IDisposable
         Assert.Empty(_exceptions);
 
         NewRun.Start(keepSaves: true);
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         SaveManager.GetInstance().LoadOptionsFile();
         Assert.Equal("fr", Localization.CurrentLocale);

@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 // Each test starts as a new run of the player: a reset engine, no save game in memory, no platform chosen
-// yet (PlatformManager starts the platform once a process, as Steam's API allows), no pause screen and no
-// player input state kept from the last run, and an empty save folder.
+// yet (PlatformManager starts the platform once a process, as Steam's API allows), no pause screen, player
+// input state or time modifiers kept from the last run, and an empty save folder.
 static class NewRun
 {
     static readonly string StreamingAssets = Application.streamingAssetsPath;
@@ -22,6 +22,7 @@ static class NewRun
         SaveManager.GetInstance().SetCurrentSave(0);
         typeof(PauseScreen).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(GameUtil).GetField("_playerInput", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ((System.Collections.IList)typeof(GameUtil).GetField("_timeModifiers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         if (keepSaves)
         {
             return;
@@ -36,15 +37,21 @@ static class NewRun
     }
 
     // The start as a player meets it: boot, the start menu, then the players' UI submit on the first save
-    // slot, whose new game loads the first game level.
-    public static void NewGame()
+    // slot, whose new game (or saved game, continued) loads the first game level.
+    public static void StartGame()
     {
-        Program.LoadFirstScene();
-        StepUntil(() => InLevel(GameLevel.START_MENU));
+        StartMenu();
         ReInput.Host.SetButton(0, "UISubmit", true);
         EngineHost.Step();
         ReInput.Host.SetButton(0, "UISubmit", false);
         StepUntil(() => InLevel(Levels.FirstLevel));
+    }
+
+    // The start up to its start menu: the options and saves loaded, the main menu shown.
+    public static void StartMenu()
+    {
+        Program.LoadFirstScene();
+        StepUntil(() => InLevel(GameLevel.START_MENU));
     }
 
     public static bool InLevel(string level) => SceneManager.GetActiveScene().name == level && !LevelTransitioner.GetInstance().isLoading;

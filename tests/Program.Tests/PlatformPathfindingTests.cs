@@ -22,7 +22,7 @@ public class PlatformPathfindingTests
     // The first scene, whose main inventory reads the current save through the platform the PlatformManager picks.
     static void Start()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
     }
 
@@ -170,7 +170,7 @@ public class PlatformPathfindingTests
     [Fact]
     public void PlayerOpensTheNavigationMapAtTheProjectorAndAShownBridgeJoinsTheGraph()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         var ground = new GameObject("Ground") { layer = (int)LayerType.LEVEL_BOUND };
         ground.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
         ground.transform.position = new Vector3(0f, -1.3f, 0f);

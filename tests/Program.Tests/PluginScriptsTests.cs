@@ -43,7 +43,7 @@ public class PluginScriptsTests
     [Fact]
     public void QuestWiredInItsGraphCompletesWhenItsRequiredQuestDoesAndAppliesItsEffects()
     {
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
         var graph = ScriptableObject.CreateInstance<QuestGraph>();
         BaseQuest find = graph.AddNode<BaseQuest>(), bring = graph.AddNode<BaseQuest>();

@@ -1,15 +1,16 @@
 using System.Linq;
+using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The music manager and the camera controller, run in the first scene's managers over levels loaded by the LevelTransitioner.
+// The music manager and the camera controller, run in the start's managers and camera rig over levels loaded by the LevelTransitioner.
 public class SoundCameraTests
 {
     public SoundCameraTests()
     {
         NewRun.Start();
-        NewRun.NewGame();
+        NewRun.StartGame();
         EngineHost.Step();
     }
 
@@ -35,29 +36,6 @@ public class SoundCameraTests
     }
 
     static AudioSource[] Playing() => GameUtil.MusicManager.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying).ToArray();
-
-    // A level as the scene loads it: the player (his static camera bounds a child) and the camera rig, the
-    // CameraController on the parent of the MainCamera's tk2dCamera, all awakened together.
-    static GameObject PlayerAndCamera()
-    {
-        var level = new GameObject("Level");
-        level.SetActive(false);
-        var player = new GameObject("Player") { tag = "Player" };
-        player.transform.SetParent(level.transform, false);
-        var bounds = new GameObject("StaticCameraBounds") { tag = "StaticCameraBounds" };
-        bounds.transform.SetParent(player.transform, false);
-        bounds.AddComponent<CameraBounds>();
-        var rig = new GameObject("CameraRig");
-        rig.transform.SetParent(level.transform, false);
-        rig.transform.position = new Vector3(0f, 0f, -10f);
-        rig.AddComponent<CameraController>();
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.transform.SetParent(rig.transform, false);
-        camera.AddComponent<Camera>();
-        camera.AddComponent<tk2dCamera>();
-        level.SetActive(true);
-        return player;
-    }
 
     [Fact]
     public void LevelChangeSwitchesToTheNewLevelsMusicAndFadesTheOldOneOut()
@@ -110,41 +88,39 @@ public class SoundCameraTests
     }
 
     [Fact]
-    public void CameraFollowsThePlayerOfTheLoadedLevel()
+    public void CameraFollowsThePlayerRunningThroughTheLevel()
     {
-        GameObject player = null;
-        SceneManager.RegisterScene("Harbour", () => player = PlayerAndCamera());
-        LoadLevel("Harbour", 1f);
-
-        player.transform.position = new Vector3(8f, 3f, 0f);
+        Transform player = GameUtil.PlayerObject.transform;
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Run(1.5f);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
         EngineHost.Run(3f);
 
         Vector3 camera = GameUtil.ExplorationCamera.transform.position;
-        Assert.Equal(8f, camera.x, 1);
-        Assert.Equal(3f, camera.y, 1);
+        Assert.True(player.position.x > 5f);
+        Assert.Equal(player.position.x, camera.x, 1);
+        Assert.Equal(player.position.y, camera.y, 1);
     }
 
     [Fact]
     public void PlayerRunningFasterThanTheCameraFollowsIsKeptOnScreenWhileForced()
     {
-        GameObject player = null;
-        SceneManager.RegisterScene("Harbour", () => player = PlayerAndCamera());
-        LoadLevel("Harbour", 1f);
+        Transform player = GameUtil.PlayerObject.transform;
         var controller = Object.FindObjectOfType<CameraController>();
 
         for (int frame = 0; frame < 30; frame++)
         {
-            player.transform.position += new Vector3(3f, 0f, 0f);
+            player.position += new Vector3(3f, 0f, 0f);
             EngineHost.Step();
-            Assert.True(controller.IsObjectInCamera(player.transform, false));
+            Assert.True(controller.IsObjectInCamera(player, false));
         }
 
         controller.forcePlayerInCamera = false;
         for (int frame = 0; frame < 30; frame++)
         {
-            player.transform.position += new Vector3(3f, 0f, 0f);
+            player.position += new Vector3(3f, 0f, 0f);
             EngineHost.Step();
         }
-        Assert.False(controller.IsObjectInCamera(player.transform, false));
+        Assert.False(controller.IsObjectInCamera(player, false));
     }
 }

@@ -97,11 +97,12 @@ namespace UnityEngine
             }
         }
 
-        // Steps frames until the given simulated seconds of game time have passed.
+        // Steps frames until the given simulated seconds have passed, in unscaled time, as a player waits
+        // (while the game is paused its time stands still).
         public static void Run(float seconds)
         {
-            float end = Time.time + seconds;
-            while (Time.time < end)
+            float end = Time.unscaledTime + seconds;
+            while (Time.unscaledTime < end)
             {
                 StepFrame();
             }
