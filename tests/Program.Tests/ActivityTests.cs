@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -121,6 +122,53 @@ public class ActivityTests : System.IDisposable
         Assert.Equal(2, parts.outputInventory.GetItemCount(ingot));
         Assert.True(parts.oreContainer.IsEmpty());
         Assert.Equal(1, parts.coalContainer.GetItemCount(coal));
+        Assert.Empty(_errors);
+    }
+
+    // A garden plot as a level holds it: its soil, the trade that plants in it, and its grower showing a sprout while
+    // the seed grows and the plant once grown. The start gives Stella no trade window, so her INTERACT at the plot opens
+    // and closes its trade at once: the seed is put in the soil as the window's pick moves it.
+    [Fact]
+    public void SeedPlantedInAGardenPlotGrowsIntoItsPlant()
+    {
+        NewRun.StartGame();
+        var planting = ScriptableObject.CreateInstance<PlantingMinigameData>();
+        planting.growsInto = Item("Carrot");
+        planting.growTime = 2f;
+        planting.progressSprites = new List<Sprite> { null, null };
+        planting.backgroundProgressSprites = planting.foregroundProgressSprites = new List<Sprite>();
+        ItemData seed = Item("CarrotSeed", 1, planting);
+        var plot = new GameObject("GardenPlot") { layer = (int)LayerType.INTERACTABLE };
+        plot.SetActive(false);
+        plot.transform.position = new Vector3(0.5f, 0f, 0f);
+        plot.AddComponent<BoxCollider2D>().isTrigger = true;
+        var soil = plot.AddComponent<PlantingSeedContainer>();
+        plot.AddComponent<DirectTradeHandler>();
+        var trade = plot.AddComponent<InventoryTradeInteractionResponse>();
+        trade._inventory = soil;
+        plot.AddComponent<InputInteraction>();
+        var grower = plot.AddComponent<PlantingMinigameGrower>();
+        grower._targetInventory = soil;
+        grower._plantingTradeResponse = trade;
+        grower._plantCardRenderer = plot.AddComponent<SpriteRenderer>();
+        grower._progressSpriteRenderers = new List<SpriteRenderer> { grower._plantCardRenderer };
+        grower.backgroundProgressSpriteRenderer = grower.foregroundProgressSpriteRenderer = grower._plantCardRenderer;
+        GameObject sprout = new GameObject("Sprout"), carrot = new GameObject("Carrot");
+        grower._enabledWhenNothing = new List<GameObject>();
+        grower._enabledWhenGrowing = new List<GameObject> { sprout };
+        grower._enabledWhenFullyGrown = new List<GameObject> { carrot };
+        plot.SetActive(true);
+        EngineHost.Run(0.3f);
+        Assert.False(sprout.activeSelf || carrot.activeSelf);
+
+        soil.AddItem(seed, 1);
+        ReInput.Host.SetButton(0, (int)InputType.INTERACT, true);
+        EngineHost.Step(2);
+        EngineHost.Run(1f);
+        Assert.True(sprout.activeSelf && !carrot.activeSelf);
+        EngineHost.Run(4f);
+
+        Assert.True(carrot.activeSelf && !sprout.activeSelf);
         Assert.Empty(_errors);
     }
 

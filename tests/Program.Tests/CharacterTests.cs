@@ -84,10 +84,37 @@ public class CharacterTests
         Assert.InRange(player.position.x - cat.position.x, 0f, 2.5f);
     }
 
+    // JUMP held: the jump, then a glide on the way down; pressed again after a second in the air, a double jump.
+    [Fact]
+    public void PlayerHoldingJumpGlidesDownAndPressingItAgainDoubleJumpsThenLands()
+    {
+        BehaviourManager manager = StartOnGround();
+        Transform player = GameUtil.PlayerCharacter.transform;
+        List<BaseBehaviour> started = Record(manager);
+
+        Press(InputType.JUMP);
+        EngineHost.Run(1.1f);
+        Assert.IsType<PlayerGlideBehaviour>(manager._lastBehaviour);
+        Assert.InRange(GameUtil.PlayerCharacter.GetComponent<Rigidbody2D>().velocity.y, -3f, -1.5f);
+        float y = player.position.y;
+        Press(InputType.JUMP, false);
+        EngineHost.Step();
+        Press(InputType.JUMP);
+        EngineHost.Run(0.3f);
+        Assert.IsType<PlayerDoubleJumpBehaviour>(manager._lastBehaviour);
+        Assert.True(player.position.y > y + 1.5f);
+        Press(InputType.JUMP, false);
+        EngineHost.Run(1.5f);
+
+        Assert.Equal(0f, player.position.y, 2);
+        Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
+        Assert.Equal(new[] { typeof(PlayerJumpBehaviour), typeof(PlayerGlideBehaviour), typeof(PlayerDoubleJumpBehaviour) },
+            started.FindAll(b => b is PlayerJumpBehaviour || b is PlayerGlideBehaviour).ConvertAll(b => b.GetType()));
+    }
+
     [Fact]
     public void PlayerClimbsALadderTeleportsToTheCatAndExpandsHerEverlight()
     {
-        // Double jump, glide and grab ledge need the characters' gravity and floor contacts, not part of the start yet.
         BehaviourManager manager = StartOnGround();
         Transform player = GameUtil.PlayerCharacter.transform;
         var ladder = new GameObject("Ladder") { layer = (int)LayerType.LADDER };

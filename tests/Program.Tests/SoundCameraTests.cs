@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Rewired;
 using UnityEngine;
@@ -85,6 +86,37 @@ public class SoundCameraTests
         caveMusic.gameObject.SetActive(false);
         EngineHost.Run(2f);
         Assert.Same(theme, Assert.Single(Playing()).clip);
+    }
+
+    // A level object as the level enables it: its screen shake and a sound of its bundle, played over the camera rig's listener.
+    [Fact]
+    public void LevelObjectShakesTheScreenAndPlaysItsSoundWithoutAnError()
+    {
+        var errors = new List<string>();
+        System.Action<string, LogType> onLogged = (message, type) =>
+        {
+            if (type == LogType.Error || type == LogType.Exception)
+            {
+                errors.Add(message);
+            }
+        };
+        EngineHost.Logged += onLogged;
+        var rockfall = new GameObject("Rockfall");
+        rockfall.SetActive(false);
+        var audio = rockfall.AddComponent<AudioManager>();
+        Program.LinkAssets(audio);
+        audio._soundBundle.soundsList.Add(new AudioSound { name = "Rumble", clips = { Clip("Rumble") } });
+        var shake = rockfall.AddComponent<ScreenShake>();
+        rockfall.SetActive(true);
+        audio.PlaySound("Rumble");
+        EngineHost.Step(2);
+
+        Assert.NotEqual(Vector2.zero, shake.screenshakeDisplacement);
+        Assert.True(Assert.Single(rockfall.GetComponentsInChildren<AudioSource>()).isPlaying);
+        EngineHost.Run(1.2f);
+        Assert.Equal(Vector2.zero, shake.screenshakeDisplacement);
+        EngineHost.Logged -= onLogged;
+        Assert.Empty(errors);
     }
 
     [Fact]
