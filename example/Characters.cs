@@ -1,4 +1,4 @@
-// The start's characters: the player (Stella, tagged "Player") and the cat (tagged "Cat"), built as the
+// The start's characters: the player (Stella, named "MainCharacter" and tagged "Player") and the cat (tagged "Cat"), built as the
 // game's scenes hold them: a persistent root with its body (Rigidbody2D, collider, PhysicsManager, one-way platform
 // manager, everlight sparkles and radius) and Character, a "Controller" child with its controller (the cat's holds the follower
 // that drives it while no second player plays), the player's camera bounds, a "Sprite" child with the tk2d sprite, animator and
@@ -30,9 +30,10 @@ public static class Characters
         }
         tk2dSpriteAnimation library = Library();
 
-        GameObject player = Character("Stella", "Player", CharacterType.Player, library, new Vector3(0f, 0f, 0f));
+        GameObject player = Character("MainCharacter", "Player", CharacterType.Player, library, new Vector3(0f, 0f, 0f));
         Child(player, "Controller").AddComponent<PlayerController>()._playerId = 0;
         Child(player, "CameraBounds").AddComponent<CameraBounds>().gameObject.tag = "StaticCameraBounds";
+        Child(player, "DynamicCameraBounds").tag = "DynamicCameraBounds";
         // The interaction outline: its zone with the camera it draws with, and the display prefab it shows the outline on.
         GameObject outline = Child(player, "OutlineRenderZone");
         Child(outline, "Camera").AddComponent<Camera>();

@@ -55,6 +55,7 @@ public static class Program
         typeof(SheepManager),
         typeof(SpiritLoader),
         typeof(SceImeDialogManager),
+        typeof(OutfitModifier),
     };
 
     // The game's balance data: an entry for each value GameConst reads (gravity in units/s², speeds in characters/s, times in s).
@@ -133,7 +134,10 @@ public static class Program
             managers[i] = EngineHost.CreatePrefab(PersistentManagers[i].Name);
             LinkAssets(managers[i].AddComponent(PersistentManagers[i]));
         }
-        managers[Array.IndexOf(PersistentManagers, typeof(MusicManager))].tag = "MusicManager";
+        foreach ((Type manager, string tag) in new[] { (typeof(MusicManager), "MusicManager"), (typeof(CurrencyManager), "CurrencyManager"), (typeof(OutfitModifier), "OutfitModifierManager") })
+        {
+            managers[Array.IndexOf(PersistentManagers, manager)].tag = tag;
+        }
         LinkNavigation(managers);
         // The start's level: NavSystem loads its map over the current level and reads it on leaving it.
         new GameObject("LevelSettings", typeof(LevelSettings));
@@ -166,6 +170,10 @@ public static class Program
         layers._lightCamera.transform.SetParent(camera.transform, false);
         layers._waterShaderDataManager = camera.AddComponent<WaterShaderDataManager>();
         layers._altBlitMaterial = new Material(Shader.Find("Hidden/BlitCopy"));
+        // Beside the main camera: the UI, build mode and grid cameras the game finds by their tags.
+        new GameObject("UICamera", typeof(Camera), typeof(tk2dCamera)) { tag = "UICamera" }.transform.SetParent(rig.transform, false);
+        new GameObject("BuildModeCamera", typeof(Camera), typeof(tk2dCamera)) { tag = "BuildModeCamera" }.transform.SetParent(rig.transform, false);
+        new GameObject("GridCamera", typeof(Camera)) { tag = "GridCamera" }.transform.SetParent(rig.transform, false);
         var inventory = new GameObject("MainInventory") { tag = "MainInventory" };
         inventory.SetActive(false);
         inventory.AddComponent<PersistentObject>();

@@ -1,4 +1,5 @@
 using System.Linq;
+using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -111,6 +112,60 @@ public class ActivityLogTests
         glim.currency += 2;
         Assert.Same(message, Assert.Single(Shown<GlimCollectActivityMessage>()));
         Assert.Equal(2, message.currentCount);
+    }
+
+    [Fact]
+    public void AMeteorStellaRunsIntoSendsHerItsGlimOrbsWhoseGlimTheLogShows()
+    {
+        // The glim orb prefab: its body, its graphics and light, its flare.
+        var orb = EngineHost.CreatePrefab("GlimOrb").AddComponent<GlimCollectParticle>();
+        orb.gameObject.AddComponent<Rigidbody2D>();
+        orb.gfx = new GameObject("Gfx").transform;
+        orb.gfx.SetParent(orb.transform);
+        orb.lightsource = orb.gfx.gameObject.AddComponent<SpriteRenderer>();
+        orb.flare = orb.gfx.gameObject.AddComponent<SpriteRenderer>();
+        orb.flareOpacityOverTime = orb.flareOpacityOverTimeBeforeSeek = AnimationCurve.Constant(0f, 1f, 1f);
+        // A meteor of the level's meteor shower falling beside Stella, 30 glim in orbs of 10.
+        var shower = new GameObject("MeteorShower");
+        shower.SetActive(false);
+        var spawner = shower.AddComponent<MeteorSpawner>();
+        spawner._cameraAngleChange = shower.AddComponent<ChangeCameraAngle>();
+        spawner._meteorsSpawned = new System.Collections.Generic.List<MeteorCollectible>();
+        var meteorObject = new GameObject("Meteor");
+        meteorObject.SetActive(false);
+        meteorObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        var meteor = meteorObject.AddComponent<MeteorCollectible>();
+        meteor._meteorTrail = meteorObject.AddComponent<TrailRenderer>();
+        meteor._coloredSection = meteorObject.AddComponent<SpriteRenderer>();
+        meteor._onGroundParticles = new GameObject("GroundParticles").AddComponent<ParticleSystem>();
+        meteor._onGroundCenterParticles = new GameObject("CenterParticles").AddComponent<ParticleSystem>();
+        meteor._rewardDisappearTime = 30f;
+        meteor.StartPoint = new Vector2(2f, 10f);
+        meteor.EndPoint = new Vector2(2f, 0f);
+        meteor.Speed = 100f;
+        meteor.MeteorSpawner = spawner;
+        meteor._rewardSpawner = meteorObject.AddComponent<CollectibleRewardSpawner>();
+        meteor._rewardSpawner._glimCollect.glimParticles = orb;
+        meteor._rewardSpawner._glimCollect.nbGlimsToSpawn = 30;
+        meteorObject.SetActive(true);
+        EngineHost.Step(5);
+
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        GlimCollectParticle[] orbs = { };
+        for (int frame = 0; frame < 60 && orbs.Length == 0; frame++)
+        {
+            EngineHost.Step();
+            orbs = Object.FindObjectsOfType<GlimCollectParticle>();
+        }
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        Assert.Equal(3, orbs.Length);
+        // Each orb waits up to a second, then flies to Stella for a second, its light fading as it goes.
+        EngineHost.Run(1.05f);
+        Assert.All(orbs, o => Assert.True(o.lightsource.color.a > 0f));
+
+        EngineHost.Run(1f);
+        Assert.Empty(Object.FindObjectsOfType<GlimCollectParticle>());
+        Assert.Equal(30, Assert.Single(Shown<GlimCollectActivityMessage>()).currentCount);
     }
 
     [Fact]

@@ -78,8 +78,6 @@ public class BoatTests
         var lut = new GameObject("Lut");
         lut.SetActive(false);
         GameUtil.LutManager = lut.AddComponent<CameraLutLayerManager>();
-        new GameObject("GridCamera", typeof(Camera)) { tag = "GridCamera" };
-        new GameObject("BuildModeCamera", typeof(Camera), typeof(tk2dCamera)) { tag = "BuildModeCamera" };
         new GameObject("EventSystem", typeof(EventSystem), typeof(RewiredStandaloneInputModule));
 
         var display = EngineHost.CreatePrefab("BuildModeDisplay").AddComponent<BuildModeDisplay>();
