@@ -178,8 +178,19 @@ public static class Program
         inventory.SetActive(false);
         inventory.AddComponent<PersistentObject>();
         LinkAssets(inventory.AddComponent<MainInventory>());
+        // The global sound managers the pickups ("Chest") and the map ("Map") play on.
+        var sounds = new GameObject("GlobalAudio");
+        sounds.SetActive(false);
+        sounds.AddComponent<PersistentObject>();
+        foreach (string key in new[] { "Chest", "Map" })
+        {
+            var audio = sounds.AddComponent<AudioManager>();
+            LinkAssets(audio);
+            audio._isGlobal = true;
+            audio._globalAccessKey = key;
+        }
         (GameObject player, GameObject cat) = Characters.Build();
-        EngineHost.ActivateTogether(platform, spawner, rig, inventory, player, cat);
+        EngineHost.ActivateTogether(platform, spawner, rig, inventory, sounds, player, cat);
     }
 
     // The PathfinderManager prefab's pathfinders and its navigation graph over the levels' NAVIGATION edges; the
