@@ -33,7 +33,6 @@ public static class Characters
         GameObject player = Character("MainCharacter", "Player", CharacterType.Player, library, new Vector3(0f, 0f, 0f));
         Child(player, "Controller").AddComponent<PlayerController>()._playerId = 0;
         Child(player, "CameraBounds").AddComponent<CameraBounds>().gameObject.tag = "StaticCameraBounds";
-        Child(player, "DynamicCameraBounds").tag = "DynamicCameraBounds";
         // The interaction outline: its zone with the camera it draws with, and the display prefab it shows the outline on.
         GameObject outline = Child(player, "OutlineRenderZone");
         Child(outline, "Camera").AddComponent<Camera>();
