@@ -139,7 +139,7 @@ public static class Program
             managers[Array.IndexOf(PersistentManagers, manager)].tag = tag;
         }
         LinkNavigation(managers);
-        // The start's level: NavSystem loads its map over the current level and reads it on leaving it.
+        // Boot's level settings: NavSystem loads its map over the current level and reads it on leaving it.
         new GameObject("LevelSettings", typeof(LevelSettings));
         // The activity log's message prefabs.
         var log = managers[Array.IndexOf(PersistentManagers, typeof(CylevoActivityLog))].GetComponent<CylevoActivityLog>();
