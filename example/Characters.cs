@@ -82,6 +82,7 @@ public static class Characters
         var character = root.AddComponent<Character>();
         character._characterType = type;
         character._useMainInventory = true;
+        TradeWindows(character);
 
         GameObject sprite = Child(root, "Sprite");
         sprite.AddComponent<tk2dSprite>();
@@ -158,6 +159,70 @@ public static class Characters
         everlight._bodyCollider.isTrigger = true;
         everlight._tempCircleSprite = Child(root, "EverlightCircle").AddComponent<SpriteRenderer>();
         return root;
+    }
+
+    // The character's trade windows, hidden until a trade shows one: the game's windows (the small and quantity trades
+    // use the simple one), each with its prompts, its list of the character's items and its list of the other inventory's slots.
+    static void TradeWindows(Character character)
+    {
+        GameObject windows = Child(character.gameObject, "TradeWindows");
+        var slot = EngineHost.CreatePrefab("ItemSlot").AddComponent<ItemStackSelectablePiece>();
+        slot.displayImage = slot.gameObject.AddComponent<UnityEngine.UI.Image>();
+        slot.enabledWhileObjectPresent = new System.Collections.Generic.List<GameObject>();
+        Validate(slot);
+        character._simpleTradeDisplay = character._simpleTradeDisplaySmall = character._simpleTradeDisplayQuantity =
+            character._simpleTradeDisplayQuantitySmall = TradeWindow<SimplePlayerTradeUI>(windows, slot);
+        character._cookingTradeDisplay = TradeWindow<PlayerCookingTradeUI>(windows, slot);
+        var buySell = TradeWindow<BuySellPlayerTradeUI>(windows, slot);
+        buySell._valueItemPiece = Child(buySell.gameObject, "Value").AddComponent<UIPiece>();
+        character._buySellDisplay = buySell;
+    }
+
+    static T TradeWindow<T>(GameObject windows, ItemStackSelectablePiece slot) where T : SimplePlayerTradeUI
+    {
+        GameObject go = Child(windows, typeof(T).Name);
+        go.SetActive(false); // hidden
+        var window = go.AddComponent<T>();
+        window._promptController = Child(go, "Prompts").AddComponent<InputPromptControllerPiece>();
+        window._controls = new SimplePlayerTradeUI.Controls { back = Press(InputType.ACTION_CANCEL), moveItem = Press(InputType.ACTION_ACCEPT), commitTrade = Press(InputType.UI_COMMIT_TRADE) };
+        window._components = new SimplePlayerTradeUI.Components
+        {
+            itemStackSelector = ItemList(go, "Items", slot),
+            tradeTargetItemStackSelector = ItemList(go, "Target", slot),
+            windowTitle = Child(go, "Title").AddComponent<TMPro.TextMeshProUGUI>(),
+            originalCategoryDisplay = Child(go, "Category"),
+            overrideCategoryDisplay = Child(go, "CategoryOverride"),
+        };
+        return window;
+    }
+
+    // A list of item slots: the game's grid (which moves its selection off a stack that leaves it), in one row.
+    static GridItemStackSelectorPiece ItemList(GameObject window, string name, ItemStackSelectablePiece slot)
+    {
+        var list = Child(window, name).AddComponent<GridItemStackSelectorPiece>();
+        var content = Child(list.gameObject, "Content").AddComponent<RectTransform>();
+        list._selectorSettings = new GridObjectSelectorSettings { selectableTemplate = slot };
+        list._gridSettings = new GridSelectorUtility.GridSettings { viewport = (RectTransform)list.transform, content = content, orientation = GridSelectorUtility.Orientation.Horizontal, orientationConstraint = 1 };
+        list._gridControls = new GridSelectorUtility.GridControls { moveRight = Axis(ConfigurableInput.AxisDirection.Right), moveLeft = Axis(ConfigurableInput.AxisDirection.Left), moveUp = Axis(ConfigurableInput.AxisDirection.Up), moveDown = Axis(ConfigurableInput.AxisDirection.Down) };
+        list._gridBehaviourSettings = new GridSelectorUtility.BehaviourSettings();
+        Validate(list);
+        return list;
+    }
+
+    // The piece's rect transform, as its OnValidate wrote it into the prefab.
+    static void Validate(UIPiece piece)
+    {
+        typeof(UIPiece).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(piece, null);
+    }
+
+    static ConfigurableInput Press(InputType action)
+    {
+        return new ConfigurableInput { type = ConfigurableInput.Type.Action, action = action };
+    }
+
+    static ConfigurableInput Axis(ConfigurableInput.AxisDirection direction)
+    {
+        return new ConfigurableInput { type = ConfigurableInput.Type.Axis, direction = direction };
     }
 
     // A child object, made under its (still inactive) parent so that its scripts wake with the whole character.

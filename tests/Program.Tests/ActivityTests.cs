@@ -126,8 +126,8 @@ public class ActivityTests : System.IDisposable
     }
 
     // A garden plot as a level holds it: its soil, the trade that plants in it, and its grower showing a sprout while
-    // the seed grows and the plant once grown. The start gives Stella no trade window, so her INTERACT at the plot opens
-    // and closes its trade at once: the seed is put in the soil as the window's pick moves it.
+    // the seed grows and the plant once grown. Stella plants her seed through her trade window: INTERACT at the plot,
+    // the seed moved into the soil, the trade committed.
     [Fact]
     public void SeedPlantedInAGardenPlotGrowsIntoItsPlant()
     {
@@ -161,10 +161,15 @@ public class ActivityTests : System.IDisposable
         EngineHost.Run(0.3f);
         Assert.False(sprout.activeSelf || carrot.activeSelf);
 
-        soil.AddItem(seed, 1);
-        ReInput.Host.SetButton(0, (int)InputType.INTERACT, true);
-        EngineHost.Step(2);
-        EngineHost.Run(1f);
+        GameUtil.MainInventory.AddItem(seed, 1);
+        foreach (InputType input in new[] { InputType.INTERACT, InputType.ACTION_ACCEPT, InputType.UI_COMMIT_TRADE })
+        {
+            ReInput.Host.SetButton(0, (int)input, true);
+            EngineHost.Step(2);
+            ReInput.Host.SetButton(0, (int)input, false);
+            EngineHost.Run(0.3f);
+        }
+        Assert.Equal(0, GameUtil.MainInventory.GetItemCount(seed));
         Assert.True(sprout.activeSelf && !carrot.activeSelf);
         EngineHost.Run(4f);
 
