@@ -2,8 +2,8 @@
 // game's scenes hold them: a persistent root with its body (Rigidbody2D, collider, PhysicsManager, one-way platform
 // manager, everlight sparkles and radius) and Character, a "Controller" child with its controller (the cat's holds the follower
 // that drives it while no second player plays), the player's camera bounds, a "Sprite" child with the tk2d sprite, animator and
-// everlight, and a "Behaviours" child with the BehaviourManager and the player behaviours it chooses between. Build also
-// defines the Rewired actions.
+// everlight, a "Behaviours" child with the BehaviourManager and the player behaviours it chooses between, and a
+// "TradeWindows" child with the game's trade windows. Build also defines the Rewired actions.
 using System.Reflection;
 using Rewired;
 using UnityEngine;
