@@ -215,7 +215,8 @@ public static class Characters
         typeof(UIPiece).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(piece, null);
     }
 
-    static ConfigurableInput Press(InputType action)
+    // An input read as an action's press.
+    public static ConfigurableInput Press(InputType action)
     {
         return new ConfigurableInput { type = ConfigurableInput.Type.Action, action = action };
     }

@@ -54,8 +54,8 @@ public static class Levels
         pause._mainMenu = mainMenu;
         pause._pauseMenu = pauseMenu;
         pause._credits = credits;
-        pause._pauseInput = new ConfigurableInput { type = ConfigurableInput.Type.Action, action = InputType.PAUSE };
-        pause._backInput = new ConfigurableInput { type = ConfigurableInput.Type.Action, action = InputType.UI_CANCEL };
+        pause._pauseInput = Characters.Press(InputType.PAUSE);
+        pause._backInput = Characters.Press(InputType.UI_CANCEL);
         var menus = pauseObject.AddComponent<EnableOnLevelChanged>();
         menus._objectsToEnable = new[] { pauseMenu };
         menus._objectsToDisable = new[] { mainMenu };

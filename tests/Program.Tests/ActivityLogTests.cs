@@ -3,7 +3,7 @@ using Rewired;
 using UnityEngine;
 using Xunit;
 
-// The activity log of the first scene's managers (CylevoActivityLog) and the pinned building quests, as the game joins them.
+// The activity log of the start's managers (CylevoActivityLog) and the pinned building quests, as the game joins them.
 public class ActivityLogTests
 {
     public ActivityLogTests()

@@ -70,7 +70,6 @@ public class ActivityTests : System.IDisposable
     public void SmelterMeltsTheOreWithItsCoalIntoIngots()
     {
         NewRun.StartGame();
-        Person(new GameObject("Player") { tag = "Player" });
         EngineHost.Step();
         ItemData ingot = Item("Ingot");
         var melt = ScriptableObject.CreateInstance<SmelterMinigameData>();

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Rewired;
-using Rewired.Integration.UnityUI;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -71,14 +69,6 @@ public class BoatTests
         hull._constructibleTopRight = new GameObject("TopRight");
         hull._constructibleTopRight.transform.position = new Vector3(10f, 6f, 0f);
         boat.SetActive(true);
-        var deck = new GameObject("Deck") { layer = (int)LayerType.LEVEL_BOUND };
-        deck.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
-        deck.transform.position = new Vector3(0f, -1.3f, 0f);
-
-        var lut = new GameObject("Lut");
-        lut.SetActive(false);
-        GameUtil.LutManager = lut.AddComponent<CameraLutLayerManager>();
-        new GameObject("EventSystem", typeof(EventSystem), typeof(RewiredStandaloneInputModule));
 
         var display = EngineHost.CreatePrefab("BuildModeDisplay").AddComponent<BuildModeDisplay>();
         display._tabsInfo.Add(new TabInfo { _data = new List<BoatComponentData>() });
@@ -135,7 +125,7 @@ public class BoatTests
         return activity;
     }
 
-    // The first scene, a boat manager and the house known to the data manager, in build mode on the boat: the
+    // A new game, its boat manager and the house known to the data manager, in build mode on the boat: the
     // player pressed INTERACT at the boat's build station.
     static BuildModeActivity EnterBuildMode(BoatBuildingData house, out BoatManager boatManager)
     {

@@ -19,7 +19,7 @@ public class PlatformPathfindingTests
         NewRun.Start();
     }
 
-    // The first scene, whose main inventory reads the current save through the platform the PlatformManager picks.
+    // A new game, whose main inventory reads the current save through the platform the PlatformManager picks.
     static void Start()
     {
         NewRun.StartGame();
@@ -171,9 +171,6 @@ public class PlatformPathfindingTests
     public void PlayerOpensTheNavigationMapAtTheProjectorAndAShownBridgeJoinsTheGraph()
     {
         NewRun.StartGame();
-        var ground = new GameObject("Ground") { layer = (int)LayerType.LEVEL_BOUND };
-        ground.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
-        ground.transform.position = new Vector3(0f, -1.3f, 0f);
         var projector = new GameObject("Projector") { layer = (int)LayerType.INTERACTABLE };
         projector.SetActive(false);
         projector.AddComponent<BoxCollider2D>().isTrigger = true;
