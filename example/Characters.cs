@@ -16,17 +16,21 @@ public static class Characters
     // The clips that loop.
     static readonly string[] Loops = { "Idle", "Run", "Fall", "Glide", "Swim", "Dive", "Climb", "ClimbIdle", "Zipline" };
 
+    // Besides the UI actions, the actions the menus read while the DEFAULT category is off: pausing, and a save
+    // slot's delete and autosave load in the start menu.
+    static readonly InputType[] MenuActions = { InputType.PAUSE, InputType.DELETE_GAME, InputType.LOAD_AUTOSAVE };
+
     // Builds the player and the cat, both still inactive: the scene wakes them with its other objects.
     public static (GameObject player, GameObject cat) Build()
     {
-        // The Rewired Input Manager's actions, one for each InputType; PAUSE and the UI actions are in the UI category, the
+        // The Rewired Input Manager's actions, one for each InputType; the menu actions and the UI actions are in the UI category, the
         // UI actions under Rewired's default names, which its UI input module reads (UIHorizontal, UIVertical, UISubmit, ...).
         foreach (InputType action in System.Enum.GetValues(typeof(InputType)))
         {
             string name = action.ToString();
             bool ui = name.StartsWith("UI_");
             ReInput.Host.DefineAction((int)action, ui ? "UI" + System.Globalization.CultureInfo.InvariantCulture.TextInfo.ToTitleCase(name.Substring(3).ToLowerInvariant()).Replace("_", "") : name,
-                (int)(ui || action == InputType.PAUSE ? CategoryType.UI : CategoryType.DEFAULT));
+                (int)(ui || System.Array.IndexOf(MenuActions, action) >= 0 ? CategoryType.UI : CategoryType.DEFAULT));
         }
         tk2dSpriteAnimation library = Library();
 

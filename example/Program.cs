@@ -86,12 +86,18 @@ public static class Program
     public static void LoadFirstScene()
     {
         // The project's 2D physics settings: no engine gravity (the game's scripts apply their own); in the layer
-        // collision matrix, the players pass through each other (one teleports onto the other), the environment
-        // (the characters' ground checks) leaves the characters out, and tall objects collide only with each other.
+        // collision matrix, the players pass through each other (one teleports onto the other) and through the
+        // NPCs, which pass through each other, the environment (the characters' ground checks) and the navigation
+        // edges (the pathfinding graph's lines, only queried) leave the characters out, and tall objects collide
+        // only with each other.
         Physics2D.gravity = Vector2.zero;
         Physics2D.IgnoreLayerCollision((int)LayerType.PLAYER, (int)LayerType.PLAYER);
         Physics2D.IgnoreLayerCollision((int)LayerType.COLLIDE_ENVIRONMENT, (int)LayerType.PLAYER);
         Physics2D.IgnoreLayerCollision((int)LayerType.COLLIDE_ENVIRONMENT, (int)LayerType.NPC);
+        Physics2D.IgnoreLayerCollision((int)LayerType.PLAYER, (int)LayerType.NPC);
+        Physics2D.IgnoreLayerCollision((int)LayerType.NPC, (int)LayerType.NPC);
+        Physics2D.IgnoreLayerCollision((int)LayerType.NAVIGATION, (int)LayerType.PLAYER);
+        Physics2D.IgnoreLayerCollision((int)LayerType.NAVIGATION, (int)LayerType.NPC);
         for (int layer = 0; layer < (int)LayerType.TALL_OBJECTS; layer++)
         {
             Physics2D.IgnoreLayerCollision((int)LayerType.TALL_OBJECTS, layer);

@@ -142,7 +142,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && !m_Destroyed && activeInHierarchy)
                 {
                     mb.Wake();
-                    if (mb.m_Enabled)
+                    if (mb.m_Enabled && activeInHierarchy)
                     {
                         mb.Enable();
                     }
@@ -179,9 +179,10 @@ namespace UnityEngine
                     b.OnBecameInactive();
                 }
             }
+            // every child still awake, also one switched off while this object was being switched off
             foreach (Transform child in transform.m_Children.ToList())
             {
-                if (child.gameObject.m_ActiveSelf)
+                if (child.gameObject.m_Activated)
                 {
                     child.gameObject.Deactivate();
                 }
@@ -316,14 +317,14 @@ namespace UnityEngine
 
         void CollectInChildren(Type type, bool includeInactive, List<Component> found)
         {
-            if (!includeInactive && !activeInHierarchy)
-            {
-                return;
-            }
+            // the object itself is always searched, its inactive children only with includeInactive
             found.AddRange(GetComponents(type));
             foreach (Transform child in transform.m_Children.ToList())
             {
-                child.gameObject.CollectInChildren(type, includeInactive, found);
+                if (includeInactive || child.gameObject.activeInHierarchy)
+                {
+                    child.gameObject.CollectInChildren(type, includeInactive, found);
+                }
             }
         }
 

@@ -39,6 +39,10 @@ namespace UnityEngine
         [SerializeField]
         List<Keyframe> m_Keys = new List<Keyframe>();
 
+        public AnimationCurve()
+        {
+        }
+
         public AnimationCurve(params Keyframe[] keys)
         {
             if (keys != null)
