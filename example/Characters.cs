@@ -61,8 +61,6 @@ public static class Characters
         follow._target.target = AgendaTarget.PLAYER;
         follow._followRange = 1.5f;
         catController._backupController = npc;
-        catController._enableIfPlayerControlled = new GameObject[0];
-        catController._disableIfPlayerControlled = new GameObject[0];
         return (player, cat);
     }
 
@@ -172,7 +170,6 @@ public static class Characters
         GameObject windows = Child(character.gameObject, "TradeWindows");
         var slot = EngineHost.CreatePrefab("ItemSlot").AddComponent<ItemStackSelectablePiece>();
         slot.displayImage = slot.gameObject.AddComponent<UnityEngine.UI.Image>();
-        slot.enabledWhileObjectPresent = new System.Collections.Generic.List<GameObject>();
         Validate(slot);
         character._simpleTradeDisplay = character._simpleTradeDisplaySmall = character._simpleTradeDisplayQuantity =
             character._simpleTradeDisplayQuantitySmall = TradeWindow<SimplePlayerTradeUI>(windows, slot);
@@ -208,7 +205,6 @@ public static class Characters
         list._selectorSettings = new GridObjectSelectorSettings { selectableTemplate = slot };
         list._gridSettings = new GridSelectorUtility.GridSettings { viewport = (RectTransform)list.transform, content = content, orientation = GridSelectorUtility.Orientation.Horizontal, orientationConstraint = 1 };
         list._gridControls = new GridSelectorUtility.GridControls { moveRight = Axis(ConfigurableInput.AxisDirection.Right), moveLeft = Axis(ConfigurableInput.AxisDirection.Left), moveUp = Axis(ConfigurableInput.AxisDirection.Up), moveDown = Axis(ConfigurableInput.AxisDirection.Down) };
-        list._gridBehaviourSettings = new GridSelectorUtility.BehaviourSettings();
         Validate(list);
         return list;
     }

@@ -18,8 +18,6 @@ public class ActivityLogTests
         var item = ScriptableObject.CreateInstance<ItemData>();
         item.name = name;
         item.displayName = new LocalizedString(name);
-        item._knowledges = new KnowledgeChange[0];
-        item.AdditionalData = new ScriptableObject[0];
         return item;
     }
 

@@ -99,14 +99,6 @@ public class ActivityTests : System.IDisposable
         parts.coalContainer.gameObject.SetActive(true);
         parts.outputInventory.gameObject.SetActive(true);
         transformer._components = parts;
-        transformer._toggles = new SmelterTransformer.Toggles
-        {
-            enabledWhileForgeOccupied = new List<GameObject>(), enabledWhileForgeAvailable = new List<GameObject>(),
-            enabledWhileOreForging = new List<GameObject>(), enabledWhileOreNotForging = new List<GameObject>(),
-            enabledWhileOreMelted = new List<GameObject>(), enabledWhileOreNotMelted = new List<GameObject>(),
-            enabledWhileOverHeating = new List<GameObject>(), enabledWhileNotOverHeating = new List<GameObject>(),
-            enabledWhileMeltingDown = new List<GameObject>(), enabledWhileNotMeltingDown = new List<GameObject>(),
-        };
         smelter.SetActive(true);
         EngineHost.Step();
 
@@ -135,7 +127,6 @@ public class ActivityTests : System.IDisposable
         planting.growsInto = Item("Carrot");
         planting.growTime = 2f;
         planting.progressSprites = new List<Sprite> { null, null };
-        planting.backgroundProgressSprites = planting.foregroundProgressSprites = new List<Sprite>();
         ItemData seed = Item("CarrotSeed", 1, planting);
         var plot = new GameObject("GardenPlot") { layer = (int)LayerType.INTERACTABLE };
         plot.SetActive(false);
@@ -153,7 +144,6 @@ public class ActivityTests : System.IDisposable
         grower._progressSpriteRenderers = new List<SpriteRenderer> { grower._plantCardRenderer };
         grower.backgroundProgressSpriteRenderer = grower.foregroundProgressSpriteRenderer = grower._plantCardRenderer;
         GameObject sprout = new GameObject("Sprout"), carrot = new GameObject("Carrot");
-        grower._enabledWhenNothing = new List<GameObject>();
         grower._enabledWhenGrowing = new List<GameObject> { sprout };
         grower._enabledWhenFullyGrown = new List<GameObject> { carrot };
         plot.SetActive(true);
@@ -185,16 +175,11 @@ public class ActivityTests : System.IDisposable
     {
         var selector = Part<S>(parent, name);
         selector._layoutGroup = new GameObject(name + "Layout", typeof(RectTransform)).GetComponent<RectTransform>();
-        template.enabledWhileObjectPresent = new List<GameObject>();
         // The slot prefab's rect transform, as the editor serializes it.
         typeof(UIPiece).GetField("_cachedRectTransform", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
             .SetValue(template, template.transform);
         selector._selectableTemplate = template;
         selector.defaultSelect = true;
-        selector.moveRight = new ConfigurableInput();
-        selector.moveLeft = new ConfigurableInput();
-        selector.moveUp = new ConfigurableInput();
-        selector.moveDown = new ConfigurableInput();
         selector.gameObject.SetActive(true);
         return selector;
     }
@@ -380,7 +365,6 @@ public class ActivityTests : System.IDisposable
         site.SetActive(false);
         var saw = site.AddComponent<WoodcuttingMinigame>();
         saw._cancelAnimation = exit.name;
-        saw._AIPushPullCurve = new AnimationCurve();
         saw.rewards = new List<WoodcuttingMinigame.RewardGroup> { new WoodcuttingMinigame.RewardGroup { itemCreator = Item("Log") } };
         saw._stateMachineAnimator = site.AddComponent<Animator>();
         saw._tree = Part<WoodcuttingTree>(site, "Tree");

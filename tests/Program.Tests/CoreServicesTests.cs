@@ -21,8 +21,6 @@ public class CoreServicesTests
     {
         var item = ScriptableObject.CreateInstance<ItemData>();
         item.name = name;
-        item._knowledges = new KnowledgeChange[0];
-        item.AdditionalData = new ScriptableObject[0];
         GameUtil.DataManager._itemDataTable._datas.Add(item);
         return item;
     }

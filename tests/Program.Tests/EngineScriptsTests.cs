@@ -1,3 +1,4 @@
+using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -61,5 +62,65 @@ public class EngineScriptsTests
         EngineHost.Run(0.2f);
         Assert.False(door.activeSelf);
         Assert.False(toggle.enabled);
+    }
+
+    // A door to the start menu as the level's scene holds it: a LoadLevel whose scene field holds only the level's name.
+    [Fact]
+    public void LoadLevelGivenOnlyItsLevelsNameLoadsThatLevel()
+    {
+        NewRun.StartGame();
+        GameObject door = Scene("Door", typeof(LoadLevel));
+        typeof(SceneField).GetField("path", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .SetValue(door.GetComponent<LoadLevel>()._levelToLoad, GameLevel.START_MENU);
+        door.SetActive(true);
+
+        EngineHost.Run(3f);
+        Assert.True(NewRun.InLevel(GameLevel.START_MENU));
+    }
+
+    // A cooking pot as a level holds it, given only its inventories, trade and recipe table (no toggles, sequences or
+    // timer objects): Stella puts her carrot in through her trade window (INTERACT, ACTION_ACCEPT, UI_COMMIT_TRADE) and
+    // the pot cooks it into soup.
+    [Fact]
+    public void CookingPotGivenItsInventoriesCooksWhatStellaPutsInWithoutAnException()
+    {
+        NewRun.StartGame();
+        var logged = new System.Collections.Generic.List<string>();
+        System.Action<string, LogType> onLogged = (message, type) => logged.Add(type + ": " + message);
+        EngineHost.Logged += onLogged;
+        var carrot = ScriptableObject.CreateInstance<ItemData>();
+        var cooking = ScriptableObject.CreateInstance<CookingProperties>();
+        cooking.properties.Add(CookingProperty.VEGGIE);
+        carrot.AdditionalData = new ScriptableObject[] { cooking };
+        var soup = ScriptableObject.CreateInstance<ItemData>();
+        var recipe = ScriptableObject.CreateInstance<RecipeKnowledge>();
+        recipe._required.Add(new RecipeInput { useSpecificItem = true, allowedIngredients = new System.Collections.Generic.List<ItemData> { carrot } });
+        recipe._stages.Add(new RecipeStage { overrideItemTime = true, timeRequiredOverride = 1f, output = soup });
+        GameObject pot = Scene("CookingPot", typeof(BoxCollider2D), typeof(DirectTradeHandler), typeof(CraftingResponse), typeof(InputInteraction));
+        pot.layer = (int)LayerType.INTERACTABLE;
+        pot.transform.position = new Vector3(0.5f, 0f, 0f);
+        pot.GetComponent<BoxCollider2D>().isTrigger = true;
+        var cook = pot.GetComponent<CraftingResponse>();
+        cook._technical.recipeTable = ScriptableObject.CreateInstance<RecipeTable>();
+        cook._technical.recipeTable._recipes.Add(recipe);
+        cook._technical.tradeHandler = pot.GetComponent<DirectTradeHandler>();
+        cook._technical.inputInventory = new GameObject("Input").AddComponent<Container>();
+        cook._technical.outputInventory = new GameObject("Output").AddComponent<Inventory>();
+        pot.SetActive(true);
+        EngineHost.Run(0.3f);
+
+        GameUtil.MainInventory.AddItem(carrot, 1);
+        foreach (InputType input in new[] { InputType.INTERACT, InputType.ACTION_ACCEPT, InputType.UI_COMMIT_TRADE })
+        {
+            ReInput.Host.SetButton(0, (int)input, true);
+            EngineHost.Step(2);
+            ReInput.Host.SetButton(0, (int)input, false);
+            EngineHost.Run(0.3f);
+        }
+        EngineHost.Run(1.5f);
+
+        Assert.Equal(1, cook._technical.outputInventory.GetItemCount(soup));
+        EngineHost.Logged -= onLogged;
+        Assert.DoesNotContain(logged, line => line.StartsWith("Exception"));
     }
 }

@@ -361,7 +361,8 @@ namespace UnityEngine
         }
 
         // What Unity's serializer does for a new script or asset: null strings, arrays, lists and
-        // [Serializable] objects in serialized fields become empty ones.
+        // [Serializable] objects in serialized fields become empty ones, and [Serializable] values (structs,
+        // objects made by field initializers) are filled inside in turn, to its depth limit, which also ends cycles.
         internal static void FillSerializedDefaults(object target, int depth = 0)
         {
             if (depth > 7)
@@ -370,30 +371,28 @@ namespace UnityEngine
             }
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
-                if (f.GetValue(target) != null)
-                {
-                    continue;
-                }
+                object value = f.GetValue(target);
                 Type type = f.FieldType;
-                if (type == typeof(string))
+                if (value == null && type == typeof(string))
                 {
                     f.SetValue(target, "");
                 }
-                else if (type.IsArray && type.GetArrayRank() == 1)
+                else if (value == null && type.IsArray && type.GetArrayRank() == 1)
                 {
                     f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
                 }
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                else if (value == null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
                 {
                     f.SetValue(target, Activator.CreateInstance(type));
                 }
-                else if (type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false)
-                    && !type.ContainsGenericParameters && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                    && !f.IsDefined(typeof(SerializeReference)))
+                else if (!type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false)
+                    && type.Assembly != typeof(object).Assembly && !type.ContainsGenericParameters && !f.IsDefined(typeof(SerializeReference)))
                 {
-                    object value = Activator.CreateInstance(type, true);
-                    f.SetValue(target, value);
+                    // A new object runs its parameterless constructor where it has one; a struct is filled boxed and written back.
+                    value = value ?? (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                        ? Activator.CreateInstance(type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type));
                     FillSerializedDefaults(value, depth + 1);
+                    f.SetValue(target, value);
                 }
             }
         }
