@@ -14,6 +14,7 @@ public class NPCCookFood : InteractionResponse
         if (!interactingCharacter._inventory.HasItemType(cookings))
         {
             InteractEnd();
+            return;
         }
 
         List<ItemStack> ingredients = interactingCharacter._inventory.GetItemsOfType(cookings);

@@ -17,6 +17,7 @@ public class NPCDummyMinigame : InteractionResponse
     protected override void OnInteractionStart()
     {
         GameUtil.EventManager.SubscribeToEvent(_stopActivityEvent, StopActivity);
+        interactingCharacter._animator.AnimationCompleted += AnimationFinished;
         if (!CanCraftSomething())
         {
             EndInteraction();
@@ -28,7 +29,6 @@ public class NPCDummyMinigame : InteractionResponse
             InteractEnd();
         }
 
-        interactingCharacter._animator.AnimationCompleted += AnimationFinished;
         if (!string.IsNullOrEmpty(_transitionInAnimation))
         {
             interactingCharacter._animator.Play(_transitionInAnimation);
@@ -113,15 +113,16 @@ public class NPCDummyMinigame : InteractionResponse
         GameUtil.EventManager.UnsubscribeToEvent(_stopActivityEvent, StopActivity);
         _interactionEndCalled = false;
     }
-    public bool CanCraftSomething()
+    public bool CanCraftSomething(Character character = null)
     {
-        if (interactingCharacter == null)
+        character = character ?? interactingCharacter;
+        if (character == null)
         {
             return false;
         }
         foreach (NPCDummyTransformation transformation in _transformationTable._table)
         {
-            if (interactingCharacter._inventory.HasItemQuantity(transformation.itemIn.Item, (int)transformation.itemIn.Quantity))
+            if (character._inventory.HasItemQuantity(transformation.itemIn.Item, (int)transformation.itemIn.Quantity))
             {
                 return true;
             }
