@@ -1,7 +1,7 @@
 // The start's characters: the player (Stella, named "MainCharacter" and tagged "Player") and the cat (tagged "Cat"), built as the
 // game's scenes hold them: a persistent root with its body (Rigidbody2D, collider, PhysicsManager, one-way platform
 // manager, everlight sparkles and radius) and Character, a "Controller" child with its controller (the cat's holds the follower
-// that drives it while no second player plays), the player's camera bounds, a "Sprite" child with the tk2d sprite, animator and
+// that drives it while no second player plays), the player's camera bounds, a "Sprite" child with the tk2d sprite, animator, attach points and
 // everlight, a "Behaviours" child with the BehaviourManager and the player behaviours it chooses between, and a
 // "TradeWindows" child with the game's trade windows. Build also defines the Rewired actions.
 using System.Reflection;
@@ -34,7 +34,7 @@ public static class Characters
         }
         tk2dSpriteAnimation library = Library();
 
-        GameObject player = Character("MainCharacter", "Player", CharacterType.Player, library, new Vector3(0f, 0f, 0f));
+        GameObject player = Character("MainCharacter", "Player", CharacterType.Player, library, new Vector3(0f, 0f, 0f), "Hand", "Cat");
         Child(player, "Controller").AddComponent<PlayerController>()._playerId = 0;
         Child(player, "CameraBounds").AddComponent<CameraBounds>().gameObject.tag = "StaticCameraBounds";
         // The interaction outline: its zone with the camera it draws with, and the display prefab it shows the outline on.
@@ -48,7 +48,7 @@ public static class Characters
         player.AddComponent<WorldAgendaTarget>().agendaTarget = AgendaTarget.PLAYER;
 
         // Without a second player the cat is the game's follower: an NPCController whose agenda follows Stella.
-        GameObject cat = Character("Cat", "Cat", CharacterType.AdditionalPlayer, library, new Vector3(-1.5f, 0f, 0f));
+        GameObject cat = Character("Cat", "Cat", CharacterType.AdditionalPlayer, library, new Vector3(-1.5f, 0f, 0f), "Hand");
         GameObject controller = Child(cat, "Controller");
         var catController = controller.AddComponent<AdditionalPlayerController>();
         catController._playerId = 1;
@@ -66,7 +66,7 @@ public static class Characters
         return (player, cat);
     }
 
-    static GameObject Character(string name, string tag, CharacterType type, tk2dSpriteAnimation library, Vector3 position)
+    static GameObject Character(string name, string tag, CharacterType type, tk2dSpriteAnimation library, Vector3 position, params string[] attachPoints)
     {
         var root = new GameObject(name) { tag = tag, layer = (int)LayerType.PLAYER };
         root.SetActive(false);
@@ -92,6 +92,13 @@ public static class Characters
         sprite.AddComponent<tk2dSprite>();
         sprite.AddComponent<tk2dSpriteAnimator>().Library = library;
         Child(sprite, "Everlight").AddComponent<tk2dSprite>();
+        // The sprite's attach points, named as the minigames look them up: the hand the loom's thread follows, and on
+        // Stella the spot woodcutting holds the cat at.
+        var points = sprite.AddComponent<tk2dSpriteAttachPoint>();
+        foreach (string point in attachPoints)
+        {
+            points.attachPoints.Add(Child(sprite, point).transform);
+        }
 
         GameObject behaviours = Child(root, "Behaviours");
         behaviours.AddComponent<BehaviourManager>();
