@@ -57,6 +57,8 @@ public static class Characters
         npc._components.agenda = follower.AddComponent<Agenda>();
         npc._components.physicsManager = cat.GetComponent<PhysicsManager>();
         npc._components.pathfinder = follower.AddComponent<AStarPathfinder>();
+        // Above its following (the agenda runs its first available entry): a co-op activity's second side, once shown.
+        Child(follower, "Join Co-op Activity").AddComponent<InteractAgendaEntry>()._target.target = AgendaTarget.JOIN_COOPACTIVITY;
         var follow = Child(follower, "Follow Stella").AddComponent<FollowTargetAgendaEntry>();
         follow._target.target = AgendaTarget.PLAYER;
         follow._followRange = 1.5f;

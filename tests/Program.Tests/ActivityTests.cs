@@ -415,4 +415,89 @@ public class ActivityTests : System.IDisposable
         Assert.DoesNotContain(player, saw.interactingCharacters);
         Assert.Empty(_errors);
     }
+
+    // A woodcutting site as a level holds it: the saw's state machine (the co-op mode chosen, the cat held at Stella's
+    // "Cat" attach point, the sawing), the tree, Stella's side (INTERACT) and the cat's side, whose co-op target the
+    // site shows while Stella is at hers. Stella saws with HORIZONTAL, the follower cat pulling against her.
+    [Fact]
+    public void StellaJoinsAWoodcuttingSiteTheFollowerCatJoinsTheOtherSideAndTheirSawFellsTheTree()
+    {
+        NewRun.StartGame();
+        var site = new GameObject("Woodcutting");
+        site.SetActive(false);
+        var saw = site.AddComponent<WoodcuttingMinigame>();
+        saw._sawSpeed = 4f;
+        saw._strokeZone = 0.5f;
+        saw._catAttachPoint = "Cat";
+        saw._AIPushPullCurve = new AnimationCurve();
+        saw.rewards = new List<WoodcuttingMinigame.RewardGroup> { new WoodcuttingMinigame.RewardGroup { itemCreator = Item("Log") } };
+        saw.toggleEmergencyLerp = new GameObject("EmergencyLerp");
+        saw._screenShake = Part<ScreenShake>(site, "Shake");
+        saw._sawDustParticles = site.AddComponent<ParticleSystem>();
+        saw._tree = Part<WoodcuttingTree>(site, "Tree");
+        saw._tree._strokesToCut = 4;
+        saw._tree._audioManager = saw._tree.gameObject.AddComponent<AudioManager>();
+        Program.LinkAssets(saw._tree._audioManager);
+        saw._tree.gameObject.SetActive(true);
+        var machine = new RuntimeAnimatorController();
+        var decide = ScriptableObject.CreateInstance<DecideWoodcuttingGamemodeState>();
+        decide._coopModeTriggerName = "Coop";
+        var clip = ScriptableObject.CreateInstance<ClipCatState>();
+        clip._clip = true;
+        clip._exitTrigger = "Clipped";
+        var sawing = ScriptableObject.CreateInstance<SawingCoopState>();
+        sawing._maxSawWidth = 2f;
+        machine.AddState("Decide", 1f, decide);
+        machine.AddState("ClipCat", 1f, clip);
+        machine.AddState("Sawing", 1f, sawing);
+        machine.AddTransition("Decide", "ClipCat", "Coop");
+        machine.AddTransition("ClipCat", "Sawing", "Clipped");
+        saw._stateMachineAnimator = site.AddComponent<Animator>();
+        saw._stateMachineAnimator.runtimeAnimatorController = machine;
+        site.AddComponent<StateMachineExtension>();
+        MulticharacterActivityInteractionResponse Side(string name, float x)
+        {
+            var side = Part<MulticharacterActivityInteractionResponse>(site, name);
+            side.gameObject.layer = (int)LayerType.INTERACTABLE;
+            side.transform.position = new Vector3(x, 0f, 0f);
+            side.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            side._multicharacterActivity = saw;
+            side.gameObject.SetActive(true);
+            return side;
+        }
+        var stellaSide = Side("StellaSide", 0.5f);
+        stellaSide.gameObject.AddComponent<InputInteraction>();
+        var catSide = Side("CatSide", 3.5f);
+        var catInteraction = catSide.gameObject.AddComponent<Interaction>();
+        catInteraction._excludeCharacterType.Add(CharacterType.Player);
+        var coopTarget = Part<WorldAgendaTarget>(catSide.gameObject, "CoopTarget");
+        coopTarget.transform.position = catSide.transform.position;
+        coopTarget.agendaTarget = AgendaTarget.JOIN_COOPACTIVITY;
+        coopTarget._interactWith = catInteraction;
+        var toggles = stellaSide.gameObject.AddComponent<InteractionResponseCharacterTypeToggles>();
+        toggles._interactionResponse = stellaSide;
+        toggles._toggles.Add(new InteractionResponseCharacterTypeToggles.ToggleSet { characterType = CharacterType.Player, enabledWhileActive = new List<GameObject> { coopTarget.gameObject } });
+        site.SetActive(true);
+        EngineHost.Run(1f);
+        Character stella = GameUtil.PlayerCharacter, cat = GameUtil.CatCharacter;
+        Assert.InRange(cat.transform.position.x, -2f, 0f);
+
+        ReInput.Host.SetButton(0, (int)InputType.INTERACT, true);
+        EngineHost.Step(2);
+        ReInput.Host.SetButton(0, (int)InputType.INTERACT, false);
+        EngineHost.Run(5f);
+        Assert.Equal(BaseMulticharacterActivity.ActivityState.Running, saw.state);
+        Assert.Same(stella, saw.mainCharacter);
+        Assert.Same(cat, saw.otherCharacter);
+        Assert.Equal(stella._attachPoints["Cat"].position, cat.transform.position);
+
+        for (int stroke = 0; stroke < 5; stroke++)
+        {
+            ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, stroke % 2 == 0 ? 1f : -1f);
+            EngineHost.Run(0.5f);
+        }
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        Assert.False(saw._tree.intact);
+        Assert.Empty(_errors);
+    }
 }
