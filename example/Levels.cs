@@ -43,10 +43,27 @@ public static class Levels
         GameObject credits = UI("Credits", screen);
         credits.SetActive(false);
         GameObject slot = UI("SaveSlot1", mainMenu);
-        slot.AddComponent<SaveSlotButton>();
+        var saveSlot = slot.AddComponent<SaveSlotButton>();
         slot.AddComponent<EnableIfHasSaveMenuAction>();
         slot.AddComponent<ChangeLevelMenuAction>()._level = Scene(FirstLevel);
         mainMenu.AddComponent<SetSelectedElementOnEnable>()._element = slot;
+        // The slot's delete confirmation (DELETE_GAME on a saved slot), shown instead of the main menu: it holds the erase,
+        // which the slot gives its index; yes erases, no closes. LOAD_AUTOSAVE opens the autosave loading (its menu is not
+        // in the scripts).
+        GameObject confirm = saveSlot._newGameConfirmCanvas = UI("DeleteConfirm", screen);
+        confirm.SetActive(false);
+        var erase = confirm.AddComponent<EraseSaveGameMenuAction>();
+        erase._closeOnErase = confirm;
+        confirm.AddComponent<SetSelectedElementOnEnable>()._element = Answer(confirm, "Yes", 0f, erase.Activate);
+        Answer(confirm, "No", -60f, () => confirm.SetActive(false));
+        var hideMenu = confirm.AddComponent<ToggleObjectsOnEnable>();
+        hideMenu._gameObjects = new[] { mainMenu };
+        hideMenu._forceToggleOff = true;
+        var showMenu = confirm.AddComponent<ToggleObjectsOnDisable>();
+        showMenu._gameObjects = new[] { mainMenu };
+        showMenu._forceToggleOn = true;
+        saveSlot._loadAutoSave = UI("LoadAutoSave", screen);
+        saveSlot._loadAutoSave.SetActive(false);
 
         var pause = pauseObject.AddComponent<PauseScreen>();
         pause._screen = screen;
@@ -70,7 +87,7 @@ public static class Levels
         new GameObject("Level", typeof(LevelSettings));
         var floor = new GameObject("Floor") { layer = (int)LayerType.LEVEL_BOUND };
         floor.AddComponent<BoxCollider2D>().size = new Vector2(60f, 1f);
-        floor.transform.position = new Vector3(0f, -1.3f, 0f);
+        floor.transform.position = new Vector3(0f, 0.7f, 0f); // its top above the sea line (y = 0.8), as the game's decks are
         var navigation = new GameObject("Navigation") { layer = (int)LayerType.NAVIGATION };
         navigation.transform.SetParent(floor.transform, false);
         navigation.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(-30f, 0.5f), new Vector2(30f, 0.5f) };
@@ -78,12 +95,24 @@ public static class Levels
         foreach ((SpawnPointType type, GameObject character, float x) in new[] { (SpawnPointType.STELLA, GameUtil.PlayerObject, 0f), (SpawnPointType.CAT, GameUtil.CatObject, -1.5f) })
         {
             var point = new GameObject(type + "SpawnPoint");
-            point.transform.position = new Vector3(x, -0.8f, 0f);
+            point.transform.position = new Vector3(x, 1.2f, 0f);
             point.AddComponent<SpawnPoint>()._type = new SpawnPointTypeStruct { type = type };
             var use = point.AddComponent<UseSpawnPoint>();
             use._target = character;
             use._types.Add(new SpawnPointTypeStruct { type = type });
         }
+    }
+
+    // A button of a confirmation, whose submit gives its answer.
+    static GameObject Answer(GameObject confirm, string name, float y, System.Action answer)
+    {
+        GameObject button = UI(name, confirm);
+        button.transform.localPosition = new Vector3(0f, y, 0f);
+        button.AddComponent<BaseButton>();
+        var submit = new EventTrigger.Entry { eventID = EventTriggerType.Submit };
+        submit.callback.AddListener(data => answer());
+        button.AddComponent<EventTrigger>().triggers.Add(submit);
+        return button;
     }
 
     static GameObject UI(string name, GameObject parent)

@@ -35,6 +35,8 @@ public static class NavigationMap
         map.MapFXController._HorizontalLine = Child(map.MapFXController.transform, "Horizontal");
         map.MapFXController._VerticalLine = Child(map.MapFXController.transform, "Vertical");
         map._navTrajectoryPath = Part<FX_NavTrajectoryPath>(map._destinationHolder, "Path");
+        map._navTrajectoryPath._navLineObject = TrajectoryElement("NavLine");
+        map._navTrajectoryPath._navPointObject = TrajectoryElement("NavPoint");
 
         NavTrajectory trajectory = map._navTrajectory = Part<NavTrajectory>(map._destinationHolder, "Trajectory");
         trajectory._boat = Part<SpriteRenderer>(trajectory.transform, "Boat");
@@ -56,6 +58,15 @@ public static class NavigationMap
         var child = new GameObject(name) { layer = (int)LayerType.MAP }.transform;
         child.SetParent(parent, false);
         return child;
+    }
+
+    // A prefab of the trajectory's lines and points: the element's sprite, tinted and scaled as the path is drawn and confirmed.
+    static GameObject TrajectoryElement(string name)
+    {
+        var element = EngineHost.CreatePrefab(name).AddComponent<FX_UITrajectoryElement>();
+        element.gameObject.layer = (int)LayerType.MAP;
+        element._spriteRenderer = element.gameObject.AddComponent<SpriteRenderer>();
+        return element.gameObject;
     }
 
     static T Part<T>(Transform parent, string name) where T : Component => Child(parent, name).gameObject.AddComponent<T>();

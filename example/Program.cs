@@ -126,6 +126,7 @@ public static class Program
         loader.SetActive(false);
         Type platformManager = typeof(GameUtil).Assembly.GetType("PlatformManager"); // internal to the game's assembly
         platformManager.GetField("_enableWhenReady").SetValue(platform.AddComponent(platformManager), loader);
+        platform.AddComponent<EpicGamesStoreComponent>(); // the Epic Games Store build's settings (its ids are not in the scripts)
         var loadStartMenu = new GameObject("LoadStartMenu");
         loadStartMenu.SetActive(false);
         loadStartMenu.transform.SetParent(loader.transform, false);
@@ -154,6 +155,9 @@ public static class Program
         log._glimCollectMessagePrefab = EngineHost.CreatePrefab("GlimCollectMessage").AddComponent<GlimCollectActivityMessage>();
         log._debugMessagePrefab = EngineHost.CreatePrefab("DebugMessage").AddComponent<ActivityLogMessage>();
         EngineHost.CreatePrefab("Text").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(log._debugMessagePrefab.transform, false);
+        log._itemCollectMessagePrefab._itemNameText = MessageText(log._itemCollectMessagePrefab, "ItemName");
+        log._itemCollectMessagePrefab._countText = MessageText(log._itemCollectMessagePrefab, "Count");
+        log._glimCollectMessagePrefab._quantityText = MessageText(log._glimCollectMessagePrefab, "Quantity");
         var spawner = new GameObject("PersistentObjectSpawnManagers");
         spawner.SetActive(false);
         spawner.AddComponent<PersistentObjectSpawnManagers>()._managers = managers;
@@ -183,7 +187,12 @@ public static class Program
         var inventory = new GameObject("MainInventory") { tag = "MainInventory" };
         inventory.SetActive(false);
         inventory.AddComponent<PersistentObject>();
-        LinkAssets(inventory.AddComponent<MainInventory>());
+        var mainInventory = inventory.AddComponent<MainInventory>();
+        LinkAssets(mainInventory);
+        // The main inventory's data: the player's whole stock, which the game never finds full (its all-items cheat holds
+        // every kind of item in it), room for 999 kinds.
+        mainInventory._setPropertiesFromData = true;
+        mainInventory._inventoryData.capacity = 999;
         // The global sound managers the pickups ("Chest") and the map ("Map") play on.
         var sounds = new GameObject("GlobalAudio");
         sounds.SetActive(false);
@@ -197,6 +206,14 @@ public static class Program
         }
         (GameObject player, GameObject cat) = Characters.Build();
         EngineHost.ActivateTogether(platform, spawner, rig, inventory, sounds, player, cat);
+    }
+
+    // A text child of an activity log message prefab.
+    static TMPro.TextMeshProUGUI MessageText(Component message, string name)
+    {
+        var text = EngineHost.CreatePrefab(name).AddComponent<TMPro.TextMeshProUGUI>();
+        text.transform.SetParent(message.transform, false);
+        return text;
     }
 
     // The PathfinderManager prefab's pathfinders and its navigation graph over the levels' NAVIGATION edges; the

@@ -28,12 +28,19 @@ public class ActivityLogTests
         return GameUtil.ActivityLog.GetComponentsInChildren<T>().Where(m => !m.expired).ToArray();
     }
 
+    // Stella holding three kinds of items: a pickup of two Shells (its body resting on the ground, its trigger collecting)
+    // dropped on the first level's floor lies there; she walks into it and holds a fourth kind.
     [Fact]
-    public void PickingUpAnItemPutsItInTheMainInventoryAndLogsItsMessage()
+    public void ItemDroppedOnTheFloorLiesThereAndStellaWalkingIntoItHoldsAFourthKindWhoseMessageNamesIt()
     {
+        foreach (string kind in new[] { "Rope", "Plank", "Seed" })
+        {
+            GameUtil.MainInventory.AddItem(Item(kind), 1);
+        }
         ItemData shell = Item("Shell");
         var pickupObject = new GameObject("Pickup", typeof(Rigidbody2D));
         pickupObject.SetActive(false);
+        pickupObject.transform.position = new Vector3(2f, 4f, 0f);
         var graphics = new GameObject("Graphics").transform;
         graphics.SetParent(pickupObject.transform);
         var pickup = pickupObject.AddComponent<ItemPickup>();
@@ -44,15 +51,22 @@ public class ActivityLogTests
         pickup._spriteBackground = new GameObject("Background").AddComponent<SpriteRenderer>();
         pickup.defaultSlurpCurve = ScriptableObject.CreateInstance<CurveData>();
         pickup.defaultSlurpCurve.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        pickup.forcedPickupCharacter = GameUtil.PlayerCharacter;
+        pickup._groundCollider = pickupObject.AddComponent<CapsuleCollider2D>();
+        pickup._groundCollider.size = new Vector2(0.5f, 0.5f);
+        pickup._pickupTrigger = pickupObject.AddComponent<CircleCollider2D>();
+        pickup._pickupTrigger.isTrigger = true;
         pickupObject.SetActive(true);
 
         EngineHost.Run(1f);
+        Assert.Equal(1.45f, pickupObject.transform.position.y, 1); // on the floor, whose top is at 1.2
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Run(0.5f);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        EngineHost.Run(1f);
 
         Assert.Equal(2, GameUtil.MainInventory.GetItemCount(shell));
-        ItemCollectActivityMessage message = Assert.Single(Shown<ItemCollectActivityMessage>());
-        Assert.Same(shell, message.currentlyDisplaying);
-        Assert.Equal(2, message.currentCount);
+        ItemCollectActivityMessage message = Shown<ItemCollectActivityMessage>().Single(m => m.currentlyDisplaying == shell);
+        Assert.Equal(("Shell", "+2"), (message._itemNameText.text, message._countText.text));
         Assert.True(pickupObject == null);
     }
 
@@ -125,7 +139,7 @@ public class ActivityLogTests
         orb.lightsource = orb.gfx.gameObject.AddComponent<SpriteRenderer>();
         orb.flare = orb.gfx.gameObject.AddComponent<SpriteRenderer>();
         orb.flareOpacityOverTime = orb.flareOpacityOverTimeBeforeSeek = AnimationCurve.Constant(0f, 1f, 1f);
-        // A meteor of the level's meteor shower falling beside Stella, 30 glim in orbs of 10.
+        // A meteor of the level's meteor shower falling beside Stella, 40 glim in orbs of 10.
         var shower = new GameObject("MeteorShower");
         shower.SetActive(false);
         var spawner = shower.AddComponent<MeteorSpawner>();
@@ -141,12 +155,12 @@ public class ActivityLogTests
         meteor._onGroundCenterParticles = new GameObject("CenterParticles").AddComponent<ParticleSystem>();
         meteor._rewardDisappearTime = 30f;
         meteor.StartPoint = new Vector2(2f, 10f);
-        meteor.EndPoint = new Vector2(2f, 0f);
+        meteor.EndPoint = new Vector2(2f, 2f);
         meteor.Speed = 100f;
         meteor.MeteorSpawner = spawner;
         meteor._rewardSpawner = meteorObject.AddComponent<CollectibleRewardSpawner>();
         meteor._rewardSpawner._glimCollect.glimParticles = orb;
-        meteor._rewardSpawner._glimCollect.nbGlimsToSpawn = 30;
+        meteor._rewardSpawner._glimCollect.nbGlimsToSpawn = 40;
         meteorObject.SetActive(true);
         EngineHost.Step(5);
 
@@ -158,14 +172,14 @@ public class ActivityLogTests
             orbs = Object.FindObjectsOfType<GlimCollectParticle>();
         }
         ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
-        Assert.Equal(3, orbs.Length);
+        Assert.Equal(4, orbs.Length);
         // Each orb waits up to a second, then flies to Stella for a second, its light fading as it goes.
         EngineHost.Run(1.05f);
         Assert.All(orbs, o => Assert.True(o.lightsource.color.a > 0f));
 
         EngineHost.Run(1f);
         Assert.Empty(Object.FindObjectsOfType<GlimCollectParticle>());
-        Assert.Equal(30, Assert.Single(Shown<GlimCollectActivityMessage>()).currentCount);
+        Assert.Equal("+40", Assert.Single(Shown<GlimCollectActivityMessage>())._quantityText.text);
     }
 
     [Fact]

@@ -139,7 +139,7 @@ public class ActivityTests : System.IDisposable
         ItemData seed = Item("CarrotSeed", 1, planting);
         var plot = new GameObject("GardenPlot") { layer = (int)LayerType.INTERACTABLE };
         plot.SetActive(false);
-        plot.transform.position = new Vector3(0.5f, 0f, 0f);
+        plot.transform.position = new Vector3(0.5f, 2f, 0f);
         plot.AddComponent<BoxCollider2D>().isTrigger = true;
         var soil = plot.AddComponent<PlantingSeedContainer>();
         plot.AddComponent<DirectTradeHandler>();

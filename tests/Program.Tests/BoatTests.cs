@@ -138,6 +138,7 @@ public class BoatTests
         var activity = BuildModeScene();
         var station = new GameObject("BuildStation") { layer = (int)LayerType.INTERACTABLE };
         station.SetActive(false);
+        station.transform.position = new Vector3(0f, 2f, 0f);
         station.AddComponent<BoxCollider2D>().isTrigger = true;
         station.AddComponent<Interactable>()._activity = activity;
         station.AddComponent<InputInteraction>();
@@ -247,7 +248,7 @@ public class BoatTests
     {
         NewRun.StartGame();
         var ladder = new GameObject("Ladder").AddComponent<BoatAutomaticLadder>();
-        ladder.transform.position = new Vector3(3f, 2.2f, 0f); // 3 above the first level's floor
+        ladder.transform.position = new Vector3(3f, 4.2f, 0f); // 3 above the first level's floor
         ladder._climbZone = ladder.gameObject.AddComponent<BoxCollider2D>();
         EngineHost.Step();
 

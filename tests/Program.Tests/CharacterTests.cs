@@ -106,7 +106,7 @@ public class CharacterTests
         Press(InputType.JUMP, false);
         EngineHost.Run(1.5f);
 
-        Assert.Equal(0f, player.position.y, 2);
+        Assert.Equal(2f, player.position.y, 2);
         Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
         Assert.Equal(new[] { typeof(PlayerJumpBehaviour), typeof(PlayerGlideBehaviour), typeof(PlayerDoubleJumpBehaviour) },
             started.FindAll(b => b is PlayerJumpBehaviour || b is PlayerGlideBehaviour).ConvertAll(b => b.GetType()));
@@ -128,7 +128,7 @@ public class CharacterTests
         EngineHost.Run(0.5f);
         ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 0f);
         Assert.IsType<PlayerLadderBehaviour>(manager._lastBehaviour);
-        Assert.True(player.position.y > 1.5f);
+        Assert.True(player.position.y > 3.5f);
         Assert.Equal(0.3f, player.position.x, 2);
 
         Press(InputType.TELEPORT_TO_PLAYER);
@@ -170,7 +170,7 @@ public class CharacterTests
         BehaviourManager manager = StartOnGround();
         var loom = new GameObject("Loom") { layer = (int)LayerType.INTERACTABLE };
         loom.SetActive(false);
-        loom.transform.position = new Vector3(0.5f, 0f, 0f);
+        loom.transform.position = new Vector3(0.5f, 2f, 0f);
         loom.AddComponent<BoxCollider2D>().isTrigger = true;
         var response = loom.AddComponent<PlayAnimationsInteractionResponse>();
         response._animations = new List<string> { "Interact" };
@@ -209,7 +209,7 @@ public class CharacterTests
         bubble._boundary = bubble.gameObject.AddComponent<BoxCollider2D>();
         var spirit = new GameObject("Spirit") { layer = (int)LayerType.INTERACTABLE };
         spirit.SetActive(false);
-        spirit.transform.position = new Vector3(0.5f, 0f, 0f);
+        spirit.transform.position = new Vector3(0.5f, 2f, 0f);
         spirit.AddComponent<BoxCollider2D>().isTrigger = true;
         var talk = spirit.AddComponent<QueryConversationResponse>();
         talk._conversationManager = spirit.AddComponent<ConversationManager>();
@@ -242,7 +242,7 @@ public class CharacterTests
         StartOnGround();
         var barrel = new GameObject("Barrel") { layer = (int)LayerType.INTERACTABLE };
         barrel.SetActive(false);
-        barrel.transform.position = new Vector3(2f, 0f, 0f);
+        barrel.transform.position = new Vector3(2f, 2f, 0f);
         barrel.AddComponent<BoxCollider2D>().isTrigger = true;
         var outlinable = barrel.AddComponent<Outlinable>();
         outlinable.OutlineColor = ScriptableObject.CreateInstance<ColorData>();
@@ -282,7 +282,7 @@ public class CharacterTests
         EngineHost.Step(2);
         Assert.Equal(2, started.FindAll(b => b is PlayerDashBehaviour).Count);
 
-        player().position = new Vector3(0f, 5f, 0f);
+        player().position = new Vector3(0f, 7f, 0f);
         EngineHost.Run(0.3f);
         Press(InputType.JUMP);
         EngineHost.Step(3);
@@ -298,18 +298,18 @@ public class CharacterTests
         BehaviourManager manager = GameUtil.PlayerCharacter._behaviourManager;
         List<BaseBehaviour> started = Record(manager);
         Transform player = GameUtil.PlayerCharacter.transform;
-        player.position = new Vector3(0f, 2.7f, 0f);
+        player.position = new Vector3(0f, 4.7f, 0f);
 
         EngineHost.Run(1f);
-        Assert.Equal(0f, player.position.y, 2);
+        Assert.Equal(2f, player.position.y, 2);
         Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
 
         Press(InputType.JUMP);
         EngineHost.Step(10);
-        Assert.True(player.position.y > 1f);
+        Assert.True(player.position.y > 3f);
         Press(InputType.JUMP, false);
         EngineHost.Run(1.5f);
-        Assert.Equal(0f, player.position.y, 2);
+        Assert.Equal(2f, player.position.y, 2);
         Assert.Equal(new[] { typeof(PlayerJumpBehaviour), typeof(PlayerFallBehaviour), typeof(PlayerIdleBehaviour) }, started.ConvertAll(b => b.GetType()).GetRange(started.Count - 3, 3));
 
         Press(InputType.JUMP);

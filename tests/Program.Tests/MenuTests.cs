@@ -352,4 +352,31 @@ public class MenuTests : System.IDisposable
         Assert.Equal(new[] { false }, answers);
         Assert.Empty(_exceptions);
     }
+
+    // A saved game's slot in the start menu: DELETE_GAME opens its confirmation in place of the main menu, yes erases
+    // the save and brings the menu back, and the next run finds the slot empty.
+    [Fact]
+    public void PlayerDeletesASavedSlotAndTheNextRunFindsItEmpty()
+    {
+        NewRun.StartGame();
+        GameFlagManager.GetInstance().AddFlag(GameFlag.INTRO_SEQUENCE_DONE);
+        SaveManager.GetInstance().SaveGame();
+        NewRun.Start(keepSaves: true);
+        NewRun.StartMenu();
+        GameObject menu = PauseScreen.GetInstance()._mainMenu;
+        GameObject confirm = menu.GetComponentInChildren<SaveSlotButton>()._newGameConfirmCanvas;
+        Assert.True(EnableIfHasSaveMenuAction.HasSave(0));
+
+        Press((int)InputType.DELETE_GAME);
+        EngineHost.Step();
+        Assert.True(confirm.activeSelf);
+        Assert.False(menu.activeSelf);
+        Press(UISubmit);
+        Assert.False(confirm.activeSelf);
+        Assert.True(menu.activeSelf);
+
+        NewRun.Start(keepSaves: true);
+        NewRun.StartMenu();
+        Assert.False(EnableIfHasSaveMenuAction.HasSave(0));
+    }
 }

@@ -5,7 +5,7 @@ using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// Each test starts as a new run of the player: a reset engine, no save game in memory, no platform chosen
+// Each test starts as a new run of the player: a reset engine, a new save manager, no platform chosen
 // yet (PlatformManager starts the platform once a process, as Steam's API allows), no pause screen, player
 // input state or time modifiers kept from the last run, and an empty save folder.
 static class NewRun
@@ -18,8 +18,7 @@ static class NewRun
     {
         EngineHost.Reset();
         typeof(SaveManager).Assembly.GetType("PlatformManager").GetField("s_EverInialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        SaveManager.GetInstance().ResetSaveManager();
-        SaveManager.GetInstance().SetCurrentSave(0);
+        typeof(SaveManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(PauseScreen).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(GameUtil).GetField("_playerInput", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         ((System.Collections.IList)typeof(GameUtil).GetField("_timeModifiers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();

@@ -61,14 +61,20 @@ public class PlatformPathfindingTests
         Assert.False(saves.GetUserInfoData.SaveGameExist(1));
     }
 
-    [Fact]
-    public void SteamWithoutItsServiceRunningFallsBackToNoSignedInUserButStillSaves()
+    // The player's streaming assets with the Platform.info file that names the store the build is for.
+    static void PlatformInfo(string platform)
     {
         string streaming = Path.Combine(Saves, "StreamingAssets");
         Directory.CreateDirectory(Path.Combine(streaming, "Localization", "en"));
         File.Copy(Path.Combine(StreamingAssets, "Localization", "en", "info.json"), Path.Combine(streaming, "Localization", "en", "info.json"));
-        File.WriteAllText(Path.Combine(streaming, "Platform.info"), "STEAM\n");
+        File.WriteAllText(Path.Combine(streaming, "Platform.info"), platform + "\n");
         Application.streamingAssetsPath = streaming;
+    }
+
+    [Fact]
+    public void SteamWithoutItsServiceRunningFallsBackToNoSignedInUserButStillSaves()
+    {
+        PlatformInfo("STEAM");
         Start();
 
         var signedIn = new GameObject("SignedIn");
@@ -165,14 +171,16 @@ public class PlatformPathfindingTests
     }
 
     // The map's projector as a level holds it: interacting turns its switch on, whose object raises the flag that
-    // shows the navigation map; the map's closing ends the interaction. Then a bridge the level shows updates the
+    // shows the navigation map; the map's closing ends the interaction. Opened again, a destination right of the boat
+    // confirmed: the boat sails there, stops and the save holds its position. Then a bridge the level shows updates the
     // pathfinding and joins the navigation graph.
     [Fact]
-    public void PlayerOpensTheNavigationMapAtTheProjectorAndAShownBridgeJoinsTheGraph()
+    public void PlayerOpensTheNavigationMapAtTheProjectorSailsToAConfirmedDestinationAndAShownBridgeJoinsTheGraph()
     {
         NewRun.StartGame();
         var projector = new GameObject("Projector") { layer = (int)LayerType.INTERACTABLE };
         projector.SetActive(false);
+        projector.transform.position = new Vector3(0f, 2f, 0f);
         projector.AddComponent<BoxCollider2D>().isTrigger = true;
         var shown = new GameObject("MapShown");
         shown.transform.SetParent(projector.transform);
@@ -201,6 +209,21 @@ public class PlatformPathfindingTests
         EngineHost.Run(1f);
         Assert.Equal(0f, map._canvasGroup.alpha);
         Assert.False(response.running);
+        ReInput.Host.SetButton(0, (int)InputType.ACTION_CANCEL, false);
+        ReInput.Host.SetButton(0, (int)InputType.INTERACT, false);
+        EngineHost.Step();
+        ReInput.Host.SetButton(0, (int)InputType.INTERACT, true);
+        EngineHost.Run(1f);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Run(0.5f);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        Vector2 destination = map._cursor.transform.localPosition;
+        ReInput.Host.SetButton(0, (int)InputType.UI_SUBMIT, true);
+        EngineHost.Run(2f);
+        Assert.True(destination.x > 6f);
+        Assert.Equal(destination, GameUtil.NavSystem.boatPosition);
+        Assert.False(GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_BOAT_NAVIGATING));
+        Assert.Equal(destination, typeof(SaveGame).GetField("_boatPosition", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SaveManager.GetInstance().CurrentSaveGame));
 
         var bridge = new GameObject("Bridge");
         bridge.SetActive(false);
@@ -210,5 +233,24 @@ public class PlatformPathfindingTests
         bridge.SetActive(true);
         EngineHost.Step();
         Assert.NotNull(GameUtil.PathfinderManager.globalNavigationGraph.GetSurfaceFromCollider(deck));
+    }
+
+    // The Epic Games Store build: the PlatformManager finds the store's component and starts its platform, and the boot
+    // waits for the store's sign-in, where no user is signed in.
+    [Fact]
+    public void EpicBuildStartsItsPlatformAndWaitsAtTheBootWithNoUserSignedIn()
+    {
+        var errors = new System.Collections.Generic.List<string>();
+        Action<string, LogType> logged = (message, type) => { if (type != LogType.Log) errors.Add(message); };
+        EngineHost.Logged += logged;
+        PlatformInfo("EPIC");
+        Program.LoadFirstScene();
+        EngineHost.Run(2f);
+        EngineHost.Logged -= logged;
+
+        Assert.Empty(errors);
+        Assert.Equal(Program.FirstScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Type platform = typeof(SaveManager).Assembly.GetType("PlatformManager");
+        Assert.False((bool)platform.GetMethod("HasActiveUser").Invoke(platform.GetProperty("Instance").GetValue(null), null));
     }
 }

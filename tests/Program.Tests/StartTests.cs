@@ -64,6 +64,6 @@ public class StartTests
         Assert.NotNull(GameObject.FindGameObjectWithTag("MainInventory"));
         Assert.Equal(0f, GameUtil.PlayerObject.transform.position.x, 1);
         Assert.True(GameUtil.PlayerCharacter._physicsManager.isGrounded);
-        Assert.Equal(0f, GameUtil.CatObject.transform.position.y, 1);
+        Assert.Equal(2f, GameUtil.CatObject.transform.position.y, 1);
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Epic Online Services SDK (Epic.OnlineServices.Platform): the SDK initializes, but creating the
-// platform fails (returns null) as when the SDK's runtime isn't there.
+// Stand-in for the Epic Online Services SDK (Epic.OnlineServices.Platform): the SDK initializes and creates its
+// platform, whose services answer as when no user is signed in.
 using Epic.OnlineServices.Achievements;
 using Epic.OnlineServices.Auth;
 using Epic.OnlineServices.Connect;
@@ -39,7 +39,7 @@ namespace Epic.OnlineServices.Platform
 
         public static Result Initialize(InitializeOptions options) => Result.Success;
 
-        public static PlatformInterface Create(Options options) => null;
+        public static PlatformInterface Create(Options options) => new PlatformInterface();
 
         public static Result Shutdown() => Result.Success;
 

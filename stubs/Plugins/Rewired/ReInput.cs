@@ -334,15 +334,18 @@ namespace Rewired
 
     internal sealed class Latch
     {
-        float m_Value, m_Prev;
+        float m_Value, m_Prev, m_FixedTimeSet;
         internal int frame;
         internal Controller source;
 
         internal float value => Time.frameCount >= frame ? m_Value : m_Prev;
 
-        internal bool down => Time.frameCount == frame && m_Value != 0f && m_Prev == 0f;
+        // Read in a fixed step (Rewired updates in FixedUpdate too), a change shows at the first fixed step after it.
+        bool changed => Time.inFixedTimeStep ? System.Math.Abs(Time.fixedTime - m_FixedTimeSet - Time.fixedDeltaTime) < Time.fixedDeltaTime / 2f : Time.frameCount == frame;
 
-        internal bool up => Time.frameCount == frame && m_Value == 0f && m_Prev != 0f;
+        internal bool down => changed && m_Value != 0f && m_Prev == 0f;
+
+        internal bool up => changed && m_Value == 0f && m_Prev != 0f;
 
         internal void Set(float v)
         {
@@ -354,6 +357,7 @@ namespace Rewired
             m_Prev = now;
             m_Value = v;
             frame = Time.frameCount + 1;
+            m_FixedTimeSet = Time.fixedTime;
         }
     }
 

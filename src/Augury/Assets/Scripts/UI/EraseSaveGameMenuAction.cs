@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// Confirmation of a save slot deletion: clears the save of the slot and closes the confirmation.
+// Confirmation of a save slot deletion: clears the save of the slot, writes the cleared slot and the user info
+// so that the erase lasts, and closes the confirmation.
 public class EraseSaveGameMenuAction : BaseMenuAction
 {
     public int _saveIndex;
@@ -9,6 +10,7 @@ public class EraseSaveGameMenuAction : BaseMenuAction
     public override void Activate()
     {
         SaveManager.GetInstance().ClearSaveFile(_saveIndex);
+        SaveManager.GetInstance().SaveGame(_saveIndex);
         if (_closeOnErase != null)
         {
             _closeOnErase.SetActive(false);
