@@ -443,7 +443,7 @@ public class ActivityTests : System.IDisposable
         {
             var side = Part<MulticharacterActivityInteractionResponse>(site, name);
             side.gameObject.layer = (int)LayerType.INTERACTABLE;
-            side.transform.position = new Vector3(x, 0f, 0f);
+            side.transform.position = new Vector3(x, 2f, 0f);
             side.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
             side._multicharacterActivity = saw;
             side.gameObject.SetActive(true);

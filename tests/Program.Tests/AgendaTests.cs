@@ -219,7 +219,7 @@ public class AgendaTests
     {
         var root = new GameObject(type.ToString()) { layer = (int)LayerType.NPC };
         root.SetActive(false);
-        root.transform.position = new Vector3(x, 0f, 0f);
+        root.transform.position = new Vector3(x, 2f, 0f);
         root.AddComponent<Rigidbody2D>();
         var body = root.AddComponent<CapsuleCollider2D>();
         body.size = new Vector2(0.6f, 1.6f);
@@ -275,7 +275,7 @@ public class AgendaTests
     {
         var station = new GameObject(typeof(T).Name) { layer = (int)LayerType.INTERACTABLE };
         station.SetActive(false);
-        station.transform.position = new Vector3(x, 0f, 0f);
+        station.transform.position = new Vector3(x, 2f, 0f);
         station.AddComponent<BoxCollider2D>().isTrigger = true;
         T response = station.AddComponent<T>();
         var spot = station.AddComponent<WorldAgendaTarget>();
@@ -307,7 +307,7 @@ public class AgendaTests
         forge._transformationTable._table = new List<NPCDummyTransformation> { new NPCDummyTransformation { itemIn = new ItemStack(ore, 1), itemCreated = ingot, gameTimeWait = new ValueRange(1f, 1f) } };
         forge.gameObject.SetActive(true);
         string[] clips = { "Work_In", "Work", "Work_End" };
-        Spot(AgendaTarget.WELCOME, new Vector3(-5f, -0.8f, 0f));
+        Spot(AgendaTarget.WELCOME, new Vector3(-5f, 1.2f, 0f));
         Character smith = Walker(SpiritType.DEER, -5f, clips, Entry<ProduceItemsAgendaEntry>("Smith", AgendaTarget.STATION_FORGE).gameObject, Entry<IdleActionAgendaEntry>("Home", AgendaTarget.WELCOME).gameObject);
         Character idler = Walker(SpiritType.OWL, -7f, clips, Entry<ProduceItemsAgendaEntry>("Smith", AgendaTarget.STATION_FORGE).gameObject, Entry<DoNothingAgendaEntry>("Idle").gameObject);
         smith._inventory.AddItem(ore, 2);

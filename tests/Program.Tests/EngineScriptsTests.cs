@@ -98,7 +98,7 @@ public class EngineScriptsTests
         recipe._stages.Add(new RecipeStage { overrideItemTime = true, timeRequiredOverride = 1f, output = soup });
         GameObject pot = Scene("CookingPot", typeof(BoxCollider2D), typeof(DirectTradeHandler), typeof(CraftingResponse), typeof(InputInteraction));
         pot.layer = (int)LayerType.INTERACTABLE;
-        pot.transform.position = new Vector3(0.5f, 0f, 0f);
+        pot.transform.position = new Vector3(0.5f, 2f, 0f);
         pot.GetComponent<BoxCollider2D>().isTrigger = true;
         var cook = pot.GetComponent<CraftingResponse>();
         cook._technical.recipeTable = ScriptableObject.CreateInstance<RecipeTable>();
