@@ -1,8 +1,8 @@
 // The start's characters: the player (Stella, named "MainCharacter" and tagged "Player") and the cat (tagged "Cat"), built as the
 // game's scenes hold them: a persistent root with its body (Rigidbody2D, collider, PhysicsManager, one-way platform
 // manager, everlight sparkles and radius) and Character, a "Controller" child with its controller (the cat's holds the follower
-// that drives it while no second player plays), the player's camera bounds, a "Sprite" child with the tk2d sprite, animator and
-// everlight, a "Behaviours" child with the BehaviourManager and the player behaviours it chooses between, and a
+// that drives it while no second player plays), the player's camera bounds, a "Sprite" child with the tk2d sprite, animator, palette
+// swap and everlight, a "Behaviours" child with the BehaviourManager and the player behaviours it chooses between, and a
 // "TradeWindows" child with the game's trade windows. Build also defines the Rewired actions.
 using System.Reflection;
 using Rewired;
@@ -16,9 +16,9 @@ public static class Characters
     // The clips that loop.
     static readonly string[] Loops = { "Idle", "Run", "Fall", "Glide", "Swim", "Dive", "Climb", "ClimbIdle", "Zipline" };
 
-    // Besides the UI actions, the actions the menus read while the DEFAULT category is off: pausing, and a save
-    // slot's delete and autosave load in the start menu.
-    static readonly InputType[] MenuActions = { InputType.PAUSE, InputType.DELETE_GAME, InputType.LOAD_AUTOSAVE };
+    // Besides the UI actions, the actions the menus read while the DEFAULT category is off: pausing, a save
+    // slot's delete and autosave load in the start menu, and the cancel that closes the cheat display.
+    static readonly InputType[] MenuActions = { InputType.PAUSE, InputType.DELETE_GAME, InputType.LOAD_AUTOSAVE, InputType.ACTION_CANCEL };
 
     // Builds the player and the cat, both still inactive: the scene wakes them with its other objects.
     public static (GameObject player, GameObject cat) Build()
@@ -91,6 +91,7 @@ public static class Characters
         GameObject sprite = Child(root, "Sprite");
         sprite.AddComponent<tk2dSprite>();
         sprite.AddComponent<tk2dSpriteAnimator>().Library = library;
+        sprite.AddComponent<PaletteSwap>(); // the character's colours, which the colour menu edits
         Child(sprite, "Everlight").AddComponent<tk2dSprite>();
 
         GameObject behaviours = Child(root, "Behaviours");
@@ -214,7 +215,7 @@ public static class Characters
     }
 
     // The piece's rect transform, as its OnValidate wrote it into the prefab.
-    static void Validate(UIPiece piece)
+    public static void Validate(UIPiece piece)
     {
         typeof(UIPiece).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(piece, null);
     }
@@ -225,7 +226,7 @@ public static class Characters
         return new ConfigurableInput { type = ConfigurableInput.Type.Action, action = action };
     }
 
-    static ConfigurableInput Axis(ConfigurableInput.AxisDirection direction)
+    public static ConfigurableInput Axis(ConfigurableInput.AxisDirection direction)
     {
         return new ConfigurableInput { type = ConfigurableInput.Type.Axis, direction = direction };
     }

@@ -23,6 +23,12 @@ public static class NavigationMap
         map._mapInfoDisplayEvents = Part<MapInfoDisplay>(canvas, "MapInfoEvents");
         map._promptControllerPiece = Part<InputPromptControllerPiece>(canvas, "Prompts");
         map._mapCamera = Part<Camera>(root.transform, "MapCamera").gameObject.AddComponent<tk2dCamera>();
+        // The fog of war: the reveal camera draws what the boat has revealed into the texture of the fog's quad over the
+        // map, and reads it back for what is visible.
+        map._revealHandler = Part<Camera>(root.transform, "RevealCamera").gameObject.AddComponent<NavMapRevealMapHandler>();
+        MeshFilter fog = Part<MeshFilter>(root.transform, "Fog");
+        fog.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(200f, 200f, 0f)) };
+        map._revealHandler._fogRenderer = fog.gameObject.AddComponent<MeshRenderer>();
         map._destinationHolder = Child(root.transform, "Destinations");
         map._cursor = Child(map._destinationHolder, "Cursor").gameObject;
         map._cursorSpeed = AnimationCurve.Linear(0f, 3.5f, 1f, 7f);

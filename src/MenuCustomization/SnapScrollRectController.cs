@@ -27,12 +27,12 @@ public class SnapScrollRectController : MonoBehaviour
             controller = GameUtil.MainPlayerController;
         }
 
-        if (_moveRightControl.GetInputPositive(_controller, true))
+        if (_moveRightControl.GetInputPositive(controller, true))
         {
             _snapScrollRect.SelectNext();
         }
 
-        if (_moveLeftControl.GetInputPositive(_controller, true))
+        if (_moveLeftControl.GetInputPositive(controller, true))
         {
             _snapScrollRect.SelectPrevious();
         }

@@ -32,22 +32,22 @@ public class SnapScrollRectGridController : MonoBehaviour
             controller = GameUtil.MainPlayerController;
         }
 
-        if (_moveRightControl.GetInputPositive(_controller, true) && _snapScrollRect.currentIndex % step != step - 1)
+        if (_moveRightControl.GetInputPositive(controller, true) && _snapScrollRect.currentIndex % step != step - 1)
         {
             _snapScrollRect.SelectNext();
         }
 
-        if (_moveLeftControl.GetInputPositive(_controller, true) && _snapScrollRect.currentIndex % step != 0)
+        if (_moveLeftControl.GetInputPositive(controller, true) && _snapScrollRect.currentIndex % step != 0)
         {
             _snapScrollRect.SelectPrevious();
         }
 
-        if (_moveDownControl.GetInputPositive(_controller, true) && _snapScrollRect.currentIndex + step < _snapScrollRect._content.childCount)
+        if (_moveDownControl.GetInputPositive(controller, true) && _snapScrollRect.currentIndex + step < _snapScrollRect._content.childCount)
         {
             _snapScrollRect.GoTo(_snapScrollRect.currentIndex + step);
         }
 
-        if (_moveUpControl.GetInputPositive(_controller, true) && _snapScrollRect.currentIndex - step >= 0)
+        if (_moveUpControl.GetInputPositive(controller, true) && _snapScrollRect.currentIndex - step >= 0)
         {
             _snapScrollRect.GoTo(_snapScrollRect.currentIndex - step);
         }

@@ -293,4 +293,127 @@ public class BoatTests
 
         Assert.Equal(new BoatComponentData[] { cheapA, cheapB, expensive, unknownCheap, null }, menu);
     }
+
+    // Player 0 presses a button for two frames and lets it go, then waits a moment.
+    static void Press(InputType input)
+    {
+        ReInput.Host.SetButton(0, (int)input, true);
+        EngineHost.Step(2);
+        ReInput.Host.SetButton(0, (int)input, false);
+        EngineHost.Run(0.3f);
+    }
+
+    // A station of the first level: its trigger, its response and its INTERACT.
+    static T Station<T>(string name) where T : InteractionResponse
+    {
+        var station = new GameObject(name) { layer = (int)LayerType.INTERACTABLE };
+        station.SetActive(false);
+        station.AddComponent<BoxCollider2D>().isTrigger = true;
+        station.AddComponent<InputInteraction>();
+        return station.AddComponent<T>();
+    }
+
+    // A shrine as a level holds it: INTERACT focuses and shows its upgrade screen, whose blocker track (the icebreaker,
+    // then the rockbreaker) buys the next upgrade on ACTION_ACCEPT when its glims and items are there.
+    [Fact]
+    public void ShrinesFirstInteractOpensItsTrackWhichRefusesAnUnaffordableUpgradeAndBuysAnAffordableOne()
+    {
+        NewRun.StartGame();
+        var ore = ScriptableObject.CreateInstance<ItemData>();
+        var icebreaker = ScriptableObject.CreateInstance<BoatBlockerUpgradeData>();
+        icebreaker.flagToSet = GameFlag.BOAT_UPGRADE_ICEBREAKER;
+        icebreaker.glimCost = 40;
+        icebreaker.requirements.Add(new BoatData.RequiredItem { item = ore, quantity = 2 });
+        var rockbreaker = ScriptableObject.CreateInstance<BoatBlockerUpgradeData>();
+        rockbreaker.flagToSet = GameFlag.BOAT_UPGRADE_ROCKBREAKER;
+        GameUtil.BoatManager._boatBlockerUpgrades.AddRange(new[] { icebreaker, rockbreaker });
+
+        var screen = new GameObject("ShrineScreen", typeof(RectTransform));
+        screen.SetActive(false);
+        var display = screen.AddComponent<ShrineUpgradeDisplay>();
+        display._closeInput = Characters.Press(InputType.ACTION_CANCEL);
+        var track = Make<BlockersUpgradeTrack>("Track", screen.transform);
+        display._track = track;
+        display._trackDisplay = track._upgradeTrackDisplay = track.gameObject.AddComponent<UpgradeTrackDisplay>();
+        track._purchaseInput = Characters.Press(InputType.ACTION_ACCEPT);
+        track._requirementsContainer = Make<RectTransform>("Requirements", track.transform);
+        track._requirementsTemplate = EngineHost.CreatePrefab("Requirement").AddComponent<RequirementDisplayComponent>();
+        track._requirementsTemplate._quantity = Make<TextMeshProUGUI>("Quantity", track._requirementsTemplate.transform);
+        track._requirementsTemplate._name = Make<TextMeshProUGUI>("Name", track._requirementsTemplate.transform);
+        track._requirementsTemplate._icon = track._requirementsTemplate.gameObject.AddComponent<Image>();
+        track._descriptionText = Make<TextMeshProUGUI>("Description", track.transform);
+        track._glimCost = Make<TextMeshProUGUI>("GlimCost", track.transform);
+        var upgrades = track._upgradeSelector = Make<GridSelectorPiece>("Upgrades", track.transform);
+        upgrades._gridSettings = new GridSelectorUtility.GridSettings { viewport = (RectTransform)upgrades.transform, content = Make<RectTransform>("Content", upgrades.transform), orientation = GridSelectorUtility.Orientation.Horizontal, orientationConstraint = 1 };
+        upgrades._gridControls = new GridSelectorUtility.GridControls { moveRight = Characters.Axis(ConfigurableInput.AxisDirection.Right), moveLeft = Characters.Axis(ConfigurableInput.AxisDirection.Left), moveUp = new ConfigurableInput(), moveDown = new ConfigurableInput() };
+        Make<SelectablePiece>("Icebreaker", upgrades._gridSettings.content);
+        Make<SelectablePiece>("Rockbreaker", upgrades._gridSettings.content);
+        var shrine = Station<OpenShrineDisplayInteractionResponse>("Shrine");
+        shrine._sequence = Make<PlaySequence>("Sequence", shrine.transform);
+        shrine._display = display;
+        shrine.gameObject.SetActive(true);
+        GameUtil.CurrencyManager.SetCurrencyNoEvents(20);
+        GameUtil.MainInventory.AddItem(ore, 2, false);
+        EngineHost.Run(0.3f);
+
+        Press(InputType.INTERACT);
+        Assert.True(track.visible && track.focused);
+        Press(InputType.ACTION_ACCEPT);
+        Assert.False(icebreaker.purchased);
+        Assert.Equal(20, GameUtil.CurrencyManager.currency);
+
+        GameUtil.CurrencyManager.SetCurrencyNoEvents(45);
+        Press(InputType.ACTION_ACCEPT);
+        Assert.True(icebreaker.purchased);
+        Assert.False(rockbreaker.purchased);
+        Assert.Equal(5, GameUtil.CurrencyManager.currency);
+        Assert.Equal(0, GameUtil.MainInventory.GetItemCount(ore));
+    }
+
+    // A fast travel station as a level holds it: INTERACT turns its switch on, whose objects raise the flags that show the
+    // navigation map as the fast travel map; the cursor moved onto an isle of the map (revealed in the save), UI_SUBMIT
+    // picks the isle.
+    [Fact]
+    public void FastTravelMapOpenedAtItsStationPicksTheIsleUnderTheCursor()
+    {
+        NewRun.StartGame();
+        NavMap map = GameUtil.NavSystem._navMap;
+        var revealed = new byte[map._revealHandler._width * map._revealHandler._height]; // the save's map, all revealed by the boat's travels
+        System.Array.Fill(revealed, (byte)255);
+        SaveManager.GetInstance().CurrentSaveGame._mapReveal = revealed;
+        var isle = new GameObject("Isle") { tag = "FastTravelPoint", layer = (int)LayerType.MAP };
+        isle.transform.SetParent(map._destinationHolder, false);
+        isle.transform.localPosition = new Vector3(5f, 2f, 0f);
+        isle.AddComponent<BoxCollider2D>().size = new Vector2(4f, 8f);
+        isle.AddComponent<NavObject>();
+        var station = Station<FastTravelMapInteractionResponse>("FastTravelStation");
+        station._targetSwitch = station.gameObject.AddComponent<BaseSwitch>();
+        station._targetSwitch._enableWhenActive = System.Array.ConvertAll(new[] { GameFlag.TEMP_STELLA_SHOW_NAVIGATION_MAP, GameFlag.TEMP_STELLA_FAST_TRAVEL_MAP }, flag =>
+        {
+            var raise = Make<TempFlagWhenEnabled>(flag.ToString(), station.transform);
+            raise._flag.flag = flag;
+            return raise.gameObject;
+        });
+        station._toggleMode = ToggleSwitchInteractionResponse.ToggleMode.ON_OFF;
+        station._toggleOnInteractionEnd = true;
+        station._target = station.gameObject.AddComponent<LastInteractingCharacterTarget>();
+        station._target._interactionResponse = station;
+        station.gameObject.SetActive(true);
+        EngineHost.Run(0.3f);
+
+        Press(InputType.INTERACT);
+        EngineHost.Run(1f);
+        Assert.Equal(1f, map._canvasGroup.alpha);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Run(0.5f);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        Vector2 cursor = map._cursor.transform.localPosition;
+
+        Press(InputType.UI_SUBMIT);
+        EngineHost.Run(1f);
+        Assert.Equal(cursor, GameUtil.NavSystem.origin);
+        Assert.Equal(cursor, GameUtil.NavSystem.destination);
+        Assert.Equal(0f, map._canvasGroup.alpha);
+        Assert.False(station.running);
+    }
 }

@@ -352,4 +352,181 @@ public class MenuTests : System.IDisposable
         Assert.Equal(new[] { false }, answers);
         Assert.Empty(_exceptions);
     }
+
+    // An active part of a menu: a UI object under its parent.
+    static GameObject Part(string name, Transform parent)
+    {
+        GameObject go = UI(name, parent);
+        go.SetActive(true);
+        return go;
+    }
+
+    // A snap scroll list of entries, snapping the selected one to its viewport's centre.
+    static SnapScrollRect SnapList(string name, Transform parent, int entries = 0)
+    {
+        var list = UI(name, parent).AddComponent<SnapScrollRect>();
+        list._viewport = (RectTransform)list.transform;
+        list._content = (RectTransform)Part("Content", list.transform).transform;
+        for (int i = 0; i < entries; i++)
+        {
+            Part("Entry" + i, list._content);
+        }
+        list.gameObject.SetActive(true);
+        return list;
+    }
+
+    // The boat's wardrobe: INTERACT plays its sequence, which shows the colour menu (its categories, their presets and
+    // the characters' previews); ACTION_CANCEL leaves it.
+    [Fact]
+    public void ColourMenuOpensAtItsStationWithBothCharactersPalettesAndClosesOnCancel()
+    {
+        NewRun.StartGame();
+        var station = new GameObject("Wardrobe") { layer = (int)LayerType.INTERACTABLE };
+        station.SetActive(false);
+        station.AddComponent<BoxCollider2D>().isTrigger = true;
+        var response = station.AddComponent<PlaySequenceInteractionResponse>();
+        response._sequence = Part("Sequence", station.transform).AddComponent<PlaySequence>();
+        response._endOnSequenceEnd = false;
+        Transform window = Part("ColourMenu", response._sequence.transform).transform;
+        var menu = window.gameObject.AddComponent<ColorMenuDisplay>();
+        menu._inputInteraction = station.AddComponent<InputInteraction>();
+        menu._mainWindow = Part("Window", window);
+        menu._stellaPreview = Part("StellaPreview", window);
+        menu._catPreview = Part("CatPreview", window);
+        PaletteSwap stella = menu._stellaPreview.AddComponent<PaletteSwap>(), cat = menu._catPreview.AddComponent<PaletteSwap>();
+        menu._outfitPresetTitle = Part("Title", window).AddComponent<TextMeshProUGUI>();
+        menu._inputPromptController = Part("Prompts", window).AddComponent<InputPromptControllerPiece>();
+        menu._controls = new ColorMenuDisplay.Controls { back = Characters.Press(InputType.ACTION_CANCEL), save = Characters.Press(InputType.UI_COMMIT_TRADE) };
+        menu._categoryScrollRect = SnapList("Categories", window);
+        menu._presetScrollRect = SnapList("Presets", window);
+        menu._fullOutfitPresetScrollRect = SnapList("FullOutfits", window);
+        menu._categoryScrollRectController = window.gameObject.AddComponent<SnapScrollRectController>();
+        menu._preserScrollRectController = window.gameObject.AddComponent<SnapScrollRectGridController>();
+        menu._fullOutfitScrollRectController = window.gameObject.AddComponent<SnapScrollRectGridController>();
+        menu._outfitCategories = ScriptableObject.CreateInstance<AllOutfitCategories>();
+        menu._outfitCategories._allOutfitCategories.Add(new OutfitCategory { _outfitCharacter = OutfitCharacterType.STELLA, _displayNameLoc = "Stella" });
+        menu._outfitPresets = ScriptableObject.CreateInstance<AllOutfitPresetsData>();
+        var category = EngineHost.CreatePrefab("Category").AddComponent<ColorMenuDisplayComponent>();
+        category.displayImage = category.gameObject.AddComponent<UnityEngine.UI.Image>();
+        category.selectedImage = Part("Selected", category.transform).AddComponent<UnityEngine.UI.Image>();
+        menu._categoryComponentPrefab = category.gameObject;
+        station.SetActive(true);
+        EngineHost.Run(0.3f);
+
+        Press((int)InputType.INTERACT);
+        Assert.True(menu.isActiveAndEnabled);
+        Assert.Same(GameUtil.PlayerObject.GetComponentInChildren<PaletteSwap>()._paletteSwaps, stella._paletteSwaps);
+        Assert.Same(GameUtil.CatObject.GetComponentInChildren<PaletteSwap>()._paletteSwaps, cat._paletteSwaps);
+        Assert.Equal("Stella", menu._categoryScrollRect.currentSelection.name);
+
+        Press((int)InputType.ACTION_CANCEL);
+        Assert.False(window.gameObject.activeInHierarchy);
+        Assert.False(response.running);
+        Assert.Empty(_exceptions);
+    }
+
+    // A recipe whose output is worth the given glims.
+    static RecipeKnowledge Recipe(string name, int id, int glim)
+    {
+        var output = ScriptableObject.CreateInstance<ItemData>();
+        output.displayName = new LocalizedString(name);
+        output.relativeGlimValue = glim;
+        var recipe = ScriptableObject.CreateInstance<RecipeKnowledge>();
+        recipe.id = id;
+        recipe._stages.Add(new RecipeStage { output = output });
+        return recipe;
+    }
+
+    // A kitchen's recipe book: INTERACT opens its grid of the table's recipes, each slot's element naming its recipe and a
+    // grey cover over it while the recipe is not learned.
+    [Fact]
+    public void RecipeBookListsTheTablesRecipesLearnedOnesByNameTheOthersGreyedAndMovesWithHorizontal()
+    {
+        NewRun.StartGame();
+        RecipeKnowledge soup = Recipe("Soup", 901, 5), pie = Recipe("Pie", 902, 8);
+        soup.SetStatus(KnowledgeStatus.DISCOVERED, false);
+        var book = new GameObject("RecipeBook") { layer = (int)LayerType.INTERACTABLE };
+        book.SetActive(false);
+        book.AddComponent<BoxCollider2D>().isTrigger = true;
+        var display = book.AddComponent<RecipeBookDisplay>();
+        display._recipeTable = ScriptableObject.CreateInstance<RecipeTable>();
+        display._recipeTable._recipes.AddRange(new[] { pie, soup });
+        display._promptController = Part("Prompts", book.transform).AddComponent<InputPromptControllerPiece>();
+        var slot = EngineHost.CreatePrefab("RecipeSlot").AddComponent<SelectableRecipePiece>();
+        slot._element = slot.gameObject.AddComponent<RecipeElement>();
+        slot._element._sprite = slot.gameObject.AddComponent<UnityEngine.UI.Image>();
+        slot._element._displayName = Part("Name", slot.transform).AddComponent<TextMeshProUGUI>();
+        slot._element._description = Part("Description", slot.transform).AddComponent<TextMeshProUGUI>();
+        slot._disabledOverides.enabledInState = new List<GameObject> { UI("Grey", slot.transform) };
+        Characters.Validate(slot);
+        var list = UI("Recipes", book.transform).AddComponent<GridRecipeSelectorPiece>();
+        list._selectorSettings = new GridObjectSelectorSettings { selectableTemplate = slot };
+        list._gridSettings = new GridSelectorUtility.GridSettings { viewport = (RectTransform)list.transform, content = (RectTransform)Part("Content", list.transform).transform, orientation = GridSelectorUtility.Orientation.Horizontal, orientationConstraint = 1 };
+        list._gridControls = new GridSelectorUtility.GridControls { moveRight = Characters.Axis(ConfigurableInput.AxisDirection.Right), moveLeft = Characters.Axis(ConfigurableInput.AxisDirection.Left), moveUp = new ConfigurableInput(), moveDown = new ConfigurableInput() };
+        Characters.Validate(list);
+        display._recipeSelector = list;
+        book.AddComponent<InputInteraction>();
+        book.SetActive(true);
+        EngineHost.Run(0.3f);
+
+        Press((int)InputType.INTERACT);
+        var slots = list._gridSettings.content.GetComponentsInChildren<SelectableRecipePiece>();
+        Assert.Equal(new[] { "Soup", "???" }, Array.ConvertAll(slots, s => s._element._displayName.text));
+        Assert.Equal(new[] { false, true }, Array.ConvertAll(slots, s => s._disabledOverides.enabledInState[0].activeSelf));
+        Assert.Same(soup, list.selectedObject);
+
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Step(2);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        Assert.Same(pie, list.selectedObject);
+        Assert.Empty(_exceptions);
+    }
+
+    // A snap scroll list shown before its menu gives it its player's controller follows the main player's input meanwhile.
+    [Fact]
+    public void SnapScrollListShownBeforeItsControllerIsSetMovesWithTheMainPlayersInput()
+    {
+        NewRun.StartGame();
+        SnapScrollRect list = SnapList("List", null, 3);
+        var controller = list.gameObject.AddComponent<SnapScrollRectController>();
+        controller._snapScrollRect = list;
+        controller._moveRightControl = Characters.Axis(ConfigurableInput.AxisDirection.Right);
+        controller._moveLeftControl = Characters.Axis(ConfigurableInput.AxisDirection.Left);
+        EngineHost.Run(0.3f);
+
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Step();
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        Assert.Equal(1, list.currentIndex);
+        Assert.Empty(_exceptions);
+    }
+
+    // A DEV build (its Platform.info naming the DRM-free platform and DEV, as the build writes it): CHEAT_0 with CHEAT_1
+    // shows the cheats manager's display with the game's input off; ACTION_CANCEL closes it and gives input back.
+    [Fact]
+    public void DevBuildsCheatDisplayOpensOnBothCheatButtonsAndClosesOnCancelGivingInputBack()
+    {
+        string streaming = StreamingAssets();
+        File.WriteAllText(Path.Combine(streaming, "Platform.info"), "DRM_FREE\nDEV\n");
+        Application.streamingAssetsPath = streaming;
+        NewRun.StartGame();
+        var cheats = new GameObject("Cheats");
+        cheats.SetActive(false);
+        GameObject display = cheats.AddComponent<CheatsManager>()._display = UI("CheatDisplay", cheats.transform);
+        cheats.SetActive(true);
+        EngineHost.Run(0.3f);
+
+        ReInput.Host.SetButton(0, (int)InputType.CHEAT_0, true);
+        ReInput.Host.SetButton(0, (int)InputType.CHEAT_1, true);
+        EngineHost.Step(2);
+        ReInput.Host.SetButton(0, (int)InputType.CHEAT_0, false);
+        ReInput.Host.SetButton(0, (int)InputType.CHEAT_1, false);
+        Assert.True(display.activeSelf);
+        Assert.False(GameUtil.Input.IsEnabled(0));
+
+        Press((int)InputType.ACTION_CANCEL);
+        Assert.False(display.activeSelf);
+        Assert.True(GameUtil.Input.IsEnabled(0));
+        Assert.Empty(_exceptions);
+    }
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Graphics, GL, Gizmos, GUI, ColorUtility and Gradient (Unity engine): drawing
-// calls do nothing; colour conversion and gradient evaluation are real.
+// calls do nothing, but a texture blitted or copied into a render texture is copied; colour conversion and
+// gradient evaluation are real.
 using System;
 using UnityEngine.Rendering;
 
@@ -9,14 +10,24 @@ namespace UnityEngine
     {
         public static void Blit(Texture source, RenderTexture dest)
         {
+            CopyTexture(source, dest);
         }
 
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
         {
         }
 
+        // A texture's pixels copied into a render texture, sampled to its size.
         public static void CopyTexture(Texture src, Texture dst)
         {
+            if (src is Texture2D texture && dst is RenderTexture target)
+            {
+                Color32[] pixels = target.Pixels;
+                for (int i = 0; i < pixels.Length; i++)
+                {
+                    pixels[i] = texture.GetPixel(i % target.width * texture.width / target.width, i / target.width * texture.height / target.height);
+                }
+            }
         }
 
         public static void ExecuteCommandBuffer(CommandBuffer buffer) => buffer.Execute();

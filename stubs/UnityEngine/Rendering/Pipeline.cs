@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Rendering (Unity engine): command buffers that record their global shader
-// settings and apply them when executed, and the scriptable pipeline's types, which draw nothing.
+// settings and apply them when executed, the scriptable pipeline's types, which draw nothing, and GPU
+// read-backs of a render texture's pixels.
 using System;
 using System.Collections.Generic;
 using Unity.Collections;
@@ -348,12 +349,14 @@ namespace UnityEngine.Rendering
     {
         readonly bool m_Valid;
         readonly int m_Width, m_Height;
+        readonly Color32[] m_Pixels;
 
-        internal AsyncGPUReadbackRequest(int width, int height)
+        internal AsyncGPUReadbackRequest(int width, int height, Color32[] pixels)
         {
             m_Valid = true;
             m_Width = width;
             m_Height = height;
+            m_Pixels = pixels;
         }
 
         public bool done => true;
@@ -374,13 +377,14 @@ namespace UnityEngine.Rendering
             {
                 throw new InvalidOperationException("Cannot access the data as it is not available");
             }
-            return new NativeArray<T>(new T[m_Width * m_Height]);
+            return new NativeArray<T>(m_Pixels != null && typeof(T) == typeof(Color32) ? (T[])(object)m_Pixels : new T[m_Width * m_Height]);
         }
     }
 
     public static class AsyncGPUReadback
     {
-        public static AsyncGPUReadbackRequest Request(Texture src, int mipIndex = 0) => new AsyncGPUReadbackRequest(src.width, src.height);
+        // The render texture's pixels as they are now.
+        public static AsyncGPUReadbackRequest Request(Texture src, int mipIndex = 0) => new AsyncGPUReadbackRequest(src.width, src.height, (Color32[])(src as RenderTexture)?.m_Pixels?.Clone());
     }
 }
 

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Texture, Texture2D, Texture3D and RenderTexture (Unity engine): sizes and
-// settings kept; Texture2D/3D keep their pixels in memory; GPU work (ReadPixels, Create) does nothing.
+// settings kept; Texture2D/3D keep their pixels in memory, a RenderTexture those copied into it; other GPU work
+// (ReadPixels, Create) does nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Rendering;
@@ -290,6 +291,11 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         static readonly List<RenderTexture> s_Pool = new List<RenderTexture>();
+
+        // The pixels a texture blitted or copied into it left (cameras draw nothing into it), which a GPU read-back returns.
+        internal Color32[] m_Pixels;
+
+        internal Color32[] Pixels => m_Pixels ?? (m_Pixels = new Color32[m_Width * m_Height]);
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
         {

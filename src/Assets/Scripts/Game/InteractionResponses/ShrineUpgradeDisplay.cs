@@ -31,6 +31,7 @@ public class ShrineUpgradeDisplay : UIFocusPiece
     protected override void OnFocused()
     {
         base.OnFocused();
+        Show(); // the shrine focuses the display before showing it: its track is shown, and so ready, first
         _track.Focus(activeController);
     }
 
