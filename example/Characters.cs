@@ -57,6 +57,7 @@ public static class Characters
         npc._components.agenda = follower.AddComponent<Agenda>();
         npc._components.physicsManager = cat.GetComponent<PhysicsManager>();
         npc._components.pathfinder = follower.AddComponent<AStarPathfinder>();
+        npc._parameters.verticalJumpRange = npc._parameters.horizontalJumpRange = 3f; // it takes the JumpNodes within its jump
         var follow = Child(follower, "Follow Stella").AddComponent<FollowTargetAgendaEntry>();
         follow._target.target = AgendaTarget.PLAYER;
         follow._followRange = 1.5f;
@@ -141,7 +142,7 @@ public static class Characters
         var ledge = Behaviour<PlayerGrabLedgeBehaviour>(behaviours, 5, "GrabLedge");
         ledge._horizontalSpeed = new BalanceDataProperty(2f);
         ledge._horiztonalAcceleration = new BalanceDataProperty(20f);
-        ledge._allowedGroundOverlap = new BalanceDataProperty(0.5f);
+        ledge._allowedGroundOverlap = new BalanceDataProperty(1.3f); // past half the body: the grab holds her root, the capsule's centre, on the ledge
         ledge._animationAdjustSpeed = new BalanceDataProperty(10f);
         var ladder = Behaviour<PlayerLadderBehaviour>(behaviours, 5);
         ladder._climbLeftAnimation = ladder._climbRightAnimation = Animation("Climb");
@@ -214,7 +215,7 @@ public static class Characters
     }
 
     // The piece's rect transform, as its OnValidate wrote it into the prefab.
-    static void Validate(UIPiece piece)
+    public static void Validate(UIPiece piece)
     {
         typeof(UIPiece).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(piece, null);
     }
@@ -225,7 +226,7 @@ public static class Characters
         return new ConfigurableInput { type = ConfigurableInput.Type.Action, action = action };
     }
 
-    static ConfigurableInput Axis(ConfigurableInput.AxisDirection direction)
+    public static ConfigurableInput Axis(ConfigurableInput.AxisDirection direction)
     {
         return new ConfigurableInput { type = ConfigurableInput.Type.Axis, direction = direction };
     }

@@ -415,4 +415,87 @@ public class ActivityTests : System.IDisposable
         Assert.DoesNotContain(player, saw.interactingCharacters);
         Assert.Empty(_errors);
     }
+
+    static T UI<T>(GameObject parent, string name) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    // A furnace's recipe window as its prefab holds it, hidden by its own Awake: its prompts and a one-row grid of recipe
+    // pieces, each showing the items it takes and the one it gives.
+    static WorkstationTransformationChoiceDisplay RecipeWindow(GameObject furnace)
+    {
+        var window = UI<WorkstationTransformationChoiceDisplay>(furnace, "RecipeWindow");
+        window._controls = new WorkstationTransformationChoiceDisplay.Controls { confirm = Press(InputType.ACTION_ACCEPT), back = Press(InputType.ACTION_CANCEL) };
+        window._promptController = UI<InputPromptControllerPiece>(window.gameObject, "Prompts");
+        var piece = EngineHost.CreatePrefab("RecipePiece").AddComponent<SelectableWorkstationTransformationPiece>();
+        piece._bundleTitle = UI<TMPro.TextMeshProUGUI>(piece.gameObject, "Title");
+        piece._itemsToCollectHolder = UI<RectTransform>(piece.gameObject, "Takes");
+        piece._rewardsHolder = UI<RectTransform>(piece.gameObject, "Gives");
+        piece._itemRequirementTemplate = EngineHost.CreatePrefab("Requirement").AddComponent<RequirementDisplayComponent>();
+        piece._itemRequirementTemplate._quantity = UI<TMPro.TextMeshProUGUI>(piece._itemRequirementTemplate.gameObject, "Quantity");
+        piece._itemRequirementTemplate._name = UI<TMPro.TextMeshProUGUI>(piece._itemRequirementTemplate.gameObject, "Name");
+        piece._itemRequirementTemplate._icon = piece._itemRequirementTemplate.gameObject.AddComponent<UnityEngine.UI.Image>();
+        piece._rewardItemTemplate = EngineHost.CreatePrefab("Reward").AddComponent<ItemStackSelectablePiece>();
+        piece._rewardItemTemplate.displayImage = piece._rewardItemTemplate.gameObject.AddComponent<UnityEngine.UI.Image>();
+        var grid = UI<GridWorkstationRecipePiece>(window.gameObject, "Recipes");
+        grid._selectorSettings = new GridObjectSelectorSettings { selectableTemplate = piece };
+        grid._gridSettings = new GridSelectorUtility.GridSettings { viewport = (RectTransform)grid.transform, content = UI<RectTransform>(grid.gameObject, "Content"), orientation = GridSelectorUtility.Orientation.Horizontal, orientationConstraint = 1 };
+        Characters.Validate(piece);
+        Characters.Validate(grid);
+        window._transformationSelector = grid;
+        return window;
+    }
+
+    // A furnace as a level holds it: its INTERACTABLE trigger and InputInteraction answered by the furnace response, whose
+    // recipe window lists its recipe table and which puts the chosen recipe's items into the container that the anvil's
+    // minigame forges from. INTERACT opens the window with the first recipe selected; ACTION_ACCEPT puts Stella's ore in.
+    [Fact]
+    public void FurnaceRecipeWindowOpensOnInteractAndAcceptPutsTheOreIn()
+    {
+        NewRun.StartGame();
+        ItemData ore = Item("Ore");
+        var recipe = ScriptableObject.CreateInstance<WorkstationRecipe>();
+        recipe._requiredItems.Add(ore);
+        recipe.reward = Item("Ingot");
+        var table = ScriptableObject.CreateInstance<WorkstationRecipeTable>();
+        table._recipes.Add(recipe);
+        GameUtil.MainInventory.AddItem(ore, 1, false);
+        var furnace = new GameObject("Furnace") { layer = (int)LayerType.INTERACTABLE };
+        furnace.SetActive(false);
+        furnace.AddComponent<BoxCollider2D>().isTrigger = true;
+        var response = furnace.AddComponent<WorkstationFurnaceInteractionResponse>();
+        response._recipeTable = table;
+        response._itemContainer = furnace.AddComponent<Container>();
+        response._furnaceTrigger = new GameObject("FurnaceTrigger");
+        response._display = RecipeWindow(furnace);
+        furnace.AddComponent<InputInteraction>();
+        var anvil = new GameObject("Anvil");
+        anvil.SetActive(false);
+        response._minigame = anvil.AddComponent<WorkstationMinigame>();
+        response._minigame._parameters.recipeTable = table;
+        response._minigame._components.itemContainer = response._itemContainer;
+        anvil.SetActive(true);
+        furnace.SetActive(true);
+        EngineHost.Run(0.3f);
+        Assert.False(response._display.visible);
+
+        ReInput.Host.SetButton(0, (int)InputType.INTERACT, true);
+        EngineHost.Step(2);
+        ReInput.Host.SetButton(0, (int)InputType.INTERACT, false);
+        EngineHost.Run(0.5f);
+        Assert.True(response._display.visible);
+        Assert.Equal(new[] { ore }, ((GridWorkstationRecipePiece)response._display._transformationSelector).selectedObject.itemsToCollect);
+
+        ReInput.Host.SetButton(0, (int)InputType.ACTION_ACCEPT, true);
+        EngineHost.Step(2);
+        Assert.Equal(1, response._itemContainer.GetItemCount(ore));
+        Assert.Equal(0, GameUtil.MainInventory.GetItemCount(ore));
+        Assert.Same(recipe, response._minigame.currentMinigameRecipe);
+        Assert.False(response._display.visible);
+        Assert.False(response.running);
+        Assert.Empty(_errors);
+    }
 }

@@ -60,7 +60,7 @@ public class BoatTests
         go.SetActive(true);
     }
 
-    static BuildModeActivity BuildModeScene()
+    static BuildModeActivity BuildModeScene(int boats = 0)
     {
         var boat = new GameObject("Boat");
         boat.SetActive(false);
@@ -94,7 +94,7 @@ public class BoatTests
         activity._improveSmoke = Make<ParticleSystem>("ImproveSmoke");
         activity._displayTemplate = display;
         activity._customizationDisplayTemplate = EngineHost.CreatePrefab("Customize").AddComponent<StructureCustomizationDisplay>();
-        activity._upgradeDisplayTemplate = EngineHost.CreatePrefab("Upgrade").AddComponent<UIFocusPiece>();
+        activity._upgradeDisplayTemplate = boats == 0 ? EngineHost.CreatePrefab("Upgrade").AddComponent<UIFocusPiece>() : UpgradeScreen(boats);
         activity._destroyBuildingDisplayTemplate = EngineHost.CreatePrefab("Destroy").AddComponent<ConfirmDestroyBuildingDisplay>();
         activity._buildingNameDisplay = Make<SimpleTextDisplay>("BuildingName");
         activity._photoMode = Make<PhotoModeController>("PhotoMode");
@@ -125,17 +125,18 @@ public class BoatTests
         return activity;
     }
 
-    // A new game, its boat manager and the house known to the data manager, in build mode on the boat: the
-    // player pressed INTERACT at the boat's build station.
-    static BuildModeActivity EnterBuildMode(BoatBuildingData house, out BoatManager boatManager)
+    // A new game, its boat manager (with the boats it upgrades to, if any) and the house known to the data manager, in
+    // build mode on the boat: the player pressed INTERACT at the boat's build station.
+    static BuildModeActivity EnterBuildMode(BoatBuildingData house, out BoatManager boatManager, params BoatData[] boats)
     {
         NewRun.StartGame();
         boatManager = GameUtil.BoatManager;
+        boatManager._upgradeOrder.AddRange(boats);
         house.id = 1;
         house.SetStatus(KnowledgeStatus.DISCOVERED, false);
         GameUtil.DataManager._boatBuildingDataTable._datas.Add(house);
         SceneManager.RegisterScene("House", BuildHouseScene);
-        var activity = BuildModeScene();
+        var activity = BuildModeScene(boats.Length);
         var station = new GameObject("BuildStation") { layer = (int)LayerType.INTERACTABLE };
         station.SetActive(false);
         station.AddComponent<BoxCollider2D>().isTrigger = true;
@@ -292,5 +293,94 @@ public class BoatTests
         menu.Sort(new BoatComponentDataComparer());
 
         Assert.Equal(new BoatComponentData[] { cheapA, cheapB, expensive, unknownCheap, null }, menu);
+    }
+
+    static BoatData Boat(BoatType type, int glim, ItemData planks, int quantity)
+    {
+        var boat = ScriptableObject.CreateInstance<BoatData>();
+        boat.type = type;
+        boat.scene = Levels.Scene("Assets/Scenes/Boat/" + type);
+        boat.glimCost = glim;
+        boat.requiredItems.Add(new BoatData.RequiredItem { item = planks, quantity = quantity });
+        return boat;
+    }
+
+    // The build mode's upgrade screen as its prefab holds it: the shrine's upgrade display holding the boat's upgrade
+    // track, a one-row grid with a piece per boat, and the chosen boat's requirements, glim cost and description.
+    static ShrineUpgradeDisplay UpgradeScreen(int boats)
+    {
+        var screen = EngineHost.CreatePrefab("Upgrade").AddComponent<ShrineUpgradeDisplay>();
+        screen._closeInput = Characters.Press(InputType.ACTION_CANCEL);
+        var track = Make<BoatUpgradeTrack>("Track", screen.transform);
+        screen._track = track;
+        screen._trackDisplay = track._upgradeTrackDisplay = track.gameObject.AddComponent<UpgradeTrackDisplay>();
+        track._purchaseInput = Characters.Press(InputType.ACTION_ACCEPT);
+        track._requirementsContainer = Make<RectTransform>("Requirements", track.transform);
+        track._requirementsTemplate = EngineHost.CreatePrefab("Requirement").AddComponent<RequirementDisplayComponent>();
+        track._requirementsTemplate._quantity = Make<TextMeshProUGUI>("Quantity", track._requirementsTemplate.transform);
+        track._requirementsTemplate._name = Make<TextMeshProUGUI>("Name", track._requirementsTemplate.transform);
+        track._requirementsTemplate._icon = track._requirementsTemplate.gameObject.AddComponent<Image>();
+        track._descriptionText = Make<TextMeshProUGUI>("Description", track.transform);
+        track._glimCost = Make<TextMeshProUGUI>("GlimCost", track.transform);
+        GridSelectorPiece selector = track._upgradeSelector = Make<GridSelectorPiece>("Boats", track.transform);
+        selector._gridSettings = new GridSelectorUtility.GridSettings { viewport = (RectTransform)selector.transform, content = Make<RectTransform>("Content", selector.transform), orientation = GridSelectorUtility.Orientation.Horizontal, orientationConstraint = 1 };
+        selector._gridControls.moveRight = Characters.Axis(ConfigurableInput.AxisDirection.Right);
+        selector._gridControls.moveLeft = Characters.Axis(ConfigurableInput.AxisDirection.Left);
+        for (int i = 0; i < boats; i++)
+        {
+            Characters.Validate(Make<SelectablePiece>("Boat" + i, selector._gridSettings.content));
+        }
+        return screen;
+    }
+
+    static void Press(InputType action)
+    {
+        ReInput.Host.SetButton(0, (int)action, true);
+        EngineHost.Step(2);
+        ReInput.Host.SetButton(0, (int)action, false);
+        EngineHost.Run(0.3f);
+    }
+
+    // HORIZONTAL pushed right for a frame: the track's inputs have no cooldown.
+    static void MoveRight()
+    {
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Step();
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
+        EngineHost.Run(0.3f);
+    }
+
+    // In build mode's upgrade screen, HORIZONTAL moves from the boat sailed to the next one, which ACTION_ACCEPT buys with
+    // glim and planks; the one after it is refused while unaffordable, and ACTION_CANCEL leaves build mode.
+    [Fact]
+    public void BoatUpgradeScreenBuysTheNextBoatRefusesAnUnaffordableOneAndCancelLeaves()
+    {
+        var planks = ScriptableObject.CreateInstance<ItemData>();
+        BoatData large = Boat(BoatType.LARGE, 50, planks, 2);
+        BuildModeActivity activity = EnterBuildMode(Building("House", 30, planks, 2), out BoatManager boatManager,
+            Boat(BoatType.STARTUP, 0, planks, 0), large, Boat(BoatType.HUGE, 500, planks, 2));
+        GameUtil.CurrencyManager.SetCurrencyNoEvents(120);
+        GameUtil.MainInventory.AddItem(planks, 3, false);
+        // The station's menu opens the upgrades, as its button's event does in the scene.
+        activity.TransitionToState((int)BuildModeActivity.BuildModeState.UPGRADE);
+        EngineHost.Run(0.5f);
+        var selector = activity.GetComponentInChildren<BoatUpgradeTrack>()._upgradeSelector;
+        Assert.Equal(0, selector.currentIndex);
+
+        MoveRight();
+        Assert.Equal(1, selector.currentIndex);
+        Press(InputType.ACTION_ACCEPT);
+        Assert.Same(large, boatManager.GetCurrentBoatData());
+        Assert.Equal(70, GameUtil.CurrencyManager.currency);
+        Assert.Equal(1, GameUtil.MainInventory.GetItemCount(planks));
+
+        MoveRight();
+        Press(InputType.ACTION_ACCEPT);
+        Assert.Equal(2, selector.currentIndex);
+        Assert.Same(large, boatManager.GetCurrentBoatData());
+        Assert.Equal(70, GameUtil.CurrencyManager.currency);
+
+        Press(InputType.ACTION_CANCEL);
+        Assert.False(activity.running);
     }
 }

@@ -401,4 +401,51 @@ public class CharacterTests
         EngineHost.Step(2);
         Assert.True(response.running);
     }
+
+    // A thin one-way platform as a level holds it: on the PASSTHROUGH layer, its collider used by its PlatformEffector2D,
+    // its navigation edge along its top.
+    internal static GameObject OneWayPlatform(Vector3 position)
+    {
+        var platform = new GameObject("Platform") { layer = (int)LayerType.PASSTHROUGH };
+        platform.SetActive(false);
+        platform.transform.position = position;
+        var box = platform.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(4f, 0.2f);
+        box.usedByEffector = true;
+        platform.AddComponent<PlatformEffector2D>();
+        var navigation = new GameObject("Navigation") { layer = (int)LayerType.NAVIGATION };
+        navigation.transform.SetParent(platform.transform, false);
+        navigation.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(-2f, 0.1f), new Vector2(2f, 0.1f) };
+        navigation.AddComponent<UpdatePathfindingOnEnable>();
+        platform.SetActive(true);
+        return platform;
+    }
+
+    // Jumping with UP held under a one-way platform above her reach, Stella passes up through it, grabs its ledge and
+    // stands on it; jumping again, she lands back on it from above.
+    [Fact]
+    public void PlayerJumpsUpThroughAOneWayPlatformGrabsItsLedgeAndLandsBackOnIt()
+    {
+        BehaviourManager manager = StartOnGround();
+        Transform player = GameUtil.PlayerCharacter.transform;
+        OneWayPlatform(new Vector3(0f, 2.8f, 0f)); // its top 3.7 above her feet
+        List<BaseBehaviour> started = Record(manager);
+
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 1f);
+        Press(InputType.JUMP);
+        EngineHost.Run(1.5f);
+        Assert.Contains(started, b => b is PlayerGrabLedgeBehaviour);
+        Assert.Equal(3.7f, player.position.y, 1);
+
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 0f);
+        Press(InputType.JUMP, false);
+        EngineHost.Step();
+        Press(InputType.JUMP);
+        EngineHost.Step(10);
+        Assert.True(player.position.y > 4.5f);
+        Press(InputType.JUMP, false);
+        EngineHost.Run(1.5f);
+        Assert.Equal(3.7f, player.position.y, 1);
+        Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
+    }
 }

@@ -211,4 +211,29 @@ public class PlatformPathfindingTests
         EngineHost.Step();
         Assert.NotNull(GameUtil.PathfinderManager.globalNavigationGraph.GetSurfaceFromCollider(deck));
     }
+
+    // Stella stands on a one-way platform that a JumpNode joins to the floor below: the cat, an NPC the game's
+    // pathfinding moves, walks to the node, jumps from it up through the platform and lands on it by her.
+    [Fact]
+    public void CatFollowsStellaByJumpingFromAJumpNodeUpThroughAOneWayPlatform()
+    {
+        NewRun.StartGame();
+        var node = new GameObject("JumpNode");
+        node.SetActive(false);
+        var jump = node.AddComponent<JumpNode>();
+        jump.jumpStartLocation = new GameObject("Start").transform;
+        jump.jumpStartLocation.position = new Vector3(0f, -0.6f, 0f); // just above the floor
+        jump.jumpGoalLocation = new GameObject("Goal").transform;
+        jump.jumpGoalLocation.position = new Vector3(0f, 1.4f, 0f); // just above the platform
+        jump.jumpInputDirection = Vector2.up;
+        node.SetActive(true);
+        CharacterTests.OneWayPlatform(new Vector3(1f, 1.1f, 0f));
+        GameUtil.PlayerCharacter.transform.position = new Vector3(2.5f, 2f, 0f);
+        Transform cat = GameUtil.CatCharacter.transform;
+
+        EngineHost.Run(4f);
+
+        Assert.Equal(2f, cat.position.y, 1);
+        Assert.InRange(cat.position.x, 1f, 2.5f);
+    }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Physics2D (Unity engine): the 2D world's step (bodies moved by velocity and gravity, dynamic
-// ones stopped against solid colliders, then trigger and collision messages for the pairs that start, keep and stop
-// touching) and its queries.
+// ones stopped against solid colliders, one-way platforms only from above, then trigger and collision messages for the
+// pairs that start, keep and stop touching) and its queries.
 // Host part: gravity, queriesHitTriggers and IgnoreLayerCollision set the project's physics settings.
 using System;
 using System.Collections.Generic;
@@ -29,6 +29,7 @@ namespace UnityEngine
         static readonly List<Collider2D> s_Colliders = new List<Collider2D>();
         static readonly List<Rigidbody2D> s_Bodies = new List<Rigidbody2D>();
         static readonly HashSet<(int, int)> s_IgnoredPairs = new HashSet<(int, int)>();
+        static readonly HashSet<(int, int)> s_PassingOneWay = new HashSet<(int, int)>();
         static readonly int[] s_LayerMasks = new int[32];
         static Dictionary<(int, int), Contact> s_Contacts = new Dictionary<(int, int), Contact>();
 
@@ -50,6 +51,7 @@ namespace UnityEngine
             s_Colliders.Clear();
             s_Bodies.Clear();
             s_IgnoredPairs.Clear();
+            s_PassingOneWay.Clear();
             s_Contacts.Clear();
             for (int i = 0; i < 32; i++)
             {
@@ -150,17 +152,35 @@ namespace UnityEngine
                 {
                     if (GetIgnoreLayerCollision(mine.gameObject.layer, other.gameObject.layer) || GetIgnoreCollision(mine, other) || !Near(other, Box(mine.WorldShapes())))
                     {
+                        s_PassingOneWay.Remove(Key(mine, other));
                         continue;
                     }
                     float depth = Separation(mine.WorldShapes(), other.WorldShapes(), out Vector2 normal);
-                    if (depth < 0f)
+                    if (depth < 0f && !PassesOneWay(mine, other, normal))
                     {
                         body.position += normal * -depth;
                         float into = Vector2.Dot(body.velocity, normal);
                         body.velocity -= normal * Mathf.Min(into, 0f);
                     }
+                    else if (depth > 0f)
+                    {
+                        s_PassingOneWay.Remove(Key(mine, other));
+                    }
                 }
             }
+        }
+
+        // A collider used by its enabled one-way PlatformEffector2D stops only a body that meets it with the contact normal
+        // within its surface arc around its up (one landing on it); one that met it otherwise (from below or the side)
+        // passes through until they part, as Unity's effector disables such a contact. The contact itself is still reported.
+        static bool PassesOneWay(Collider2D body, Collider2D other, Vector2 normal)
+        {
+            PlatformEffector2D effector = other.usedByEffector ? other.GetComponent<PlatformEffector2D>() : null;
+            if (effector == null || !effector.enabled || !effector.useOneWay)
+            {
+                return false;
+            }
+            return s_PassingOneWay.Contains(Key(body, other)) || Vector2.Angle(other.transform.up, normal) >= effector.surfaceArc / 2f && s_PassingOneWay.Add(Key(body, other));
         }
 
         internal static (Vector2 min, Vector2 max) Box(List<Shape2D> shapes)
