@@ -57,6 +57,7 @@ public static class Characters
         npc._components.agenda = follower.AddComponent<Agenda>();
         npc._components.physicsManager = cat.GetComponent<PhysicsManager>();
         npc._components.pathfinder = follower.AddComponent<AStarPathfinder>();
+        npc._parameters.verticalJumpRange = npc._parameters.horizontalJumpRange = 3f; // it takes the JumpNodes within its jump
         // Above its following (the agenda runs its first available entry): a co-op activity's second side, once shown.
         Child(follower, "Join Co-op Activity").AddComponent<InteractAgendaEntry>()._target.target = AgendaTarget.JOIN_COOPACTIVITY;
         var follow = Child(follower, "Follow Stella").AddComponent<FollowTargetAgendaEntry>();
@@ -149,7 +150,7 @@ public static class Characters
         var ledge = Behaviour<PlayerGrabLedgeBehaviour>(behaviours, 5, "GrabLedge");
         ledge._horizontalSpeed = new BalanceDataProperty(2f);
         ledge._horiztonalAcceleration = new BalanceDataProperty(20f);
-        ledge._allowedGroundOverlap = new BalanceDataProperty(0.5f);
+        ledge._allowedGroundOverlap = new BalanceDataProperty(1.3f); // past half the body: the grab holds her root, the capsule's centre, on the ledge
         ledge._animationAdjustSpeed = new BalanceDataProperty(10f);
         var ladder = Behaviour<PlayerLadderBehaviour>(behaviours, 5);
         ladder._climbLeftAnimation = ladder._climbRightAnimation = Animation("Climb");
