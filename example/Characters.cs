@@ -3,7 +3,8 @@
 // manager, everlight sparkles and radius) and Character, a "Controller" child with its controller (the cat's holds the follower
 // that drives it while no second player plays), the player's camera bounds, a "Sprite" child with the tk2d sprite, animator, attach points and
 // everlight, a "Behaviours" child with the BehaviourManager and the player behaviours it chooses between, and a
-// "TradeWindows" child with the game's trade windows. Build also defines the Rewired actions.
+// "TradeWindows" child with the game's trade windows; Stella also holds her inventory and quest log screens, the cat the
+// interaction of her hug. Build also defines the Rewired actions.
 using System.Reflection;
 using Rewired;
 using UnityEngine;
@@ -11,10 +12,10 @@ using UnityEngine;
 public static class Characters
 {
     // The clips of the characters' animation library, in the order of their ids.
-    public static readonly string[] Clips = { "Idle", "Run", "Turn", "Jump", "JumpEnd", "Fall", "Dash", "Interact", "Glide", "GrabLedge", "Swim", "Dive", "Resurface", "Climb", "ClimbIdle", "Zipline", "Everlight" };
+    public static readonly string[] Clips = { "Idle", "Run", "Turn", "Jump", "JumpEnd", "Fall", "Dash", "Interact", "Glide", "GrabLedge", "Swim", "Dive", "Resurface", "Climb", "ClimbIdle", "Zipline", "Everlight", "Fly", "CrouchIn", "Crouch", "Slide", "Meditate", "Music", "MusicEnd", "Hug_Cat", "Transition_Stella_and_Cat_Hug", "Idle_Passive", "Idle_Passive_Neutral", "Door_Enter", "Door_Exit" };
 
     // The clips that loop.
-    static readonly string[] Loops = { "Idle", "Run", "Fall", "Glide", "Swim", "Dive", "Climb", "ClimbIdle", "Zipline" };
+    static readonly string[] Loops = { "Idle", "Run", "Fall", "Glide", "Swim", "Dive", "Climb", "ClimbIdle", "Zipline", "Fly", "Crouch", "Slide", "Meditate", "Music", "Idle_Passive", "Idle_Passive_Neutral" };
 
     // Besides the UI actions, the actions the menus read while the DEFAULT category is off: pausing, and a save
     // slot's delete and autosave load in the start menu.
@@ -63,6 +64,19 @@ public static class Characters
         catController._backupController = npc;
         catController._enableIfPlayerControlled = new GameObject[0];
         catController._disableIfPlayerControlled = new GameObject[0];
+        Screens(player.GetComponent<Character>());
+        // The hug Stella gives the cat, offered while she crouches beside it: her crouch enables its interaction.
+        GameObject hug = Child(cat, "HugInteraction");
+        hug.layer = (int)LayerType.INTERACTABLE;
+        hug.AddComponent<BoxCollider2D>().isTrigger = true;
+        hug.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1.6f);
+        var hugResponse = hug.AddComponent<CatHugInteractionResponse>();
+        hugResponse._cat = cat.GetComponent<Character>();
+        hugResponse._behaviourManager = cat.GetComponentInChildren<BehaviourManager>(true);
+        hugResponse.InteractionEnd = new UnityEngine.Events.UnityEvent();
+        hug.AddComponent<InputInteraction>();
+        hug.SetActive(false);
+        player.GetComponentInChildren<PlayerCrouchBehaviour>(true)._hugInputInteraction = hug;
         return (player, cat);
     }
 
@@ -161,7 +175,7 @@ public static class Characters
         var dive = Behaviour<PlayerDiveBehaviour>(behaviours, 7);
         dive._diveAnimation = Animation("Dive");
         dive._resurfaceAnimation = dive._resurfaceWithTreasureAnimation = Animation("Resurface");
-        dive._diveTime = 1f;
+        dive._diveTime = 0.02f; // in the day clock's hours (NORMAL_TIME): 1.2 s
         dive._treaureCollisionLayer = LayerType.INTERACTABLE;
         Behaviour<PlayerTeleportToOtherPlayerBehaviour>(behaviours, 7);
         // The everlight grows a trigger around the character and shows its circle while it expands.
@@ -169,6 +183,28 @@ public static class Characters
         everlight._bodyCollider = Child(root, "EverlightRadius").AddComponent<CapsuleCollider2D>();
         everlight._bodyCollider.isTrigger = true;
         everlight._tempCircleSprite = Child(root, "EverlightCircle").AddComponent<SpriteRenderer>();
+        // Flying (a debug input, above all while held), crouching, sliding down slopes, bouncing off bouncing surfaces, jumping
+        // off a ladder, meditating in a meditation zone, and playing music to the plants.
+        var fly = Behaviour<PlayerFlyBehaviour>(behaviours, 10);
+        fly._loopAnimation = Animation("Fly");
+        fly._changeDirectionAnimation = Animation("Turn");
+        fly._verticalSpeedModifier = new BalanceDataProperty(1f);
+        var crouch = Behaviour<PlayerCrouchBehaviour>(behaviours, 2, "Crouch");
+        crouch._crouchIn = Animation("CrouchIn");
+        crouch._catHug = Animation("Hug_Cat");
+        var slide = Behaviour<PlayerSlideBehaviour>(behaviours, 3, "Slide");
+        slide._speed = new BalanceDataProperty(8f);
+        slide._acceleration = new BalanceDataProperty(20f);
+        slide._minSlideAngle = new BalanceDataProperty(25f);
+        slide._maxSlideAngle = new BalanceDataProperty(60f);
+        var bounce = Jump<PlayerBounceBehaviour>(behaviours, 4);
+        bounce._subPriority = 1;
+        bounce._autoJumpTreshold = new BalanceDataProperty(5f);
+        bounce._autoJumpButtonBonus = new BalanceDataProperty(4f);
+        bounce._maxBounceSpeed = new BalanceDataProperty(20f);
+        Jump<PlayerLadderJumpBehaviour>(behaviours, 5)._subPriority = 1;
+        Behaviour<PlayerMeditateBehaviour>(behaviours, 5, "Meditate");
+        Music(behaviours);
         return root;
     }
 
@@ -177,16 +213,54 @@ public static class Characters
     static void TradeWindows(Character character)
     {
         GameObject windows = Child(character.gameObject, "TradeWindows");
-        var slot = EngineHost.CreatePrefab("ItemSlot").AddComponent<ItemStackSelectablePiece>();
-        slot.displayImage = slot.gameObject.AddComponent<UnityEngine.UI.Image>();
-        slot.enabledWhileObjectPresent = new System.Collections.Generic.List<GameObject>();
-        Validate(slot);
+        ItemStackSelectablePiece slot = Slot();
         character._simpleTradeDisplay = character._simpleTradeDisplaySmall = character._simpleTradeDisplayQuantity =
             character._simpleTradeDisplayQuantitySmall = TradeWindow<SimplePlayerTradeUI>(windows, slot);
         character._cookingTradeDisplay = TradeWindow<PlayerCookingTradeUI>(windows, slot);
         var buySell = TradeWindow<BuySellPlayerTradeUI>(windows, slot);
         buySell._valueItemPiece = Child(buySell.gameObject, "Value").AddComponent<UIPiece>();
         character._buySellDisplay = buySell;
+    }
+
+    // An item slot (a prefab).
+    static ItemStackSelectablePiece Slot()
+    {
+        var slot = EngineHost.CreatePrefab("ItemSlot").AddComponent<ItemStackSelectablePiece>();
+        slot.displayImage = slot.gameObject.AddComponent<UnityEngine.UI.Image>();
+        slot.enabledWhileObjectPresent = new System.Collections.Generic.List<GameObject>();
+        Validate(slot);
+        return slot;
+    }
+
+    // Stella's screens, hidden until her behaviours show them: her inventory (the game's window over a grid of her items, with
+    // its prompts, its document reader and the prompt to read a selected document) and her quest log, each with the behaviour
+    // that opens it.
+    static void Screens(Character character)
+    {
+        GameObject behaviours = character.transform.Find("Behaviours").gameObject;
+        GameObject go = Child(character.gameObject, "Inventory");
+        go.SetActive(false);
+        var inventory = go.AddComponent<PlayerInventoryUI>();
+        inventory._promptController = Child(go, "Prompts").AddComponent<InputPromptControllerPiece>();
+        inventory._controls = new PlayerInventoryUI.Controls { back = Press(InputType.ACTION_CANCEL), altBack = Press(InputType.OPEN_INVENTORY), confirmSelect = Press(InputType.ACTION_ACCEPT) };
+        var document = Child(go, "Document").AddComponent<PlayerOpenDocumentUI>();
+        document._controls = new PlayerOpenDocumentUI.Controls { back = Press(InputType.ACTION_CANCEL) };
+        var read = Child(go, "ReadPrompt").AddComponent<InputPromptUI>();
+        read.buttonIcon = Child(read.gameObject, "Button").AddComponent<UnityEngine.UI.Image>();
+        read.buttonIcon.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
+        read.text = Child(read.gameObject, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        read.promptController = inventory._promptController;
+        read.input = InputType.ACTION_ACCEPT;
+        inventory._components = new PlayerInventoryUI.Components { itemStackSelector = ItemList(go, "Items", Slot()), documentUI = document, selectConfirmPrompt = read, mouseRaycaster = go.AddComponent<UnityEngine.UI.GraphicRaycaster>() };
+        character._inventoryDisplay = inventory;
+        var browseInventory = Behaviour<PlayerBrowseInventoryBehaviour>(behaviours, 6, "Idle");
+        browseInventory._open = new ConfigurableInput { type = ConfigurableInput.Type.Action, action = InputType.OPEN_INVENTORY, activeTime = ConfigurableInput.ActionType.FullPress };
+        var questLog = Child(character.gameObject, "QuestLog").AddComponent<QuestLog>();
+        questLog._questsText = Child(questLog.gameObject, "Quests").AddComponent<TMPro.TextMeshProUGUI>();
+        questLog._back = Press(InputType.ACTION_CANCEL);
+        var browseQuestLog = Behaviour<PlayerBrowseQuestLogBehaviour>(behaviours, 6, "Idle");
+        browseQuestLog._display = questLog;
+        browseQuestLog._open = Press(InputType.OPEN_REQUEST_LOG);
     }
 
     static T TradeWindow<T>(GameObject windows, ItemStackSelectablePiece slot) where T : SimplePlayerTradeUI
@@ -258,13 +332,108 @@ public static class Characters
         return behaviour;
     }
 
+    // A jump with the player's jump's clips, speeds and control in the air.
+    static T Jump<T>(GameObject behaviours, int priority) where T : PlayerJumpBehaviour
+    {
+        T jump = Behaviour<T>(behaviours, priority, "Jump");
+        jump._endAnimation = Animation("JumpEnd");
+        jump._jumpSpeed = new BalanceDataProperty(12f);
+        jump._jumpAttenuationSpeed = new BalanceDataProperty(40f);
+        jump._sidewaySpeed = new BalanceDataProperty(5f);
+        jump._sidewayAdjustSpeed = new BalanceDataProperty(30f);
+        return jump;
+    }
+
+    // Playing music: held 1.5 s (the inventory's input, as on a gamepad), then near growing plants the game's music minigame,
+    // whose notes hit make the closest plant grow faster; released away from plants, or cancelled, it ends with its out clip.
+    static void Music(GameObject behaviours)
+    {
+        var music = Behaviour<PlayerMusicBehaviour>(behaviours, 6, "Music");
+        music._transitionOutAnimation = Animation("MusicEnd");
+        music._growFastTimeScale = new BalanceDataProperty(4f);
+        music._startInput = new ConfigurableInput { type = ConfigurableInput.Type.Action, action = InputType.OPEN_INVENTORY, activeTime = ConfigurableInput.ActionType.AnyFrameDown };
+        music._endInput = new ConfigurableInput { type = ConfigurableInput.Type.Action, action = InputType.OPEN_INVENTORY, activeTime = ConfigurableInput.ActionType.FirstFrameUp };
+        music._cancelInput = Press(InputType.ACTION_CANCEL);
+        music._plantProgressSpriteAnimationParams = music._earthPlantAnimationParams = new PlantAnimation { minPlantScale = 0.9f, maxPlantScale = 1.1f, plantLerpScaleSpeed = 2f, plantLerpRotationSpeed = 1f, plantRotationAngle = 5f };
+        music.PlayIntroSound = new UnityEngine.Events.UnityEvent();
+        music.PlayOutroSound = new UnityEngine.Events.UnityEvent();
+        music._musicAudioManager = Child(behaviours, "Music").AddComponent<AudioManager>();
+        Program.LinkAssets(music._musicAudioManager);
+        music._musicMinigame = MusicMinigame();
+    }
+
+    // The music minigame (a prefab): its chart, whose notes move from the spawn point through the target zone (between the
+    // enter and leave targets), spawned on the five staff lines from the three note prompts, its bars, the target and its glow,
+    // the hit particles, the shake, the mask revealing it and its prompts.
+    static MusicMinigame MusicMinigame()
+    {
+        var game = EngineHost.CreatePrefab("MusicMinigame").AddComponent<MusicMinigame>();
+        GameObject go = game.gameObject;
+        game._speed = 3f;
+        game._noteChart = Child(go, "Chart");
+        game._notesHolder = Child(game._noteChart, "Notes").transform;
+        game._topNotePrompt = Note(game._notesHolder, InputType.MUSIC_NOTE_TOP, InputType.VERTICAL, true);
+        game._midNotePrompt = Note(game._notesHolder, InputType.MUSIC_NOTE_MID, InputType.HORIZONTAL, true);
+        game._bottomNotePrompt = Note(game._notesHolder, InputType.MUSIC_NOTE_BOT, InputType.VERTICAL, false);
+        game._barHolder = Child(game._noteChart, "Bars").transform;
+        game._bar = Child(game._barHolder.gameObject, "Bar");
+        game._bar.SetActive(false);
+        game._linesHolder = Child(go, "Lines").transform;
+        for (int i = 0; i < 5; i++)
+        {
+            Child(game._linesHolder.gameObject, "Line").transform.localPosition = new Vector3(0f, i * 0.5f - 1f, 0f);
+        }
+        game._spawnPosition = Point(go, "Spawn", 3f);
+        game._enterTarget = Point(go, "Enter", 0.5f);
+        game._leaveTarget = Point(go, "Leave", -0.5f);
+        game._textFadePointRight = Point(go, "FadeRight", 2.5f);
+        game._textFadePointLeft = Point(go, "FadeLeft", -2.5f);
+        game._target = Child(go, "Target").AddComponent<SpriteRenderer>();
+        game._targetGlow = Child(go, "TargetGlow").AddComponent<SpriteRenderer>();
+        game._targetGlow.gameObject.AddComponent<FX_UIBounce>();
+        game._textMask = Child(go, "TextMask").AddComponent<SpriteRenderer>();
+        game._mask = Child(go, "Mask").AddComponent<SpriteMask>().transform;
+        game._maskGrowCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        game._goodHitParticles = Child(go, "GoodHit").AddComponent<ParticleSystem>();
+        game._badHitParticles = Child(go, "BadHit").AddComponent<ParticleSystem>();
+        game._shake = Child(go, "Shake");
+        game._shake.SetActive(false);
+        game._inputPromptControllerPiece = Child(go, "Prompts").AddComponent<InputPromptControllerPiece>();
+        return game;
+    }
+
+    // A note prompt of the music minigame (hidden, spawned copies show): the gamepad's note or the keyboard's direction, its
+    // button (bouncing when hit), its key text and its glow.
+    static MusicPrompt Note(Transform notes, InputType input, InputType key, bool positive)
+    {
+        GameObject go = Child(notes.gameObject, input.ToString());
+        go.SetActive(false);
+        var note = go.AddComponent<MusicPrompt>();
+        note.input = input;
+        note.keyBoardInput = key;
+        note._isKeyBoardPositiveInput = positive;
+        note._isPositiveOrNegativeInput = key == InputType.VERTICAL;
+        note._buttonSprite = Child(go, "Button").AddComponent<SpriteRenderer>();
+        note._buttonSprite.gameObject.AddComponent<FX_UIBounce>();
+        note._keyText = Child(go, "Key").AddComponent<TMPro.TextMeshPro>();
+        go.AddComponent<FX_LightFlare>();
+        return note;
+    }
+
+    static Transform Point(GameObject parent, string name, float x)
+    {
+        Transform point = Child(parent, name).transform;
+        point.localPosition = new Vector3(x, 0f, 0f);
+        return point;
+    }
+
     static BehaviourAnimation Animation(string clip)
     {
         return new BehaviourAnimation { clipId = System.Array.IndexOf(Clips, clip) };
     }
 
     // The characters' animation library: looping idle, run and fall, the rest played once; the jump's end
-    // marks its apex, the dash lets its behaviour end on its last frame.
+    // marks its apex, the dash lets its behaviour end on its last frame, Stella's hug of the cat hands over to the cat's clip on its last.
     static tk2dSpriteAnimation Library()
     {
         var library = EngineHost.CreatePrefab("CharacterAnimations").AddComponent<tk2dSpriteAnimation>();
@@ -283,6 +452,7 @@ public static class Characters
         library.clips[System.Array.IndexOf(Clips, "JumpEnd")].frames[2] = new tk2dSpriteAnimationFrame { spriteId = 2, triggerEvent = true, eventInfo = "Apex" };
         library.clips[System.Array.IndexOf(Clips, "Dash")].frames[3] = new tk2dSpriteAnimationFrame { spriteId = 3, triggerEvent = true, eventInfo = "CanEnd" };
         library.clips[System.Array.IndexOf(Clips, "GrabLedge")].frames[3] = new tk2dSpriteAnimationFrame { spriteId = 3, triggerEvent = true, eventInfo = "GrabEnd" };
+        library.clips[System.Array.IndexOf(Clips, "Hug_Cat")].frames[3] = new tk2dSpriteAnimationFrame { spriteId = 3, triggerEvent = true, eventInfo = "CatEndOfHug" };
         return library;
     }
 }

@@ -401,4 +401,298 @@ public class CharacterTests
         EngineHost.Step(2);
         Assert.True(response.running);
     }
+
+    // FLY held with a direction: she flies; down alone: she crouches; ACTION_ACCEPT_ALTERNATIVE held 1.5 s in a meditation
+    // zone: she meditates, levitating, until she lets go.
+    [Fact]
+    public void PlayerFliesCrouchesAndMeditatesInAMeditationZone()
+    {
+        BehaviourManager manager = StartOnGround();
+        Transform player = GameUtil.PlayerCharacter.transform;
+        Press(InputType.FLY);
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 1f);
+        EngineHost.Run(0.5f);
+        Assert.IsType<PlayerFlyBehaviour>(manager._lastBehaviour);
+        Assert.True(player.position.y > 1.5f);
+
+        Press(InputType.FLY, false);
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, -1f);
+        EngineHost.Run(1.5f);
+        Assert.IsType<PlayerCrouchBehaviour>(manager._lastBehaviour);
+        Assert.Equal("Crouch", GameUtil.PlayerCharacter._animator.CurrentClip.name);
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 0f);
+
+        var zone = new GameObject("MeditateZone") { layer = (int)LayerType.COLLIDE_PLAYER_ONLY, tag = "MeditateZone" };
+        zone.AddComponent<BoxCollider2D>().isTrigger = true;
+        EngineHost.Step(2);
+        Press(InputType.ACTION_ACCEPT_ALTERNATIVE);
+        EngineHost.Run(2.5f);
+        Assert.IsType<PlayerMeditateBehaviour>(manager._lastBehaviour);
+        Assert.True(player.position.y > 0.2f);
+        Press(InputType.ACTION_ACCEPT_ALTERNATIVE, false);
+        EngineHost.Run(1f);
+        Assert.Equal(0f, player.position.y, 2);
+        Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
+    }
+
+    // On a ladder JUMP throws her off it; dropped onto a slope she slides down it; dropped onto a bouncing surface she
+    // bounces back up.
+    [Fact]
+    public void PlayerJumpsOffALadderSlidesDownASlopeAndBouncesOffABouncingSurface()
+    {
+        BehaviourManager manager = StartOnGround();
+        Transform player = GameUtil.PlayerCharacter.transform;
+        List<BaseBehaviour> started = Record(manager);
+        var ladder = new GameObject("Ladder") { layer = (int)LayerType.LADDER };
+        var rungs = ladder.AddComponent<BoxCollider2D>();
+        rungs.isTrigger = true;
+        rungs.size = new Vector2(1f, 4f);
+        ladder.transform.position = new Vector3(0f, 1f, 0f);
+        var slope = new GameObject("Slope") { layer = (int)LayerType.LEVEL_BOUND };
+        slope.AddComponent<BoxCollider2D>().size = new Vector2(6f, 0.5f);
+        slope.transform.position = new Vector3(8f, 1f, 0f);
+        slope.transform.rotation = Quaternion.Euler(0f, 0f, -40f);
+        var bouncer = new GameObject("Bouncer") { layer = (int)LayerType.LEVEL_BOUND };
+        bouncer.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.5f);
+        bouncer.AddComponent<BouncingSurface>();
+        bouncer.transform.position = new Vector3(-8f, -0.55f, 0f);
+
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 1f);
+        EngineHost.Run(0.3f);
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 0f);
+        Assert.IsType<PlayerLadderBehaviour>(manager._lastBehaviour);
+        float y = player.position.y;
+        Press(InputType.JUMP);
+        EngineHost.Run(0.3f);
+        Assert.IsType<PlayerLadderJumpBehaviour>(manager._lastBehaviour);
+        Assert.True(player.position.y > y + 1.5f);
+        Press(InputType.JUMP, false);
+
+        player.position = new Vector3(7f, 4f, 0f);
+        EngineHost.Run(1f);
+        Assert.Contains(started, b => b is PlayerSlideBehaviour);
+        Assert.True(player.position.x > 10f);
+
+        player.position = new Vector3(-8f, 5f, 0f);
+        EngineHost.Run(0.65f);
+        Assert.Contains(started, b => b is PlayerBounceBehaviour);
+        Assert.True(player.position.y > 1f);
+    }
+
+    // Crouching beside the cat offers its hug; INTERACT: Stella hugs it, the cat answers with its clip, and the hug ends.
+    [Fact]
+    public void PlayerCrouchingBesideTheCatHugsItAndTheHugEndsOnItsOwn()
+    {
+        StartOnGround();
+        Character cat = GameUtil.CatCharacter;
+        var played = new List<string>();
+        GameUtil.PlayerCharacter._animator.AnimationCompleted += (animator, clip) => played.Add("Stella " + clip.name);
+        cat._animator.AnimationCompleted += (animator, clip) => played.Add("Cat " + clip.name);
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, -1f);
+        EngineHost.Run(0.5f);
+        Press(InputType.INTERACT);
+        EngineHost.Step(2);
+        Assert.Equal("Hug_Cat", GameUtil.PlayerCharacter._animator.CurrentClip.name);
+        Assert.True(cat._behaviourManager.HasBehaviourFlags(BehaviourFlag.HUG));
+
+        EngineHost.Run(1f);
+        Assert.Equal(new[] { "Stella Hug_Cat", "Cat Transition_Stella_and_Cat_Hug" }, played.FindAll(p => p.Contains("Hug")));
+        Assert.False(cat._behaviourManager.HasBehaviourFlags(BehaviourFlag.HUG));
+        Assert.Null(GameUtil.PlayerCharacter._currentInteraction);
+    }
+
+    // OPEN_INVENTORY pressed and released opens her inventory window, ACTION_CANCEL closes it; OPEN_REQUEST_LOG opens her quest
+    // log, ACTION_CANCEL closes it.
+    [Fact]
+    public void PlayerOpensAndClosesHerInventoryAndHerQuestLog()
+    {
+        BehaviourManager manager = StartOnGround();
+        Character player = GameUtil.PlayerCharacter;
+        var questLog = player.GetComponentInChildren<QuestLog>(true);
+        foreach ((InputType open, UIPiece screen) in new (InputType, UIPiece)[] { (InputType.OPEN_INVENTORY, player._inventoryDisplay), (InputType.OPEN_REQUEST_LOG, questLog) })
+        {
+            Press(open);
+            EngineHost.Step(2);
+            Press(open, false);
+            EngineHost.Run(0.3f);
+            Assert.True(screen.visible && screen.gameObject.activeInHierarchy);
+            Press(InputType.ACTION_CANCEL);
+            EngineHost.Step(2);
+            Press(InputType.ACTION_CANCEL, false);
+            EngineHost.Run(0.3f);
+            Assert.False(screen.visible);
+            Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
+        }
+    }
+
+    // A garden plot, with its music region, where Stella (on a gamepad) plants a seed; holding OPEN_INVENTORY 1.5 s beside it
+    // starts the music minigame, and the notes she plays as they cross its target make the plant grow faster.
+    [Fact]
+    public void HoldingTheMusicInputBesideAGrowingPlantStartsTheMinigameAndNotesPlayedGrowItFaster()
+    {
+        BehaviourManager manager = StartOnGround();
+        ReInput.Host.ConnectJoystick("Gamepad");
+        var planting = ScriptableObject.CreateInstance<PlantingMinigameData>();
+        planting.growsInto = ScriptableObject.CreateInstance<ItemData>();
+        planting.growTime = 100f;
+        planting.progressSprites = new List<Sprite> { null, null };
+        planting.backgroundProgressSprites = planting.foregroundProgressSprites = new List<Sprite>();
+        var seed = ScriptableObject.CreateInstance<ItemData>();
+        seed.AdditionalData = new ScriptableObject[] { planting };
+        var plot = new GameObject("GardenPlot");
+        plot.SetActive(false);
+        plot.transform.position = new Vector3(0.5f, 0f, 0f);
+        var grower = plot.AddComponent<PlantingMinigameGrower>();
+        grower._targetInventory = plot.AddComponent<PlantingSeedContainer>();
+        var soil = new GameObject("Soil") { layer = (int)LayerType.INTERACTABLE };
+        soil.transform.SetParent(plot.transform, false);
+        soil.AddComponent<BoxCollider2D>().isTrigger = true;
+        soil.AddComponent<DirectTradeHandler>();
+        var trade = soil.AddComponent<InventoryTradeInteractionResponse>();
+        trade._inventory = grower._targetInventory;
+        soil.AddComponent<InputInteraction>();
+        grower._plantingTradeResponse = trade;
+        grower._wateringResponse = new GameObject("Water").AddComponent<WaterPlantInteractionResponse>();
+        grower._wateringResponse._plantMinigameGrower = grower;
+        grower._pullPlantResponse = new GameObject("Pull");
+        grower._wateringResponse.transform.SetParent(plot.transform, false);
+        grower._pullPlantResponse.transform.SetParent(plot.transform, false);
+        grower._plantCardRenderer = grower.backgroundProgressSpriteRenderer = grower.foregroundProgressSpriteRenderer = plot.AddComponent<SpriteRenderer>();
+        grower._progressSpriteRenderers = new List<SpriteRenderer> { grower._plantCardRenderer };
+        grower._enabledWhenNothing = grower._enabledWhenGrowing = grower._enabledWhenFullyGrown = new List<GameObject>();
+        var region = new GameObject("MusicRegion") { layer = (int)LayerType.COLLIDE_CHARACTERS_ONLY, tag = "GrowPlantMusic" };
+        region.transform.SetParent(plot.transform, false);
+        region.AddComponent<BoxCollider2D>().isTrigger = true;
+        new GameObject("MinigamePosition").transform.SetParent(region.transform, false);
+        plot.SetActive(true);
+        GameUtil.MainInventory.AddItem(seed, 1);
+        foreach (InputType input in new[] { InputType.INTERACT, InputType.ACTION_ACCEPT, InputType.UI_COMMIT_TRADE })
+        {
+            Press(input);
+            EngineHost.Step(2);
+            Press(input, false);
+            EngineHost.Run(0.3f);
+        }
+        float Grow(float seconds)
+        {
+            float progress = grower.growingSeed.progress;
+            MusicMinigame game = Object.FindObjectOfType<MusicMinigame>();
+            for (float end = Time.time + seconds; Time.time < end; EngineHost.Step())
+            {
+                MusicPrompt note = game == null ? null : System.Array.Find(Object.FindObjectsOfType<MusicPrompt>(),
+                    n => !n._wasInputted && Mathf.Abs(n.transform.position.x - game._target.transform.position.x) < 0.1f);
+                foreach (InputType key in new[] { InputType.MUSIC_NOTE_TOP, InputType.MUSIC_NOTE_MID, InputType.MUSIC_NOTE_BOT })
+                {
+                    Press(key, note != null && note.input == key);
+                }
+            }
+            return grower.growingSeed.progress - progress;
+        }
+        float normal = Grow(1f);
+        Assert.True(normal > 0f);
+
+        Press(InputType.OPEN_INVENTORY);
+        EngineHost.Run(1.7f);
+        Press(InputType.OPEN_INVENTORY, false);
+        Assert.IsType<PlayerMusicBehaviour>(manager._lastBehaviour);
+        Assert.True(Object.FindObjectOfType<MusicMinigame>() != null);
+        float faster = 0f;
+        for (int second = 0; second < 10 && faster <= 3f * normal; second++)
+        {
+            faster = Grow(1f); // the beats that bring a note are random
+        }
+        Assert.True(faster > 3f * normal);
+        Assert.False(GameUtil.PlayerCharacter._inventoryDisplay.visible);
+    }
+
+    // In a pool she swims at its surface; down + JUMP dives, and after the dive she resurfaces and swims on.
+    [Fact]
+    public void PlayerSwimmingDivesOnDownAndJumpAndResurfaces()
+    {
+        BehaviourManager manager = StartOnGround();
+        var water = new GameObject("Pool") { layer = (int)LayerType.WATER };
+        water.transform.position = new Vector3(0f, -0.3f, 0f);
+        var pool = water.AddComponent<BoxCollider2D>();
+        pool.isTrigger = true;
+        pool.size = new Vector2(6f, 1f);
+        EngineHost.Run(0.5f);
+        Assert.IsType<PlayerSwimBehaviour>(manager._lastBehaviour);
+
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, -1f);
+        Press(InputType.JUMP);
+        EngineHost.Step(2);
+        ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 0f);
+        Press(InputType.JUMP, false);
+        Assert.IsType<PlayerDiveBehaviour>(manager._lastBehaviour);
+        Assert.Equal("Dive", GameUtil.PlayerCharacter._animator.CurrentClip.name);
+        EngineHost.Run(1.3f);
+        Assert.Equal("Resurface", GameUtil.PlayerCharacter._animator.CurrentClip.name);
+        EngineHost.Run(0.5f);
+        Assert.IsType<PlayerSwimBehaviour>(manager._lastBehaviour);
+    }
+
+    // A spirit (its body on the NPC layer) standing in her way: she runs through it.
+    [Fact]
+    public void PlayerRunsThroughASpiritStandingInHerWay()
+    {
+        StartOnGround();
+        var spirit = new GameObject("Spirit") { layer = (int)LayerType.NPC };
+        spirit.transform.position = new Vector3(1.5f, 0f, 0f);
+        spirit.AddComponent<Rigidbody2D>();
+        spirit.AddComponent<CapsuleCollider2D>().size = new Vector2(0.6f, 1.6f);
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Run(1f);
+        Assert.True(GameUtil.PlayerCharacter.transform.position.x > 3f);
+        Assert.Equal(1.5f, spirit.transform.position.x, 2);
+    }
+
+    // A loom as its station holds it (its clips here Stella's "Interact"): its thread basket filled through her trade window, then
+    // its intro clip, after which the thread follows her hand, the attach point of her sprite that the loom looks up by name.
+    [Fact]
+    public void LoomStartedWithAThreadAttachesItsThreadToStellasHand()
+    {
+        StartOnGround();
+        var data = ScriptableObject.CreateInstance<LoomMinigameData>();
+        data.quantityRequired = 1;
+        data.zoneWidth = 0.5f;
+        data.needleSpeedOverDistance = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+        data.yields = new List<LoomMinigameData.YieldBreakpoint> { new LoomMinigameData.YieldBreakpoint { accuracy = 0.5f } };
+        var thread = ScriptableObject.CreateInstance<ItemData>();
+        thread.AdditionalData = new ScriptableObject[] { data };
+        var go = new GameObject("Loom") { layer = (int)LayerType.INTERACTABLE };
+        go.SetActive(false);
+        go.transform.position = new Vector3(0.5f, 0f, 0f);
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
+        var loom = go.AddComponent<LoomMinigame>();
+        go.AddComponent<InputInteraction>();
+        T Part<T>(string name) where T : Component
+        {
+            var part = new GameObject(name);
+            part.transform.SetParent(go.transform, false);
+            return part.AddComponent<T>();
+        }
+        loom._parameters = new LoomMinigame.Parameters { cutInput = Characters.Press(InputType.ACTION_ACCEPT), pushInput = Characters.Press(InputType.INTERACT), cancelInput = Characters.Press(InputType.ACTION_CANCEL),
+            cyclesPerThread = 1, loomIntroAnimationName = "Interact", loomDynamicAnimationName = "Interact", attachPointName = "Hand" };
+        var vfx = Part<FX_LoomVFXController>("VFX");
+        vfx._gameplayMovingLine = vfx.gameObject.AddComponent<FX_LightFlare>();
+        vfx._trackBlock = vfx.transform;
+        vfx._trackblockOffsetCurve = AnimationCurve.Linear(0f, 0f, 1f, 0f);
+        vfx._threadGfxStack = vfx.cutMeasureSprites = new List<SpriteRenderer>();
+        loom._components = new LoomMinigame.Components { threadBasket = go.AddComponent<Inventory>(), zoneIndicator = go.transform, zoneIndicatorLeft = Part<SpriteRenderer>("Left"),
+            zoneIndicatorRight = Part<SpriteRenderer>("Right"), scaleWithLeftZoneIndicator = new List<SpriteRenderer>(), scaleWithRightZoneIndiciator = new List<SpriteRenderer>(),
+            needleTrack = Part<SpriteRenderer>("Track"), needle = new GameObject("Needle").transform, tradeHandler = go.AddComponent<DirectTradeHandler>(),
+            threadAttacher = Part<LineRenderer>("Thread").gameObject.AddComponent<LineRendererTransformAttachment>(), _loomVFX = vfx };
+        loom._toggles = new LoomMinigame.Toggles { enabledWhileWithinZone = new List<GameObject>(), enabledWhileInUse = new List<GameObject>(), enabledWhileInMostAccurateYield = new List<GameObject>() };
+        go.SetActive(true);
+        GameUtil.MainInventory.AddItem(thread, 1);
+        foreach (InputType input in new[] { InputType.INTERACT, InputType.ACTION_ACCEPT, InputType.UI_COMMIT_TRADE })
+        {
+            Press(input);
+            EngineHost.Step(2);
+            Press(input, false);
+            EngineHost.Run(0.5f);
+        }
+
+        Assert.Same(GameUtil.PlayerCharacter._attachPoints["Hand"], loom._components.threadAttacher.followTransform);
+    }
 }

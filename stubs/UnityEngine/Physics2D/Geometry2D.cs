@@ -158,9 +158,9 @@ namespace UnityEngine
                 float k = Vector2.Dot(a + n * r - origin, n) / denom;
                 Vector2 e = b - a;
                 float along = Vector2.Dot(origin + dir * k - a - n * r, e) / e.sqrMagnitude;
-                if (k >= 0f && k < hitT && along >= 0f && along <= 1f)
+                if (k >= -1e-4f && k < hitT && along >= 0f && along <= 1f) // a shape resting on the edge (k a rounding below 0) touches it
                 {
-                    hitT = k;
+                    hitT = Mathf.Max(k, 0f);
                     normal = n;
                 }
             }

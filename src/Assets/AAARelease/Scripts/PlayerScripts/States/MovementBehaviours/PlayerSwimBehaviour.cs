@@ -25,7 +25,7 @@ public class PlayerSwimBehaviour : BaseBehaviour
             _direction.x = Mathf.Sign(_direction.x);
         }
         float surface = water.bounds.max.y + _surfaceOffset;
-        float vertical = Mathf.Clamp((surface - _manager.physicsManager.feetPosition.y) * _floatSpeed, -_floatSpeed, _floatSpeed);
+        float vertical = Mathf.Clamp((surface - _manager.physicsManager.position.y) * _floatSpeed, -_floatSpeed, _floatSpeed);
         _manager.physicsManager.ChangeVelocityInternal(new Vector2(_direction.x * (float)_swimSpeed, vertical));
     }
 
