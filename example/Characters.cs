@@ -69,8 +69,9 @@ public static class Characters
         // The hug Stella gives the cat, offered while she crouches beside it: her crouch enables its interaction.
         GameObject hug = Child(cat, "HugInteraction");
         hug.layer = (int)LayerType.INTERACTABLE;
-        hug.AddComponent<BoxCollider2D>().isTrigger = true;
-        hug.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1.6f);
+        var reach = hug.AddComponent<BoxCollider2D>();
+        reach.isTrigger = true;
+        reach.size = new Vector2(4f, 1.6f);
         var hugResponse = hug.AddComponent<CatHugInteractionResponse>();
         hugResponse._cat = cat.GetComponent<Character>();
         hugResponse._behaviourManager = cat.GetComponentInChildren<BehaviourManager>(true);
@@ -128,14 +129,7 @@ public static class Characters
         fall._animation = Animation("Fall");
         fall._sidewaySpeed = new BalanceDataProperty(5f);
         fall._sidewayAdjustSpeed = new BalanceDataProperty(30f);
-        var jump = behaviours.AddComponent<PlayerJumpBehaviour>();
-        jump._priority = 4;
-        jump._animation = Animation("Jump");
-        jump._endAnimation = Animation("JumpEnd");
-        jump._jumpSpeed = new BalanceDataProperty(12f);
-        jump._jumpAttenuationSpeed = new BalanceDataProperty(40f);
-        jump._sidewaySpeed = new BalanceDataProperty(5f);
-        jump._sidewayAdjustSpeed = new BalanceDataProperty(30f);
+        Jump<PlayerJumpBehaviour>(behaviours, 4);
         var interact = behaviours.AddComponent<PlayerInteractBehaviour>();
         interact._priority = 6;
         interact._animation = Animation("Interact");
@@ -145,13 +139,7 @@ public static class Characters
         dash._terminateOnAnimationEnd = true;
         dash._initialImpulseX = new BalanceDataProperty(15f);
         dash._initialImpulseY = new BalanceDataProperty(2f);
-        var doubleJump = Behaviour<PlayerDoubleJumpBehaviour>(behaviours, 8, "Jump");
-        doubleJump._subPriority = 1;
-        doubleJump._endAnimation = Animation("JumpEnd");
-        doubleJump._jumpSpeed = new BalanceDataProperty(12f);
-        doubleJump._jumpAttenuationSpeed = new BalanceDataProperty(40f);
-        doubleJump._sidewaySpeed = new BalanceDataProperty(5f);
-        doubleJump._sidewayAdjustSpeed = new BalanceDataProperty(30f);
+        Jump<PlayerDoubleJumpBehaviour>(behaviours, 8)._subPriority = 1;
         var glide = Behaviour<PlayerGlideBehaviour>(behaviours, 3, "Glide");
         glide._subPriority = 1;
         glide._glideLoopAnimation = Animation("Glide");
@@ -331,7 +319,7 @@ public static class Characters
         return behaviour;
     }
 
-    // A jump with the player's jump's clips, speeds and control in the air.
+    // A jump (the plain one, the double jump, a bounce, off a ladder): its clips, speeds and control in the air.
     static T Jump<T>(GameObject behaviours, int priority) where T : PlayerJumpBehaviour
     {
         T jump = Behaviour<T>(behaviours, priority, "Jump");

@@ -27,7 +27,7 @@ public class ActivityTests : System.IDisposable
         }
     }
 
-    static ItemData Item(string name, int glim = 1, params ScriptableObject[] data)
+    internal static ItemData Item(string name, int glim = 1, params ScriptableObject[] data)
     {
         var item = ScriptableObject.CreateInstance<ItemData>();
         item.name = name;
@@ -116,9 +116,35 @@ public class ActivityTests : System.IDisposable
         Assert.Empty(_errors);
     }
 
-    // A garden plot as a level holds it: its soil, the trade that plants in it, and its grower showing a sprout while
-    // the seed grows and the plant once grown. Stella plants her seed through her trade window: INTERACT at the plot,
-    // the seed moved into the soil, the trade committed.
+    // A garden plot as a level holds it, still inactive, where Stella stands: its soil, the trade that plants in it, its
+    // grower, and the responses that water and pull the plant.
+    internal static PlantingMinigameGrower GardenPlot()
+    {
+        var plot = new GameObject("GardenPlot");
+        plot.SetActive(false);
+        plot.transform.position = new Vector3(0.5f, 2f, 0f);
+        var grower = plot.AddComponent<PlantingMinigameGrower>();
+        grower._targetInventory = plot.AddComponent<PlantingSeedContainer>();
+        var soil = new GameObject("Soil") { layer = (int)LayerType.INTERACTABLE };
+        soil.transform.SetParent(plot.transform, false);
+        soil.AddComponent<BoxCollider2D>().isTrigger = true;
+        soil.AddComponent<DirectTradeHandler>();
+        var trade = soil.AddComponent<InventoryTradeInteractionResponse>();
+        trade._inventory = grower._targetInventory;
+        grower._plantingTradeResponse = trade;
+        soil.AddComponent<InputInteraction>();
+        grower._wateringResponse = new GameObject("Water").AddComponent<WaterPlantInteractionResponse>();
+        grower._wateringResponse._plantMinigameGrower = grower;
+        grower._wateringResponse.transform.SetParent(plot.transform, false);
+        grower._pullPlantResponse = new GameObject("Pull");
+        grower._pullPlantResponse.transform.SetParent(plot.transform, false);
+        grower._plantCardRenderer = grower.backgroundProgressSpriteRenderer = grower.foregroundProgressSpriteRenderer = plot.AddComponent<SpriteRenderer>();
+        grower._progressSpriteRenderers = new List<SpriteRenderer> { grower._plantCardRenderer };
+        return grower;
+    }
+
+    // A garden plot whose grower shows a sprout while the seed grows and the plant once grown. Stella plants her seed
+    // through her trade window: INTERACT at the plot, the seed moved into the soil, the trade committed.
     [Fact]
     public void SeedPlantedInAGardenPlotGrowsIntoItsPlant()
     {
@@ -128,25 +154,11 @@ public class ActivityTests : System.IDisposable
         planting.growTime = 2f;
         planting.progressSprites = new List<Sprite> { null, null };
         ItemData seed = Item("CarrotSeed", 1, planting);
-        var plot = new GameObject("GardenPlot") { layer = (int)LayerType.INTERACTABLE };
-        plot.SetActive(false);
-        plot.transform.position = new Vector3(0.5f, 2f, 0f);
-        plot.AddComponent<BoxCollider2D>().isTrigger = true;
-        var soil = plot.AddComponent<PlantingSeedContainer>();
-        plot.AddComponent<DirectTradeHandler>();
-        var trade = plot.AddComponent<InventoryTradeInteractionResponse>();
-        trade._inventory = soil;
-        plot.AddComponent<InputInteraction>();
-        var grower = plot.AddComponent<PlantingMinigameGrower>();
-        grower._targetInventory = soil;
-        grower._plantingTradeResponse = trade;
-        grower._plantCardRenderer = plot.AddComponent<SpriteRenderer>();
-        grower._progressSpriteRenderers = new List<SpriteRenderer> { grower._plantCardRenderer };
-        grower.backgroundProgressSpriteRenderer = grower.foregroundProgressSpriteRenderer = grower._plantCardRenderer;
+        PlantingMinigameGrower grower = GardenPlot();
         GameObject sprout = new GameObject("Sprout"), carrot = new GameObject("Carrot");
         grower._enabledWhenGrowing = new List<GameObject> { sprout };
         grower._enabledWhenFullyGrown = new List<GameObject> { carrot };
-        plot.SetActive(true);
+        grower.gameObject.SetActive(true);
         EngineHost.Run(0.3f);
         Assert.False(sprout.activeSelf || carrot.activeSelf);
 
@@ -164,11 +176,6 @@ public class ActivityTests : System.IDisposable
 
         Assert.True(carrot.activeSelf && !sprout.activeSelf);
         Assert.Empty(_errors);
-    }
-
-    static ConfigurableInput Press(InputType action)
-    {
-        return new ConfigurableInput { type = ConfigurableInput.Type.Action, action = action };
     }
 
     static S Selector<S, T>(GameObject parent, string name, SelectableObjectPiece<T> template) where S : LayoutGroupObjectSelectorPiece<T>
@@ -204,9 +211,9 @@ public class ActivityTests : System.IDisposable
         window._promptController = Part<InputPromptControllerPiece>(window.gameObject, "Prompts");
         window._controls = new SimplePlayerTradeUI.Controls
         {
-            back = Press(InputType.ACTION_CANCEL),
-            moveItem = Press(InputType.ACTION_ACCEPT),
-            commitTrade = Press(InputType.UI_COMMIT_TRADE),
+            back = Characters.Press(InputType.ACTION_CANCEL),
+            moveItem = Characters.Press(InputType.ACTION_ACCEPT),
+            commitTrade = Characters.Press(InputType.UI_COMMIT_TRADE),
         };
         window._components = new SimplePlayerTradeUI.Components
         {
@@ -497,7 +504,7 @@ public class ActivityTests : System.IDisposable
     static WorkstationTransformationChoiceDisplay RecipeWindow(GameObject furnace)
     {
         var window = UI<WorkstationTransformationChoiceDisplay>(furnace, "RecipeWindow");
-        window._controls = new WorkstationTransformationChoiceDisplay.Controls { confirm = Press(InputType.ACTION_ACCEPT), back = Press(InputType.ACTION_CANCEL) };
+        window._controls = new WorkstationTransformationChoiceDisplay.Controls { confirm = Characters.Press(InputType.ACTION_ACCEPT), back = Characters.Press(InputType.ACTION_CANCEL) };
         window._promptController = UI<InputPromptControllerPiece>(window.gameObject, "Prompts");
         var piece = EngineHost.CreatePrefab("RecipePiece").AddComponent<SelectableWorkstationTransformationPiece>();
         piece._bundleTitle = UI<TMPro.TextMeshProUGUI>(piece.gameObject, "Title");

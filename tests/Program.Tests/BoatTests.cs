@@ -334,23 +334,7 @@ public class BoatTests
         var screen = new GameObject("ShrineScreen", typeof(RectTransform));
         screen.SetActive(false);
         var display = screen.AddComponent<ShrineUpgradeDisplay>();
-        display._closeInput = Characters.Press(InputType.ACTION_CANCEL);
-        var track = Make<BlockersUpgradeTrack>("Track", screen.transform);
-        display._track = track;
-        display._trackDisplay = track._upgradeTrackDisplay = track.gameObject.AddComponent<UpgradeTrackDisplay>();
-        track._purchaseInput = Characters.Press(InputType.ACTION_ACCEPT);
-        track._requirementsContainer = Make<RectTransform>("Requirements", track.transform);
-        track._requirementsTemplate = EngineHost.CreatePrefab("Requirement").AddComponent<RequirementDisplayComponent>();
-        track._requirementsTemplate._quantity = Make<TextMeshProUGUI>("Quantity", track._requirementsTemplate.transform);
-        track._requirementsTemplate._name = Make<TextMeshProUGUI>("Name", track._requirementsTemplate.transform);
-        track._requirementsTemplate._icon = track._requirementsTemplate.gameObject.AddComponent<Image>();
-        track._descriptionText = Make<TextMeshProUGUI>("Description", track.transform);
-        track._glimCost = Make<TextMeshProUGUI>("GlimCost", track.transform);
-        var upgrades = track._upgradeSelector = Make<GridSelectorPiece>("Upgrades", track.transform);
-        upgrades._gridSettings = new GridSelectorUtility.GridSettings { viewport = (RectTransform)upgrades.transform, content = Make<RectTransform>("Content", upgrades.transform), orientation = GridSelectorUtility.Orientation.Horizontal, orientationConstraint = 1 };
-        upgrades._gridControls = new GridSelectorUtility.GridControls { moveRight = Characters.Axis(ConfigurableInput.AxisDirection.Right), moveLeft = Characters.Axis(ConfigurableInput.AxisDirection.Left), moveUp = new ConfigurableInput(), moveDown = new ConfigurableInput() };
-        Make<SelectablePiece>("Icebreaker", upgrades._gridSettings.content);
-        Make<SelectablePiece>("Rockbreaker", upgrades._gridSettings.content);
+        var track = UpgradeTrack<BlockersUpgradeTrack>(display, 2);
         var shrine = Station<OpenShrineDisplayInteractionResponse>("Shrine");
         shrine._sequence = Make<PlaySequence>("Sequence", shrine.transform);
         shrine._display = display;
@@ -430,32 +414,40 @@ public class BoatTests
         return boat;
     }
 
-    // The build mode's upgrade screen as its prefab holds it: the shrine's upgrade display holding the boat's upgrade
-    // track, a one-row grid with a piece per boat, and the chosen boat's requirements, glim cost and description.
+    // The build mode's upgrade screen as its prefab holds it: the shrine's upgrade display holding the boat's upgrade track.
     static ShrineUpgradeDisplay UpgradeScreen(int boats)
     {
         var screen = EngineHost.CreatePrefab("Upgrade").AddComponent<ShrineUpgradeDisplay>();
+        UpgradeTrack<BoatUpgradeTrack>(screen, boats);
+        return screen;
+    }
+
+    // An upgrade display's track (the game's tracks hold the same fields, without a common base): a one-row grid with a
+    // piece per upgrade, and the chosen upgrade's requirements, glim cost and description.
+    static T UpgradeTrack<T>(ShrineUpgradeDisplay screen, int upgrades) where T : UIFocusPiece
+    {
         screen._closeInput = Characters.Press(InputType.ACTION_CANCEL);
-        var track = Make<BoatUpgradeTrack>("Track", screen.transform);
-        screen._track = track;
-        screen._trackDisplay = track._upgradeTrackDisplay = track.gameObject.AddComponent<UpgradeTrackDisplay>();
+        T piece = Make<T>("Track", screen.transform);
+        dynamic track = piece;
+        screen._track = piece;
+        screen._trackDisplay = track._upgradeTrackDisplay = piece.gameObject.AddComponent<UpgradeTrackDisplay>();
         track._purchaseInput = Characters.Press(InputType.ACTION_ACCEPT);
-        track._requirementsContainer = Make<RectTransform>("Requirements", track.transform);
-        track._requirementsTemplate = EngineHost.CreatePrefab("Requirement").AddComponent<RequirementDisplayComponent>();
-        track._requirementsTemplate._quantity = Make<TextMeshProUGUI>("Quantity", track._requirementsTemplate.transform);
-        track._requirementsTemplate._name = Make<TextMeshProUGUI>("Name", track._requirementsTemplate.transform);
-        track._requirementsTemplate._icon = track._requirementsTemplate.gameObject.AddComponent<Image>();
-        track._descriptionText = Make<TextMeshProUGUI>("Description", track.transform);
-        track._glimCost = Make<TextMeshProUGUI>("GlimCost", track.transform);
-        GridSelectorPiece selector = track._upgradeSelector = Make<GridSelectorPiece>("Boats", track.transform);
+        track._requirementsContainer = Make<RectTransform>("Requirements", piece.transform);
+        RequirementDisplayComponent requirement = track._requirementsTemplate = EngineHost.CreatePrefab("Requirement").AddComponent<RequirementDisplayComponent>();
+        requirement._quantity = Make<TextMeshProUGUI>("Quantity", requirement.transform);
+        requirement._name = Make<TextMeshProUGUI>("Name", requirement.transform);
+        requirement._icon = requirement.gameObject.AddComponent<Image>();
+        track._descriptionText = Make<TextMeshProUGUI>("Description", piece.transform);
+        track._glimCost = Make<TextMeshProUGUI>("GlimCost", piece.transform);
+        GridSelectorPiece selector = track._upgradeSelector = Make<GridSelectorPiece>("Upgrades", piece.transform);
         selector._gridSettings = new GridSelectorUtility.GridSettings { viewport = (RectTransform)selector.transform, content = Make<RectTransform>("Content", selector.transform), orientation = GridSelectorUtility.Orientation.Horizontal, orientationConstraint = 1 };
         selector._gridControls.moveRight = Characters.Axis(ConfigurableInput.AxisDirection.Right);
         selector._gridControls.moveLeft = Characters.Axis(ConfigurableInput.AxisDirection.Left);
-        for (int i = 0; i < boats; i++)
+        for (int i = 0; i < upgrades; i++)
         {
-            Characters.Validate(Make<SelectablePiece>("Boat" + i, selector._gridSettings.content));
+            Characters.Validate(Make<SelectablePiece>("Upgrade" + i, selector._gridSettings.content));
         }
-        return screen;
+        return piece;
     }
 
     // HORIZONTAL pushed right for a frame: the track's inputs have no cooldown.
