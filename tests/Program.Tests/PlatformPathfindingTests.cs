@@ -236,7 +236,7 @@ public class PlatformPathfindingTests
     }
 
     // The Epic Games Store build: the PlatformManager finds the store's component and starts its platform, and the boot
-    // waits for the store's sign-in, where no user is signed in.
+    // waits for the store's sign-in, which fails, its persistent auth and then the account portal's.
     [Fact]
     public void EpicBuildStartsItsPlatformAndWaitsAtTheBootWithNoUserSignedIn()
     {
@@ -248,7 +248,8 @@ public class PlatformPathfindingTests
         EngineHost.Run(2f);
         EngineHost.Logged -= logged;
 
-        Assert.Empty(errors);
+        Assert.Equal("Failed to obtain persistent auth with code: NotConfigured", errors[0]);
+        Assert.Equal("Fail to retrieve auth token with code: NotConfigured", errors[1]);
         Assert.Equal(Program.FirstScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Type platform = typeof(SaveManager).Assembly.GetType("PlatformManager");
         Assert.False((bool)platform.GetMethod("HasActiveUser").Invoke(platform.GetProperty("Instance").GetValue(null), null));

@@ -1,4 +1,5 @@
-// Stand-in for the Epic Online Services SDK (Epic.OnlineServices.Auth): never signed in; calls do nothing.
+// Stand-in for the Epic Online Services SDK (Epic.OnlineServices.Auth): never signed in; a login answers that no user
+// signed in, other calls do nothing.
 namespace Epic.OnlineServices.Auth
 {
     public enum LoginCredentialType
@@ -86,6 +87,7 @@ namespace Epic.OnlineServices.Auth
 
         public void Login(LoginOptions options, object clientData, OnLoginCallback completionDelegate)
         {
+            completionDelegate(new LoginCallbackInfo { ResultCode = Result.NotConfigured });
         }
 
         public void Logout(LogoutOptions options, object clientData, OnLogoutCallback completionDelegate)
