@@ -473,9 +473,15 @@ public class ActivityTests : System.IDisposable
         Character stella = GameUtil.PlayerCharacter, cat = GameUtil.CatCharacter;
         Assert.InRange(cat.transform.position.x, -2f, 0f);
 
-        ReInput.Host.SetButton(0, (int)InputType.INTERACT, true);
-        EngineHost.Step(2);
-        ReInput.Host.SetButton(0, (int)InputType.INTERACT, false);
+        // Stella joins, cancels before the cat arrives (her side's co-op target goes off) and joins again at once.
+        foreach (InputType input in new[] { InputType.INTERACT, InputType.ACTION_CANCEL, InputType.INTERACT })
+        {
+            ReInput.Host.SetButton(0, (int)input, true);
+            EngineHost.Step(2);
+            ReInput.Host.SetButton(0, (int)input, false);
+            EngineHost.Run(0.3f);
+            Assert.Equal(input == InputType.INTERACT, coopTarget.gameObject.activeInHierarchy);
+        }
         EngineHost.Run(5f);
         Assert.Equal(BaseMulticharacterActivity.ActivityState.Running, saw.state);
         Assert.Same(stella, saw.mainCharacter);

@@ -41,7 +41,7 @@ public class Agenda : MonoBehaviour
         CalculateActiveEntry();
     }
 
-    private void Update()
+    private void FixedUpdate()
     {
         if (_activeEntry != null)
         {

@@ -76,7 +76,7 @@ public class BaseAgendaEntry : MonoBehaviour
 
     public virtual bool TargetMoving()
     {
-        return false;
+        return justInitialized;
     }
 
     public virtual bool GroundedTarget()
