@@ -12,7 +12,7 @@ using UnityEngine;
 public static class Characters
 {
     // The clips of the characters' animation library, in the order of their ids.
-    public static readonly string[] Clips = { "Idle", "Run", "Turn", "Jump", "JumpEnd", "Fall", "Dash", "Interact", "Glide", "GrabLedge", "Swim", "Dive", "Resurface", "Climb", "ClimbIdle", "Zipline", "Everlight", "Fly", "CrouchIn", "Crouch", "Slide", "Meditate", "Music", "MusicEnd", "Hug_Cat", "Transition_Stella_and_Cat_Hug", "Idle_Passive", "Idle_Passive_Neutral", "Door_Enter", "Door_Exit" };
+    public static readonly string[] Clips = { "Idle", "Run", "Turn", "Jump", "JumpEnd", "Fall", "Dash", "Interact", "Glide", "GrabLedge", "Swim", "Dive", "Resurface", "Climb", "ClimbIdle", "Zipline", "Everlight", "Fly", "CrouchIn", "Crouch", "Slide", "Meditate", "Music", "MusicEnd", "Hug_Cat", "Transition_Stella_and_Cat_Hug", "Idle_Passive", "Idle_Passive_Neutral", "Door_Enter", "Door_Exit", "Stepback" };
 
     // The clips that loop.
     static readonly string[] Loops = { "Idle", "Run", "Fall", "Glide", "Swim", "Dive", "Climb", "ClimbIdle", "Zipline", "Fly", "Crouch", "Slide", "Meditate", "Music", "Idle_Passive", "Idle_Passive_Neutral" };
@@ -122,7 +122,7 @@ public static class Characters
         idle._animation = Animation("Idle");
         var move = behaviours.AddComponent<PlayerMoveBehaviour>();
         move._priority = 1;
-        move._loopAnimation = Animation("Run");
+        move._inAnimation = move._loopAnimation = Animation("Run");
         move._changeDirectionAnimation = Animation("Turn");
         var fall = behaviours.AddComponent<PlayerFallBehaviour>();
         fall._priority = 3;
@@ -175,7 +175,7 @@ public static class Characters
         // Flying (a debug input, above all while held), crouching, sliding down slopes, bouncing off bouncing surfaces, jumping
         // off a ladder, meditating in a meditation zone, and playing music to the plants.
         var fly = Behaviour<PlayerFlyBehaviour>(behaviours, 10);
-        fly._loopAnimation = Animation("Fly");
+        fly._inAnimation = fly._loopAnimation = Animation("Fly");
         fly._changeDirectionAnimation = Animation("Turn");
         fly._verticalSpeedModifier = new BalanceDataProperty(1f);
         var crouch = Behaviour<PlayerCrouchBehaviour>(behaviours, 2, "Crouch");
@@ -221,7 +221,7 @@ public static class Characters
     }
 
     // Stella's screens, hidden until her behaviours show them: her inventory (the game's window over a grid of her items, with
-    // its prompts, its document reader and the prompt to read a selected document) and her quest log, each with the behaviour
+    // its prompts, the selected item's description, its document reader and the prompt to read a selected document) and her quest log, each with the behaviour
     // that opens it.
     static void Screens(Character character)
     {
@@ -233,13 +233,19 @@ public static class Characters
         inventory._controls = new PlayerInventoryUI.Controls { back = Press(InputType.ACTION_CANCEL), altBack = Press(InputType.OPEN_INVENTORY), confirmSelect = Press(InputType.ACTION_ACCEPT) };
         var document = Child(go, "Document").AddComponent<PlayerOpenDocumentUI>();
         document._controls = new PlayerOpenDocumentUI.Controls { back = Press(InputType.ACTION_CANCEL) };
+        // The selected item's name and description, which a document opened rewrites when its texts change once opened.
+        var description = Child(go, "ItemDescription").AddComponent<ItemDescriptionPiece>();
+        description._itemStackSelector = ItemList(go, "Items", Slot());
+        description._itemNameText = Child(description.gameObject, "Name").AddComponent<TMPro.TextMeshProUGUI>();
+        description._itemDescriptionText = Child(description.gameObject, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        document._components = new PlayerOpenDocumentUI.Components { windowTitle = Child(document.gameObject, "Title").AddComponent<TMPro.TextMeshProUGUI>(), documentDescription = Child(document.gameObject, "Text").AddComponent<TMPro.TextMeshProUGUI>(), itemDescriptionPiece = description };
         var read = Child(go, "ReadPrompt").AddComponent<InputPromptUI>();
         read.buttonIcon = Child(read.gameObject, "Button").AddComponent<UnityEngine.UI.Image>();
         read.buttonIcon.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
         read.text = Child(read.gameObject, "Text").AddComponent<TMPro.TextMeshProUGUI>();
         read.promptController = inventory._promptController;
         read.input = InputType.ACTION_ACCEPT;
-        inventory._components = new PlayerInventoryUI.Components { itemStackSelector = ItemList(go, "Items", Slot()), documentUI = document, selectConfirmPrompt = read, mouseRaycaster = go.AddComponent<UnityEngine.UI.GraphicRaycaster>() };
+        inventory._components = new PlayerInventoryUI.Components { itemStackSelector = description._itemStackSelector, documentUI = document, selectConfirmPrompt = read, mouseRaycaster = go.AddComponent<UnityEngine.UI.GraphicRaycaster>() };
         character._inventoryDisplay = inventory;
         var browseInventory = Behaviour<PlayerBrowseInventoryBehaviour>(behaviours, 6, "Idle");
         browseInventory._open = new ConfigurableInput { type = ConfigurableInput.Type.Action, action = InputType.OPEN_INVENTORY, activeTime = ConfigurableInput.ActionType.FullPress };
@@ -293,9 +299,10 @@ public static class Characters
         return new ConfigurableInput { type = ConfigurableInput.Type.Action, action = action };
     }
 
+    // An input read as an axis's direction, repeating at the input's cooldown while held (as the game's lists do).
     public static ConfigurableInput Axis(ConfigurableInput.AxisDirection direction)
     {
-        return new ConfigurableInput { type = ConfigurableInput.Type.Axis, direction = direction };
+        return new ConfigurableInput { type = ConfigurableInput.Type.Axis, direction = direction, cooldownType = ConfigurableInput.CooldownType.Repeating };
     }
 
     // A child object, made under its (still inactive) parent so that its scripts wake with the whole character.
@@ -337,6 +344,7 @@ public static class Characters
     {
         var music = Behaviour<PlayerMusicBehaviour>(behaviours, 6, "Music");
         music._transitionOutAnimation = Animation("MusicEnd");
+        music._terminateOnAnimationEnd = true; // it ends with its out clip
         music._growFastTimeScale = new BalanceDataProperty(4f);
         music._startInput = new ConfigurableInput { type = ConfigurableInput.Type.Action, action = InputType.OPEN_INVENTORY, activeTime = ConfigurableInput.ActionType.AnyFrameDown };
         music._endInput = new ConfigurableInput { type = ConfigurableInput.Type.Action, action = InputType.OPEN_INVENTORY, activeTime = ConfigurableInput.ActionType.FirstFrameUp };
@@ -360,6 +368,13 @@ public static class Characters
         game._topNotePrompt = Note(game._notesHolder, InputType.MUSIC_NOTE_TOP, InputType.VERTICAL, true);
         game._midNotePrompt = Note(game._notesHolder, InputType.MUSIC_NOTE_MID, InputType.HORIZONTAL, true);
         game._bottomNotePrompt = Note(game._notesHolder, InputType.MUSIC_NOTE_BOT, InputType.VERTICAL, false);
+        // Its partition (an asset), looped: a bar of three notes up the staff and a rest.
+        var partition = ScriptableObject.CreateInstance<PartitionData>();
+        foreach ((InputType input, int position, global::Note note) in new[] { (InputType.MUSIC_NOTE_BOT, 1, global::Note.C1), (InputType.MUSIC_NOTE_MID, 4, global::Note.E1), (InputType.MUSIC_NOTE_TOP, 7, global::Note.G1), (InputType.NONE, 0, global::Note.C1) })
+        {
+            partition._partition.Add(new MusicBeat { input = input, notePosition = position, noteToPlay = note });
+        }
+        game._partitions.Add(partition);
         game._barHolder = Child(game._noteChart, "Bars").transform;
         game._bar = Child(game._barHolder.gameObject, "Bar");
         game._bar.SetActive(false);

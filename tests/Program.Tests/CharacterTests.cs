@@ -46,6 +46,7 @@ public class CharacterTests
         ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
         EngineHost.Step(6);
         Assert.IsType<PlayerMoveBehaviour>(manager._lastBehaviour);
+        Assert.Equal("Run", GameUtil.PlayerCharacter._animator.CurrentClip.name);
         Assert.True(player.position.x > 0.2f);
         ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 0f);
         EngineHost.Step(2);
@@ -460,6 +461,7 @@ public class CharacterTests
         ReInput.Host.SetAxis(0, (int)InputType.VERTICAL, 1f);
         EngineHost.Run(0.5f);
         Assert.IsType<PlayerFlyBehaviour>(manager._lastBehaviour);
+        Assert.Equal("Fly", GameUtil.PlayerCharacter._animator.CurrentClip.name);
         Assert.True(player.position.y > 3.5f);
 
         Press(InputType.FLY, false);
@@ -573,8 +575,39 @@ public class CharacterTests
         }
     }
 
+    // Her inventory holding a shell, a letter and a stone: a tap of right selects the letter and shows its read prompt; ACTION_ACCEPT
+    // reads it (its title and text, marked opened), ACTION_CANCEL goes back to the list, and again closes the window.
+    [Fact]
+    public void PlayerReadsALetterFromHerInventoryGoesBackToTheListAndClosesIt()
+    {
+        BehaviourManager manager = StartOnGround();
+        var inventory = (PlayerInventoryUI)GameUtil.PlayerCharacter._inventoryDisplay;
+        var letter = ScriptableObject.CreateInstance<DocumentData>();
+        letter.displayName = "Letter";
+        letter._locDocumentText = "Dear Stella";
+        GameUtil.MainInventory.AddItem(ActivityTests.Item("Shell"), 1);
+        GameUtil.MainInventory.AddItem(letter, 1);
+        GameUtil.MainInventory.AddItem(ActivityTests.Item("Stone"), 1);
+        foreach (InputType input in new[] { InputType.OPEN_INVENTORY, InputType.HORIZONTAL, InputType.ACTION_ACCEPT, InputType.ACTION_CANCEL, InputType.ACTION_CANCEL })
+        {
+            Assert.Equal(input != InputType.OPEN_INVENTORY, inventory.visible);
+            Press(input);
+            EngineHost.Run(0.1f);
+            Press(input, false);
+            EngineHost.Run(0.3f);
+            Assert.Equal(input == InputType.ACTION_ACCEPT, inventory._components.documentUI.visible);
+        }
+        Assert.Same(letter, inventory.selectedObject.Item);
+        PlayerOpenDocumentUI.Components document = inventory._components.documentUI._components;
+        Assert.Equal(("Letter", "Dear Stella"), (document.windowTitle.text, document.documentDescription.text));
+        Assert.True(GameUtil.DocumentManager.HasBeenOpened(letter));
+        Assert.False(inventory.visible);
+        Assert.IsType<PlayerIdleBehaviour>(manager._lastBehaviour);
+    }
+
     // A garden plot, with its music region, where Stella (on a gamepad) plants a seed; holding OPEN_INVENTORY 1.5 s beside it
-    // starts the music minigame, and the notes she plays as they cross its target make the plant grow faster.
+    // starts the music minigame, whose notes show their controller's glyph, and the notes she plays as they cross its target make the
+    // plant grow faster; ACTION_CANCEL ends the music with its out clip, and she walks again.
     [Fact]
     public void HoldingTheMusicInputBesideAGrowingPlantStartsTheMinigameAndNotesPlayedGrowItFaster()
     {
@@ -624,10 +657,22 @@ public class CharacterTests
         float faster = 0f;
         for (int second = 0; second < 10 && faster <= 3f * normal; second++)
         {
-            faster = Grow(1f); // the beats that bring a note are random
+            faster = Grow(1f); // faster from the first note played
         }
         Assert.True(faster > 3f * normal);
         Assert.False(GameUtil.PlayerCharacter._inventoryDisplay.visible);
+        Assert.All(Object.FindObjectsOfType<MusicPrompt>(), note => Assert.NotNull(note.CurrentlyUsedController));
+
+        Press(InputType.ACTION_CANCEL);
+        EngineHost.Step(2);
+        Press(InputType.ACTION_CANCEL, false);
+        Assert.Equal("MusicEnd", GameUtil.PlayerCharacter._animator.CurrentClip.name);
+        EngineHost.Run(0.5f);
+        float x = GameUtil.PlayerCharacter.transform.position.x;
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, 1f);
+        EngineHost.Run(0.3f);
+        Assert.IsType<PlayerMoveBehaviour>(manager._lastBehaviour);
+        Assert.True(GameUtil.PlayerCharacter.transform.position.x > x + 0.5f);
     }
 
     // In a pool she swims at its surface; down + JUMP dives, and after the dive she resurfaces and swims on.
