@@ -192,17 +192,22 @@ public class BoatTests
     public void BuildModeEnteredAtTheBuildStationIsLeftWithCancelEndingTheInteraction()
     {
         BuildModeActivity activity = EnterBuildMode(Building("House", 30, ScriptableObject.CreateInstance<ItemData>(), 2), out _);
+        Vector3 stella = GameUtil.PlayerCharacter.transform.position, cat = GameUtil.CatCharacter.transform.position;
         Assert.True(activity.running);
         Assert.IsType<Interactable>(GameUtil.PlayerCharacter._currentInteraction._interactionResponse);
 
-        // The station's menu opens furnishing, as its button's event does in the scene.
+        // The station's menu opens furnishing, as its button's event does in the scene; the player looks a while.
         activity.TransitionToState((int)BuildModeActivity.BuildModeState.CUSTOMIZE);
-        EngineHost.Run(0.5f);
+        EngineHost.Run(5f);
         ReInput.Host.SetButton(0, (int)InputType.ACTION_CANCEL, true);
         EngineHost.Step(2);
 
         Assert.False(activity.running);
         Assert.Null(GameUtil.PlayerCharacter._currentInteraction);
+        EngineHost.Run(1f);
+        // Both stand on the floor where they were, though the gravity gathered meanwhile would carry them through it in a step.
+        Assert.True(Vector2.Distance(stella, GameUtil.PlayerCharacter.transform.position) < 0.01f);
+        Assert.True(Vector2.Distance(cat, GameUtil.CatCharacter.transform.position) < 0.01f);
     }
 
     [Fact]

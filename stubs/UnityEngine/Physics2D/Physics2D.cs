@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Physics2D (Unity engine): the 2D world's step (bodies moved by velocity and gravity, dynamic
-// ones stopped against solid colliders, one-way platforms only from above, then trigger and collision messages for the
-// pairs that start, keep and stop touching) and its queries.
+// ones swept and stopped against solid colliders, one-way platforms only from above, then trigger and collision messages
+// for the pairs that start, keep and stop touching) and its queries.
 // Host part: gravity, queriesHitTriggers and IgnoreLayerCollision set the project's physics settings.
 using System;
 using System.Collections.Generic;
@@ -129,15 +129,53 @@ namespace UnityEngine
             {
                 if (!body.m_Destroyed && body.simulated && body.gameObject.activeInHierarchy && body.gameObject.scene.isLoaded)
                 {
+                    Vector2 start = body.position;
                     body.Integrate(step);
                     if (body.bodyType == RigidbodyType2D.Dynamic)
                     {
+                        Sweep(body, start);
                         StopAgainstSolids(body);
                     }
                 }
             }
             UpdateContacts();
             return true;
+        }
+
+        // Continuous collision detection, as Unity's for a player's body: a dynamic body's colliders are swept from where it
+        // stood along its move in the step, and it stops at the first solid (by the rules below) that they meet going into
+        // it: the rest of its move and its velocity lose their part going into the solid, so that a fast body does not pass
+        // through a thin floor but still slides along it. A solid touched at the start gives its contact normal.
+        static void Sweep(Rigidbody2D body, Vector2 start)
+        {
+            Vector2 end = body.position, move = end - start, normal = Vector2.zero;
+            RaycastHit2D first = default;
+            body.position = start;
+            foreach (Collider2D mine in s_Colliders.Where(c => c.IsLive && !c.isTrigger && c.attachedRigidbody == body).ToList())
+            {
+                List<Shape2D> shapes = mine.WorldShapes();
+                var filter = new ContactFilter2D { useLayerMask = true, layerMask = GetLayerCollisionMask(mine.gameObject.layer) };
+                foreach (RaycastHit2D hit in CastAll(shapes, Vector2.zero, move, move.magnitude, filter, c => c.attachedRigidbody != body && !GetIgnoreCollision(mine, c)))
+                {
+                    if (first && hit.distance >= first.distance)
+                    {
+                        break;
+                    }
+                    Vector2 n = hit.normal;
+                    if (hit.distance == 0f)
+                    {
+                        Separation(shapes, hit.collider.WorldShapes(), out n);
+                    }
+                    if (Vector2.Dot(move, n) < 0f && !PassesOneWay(mine, hit.collider, n))
+                    {
+                        first = hit;
+                        normal = n;
+                        break;
+                    }
+                }
+            }
+            body.position = end - normal * Vector2.Dot(end - start - move.normalized * first.distance, normal);
+            body.velocity -= normal * Mathf.Min(Vector2.Dot(body.velocity, normal), 0f);
         }
 
         // The plainest contact handling: a dynamic body moved into a solid collider that its colliders collide with is
