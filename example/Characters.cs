@@ -221,8 +221,8 @@ public static class Characters
     }
 
     // Stella's screens, hidden until her behaviours show them: her inventory (the game's window over a grid of her items, with
-    // its prompts, the selected item's description, its document reader and the prompt to read a selected document) and her quest log, each with the behaviour
-    // that opens it.
+    // its prompts, the selected item's description, its document reader and the prompt to read a selected document) and her
+    // quest log, each with the behaviour that opens it.
     static void Screens(Character character)
     {
         GameObject behaviours = character.transform.Find("Behaviours").gameObject;
