@@ -44,15 +44,15 @@ public class tk2dAnimationSequence : SequentiableBehaviour
         {
             if (!(this._animator.CurrentClip.wrapMode != tk2dSpriteAnimationClip.WrapMode.LoopSection || this._animator.CurrentFrame < this._animator.CurrentClip.loopStart) || this._animator.CurrentClip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Loop || this._endSequenceAtTheStart)
             {
-                base.EndSequence();
+                this.EndSequence();
             }
             if (this._isListening && this._animationName != "" && this._animationName != string.Empty && this._animator.CurrentClip.name != this._animationName)
             {
-                base.EndSequence();
+                this.EndSequence();
             }
             if (_endSequenceIfAnimatorDisabled) {
                 if (!_animator.gameObject.activeInHierarchy || !_animator.enabled) {
-                    base.EndSequence();
+                    this.EndSequence();
                 }
             }
         }
@@ -62,7 +62,7 @@ public class tk2dAnimationSequence : SequentiableBehaviour
     {
         if (this._animationName == "" || this._animationName == string.Empty || clip.name == this._animationName)
         {
-            base.EndSequence();
+            this.EndSequence();
         }
     }
 
