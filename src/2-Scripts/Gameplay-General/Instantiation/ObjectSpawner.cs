@@ -49,6 +49,11 @@ public class ObjectSpawner : MonoBehaviour
                     {
                         notifyOnDone = this.AddNotifyDoneEvent(gameObject);
                     }
+                    else
+                    {
+                        notifyOnDone.OnDoneNotify -= this.ObjectDone;
+                        notifyOnDone.OnDoneNotify += this.ObjectDone;
+                    }
                     this._spawnedObjects.Add(notifyOnDone);
                     if (this.SpawnedObject != null)
                     {
