@@ -45,6 +45,10 @@ public class PatrolTarget : ObjectTarget
                 }
             }
         }
+        if (closestTarget == null && this._lastTarget != null && (this._lastTarget.transform.position - requestSource.position).sqrMagnitude < maxSqrDistance)
+        {
+            closestTarget = this._lastTarget;
+        }
         this._lastTarget = closestTarget;
         return closestTarget;
     }
