@@ -35,6 +35,7 @@ public class RhythmToggler : MonoBehaviour {
         {
             if(currentBeat % _beats.Count != 0)
             {
+                _lastBeat = currentBeat;
                 return;
             }
             _waitForNextMeasure = false;
@@ -60,7 +61,7 @@ public class RhythmToggler : MonoBehaviour {
     {
         if(_resetOnEnable)
         {
-            StartTime = Time.time;
+            StartTime = GetCurrentTime();
         }
     }
 
