@@ -42,6 +42,7 @@ public class SheepOnIsland : MonoBehaviour
 	public void InstanciateSheep()
 	{
 		int num = 0;
+		float xOffset = _xOffsetBetweenMultipleSheep;
 		foreach (AnimalParams item in GameUtil.SheepManager.GetSheepOnBoat())
 		{
 			AnimalStateManager animalStateManager = null;
@@ -53,11 +54,11 @@ public class SheepOnIsland : MonoBehaviour
 			}
 			else if (_instanciateSheepFromBoatCondition.Evaluate() && item.statusFlags.Contains(StatusFlag.ON_BOARD) && item.statusFlags.Contains(StatusFlag.FOLLOW_AFTER_FED) && !item.statusFlags.Contains(StatusFlag.IN_ISLAND_ENCLOSURE))
 			{
-				Vector2 spawnPoint = new Vector2(_sheepSpawnPosition.position.x - _xOffsetBetweenMultipleSheep, _sheepSpawnPosition.position.y);
+				Vector2 spawnPoint = new Vector2(_sheepSpawnPosition.position.x - xOffset, _sheepSpawnPosition.position.y);
 				animalStateManager = GameUtil.SheepManager.InstantiateSheep(item, spawnPoint, _sheepParent, checkDisabledGameObjects: false);
 				animalStateManager.RemoveFlag(StatusFlag.GO_FAST);
 				animalStateManager.AddFlag(StatusFlag.GO_FAST);
-				_xOffsetBetweenMultipleSheep += _xOffsetBetweenMultipleSheep;
+				xOffset += _xOffsetBetweenMultipleSheep;
 			}
 			if (animalStateManager != null)
 			{
