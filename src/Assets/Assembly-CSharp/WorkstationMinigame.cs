@@ -202,11 +202,14 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
   protected override void OnInteractionEnd()
   {
     this.Unlock();
+    this.interactingCharacter._animator.AnimationEventTriggered -= new System.Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip, int, string>(this.OnAnimationEvent);
+    this.interactingCharacter._animator.NewAnimationStarted -= new System.Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip>(this.OnAnimationStarted);
     this._components.blob.SetActive(false);
     this._components.blobSprite.sprite = this._components.blobSprites[0];
     this._components.blob.transform.position = (Vector3) this._barStartPosition;
     this._moveBar = false;
-    this._everlightStartColor = this._everlight.color;
+    if ((Object) this._everlight != (Object) null)
+      this._everlightStartColor = this._everlight.color;
     this._components.stateMachine.SetTrigger("Reset");
     this._components.stateMachine.enabled = false;
     this.currentMinigameRecipe = this._parameters.recipeTable.GetRecipe(this._components.itemContainer);
