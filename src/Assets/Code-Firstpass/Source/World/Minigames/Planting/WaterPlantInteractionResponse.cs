@@ -43,10 +43,10 @@ public class WaterPlantInteractionResponse : InteractionResponse
 	private IEnumerator Water(float time)
 	{
 		float waterSpeed = _plantMinigameGrower.growingSeed.GetDryness(_plantMinigameGrower._dryingTimeMultiplier) / time;
-		while (_plantMinigameGrower.growingSeed.GetDryness(_plantMinigameGrower._dryingTimeMultiplier) > 0)
+		while (time > 0 && _plantMinigameGrower.growingSeed.GetDryness(_plantMinigameGrower._dryingTimeMultiplier) > 0)
 		{
 			yield return null;
-			_plantMinigameGrower.growingSeed.SetDryness(
+			_plantMinigameGrower.growingSeed.SetDryness(time <= Time.deltaTime ? 0f :
 				_plantMinigameGrower.growingSeed.GetDryness(_plantMinigameGrower._dryingTimeMultiplier) - Time.deltaTime * waterSpeed, _plantMinigameGrower._dryingTimeMultiplier);
 			time -= Time.deltaTime;
 		}
@@ -86,13 +86,13 @@ public class WaterPlantInteractionResponse : InteractionResponse
 		}
 		foreach (var toggle in _toggles)
 		{
-			if (toggle.toggleObject.activeSelf != enabled  && dryness > toggle.drynessThreshold)
+			if (toggle.toggleObject.activeSelf != toggle.enabled  && dryness > toggle.drynessThreshold)
 			{
-				toggle.toggleObject.SetActive(enabled);
+				toggle.toggleObject.SetActive(toggle.enabled);
 			}
-			if (toggle.toggleObject.activeSelf == enabled && dryness <= toggle.drynessThreshold)
+			if (toggle.toggleObject.activeSelf == toggle.enabled && dryness <= toggle.drynessThreshold)
 			{
-				toggle.toggleObject.SetActive(!enabled);
+				toggle.toggleObject.SetActive(!toggle.enabled);
 			}
 		}
 	}
