@@ -38,6 +38,14 @@ public class ESInventory
         if (_items.ContainsKey(item))
         {
             _items[item]--;
+            if (_items[item] <= 0)
+            {
+                for (var i = 0; i < item.properties.Count; i++)
+                {
+                    if (_propertyTable.ContainsKey(item.properties[i]))
+                        _propertyTable[item.properties[i]].Remove(item);
+                }
+            }
             if (InventoryChanged != null)
                 InventoryChanged();
         }
