@@ -40,7 +40,7 @@ public class AddGrowthModifierOnEnable : MonoBehaviour
 			{
 				_fruitGrower.fruitGrowthData.AddGrowthModifier(_modifier);
 			}
-			else if (_grower.growingSeed != null)
+			else if (!_isFruitGrower && _grower.growingSeed != null)
 			{
 				_grower.growingSeed.AddGrowthModifier(_modifier);
 			}
@@ -59,7 +59,7 @@ public class AddGrowthModifierOnEnable : MonoBehaviour
 			{
 				_fruitGrower.fruitGrowthData.RemoveGrowthModifier(_modifier);
 			}
-			else if (_grower.growingSeed != null)
+			else if (!_isFruitGrower && _grower.growingSeed != null)
 			{
 				_grower.growingSeed.RemoveGrowthModifier(_modifier);
 			}
