@@ -54,11 +54,7 @@ public class CharacterScanOnEnable : MonoBehaviour {
         }
 
 
-        foreach (var trigger in _triggers) {
-            foreach (var obj in trigger.enabledIfConditionsMet) {
-                obj.SetActive(false);
-            }
-        }
+        HashSet<GameObject> toEnable = new HashSet<GameObject>();
 
         foreach (var trigger in _triggers) {
 
@@ -66,11 +62,20 @@ public class CharacterScanOnEnable : MonoBehaviour {
 
             if (fire) {
                 foreach (var obj in trigger.enabledIfConditionsMet) {
-                    obj.SetActive(fire);
+                    toEnable.Add(obj);
                 }
 
                 if (type == Type.FireFirstTrue) {
-                    return;
+                    break;
+                }
+            }
+        }
+
+        foreach (var trigger in _triggers) {
+            foreach (var obj in trigger.enabledIfConditionsMet) {
+                bool active = toEnable.Contains(obj);
+                if (obj.activeSelf != active) {
+                    obj.SetActive(active);
                 }
             }
         }
