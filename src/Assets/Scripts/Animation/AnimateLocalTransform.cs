@@ -182,7 +182,7 @@ public class AnimateLocalTransform : MonoBehaviour
 		{
 			if (_targetRb && _targetRb.interpolation != RigidbodyInterpolation2D.None)
 			{
-				_targetRb.MovePosition(_target.transform.parent.position + (Vector3)_translation.Evaluate(time));
+				_targetRb.MovePosition((_target.parent ? _target.parent.position : Vector3.zero) + (Vector3)_translation.Evaluate(time));
 			}
 			else
 			{
