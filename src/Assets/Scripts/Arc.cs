@@ -27,6 +27,7 @@ public class Arc : MonoBehaviour
         deg *= Mathf.Deg2Rad;
 
         var p = new Vector3(Mathf.Cos(deg), Mathf.Sin(deg), 0);
+        p *= radius;
         return transform.TransformPoint(p);
     }
 
@@ -39,7 +40,7 @@ public class Arc : MonoBehaviour
 
         if (totalSegments == 1)
         {
-            return 0f;
+            return 90f;
         }
 
         segmentNumber = Mathf.Clamp(segmentNumber, 0, totalSegments - 1);
