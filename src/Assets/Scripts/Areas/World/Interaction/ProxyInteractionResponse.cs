@@ -35,7 +35,7 @@ public class ProxyInteractionResponse : InteractionResponse
 			else if (_fetchResponseOnEachAccess && !_interactionReponse.running && !_interactionReponse.locked)
 			{
 				InteractionResponse fetchedResponse = _target.GetClosestTarget(transform, float.MaxValue).GetComponent<InteractionResponse>();
-				if (_interactionReponse != fetchedResponse)
+				if (fetchedResponse != null && _interactionReponse != fetchedResponse)
 					ResolveInteractionResponse(fetchedResponse);
 			}
 			return _interactionReponse;
@@ -68,15 +68,17 @@ public class ProxyInteractionResponse : InteractionResponse
 	/// <param name="newResponse">New response.</param>
 	private void ResolveInteractionResponse(InteractionResponse newResponse)
 	{
+		System.Collections.Generic.List<System.Action> startedActions = CopyActions(InteractionStarted._actions);
+		System.Collections.Generic.List<System.Action> endedActions = CopyActions(InteractionEnded._actions);
 		// Remove old actions from the delegates.
 		if (_interactionReponse != null)
 		{
-			foreach (System.Action a in InteractionStarted._actions)
+			foreach (System.Action a in startedActions)
 			{
 				_interactionReponse.InteractionStarted.RemoveAction(a);
 			}
 
-			foreach (System.Action a in InteractionEnded._actions)
+			foreach (System.Action a in endedActions)
 			{
 				_interactionReponse.InteractionEnded.RemoveAction(a);
 			}
@@ -84,20 +86,30 @@ public class ProxyInteractionResponse : InteractionResponse
 		_interactionReponse = newResponse;
 
 		// Move destination actions into the new actions.
-		foreach (System.Action a in InteractionStarted._actions)
+		foreach (System.Action a in startedActions)
 		{
 			_interactionReponse.InteractionStarted.AddAction(a);
 		}
 
 		InteractionStarted = _interactionReponse.InteractionStarted;
 
-		foreach (System.Action a in InteractionEnded._actions)
+		foreach (System.Action a in endedActions)
 		{
 			_interactionReponse.InteractionEnded.AddAction(a);
 		}
 
 		InteractionEnded = _interactionReponse.InteractionEnded;
 
+	}
+
+	private static System.Collections.Generic.List<System.Action> CopyActions(System.Collections.IEnumerable actions)
+	{
+		System.Collections.Generic.List<System.Action> copy = new System.Collections.Generic.List<System.Action>();
+		foreach (System.Action a in actions)
+		{
+			copy.Add(a);
+		}
+		return copy;
 	}
 
 	// CRUD redirect.
