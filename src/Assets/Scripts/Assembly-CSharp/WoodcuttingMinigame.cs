@@ -142,6 +142,7 @@ public class WoodcuttingMinigame : BaseMulticharacterActivity
         if (interactingCharacters.Count > RequiredCharactersCount)
         {
             LeaveActivity(character);
+            return;
         }
 
         if (character._characterType == CharacterType.Player)
@@ -300,7 +301,7 @@ public class WoodcuttingMinigame : BaseMulticharacterActivity
 
 	void ExitProtocol()
 	{
-		toggleEmergencyLerp.SetActive(false);
+		if(toggleEmergencyLerp != null) toggleEmergencyLerp.SetActive(false);
 		_emergencyLerpTime = float.MaxValue;
 		mainCharacter._animator.Resume();
 
