@@ -165,10 +165,10 @@ public class NPCController : BaseController, BasePathfinder.IAgent {
 	    emergencyResetTime = -1f;
 		if (GameUtil.PathfinderManager != null) {
 			GameUtil.PathfinderManager.globalNavigationGraph.GraphRegenerated += NavigationGraphRegeneratedCallback;
-		}
 
-	    UpdateNavCache();
-	    lastCachedSurface = GameUtil.PathfinderManager.globalNavigationGraph.GetSurfaceFromCollider(lastCachedNavCollider);
+		    UpdateNavCache();
+		    lastCachedSurface = GameUtil.PathfinderManager.globalNavigationGraph.GetSurfaceFromCollider(lastCachedNavCollider);
+		}
 		StartCoroutine(AICoroutine());
 	    _components.pathfinder.PathRecomputed += PathRecomputedCallback;
     }
@@ -489,6 +489,8 @@ public class NPCController : BaseController, BasePathfinder.IAgent {
 	        if (_components.agenda.character._behaviourManager._lastBehaviour is PlayerAirBehaviour) {
 		        SetVirtualDirection(Vector2.zero);
 		        _components.agenda.character.FaceTowardsPosition(_currentNavDestination);
+	        } else {
+		        SetVirtualDirection(moveDirection.normalized);
 	        }
 
 	        yield return _waitForFixedUpdate;
@@ -503,6 +505,8 @@ public class NPCController : BaseController, BasePathfinder.IAgent {
 				SetVirtualDirection(Vector2.zero);
 				movingToward = false;
 				_components.agenda.character.FaceTowardsPosition(_currentNavDestination);
+			} else {
+				SetVirtualDirection(moveDirection.normalized);
 			}
 
 			yield return _waitForFixedUpdate;
