@@ -61,7 +61,7 @@ public class EpicPlatformSpecifics : IPlatformSpecifics {
                 };
                 _platformInterface.GetAchievementsInterface()
                     .UnlockAchievements(options, achievement.AchievementId, info => {
-                    if ( _cachedAchievements.TryGetValue(info.ClientData.ToString(), out PlayerAchievement a) ) {
+                    if ( info.ResultCode == Result.Success && _cachedAchievements.TryGetValue(info.ClientData.ToString(), out PlayerAchievement a) ) {
                         a.Progress = 100;
                     }
 
