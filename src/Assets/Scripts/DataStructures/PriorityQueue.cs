@@ -83,16 +83,21 @@ namespace System.Collections.Generic
             }
 
             Queue<TElement> updatedQueue = new Queue<TElement>();
+            bool removedElement = false;
 
             while (queueHoldingElement.Count > 0)
             {
                 var requestedValue = queueHoldingElement.Dequeue();
 
 
-                if (requestedValue != null && !(requestedValue.Equals(element)))
+                if (removedElement || !EqualityComparer<TElement>.Default.Equals(requestedValue, element))
                 {
                     //When we find an element that should still be inside this queue, store it in a temporary queue
                     updatedQueue.Enqueue(requestedValue);
+                }
+                else
+                {
+                    removedElement = true;
                 }
             }
 
@@ -212,7 +217,7 @@ namespace System.Collections.Generic
 
             public Enumerator(SortedDictionary<TPriority, Queue<TElement>> data)
             {
-                Current = new KeyValuePair<TPriority, TElement>();
+                current = new KeyValuePair<TPriority, TElement>();
                 this.dictionary = data;
                 dictionaryEnum = dictionary.GetEnumerator();
                 if (dictionaryEnum.MoveNext())
