@@ -190,6 +190,14 @@ public class MovingObjectSpawner : BaseEventSpawner
     IEnumerator SpawnObject(int k)
     {
         _spawnPoints = GetReachableSpawnPoints(_usedSpawnPoint);
+        if (_spawnPoints.Count == 0)
+        {
+            _spawnPoints = GetReachableSpawnPoints(null);
+        }
+        if (_spawnPoints.Count == 0)
+        {
+            yield break;
+        }
 
         _usedSpawnPoint = _spawnPoints[UnityEngine.Random.Range(0, _spawnPoints.Count)];
 
