@@ -112,9 +112,14 @@ public class ConditionEnable : ObjectEnabler, IFlagListener, IStatusFlagListener
             _interestingSpirits.Clear();
             foreach (EventCondition condition in _conditionSet)
             {
-                if (condition._checkSpiritMood)
+                if (condition._checkSpiritMood || condition._checkMoodBuffs)
                 {
-                    foreach (SpiritType spirit in condition.GetInterestedSpiritsForSpiritMoods())
+                    HashSet<SpiritType> spirits = condition.GetInterestedSpiritsForSpiritMoods();
+                    foreach (SpiritMoodBuffCondition buffCondition in condition._spiritMoodBuffsConditions)
+                    {
+                        spirits.Add(buffCondition.spirit);
+                    }
+                    foreach (SpiritType spirit in spirits)
                     {
                         if (!_interestingSpirits.Contains(spirit))
                         {
