@@ -559,6 +559,9 @@ public class CameraController : MonoBehaviour
         if (this._forceSpeedModifiers.Count > 0)
         {
             this._speedModifier = this._forceSpeedModifiers[this._forceSpeedModifiers.Count - 1];
+            this._targetSpeedModifier = this._speedModifier;
+            this._speedAdjustTimer = 0.0f;
+            return;
         }
 
         float newModifier = 0.0f;
