@@ -183,8 +183,12 @@ public class MusicMinigame : MonoBehaviour
             glowColor.a = Mathf.Clamp01(glowColor.a - Time.deltaTime);
             _targetGlow.color = glowColor;
 
-            if (_noteCounter >= _notesSpawned.Count && _loopPartition)
+            if (_noteCounter >= _notesSpawned.Count)
             {
+                if (!_loopPartition && _partitionNoteIndex >= _usedPartition.Count)
+                {
+                    StartCoroutine(WaitThenEnd());
+                }
                 return;
             }
             
@@ -257,7 +261,7 @@ public class MusicMinigame : MonoBehaviour
                 _hasReleasedKeyboardKey = HasReleasedKeyboardKey(noteController);
             }
 
-            if (_noteCounter >= _notesSpawned.Count && !_loopPartition)
+            if (_noteCounter >= _notesSpawned.Count && !_loopPartition && _partitionNoteIndex >= _usedPartition.Count)
             {
                 StartCoroutine(WaitThenEnd());
             }
