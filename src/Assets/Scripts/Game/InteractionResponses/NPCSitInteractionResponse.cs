@@ -121,7 +121,12 @@ public class NPCSitInteractionResponse : InteractionResponse
 				newY, interactingCharacter.transform.position.z);
 			yield return new WaitForFixedUpdate();
 		}
-		interactingCharacter.transform.position = newPosition;
+		interactingCharacter.transform.position = new Vector3(newPosition.x, newPosition.y,
+			interactingCharacter.transform.position.z);
+		if (!string.IsNullOrEmpty(animationAfterTranslation) && string.IsNullOrEmpty(_inAnimation))
+		{
+			interactingCharacter._animator.Play(animationAfterTranslation);
+		}
 		yield return null;
 	}
 
