@@ -228,7 +228,7 @@ public class SitInteractionResponse : InteractionResponse
 
 	void TurnSFXBackOn()
     {
-	    if (gameObject.activeSelf)
+	    if (gameObject.activeInHierarchy)
 	      {
 		      StartCoroutine(FadeSFXVolumeTo(_saveSFXVolume));      
 	      }
