@@ -44,7 +44,7 @@ public class SpiritInteractionMenuResponse : InteractionMenuResponse
 	
 	protected override void OnInteractionEnd()
 	{
-		if (_spirit)
+		if (_spirit && _spirit._behaviourManager != null)
 		{
 			_spirit._behaviourManager.RemoveBehaviourFlag(BehaviourFlag.PAY_ATTENTION);
 		}
