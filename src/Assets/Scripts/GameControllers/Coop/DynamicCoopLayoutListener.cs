@@ -99,7 +99,7 @@ public class DynamicCoopLayoutListener : UIPiece
 				DynamicCoopLayout.leftCoopLayout = this;
 			}
 		}
-		else if (DynamicCoopLayout.leftCoopLayout != null)
+		else if ((DynamicCoopLayout.leftCoopLayout != null && DynamicCoopLayout.leftCoopLayout != this) || DynamicCoopLayout.rightCoopLayout == this)
 		{
 			adapter.regionIndex = rightRegionIndex;
 			DynamicCoopLayout.rightCoopLayout = this;
