@@ -256,9 +256,9 @@ public class SetupNavigationScene : MonoBehaviour, IAdditionalLoader
     {
         var destinationIndexes = _nodesToLoad.FindAll(p =>
         {
-            if ( p.type == NavTravelNodeType.DESTINATION && p.destination._pModuleSceneClose.Name == scene.name)
+            if ( p.type == NavTravelNodeType.DESTINATION && p.destination._pModuleSceneClose != null && p.destination._pModuleSceneClose.Name == scene.name)
                 return true;
-            if (p.type == NavTravelNodeType.DESTINATION_FAR && p.destination._pModuleSceneFar.Name == scene.name)
+            if (p.type == NavTravelNodeType.DESTINATION_FAR && p.destination._pModuleSceneFar != null && p.destination._pModuleSceneFar.Name == scene.name)
                 return true;
             if (p.type == NavTravelNodeType.NAVIGATION_OBJECT && p.navObject._navObjectScene.Name == scene.name)
                 return true;
@@ -370,9 +370,9 @@ public class SetupNavigationScene : MonoBehaviour, IAdditionalLoader
     {
         NavTravelNode indexToUse = PrepareSceneLoaded(scene);
 
-        if (indexToUse.navObject != null)
+        if (indexToUse == null)
         {
-            GameUtil.EventManager.FireEvent(indexToUse.navObject._eventWhenSceneLoaded);
+            return;
         }
 
         _loadedScenes.Add((indexToUse.nodeObject, scene));
