@@ -95,12 +95,14 @@ public class WindowStateController : MonoBehaviour, IFlagListener
 
         public bool IsLit()
         {
-           if (GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_TURN_ON_ALL_LIGHTS))
+            bool useGlobalOverride = _windowController == null || _windowController._ignoreGlobalOverride == false;
+
+            if (useGlobalOverride && GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_TURN_ON_ALL_LIGHTS))
             {
                 return true;
             }
 
-            if (GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_TURN_OFF_ALL_LIGHTS))
+            if (useGlobalOverride && GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_TURN_OFF_ALL_LIGHTS))
             {
                 return false;
             }
@@ -334,7 +336,7 @@ public class WindowStateController : MonoBehaviour, IFlagListener
                 continue;
             }
 
-            sources.AddRange(go.GetComponentsInChildren<SpriteRenderer>());
+            sources.AddRange(go.GetComponentsInChildren<SpriteRenderer>(true));
         }
 
         if (instant || _light._transitionTime <= 0)
@@ -638,7 +640,8 @@ public class WindowStateController : MonoBehaviour, IFlagListener
         // If a global override is toggled, re-evaluate state
         if (flag == GameFlag.TEMP_TURN_ON_ALL_LIGHTS || flag == GameFlag.TEMP_TURN_OFF_ALL_LIGHTS)
         {
-            ToggleLight(_light.IsLit());
+            bool occupied = _light._litWhenOccupied == false || _isOccupied;
+            ToggleLight(occupied && (_light._litBasedOnTime == false || _light.IsLit()));
         }
     }
 
