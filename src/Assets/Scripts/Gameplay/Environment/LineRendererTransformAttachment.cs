@@ -12,7 +12,7 @@ public class LineRendererTransformAttachment : MonoBehaviour {
     }
 
     void LateUpdate(){
-        if(lRenderer != null && pointIndex < lRenderer.positionCount && pointIndex > 0 && followTransform != null){
+        if(lRenderer != null && pointIndex < lRenderer.positionCount && pointIndex >= 0 && followTransform != null){
             var newPosition = followTransform.position;
             if(!lRenderer.useWorldSpace)
             {
