@@ -118,6 +118,11 @@ public class SmelterTransformer : MonoBehaviour, ISerializable
 		if (this.activeTransformation != null)
 		{
 			this._currentData = this.activeTransformation.ore.GetData<SmelterMinigameData>();
+			this.activeTransformation.TransformationCompleted += this.OnTransformationCompleted;
+			this.activeTransformation.TransformationCanceled += this.OnTransformationCancelled;
+			this.activeTransformation.TransformationStarted += this.OnTransformationStarted;
+			this._components.smelterMinigame.bellowHeatGainRate = saveData.bellowGainRate;
+			this._components.smelterMinigame.heatLossRate = saveData.bellowLossRate;
 			float heat = saveData.bellowHeat - this._currentData.forgingHeatRange.start;
 			float heat_loss_rate = GameUtil.DayScheduleManager.ConvertGameTimeToNormalTime(saveData.bellowLossRate);
 			float timeDecay = heat / heat_loss_rate;
@@ -332,14 +337,13 @@ public class SmelterTransformer : MonoBehaviour, ISerializable
 		{
 			// remove all the ore if there was more than one stack
 			int quantity = this._components.oreContainer.GetItemCount(this.activeTransformation.ore);
+			int output = quantity;
 			if (_isUpgraded)
 			{
-				quantity *= (int)this._components.upgradedOutputMultiplier.GetValue();
+				output *= (int)this._components.upgradedOutputMultiplier.GetValue();
 			}
 			// add the ingot(s) to the output inventory
-			this._components.outputInventory.AddItem(this._currentData.ingotForged, quantity, false);
-			GameUtil.EventManager.FireEvent(GameEventType.ITEMS_CRAFTED,
-				new CraftItemsGameEventParams(GameUtil.PlayerCharacter, this._currentData.ingotForged, 1));
+			this._components.outputInventory.AddItem(this._currentData.ingotForged, output, false);
 			this._components.oreContainer.RemoveItem(this.activeTransformation.ore, quantity, false);
 			// remove the consumed coal from the coal container
 			if (!this._components.coalContainer.IsEmpty())
@@ -415,6 +419,11 @@ public class SmelterTransformer : MonoBehaviour, ISerializable
 		{
 			this.activeTransformation.Cancel();
 		}
+		if (this.activeTransformation != null && this.activeTransformation.cancelled)
+		{
+			this.activeTransformation = null;
+			this.UpdateToggles();
+		}
 	}
 
 	private void StartForging(ItemData item)
@@ -479,7 +488,11 @@ public class SmelterTransformer : MonoBehaviour, ISerializable
 			}
 			else if (this._currentData.forgingHeatRange.end < this._components.smelterMinigame.currentHeat)
 			{
-				this.activeTransformation.timeScale = 0.0f;
+				if (this.activeTransformation.timeScale != 0.0f)
+				{
+					this.activeTransformation.timeScale = 0.0f;
+					this.UpdateToggles();
+				}
 				if (!this._timerStarted)
 				{
 					this._colorBeforeMeltdown = this._components.progressIndicator.GetColor();
