@@ -182,6 +182,7 @@ public class PlayerMusicBehaviour : BaseBehaviour
         ResetValues();
 
         _isOrchard = false;
+        _orchardFruitGrower = null;
 
         PauseScreen.BlockForController(controller, this);
 
@@ -649,7 +650,6 @@ public class PlayerMusicBehaviour : BaseBehaviour
             PlayOutroSound.Invoke();
         }
 
-        _animator.AnimationCompleted -= OnAnimationCompleted;
         GameUtil.EventManager.UnsubscribeToEvent(GameEventType.MUSIC_MINIGAME_HIT_RIGHT_NOTE, HitRightNote);
         GameUtil.EventManager.UnsubscribeToEvent(GameEventType.MUSIC_MINIGAME_FAILED, HitWrongNote);
         StopAllCoroutines();
@@ -724,6 +724,8 @@ public class PlayerMusicBehaviour : BaseBehaviour
         {
             EndBehaviour();
         }
+
+        _animator.AnimationCompleted -= OnAnimationCompleted;
     }
 
     void ResetPlant()
