@@ -46,9 +46,12 @@ public class InteractionMenuResponse : InteractionResponse
 		_menuUI.Hide();
 		_menuUI.UnFocus();
 		var action = GetHoveredAction();
-		action.ActionFinished -= OnMenuItemFinished;
+		if (action != null)
+		{
+			action.ActionFinished -= OnMenuItemFinished;
+		}
 
-		if (_awaitingSelectedMenuItem)
+		if (_awaitingSelectedMenuItem && action != null)
 		{
 			GetHoveredAction().StopAction();
 		}
@@ -81,7 +84,7 @@ public class InteractionMenuResponse : InteractionResponse
 			if (_awaitingSelectedMenuItem || 
 				Time.realtimeSinceStartup < _menuItemFinishedTime + 0.17f) //Cooldown check is so we can double-right-click to cancel an action
 			{
-				if (GetHoveredAction().IgnoreMenuInput == false && GetHoveredAction().CanCancel)
+				if (GetHoveredAction() != null && GetHoveredAction().IgnoreMenuInput == false && GetHoveredAction().CanCancel)
 				{
 					GetHoveredAction().StopAction();
 				}
