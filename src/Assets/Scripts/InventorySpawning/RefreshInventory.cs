@@ -176,9 +176,12 @@ public class RefreshInventory : SerializableObject, IFlagListener
         RefreshSaveState save = new RefreshSaveState();
         save.nextResetInGameTime = this.nextRefreshTime;
         save.usedItemCreator = new List<SerializableItemData>();
-        foreach (var itemData in itemsToRefresh.GetItemDatas())
+        if(itemsToRefresh != null)
         {
-            save.usedItemCreator.Add(new SerializableItemData(itemData));
+            foreach (var itemData in itemsToRefresh.GetItemDatas())
+            {
+                save.usedItemCreator.Add(new SerializableItemData(itemData));
+            }
         }
 
         return DataSerializer.Serialize(save);
@@ -190,7 +193,7 @@ public class RefreshInventory : SerializableObject, IFlagListener
         RefreshSaveState save = DataSerializer.Deserialize<RefreshSaveState>(data);
         this.nextRefreshTime = save.nextResetInGameTime;
 
-        if(!dontApplySourceItemsDiff && save.usedItemCreator != null)
+        if(!dontApplySourceItemsDiff && save.usedItemCreator != null && itemsToRefresh != null)
         {
             var itemsDiff = InventoryUtility.DiffItemDatas(itemsToRefresh.GetItemDatas(), save.usedItemCreator);
             targetInventory.AddItems(itemsDiff);
