@@ -28,6 +28,7 @@ public class SingleItemTradeHandler : TradeHandler {
             if (transaction.Commit()) {
                 ActionDelegateOverride.Invoke(TransactionSucceeded, transaction);
                 ActionDelegateOverride.Invoke(TradeCommited);
+                currentDisplay.TradeItem -= OnDisplayItemStackSelected;
                 CloseTrade();
             }
             else {
