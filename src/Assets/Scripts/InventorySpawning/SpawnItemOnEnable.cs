@@ -7,6 +7,7 @@ public class SpawnItemOnEnable : ItemSpawner
     private void OnEnable()
     {
         var itemDatas = _itemCreator.GetItemDatas();
+        if (itemDatas == null) return;
 
         for (var i = 0; i < itemDatas.Count; i++)
         {
