@@ -16,7 +16,10 @@ public class TimeItemAccumulator : ItemAccumulator
     protected override void OnEnable()
     {
         base.OnEnable();
-        PickItems();
+        if (_itemsToAccumulate.Count == 0)
+        {
+            PickItems();
+        }
         GameUtil.DayScheduleManager.OnHourElapsed += OnHourElapsed;
     }
 
