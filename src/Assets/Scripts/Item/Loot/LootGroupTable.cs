@@ -25,7 +25,7 @@ public class LootGroupTable : ItemCreator
         {
             if (content[i].dropRate >= UnityEngine.Random.value * 100)
             {
-                var number = UnityEngine.Random.Range(content[i].min, content[i].max);
+                var number = UnityEngine.Random.Range(content[i].min, content[i].max + 1);
                 for (int count = 0; count < number; count++)
                 {
                     if (content[i].item.GetItemDatas() != null)
@@ -42,7 +42,7 @@ public class LootGroupTable : ItemCreator
         foreach (var item in content)
         {
             var items = item.item.GetAllCurrentlyPossibleItems();
-            for (int i = 0; i < items.Count; i++)
+            for (int i = 0; items != null && i < items.Count; i++)
             {
                 if (!ret.Contains(items[i]))
                 {
