@@ -11,7 +11,7 @@ public class PurchaseTradeHandler : TradeHandler, ITradePriceModifier
     {
         public BaseItemFilter affectedItemFilter;
         public int flatReduction = 0;
-        public float multiplier = 0;
+        public float multiplier = 1f;
     }
 
     public float _priceMultiplier = 1f;
