@@ -58,8 +58,8 @@ public class GridSelectorPiece : SelectorPiece, GridSelectorUtility.IGridSelecto
         if (_behaviourCoroutine != null)
         {
             StartCoroutine(_behaviourCoroutine);
+            ForceCompleteTransition();
         }
-        ForceCompleteTransition();
         
         UpdateLayout();
     }
@@ -214,6 +214,10 @@ public class GridSelectorPiece : SelectorPiece, GridSelectorUtility.IGridSelecto
             selectedPiece.SetState(SelectablePiece.SelectionState.Normal, false);
         }
 		
+        if (_items.Count == 0)
+        {
+            return;
+        }
         index = Mathf.Clamp(index, 0, _items.Count - 1);
         currentIndex = index;
         _items[index].SetState(SelectablePiece.SelectionState.Hovered, false);
