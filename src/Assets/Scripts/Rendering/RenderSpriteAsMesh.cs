@@ -165,6 +165,11 @@ public class RenderSpriteAsMesh : MonoBehaviour
     {
         meshColorsBuffer = null;
         Destroy(mesh);
+        mesh = null;
+        Destroy(meshObject);
+        meshObject = null;
+        meshFilter = null;
+        meshRenderer = null;
         UpdateRenderingState();
     }
 
