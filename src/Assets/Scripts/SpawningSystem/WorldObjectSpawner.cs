@@ -40,7 +40,7 @@ public class WorldObjectSpawner : ObjectSpawner {
 					_objectToSpawn.transform.lossyScale.z
 					);					
 			} else {
-				float z = _objectToSpawn.transform.rotation.eulerAngles.z;
+				float z = Mathf.DeltaAngle( 0, _objectToSpawn.transform.rotation.eulerAngles.z );
 				float xScale = 1;
 				if( _attachPointRotationAdjustement && Mathf.Abs( z ) >= 89 ){
 					z -= Mathf.Sign( z ) * 180;
@@ -48,7 +48,7 @@ public class WorldObjectSpawner : ObjectSpawner {
 				if( _flipWhenFlipped.FlipX ) {
 					xScale = -1;
 				}
-				obj.transform.rotation = Quaternion.Euler( new Vector3( _objectToSpawn.transform.rotation.x, _objectToSpawn.transform.rotation.y, z ) );
+				obj.transform.rotation = Quaternion.Euler( new Vector3( _objectToSpawn.transform.rotation.eulerAngles.x, _objectToSpawn.transform.rotation.eulerAngles.y, z ) );
 				obj.transform.localScale = new Vector3( 
 					_objectToSpawn.transform.lossyScale.x / _spawnedObjectHolder.transform.lossyScale.x * xScale, 
 					_objectToSpawn.transform.lossyScale.y / _spawnedObjectHolder.transform.lossyScale.y , 
