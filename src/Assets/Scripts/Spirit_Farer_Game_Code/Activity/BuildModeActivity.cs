@@ -174,6 +174,7 @@ public class BuildModeActivity : BaseActivity, IFlagListener
         if (boat == null)
         {
             EndActivity();
+            return;
         }
 
         _buildGrid.transform.position = boat.ConstructibleBotLeft;
@@ -278,11 +279,14 @@ public class BuildModeActivity : BaseActivity, IFlagListener
                 component.Refresh();
             }
 
-            CheckDeleteOtherZipline();
+            if (_isCurrentStructureNew)
+            {
+                CheckDeleteOtherZipline();
+            }
 
             GameFlagManager.GetInstance().RemoveFlag(GameFlag.TEMP_BUILD_MODE_SECOND_ZIPLINE);
 
-            if(_currentStructure._isZipline && _currentStructure._automaticZipline.LinkedZipline.isSet)
+            if(_isCurrentStructureNew && _currentStructure._isZipline && _currentStructure._automaticZipline.LinkedZipline.isSet)
             {
                 BoatComponentData data = GameUtil.DataManager.GetBoatStructureData(_currentStructure.originalScene);
                 if (data == null)
