@@ -491,7 +491,8 @@ public class NavSystem : BaseSystem {
         {
             return false;
         }
-        return _navMap.GetDestination(destinationPath).HasVisibility(visibility);
+        NavDestination destination = _navMap.GetDestination(destinationPath);
+        return destination != null && destination.HasVisibility(visibility);
     }
 
 }
