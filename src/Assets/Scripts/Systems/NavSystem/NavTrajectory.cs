@@ -63,6 +63,7 @@ public class NavTrajectory : MonoBehaviour {
                 _destinationClickParticles.Play();
 
                 _navTrajectoryLineSprite.transform.localPosition = fromPoint;
+                _navTrajectoryLineSprite.enabled = true;
 
                 Vector3 scale = new Vector3(Vector2.Distance(fromPoint, toPoint), 0.04f, 1);
 
