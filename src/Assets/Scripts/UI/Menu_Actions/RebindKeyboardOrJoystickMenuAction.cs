@@ -60,6 +60,11 @@ public class RebindKeyboardOrJoystickMenuAction : ApplyControllersAssignationMen
 			}
 		}
 
+		if (rebinding_object == null)
+		{
+			return;
+		}
+
 		ChangeKeyboardBindingMenuAction[] actions = rebinding_object.GetComponentsInChildren<ChangeKeyboardBindingMenuAction>(true);
 		for (int i = 0; i < actions.Length; ++i)
 		{
