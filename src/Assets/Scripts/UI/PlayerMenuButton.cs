@@ -184,9 +184,11 @@ public class PlayerMenuButton : BaseButton
 			{
 				Vector3[] vs = mesh.vertices;
 				Color32[] color32s = new Color32[vs.Length];
+				Color32[] current = mesh.colors32;
 				for (int j = 0; j < vs.Length; j++)
 				{
-					color32s[j] = new Color(color32s[j].r, color32s[j].g, color32s[j].b, a);
+					Color32 c = current.Length == vs.Length ? current[j] : new Color32(255, 255, 255, 255);
+					color32s[j] = new Color32(c.r, c.g, c.b, (byte)Mathf.RoundToInt(Mathf.Clamp01(a) * 255f));
 				}
 				mesh.colors32 = color32s;
 			}
