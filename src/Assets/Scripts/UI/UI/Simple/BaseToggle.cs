@@ -130,7 +130,7 @@ public class BaseToggle : Toggle, ICancelHandler
             _activated.Invoke();
             if ((Time.realtimeSinceStartup-_enableTime)>0.2f)
             {
-                _audioManager.PlaySound(_selectSound);
+                _audioManager?.PlaySound(_selectSound);
             }
         }
         else
@@ -138,7 +138,7 @@ public class BaseToggle : Toggle, ICancelHandler
             _disactivated.Invoke();
             if ((Time.realtimeSinceStartup - _enableTime) > 0.2f)
             {
-                _audioManager.PlaySound(_cancelSound);
+                _audioManager?.PlaySound(_cancelSound);
             }
         }
     }
@@ -148,7 +148,7 @@ public class BaseToggle : Toggle, ICancelHandler
         if (_handler)
         {
             _handler.Cancel(eventData);
-            _audioManager.PlaySound(_cancelSound);
+            _audioManager?.PlaySound(_cancelSound);
         }
     }
 
