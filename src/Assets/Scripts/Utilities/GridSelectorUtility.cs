@@ -81,7 +81,7 @@ public class GridSelectorUtility
             {
                 if (gridSettings.orientation == Orientation.Vertical)
                 {
-                    if (overflowInputs || currentIndex % gridSettings.orientationConstraint != gridSettings.orientationConstraint - 1)
+                    if ((overflowInputs || currentIndex % gridSettings.orientationConstraint != gridSettings.orientationConstraint - 1) && currentIndex + 1 < cellCount)
                     {
                         return currentIndex + 1;
                     }
@@ -99,7 +99,7 @@ public class GridSelectorUtility
             {
                 if (gridSettings.orientation == Orientation.Vertical)
                 {
-                    if (overflowInputs || currentIndex % gridSettings.orientationConstraint != 0)
+                    if ((overflowInputs || currentIndex % gridSettings.orientationConstraint != 0) && currentIndex > 0)
                     {
                         return currentIndex - 1;
                     }
@@ -117,7 +117,7 @@ public class GridSelectorUtility
             {
                 if (gridSettings.orientation == Orientation.Horizontal)
                 {
-                    if (overflowInputs || currentIndex % gridSettings.orientationConstraint != 0)
+                    if ((overflowInputs || currentIndex % gridSettings.orientationConstraint != 0) && currentIndex > 0)
                     {
                         return currentIndex - 1;
                     }
@@ -135,7 +135,7 @@ public class GridSelectorUtility
             {
                 if (gridSettings.orientation == Orientation.Horizontal)
                 {
-                    if (overflowInputs || currentIndex % gridSettings.orientationConstraint != gridSettings.orientationConstraint - 1)
+                    if ((overflowInputs || currentIndex % gridSettings.orientationConstraint != gridSettings.orientationConstraint - 1) && currentIndex + 1 < cellCount)
                     {
                         return currentIndex + 1;
                     }
