@@ -218,7 +218,7 @@ public class NavigationGraph : MonoBehaviour
 
                 if (angle > 90)
                 {
-                    angle = angle - 180;
+                    angle = 180 - angle;
                 }
 
                 if (angle <= this._parameters.horizontalSurfaceMaxSlope)
@@ -263,7 +263,7 @@ public class NavigationGraph : MonoBehaviour
                             if (hitResult.collider == null) continue;
 
                             EdgeCollider2D hitEdge = hitResult.collider as EdgeCollider2D;
-                            if (hitEdge != null && hitEdge.pointCount == 2 && Mathf.Abs(Vector2.Dot(hitEdge.points[1] - hitEdge.points[0], Vector2.up)) > 0.95f) continue;
+                            if (hitEdge != null && hitEdge.pointCount == 2 && Mathf.Abs(Vector2.Dot((hitEdge.points[1] - hitEdge.points[0]).normalized, Vector2.up)) > 0.95f) continue;
 
                             raycastHit = hitResult;
                             break;
@@ -525,7 +525,8 @@ public class NavigationGraph : MonoBehaviour
 
         Vector2 interpolation = new Vector2( B1.x + (B2.x-B1.x)*ua, B1.y + (B2.y-B1.y)*ua );
 
-        if (interpolation.x >= Mathf.Min(A1.x,A2.x) - 0.001f && interpolation.x <= Mathf.Max(A2.x, A1.x) + 0.001f)
+        if (interpolation.x >= Mathf.Min(A1.x,A2.x) - 0.001f && interpolation.x <= Mathf.Max(A2.x, A1.x) + 0.001f
+            && interpolation.y >= Mathf.Min(A1.y,A2.y) - 0.001f && interpolation.y <= Mathf.Max(A2.y, A1.y) + 0.001f)
         {
             point = interpolation;
             return true;
