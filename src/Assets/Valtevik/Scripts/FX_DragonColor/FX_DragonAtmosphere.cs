@@ -11,6 +11,7 @@ public class FX_DragonAtmosphere : MonoBehaviour
 	void Awake()
 	{
 		_lutManager = GameUtil.mainCamera.GetComponent<CameraLutLayerManager>();
+		_postLut = GameUtil.mainCamera.GetComponent<AddPostProcessLut>();
 	}
 
 	// Update is called once per frame
