@@ -112,7 +112,7 @@ public class FX_OverrideEnvironment : MonoBehaviour
 	{
 		_stopping = true;
 
-		if (_overridePlanets)
+		if (_overridePlanets && _planetaryVLS != null)
 		{
 			_planetaryVLS._overrideVolumeLightTimes = _overridePlanetLighting;
 		}
