@@ -286,6 +286,8 @@ public class BenchMinigame : InteractionResponse
         _components.saw.position = _sawStartPosition;
 
         _components.failSequence.SequenceCompleted -= HandleSequenceComplete;
+        _components.tradeHandler.TradeCommited -= OnTradeCommitedCallback;
+        _components.tradeHandler.TradeEnded -= OnTradeEndedCallback;
 
         foreach (GameObject gameObject in _toggles.EnabledWhileSawing)
         {
