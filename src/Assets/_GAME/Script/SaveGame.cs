@@ -318,6 +318,10 @@ public class SaveGame
     public void RemoveNonExistentSavedMapInfoLinks(string destination, List<MapInfoLink> mapInfosLinksInScene)
     {
         var savedMapInfoLinksList = new List<SavedMapInfoLink>();
+        if (!_savedMapInfoLinks.ContainsKey(destination))
+        {
+            return;
+        }
 
         foreach (var item in _savedMapInfoLinks[destination])
         {
