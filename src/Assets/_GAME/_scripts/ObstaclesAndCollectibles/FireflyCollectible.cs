@@ -79,6 +79,7 @@ public class FireflyCollectible : MonoBehaviour {
     private float _crazyCooldown;
     private GameObject _pointer;
     private bool _isPrefabOveridden;
+    private float _initialLifetime;
     public GameObject Pointer {
         get {
             return _pointer;
@@ -106,9 +107,11 @@ public class FireflyCollectible : MonoBehaviour {
 
     void Awake() {
         _animator = _tk2dAnimator;
+        _initialLifetime = _lifetime;
     }
 
     void OnEnable() {
+        _lifetime = _initialLifetime;
         _sineAmplitude = sineAmp * 0.05f;
         _fireFlyMoveDelay = new WaitForSeconds(0.2f);
         float[] selector = new float[]{1f};
@@ -238,7 +241,7 @@ public class FireflyCollectible : MonoBehaviour {
             }
         }
 
-        if (transform.position.x <= _fireflyEventController._destroyPastXPosition) {
+        if (!_collected && transform.position.x <= _fireflyEventController._destroyPastXPosition) {
             _fireflyEventController.FireflyDestroyed(this);
             
             if (_pointer != null) {
@@ -398,6 +401,13 @@ public class FireflyCollectible : MonoBehaviour {
             glimBursted = false;
             glimSprite.color = new Color(glimSprite.color.r, glimSprite.color.g, glimSprite.color.b, 
                 glimInitialAlpha);
+
+            if (_moveType == FireflyMovementType.Rabbit) {
+                animalSprite.color = new Color(animalSprite.color.r, animalSprite.color.g, animalSprite.color.b, 
+                    animalSpriteInitialAlpha);
+                rabbitGlimGlow.color = new Color(rabbitGlimGlow.color.r, rabbitGlimGlow.color.g, rabbitGlimGlow.color.b, 
+                    rabbitGlimGlowInitialAlpha);
+            }
 
             if (_moveType == FireflyMovementType.Jellyfish && tentacleTrails.Length > 0) {
                 foreach (Transform trail in tentacleTrails) {
