@@ -281,7 +281,7 @@ public class FruitGrower : SerializableObject
             //Find fruit progress, last index is the grown fruit
             for (int i = 1; i < _fruitGrowthData.FruitData.progressSprites.Count; i++)
             {
-                if (timeSinceStart * multiplier >= _fruitGrowthData.FruitData.growTime / i)
+                if (_fruitGrowthData.growStartTime != 0 && timeSinceStart * multiplier >= _fruitGrowthData.FruitData.growTime / i)
                 {
                     fruitSprite = _fruitGrowthData.FruitData.progressSprites[_fruitGrowthData.FruitData.progressSprites.Count - i];
 
