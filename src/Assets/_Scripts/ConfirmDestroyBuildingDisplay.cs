@@ -121,6 +121,8 @@ public class ConfirmDestroyBuildingDisplay : BaseDisplay<List<ItemStack>>
         BoatComponentData boatComponentData = dataManager.GetBoatStructureData(structure.gameObject.scene.name);
         if (boatComponentData == null) boatComponentData = dataManager.GetBoatBuildingData(structure.gameObject.scene.name);
         _refundMushroomSeed = ShouldRefundMushroom(structure.gameObject.scene);
+        _itemRequirements.Clear();
+        _glimCost = 0;
         if (boatComponentData != null)
         {
 
@@ -147,14 +149,17 @@ public class ConfirmDestroyBuildingDisplay : BaseDisplay<List<ItemStack>>
                 foreach (ItemStack req in decoration.GetItemRequirements())
                 {
 
+                    bool found = false;
                     foreach (ItemStack stack in _itemRequirements)
                     {
                         if (req.Item == stack.Item)
                         {
                             stack.Add(req.Quantity);
+                            found = true;
                             break;
                         }
                     }
+                    if (!found) _itemRequirements.Add(new ItemStack(req.Item, req.Quantity));
                 }
                 _glimCost += decoration.GetGlimCost();
             }
