@@ -71,6 +71,7 @@ public class CoopUI : UIPiece
             {
                 ClipToScreen();
             }
+            _disableOnDisconnect.SetActive(true);
             UpdateBreakpoints();
         }
         else
