@@ -41,6 +41,7 @@ public class DustBunnySpawner : BaseEventSpawner
         _dustBunnyV2 = _dustBunny.GetComponent<DustBunny_V2>();
         _disableSpawnerFlag = false;
         _outOfTime = false;
+        foreach (DustBunnyWave wave in _params.spawnWaves) wave._spawned = false;
         base.OnEnable();
         SpawnDustbunnies(0);
         _startTime = GameUtil.GetCurrentTime(_params.timeMode);
