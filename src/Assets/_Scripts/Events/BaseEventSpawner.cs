@@ -84,15 +84,17 @@ public class BaseEventSpawner : MonoBehaviour
 					}
 					else
 					{
+						bool farFromAllPrevious = true;
 						for (int k = 0; k < previousSpawnPositions.Count; ++k)
 						{
-							if (Vector2.Distance(_allSpawnPoints[j], previousSpawnPositions[k]) > minDistanceBetweenSpawnPositions)
+							if (Vector2.Distance(_allSpawnPoints[j], previousSpawnPositions[k]) <= minDistanceBetweenSpawnPositions)
 							{
-								if (!spawnPoints.Contains(_allSpawnPoints[j]))
-								{
-									spawnPoints.Add(_allSpawnPoints[j]);
-								}
+								farFromAllPrevious = false;
 							}
+						}
+						if (farFromAllPrevious && !spawnPoints.Contains(_allSpawnPoints[j]))
+						{
+							spawnPoints.Add(_allSpawnPoints[j]);
 						}
 					}
 				}
