@@ -55,7 +55,7 @@ public class TranslationFancySequence : SequentiableBehaviour
 			_target = target.GetClosestTarget(transform, float.MaxValue).transform; 
 		}
 
-        if(_overrideTranslationWithDestination)
+        if(_overrideTranslationWithDestination && _destination != null)
         {
             ObjectTarget destination = _destination.GetComponent<ObjectTarget>();
             if (destination != null)
