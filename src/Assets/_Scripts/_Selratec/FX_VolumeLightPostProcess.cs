@@ -24,7 +24,10 @@ public class FX_VolumeLightPostProcess : MonoBehaviour
     void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
         if (GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_DISABLE_SUN_FX))
+        {
+            Graphics.Blit(source, destination);
             return;
+        }
 
         _VolumeLightMaterial.SetFloat("_BeamOpacity", _lightIntensity);
         _VolumeLightMaterial.SetColor("_Color", _lightColor);
