@@ -36,6 +36,10 @@ public class CharacterLerp : MonoBehaviour
             _character = GetComponent<Character>();
         }
 
+    }
+
+    void OnEnable()
+    {
         _character._animator.AnimationCompleted += OnAnimationCompleted;
     }
 
@@ -218,7 +222,7 @@ public class CharacterLerp : MonoBehaviour
                     if (deccelerate)
                     {
                         float percentage = Mathf.Abs(transform.position.x - targetLocation.x) / Mathf.Abs(startPosition.x - targetLocation.x);
-                        speed = percentage * startSpeed;
+                        speed = Mathf.Max(percentage * startSpeed, iterRange / Time.deltaTime);
                     }
                 }
             }
