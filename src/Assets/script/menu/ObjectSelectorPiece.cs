@@ -370,7 +370,7 @@ public class GridObjectSelectorPiece<T> : ObjectSelectorPiece<T>, GridSelectorUt
 
         if (_selectorSettings.optimization != GridOptimization.Streaming)
         {
-            return _displayPieces[itemIndex];
+            return itemIndex < _displayPieces.Count ? _displayPieces[itemIndex] : null;
         }
         else
         {
@@ -753,7 +753,7 @@ public class GridObjectSelectorPiece<T> : ObjectSelectorPiece<T>, GridSelectorUt
 
     public override void Insert(int index, T newObject)
     {
-        if (index < 0 || index >= _items.Count)
+        if (index < 0 || index > _items.Count)
         {
             Debug.LogError("Tried to insert at invalid index");
             return;
@@ -805,7 +805,7 @@ public class GridObjectSelectorPiece<T> : ObjectSelectorPiece<T>, GridSelectorUt
 
     public override void InsertRange(int index, IEnumerable<T> newObjects)
     {
-        if (index < 0 || index >= _items.Count)
+        if (index < 0 || index > _items.Count)
         {
             Debug.LogError("Tried to insert at invalid index");
             return;
