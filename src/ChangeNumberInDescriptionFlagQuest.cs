@@ -8,7 +8,7 @@ public class ChangeNumberInDescriptionFlagQuest : FlagQuest
     [TooltipAttribute("If true, will replace the number in the description by the number provided if they are not equal")]
     public bool _replaceDescriptionWithStartNumberIfDifferent = false;
 
-    System.Text.RegularExpressions.Regex _findNumberRegex = new System.Text.RegularExpressions.Regex(@"\d");
+    System.Text.RegularExpressions.Regex _findNumberRegex = new System.Text.RegularExpressions.Regex(@"\d+");
 
     [System.Serializable]
     public class ProgressSave
@@ -74,11 +74,11 @@ public class ChangeNumberInDescriptionFlagQuest : FlagQuest
         {
             if (_progressSave != null && _progressSave.overrideDescription)
             {
-                description = description.Replace(matches[0].ToString(), _progressSave.stringToReplace);
+                description = description.Remove(matches[0].Index, matches[0].Length).Insert(matches[0].Index, _progressSave.stringToReplace);
             }
             else if(!string.IsNullOrEmpty(_startNumberInDescription) && !matches[0].ToString().Equals(_startNumberInDescription.Trim()))
             {
-                description = description.Replace(matches[0].ToString(), _startNumberInDescription);
+                description = description.Remove(matches[0].Index, matches[0].Length).Insert(matches[0].Index, _startNumberInDescription);
             }
         }
         return description;
