@@ -106,11 +106,12 @@ public class StormSpawner : BaseEventSpawner
 
             if (spawnPositions.Count > 0)
             {
-                for (int i = 0; i < nbOfStrikesAtOnce; i++)
+                for (int i = 0; i < nbOfStrikesAtOnce && spawnPositions.Count > 0; i++)
                 {
                     var randomIndex = Random.Range(0, spawnPositions.Count);
                     _previousSpawnPositions.Add(spawnPositions[randomIndex]);
                     StartCoroutine(SpawnStormObject(spawnPositions[randomIndex]));
+                    spawnPositions.RemoveAt(randomIndex);
                 }
                 yield return new WaitForSeconds(Mathf.Lerp(_params.startTimeBetweenStrikes, _params.endTimeBetweenStrikes, _params.intensity));
             }
