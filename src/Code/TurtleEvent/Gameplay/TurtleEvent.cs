@@ -82,7 +82,7 @@ public class TurtleEvent : MonoBehaviour
         if (_nbMinigamesDone >= _nbTradeBoxesInEvent)
         {
             _allMinigamesDone.Invoke();
-
+            _nbMinigamesDone = 0;
         }
     }
 
