@@ -38,6 +38,8 @@ public class ChangeTextStyleMenuSelector : BaseMenuSelector
 
 	private bool _canShowSelectorImage;
 
+	private Coroutine _showSelectorCoroutine;
+
 	private GameObject _menuObject;
 
 	private Text[] _selectedTexts;
@@ -228,7 +230,7 @@ public class ChangeTextStyleMenuSelector : BaseMenuSelector
 						{
 							textMeshProUGUI2.text = textMeshProUGUI2.text.ToUpperInvariant();
 						}
-						if (_font != null)
+						if (_TMP_Font != null)
 						{
 							textMeshProUGUI2.font = _TMP_Font;
 						}
@@ -291,8 +293,11 @@ public class ChangeTextStyleMenuSelector : BaseMenuSelector
 		base.Update();
 		if (_canShowSelectorImage)
 		{
-			StopCoroutine("ShowSelectorImage");
-			StartCoroutine(ShowSelectorImage());
+			if (_showSelectorCoroutine != null)
+			{
+				StopCoroutine(_showSelectorCoroutine);
+			}
+			_showSelectorCoroutine = StartCoroutine(ShowSelectorImage());
 			_canShowSelectorImage = false;
 		}
 	}
@@ -336,7 +341,11 @@ public class ChangeTextStyleMenuSelector : BaseMenuSelector
 
 	public void HideSelectorImage()
 	{
-		StopCoroutine("ShowSelectorImage");
+		if (_showSelectorCoroutine != null)
+		{
+			StopCoroutine(_showSelectorCoroutine);
+			_showSelectorCoroutine = null;
+		}
 		_selectorImage.gameObject.SetActive(value: false);
 	}
 }
