@@ -128,7 +128,7 @@ public class ColorBlendWithFlagCounter : MonoBehaviour, IFlagListener
 				if (mesh != null)
 				{
 					Vector3[] vertices = mesh.vertices;
-					Color32[] array = new Color32[vertices.Length];
+					Color32[] array = mesh.colors32;
 					for (int k = 0; k < vertices.Length; k++)
 					{
 						array[k] = RestrictColorChange(array[k], b);
