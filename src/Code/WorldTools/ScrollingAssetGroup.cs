@@ -111,6 +111,7 @@ public class ScrollingAssetGroup : MonoBehaviour
 				motionModule.addBoatVelocity = false;
 			}
 		}
+		StopAllCoroutines();
 		StartCoroutine(EmissionManager());
 		StartCoroutine(LifetimeManager());
 		StartCoroutine(MovementManager());
@@ -341,7 +342,7 @@ public class ScrollingAssetGroup : MonoBehaviour
 				}
 				r -= _assets[i].odds;
 			}
-		} while (emission && (emissionModule.noDiplicates && pick == lastPickedAssetIndex));
+		} while (emission && (emissionModule.noDiplicates && pick == lastPickedAssetIndex && (pick < 0 || sum > _assets[pick].odds)));
 
 		if(pick>=0)
 		{ 
