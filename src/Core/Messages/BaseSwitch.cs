@@ -60,11 +60,17 @@ public class BaseSwitch : MonoBehaviour
     {
         foreach (GameObject gameObjectTurnOn in _enableWhenActive)
         {
-            gameObjectTurnOn.SetActive(true);
+			if (gameObjectTurnOn != null)
+			{
+				gameObjectTurnOn.SetActive(true);
+			}
         }
         foreach (GameObject gameObjectTurnOn in _enableWhenInactive)
         {
-            gameObjectTurnOn.SetActive(false);
+			if (gameObjectTurnOn != null)
+			{
+				gameObjectTurnOn.SetActive(false);
+			}
         }
 
 		if (_autoTurnOffDelay > 0f)
@@ -86,6 +92,7 @@ public class BaseSwitch : MonoBehaviour
 		}
 		_isActive = false;
 		TurnOff();
+		NotifySwitchChanged();
 	}
 
     protected void TurnOff()
