@@ -30,6 +30,7 @@ public class ChangeWorldPositionOnEnable : MonoBehaviour
 			_objectToMove;
 		
 		//If closest target was not null, assigns the position and rotations considering the parent game object targetObject position and rotation
-		objectToMove.transform.position = _newWorldPosition;
+		if (objectToMove != null)
+			objectToMove.transform.position = _newWorldPosition;
 	}		
 }
