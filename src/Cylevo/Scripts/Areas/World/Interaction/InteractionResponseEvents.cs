@@ -42,12 +42,12 @@ public class InteractionResponseEvents : MonoBehaviour
 
 		foreach (GameObject go in _enableWhileRunning)
 		{
-			go.SetActive(_interactionResponse.running);
+			go.SetActive(_interactionResponse != null && _interactionResponse.running);
 		}
 
 		foreach (GameObject go in _disableWhileRunning)
 		{
-			go.SetActive(!_interactionResponse.running);
+			go.SetActive(_interactionResponse == null || !_interactionResponse.running);
 		}
 	}
 
