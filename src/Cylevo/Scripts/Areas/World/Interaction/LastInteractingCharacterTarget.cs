@@ -34,7 +34,7 @@ public class LastInteractingCharacterTarget : ObjectTarget
 	public override GameObject GetTarget()
 	{
 		if (_currentTarget == null)
-			InteractionStartedCallback();
+			_currentTarget = _interactionResponse.interactingCharacter;
 		return _currentTarget.gameObject;
 	}
 
