@@ -57,7 +57,7 @@ public class RecipeKnowledge : Knowledge
         {
             int possibleCount = 0;
             RecipeInput match = null;
-            foreach (RecipeInput recipeItem in this._required)
+            foreach (RecipeInput recipeItem in requiredLeft)
             {
                 if (recipeItem.CountsTowards(item))
                 {
