@@ -145,6 +145,7 @@ public class DynamicHintSystem : BaseSystem
         if (_currentlyShowing == null)
             return;
 
+        CancelInvoke(nameof(FreezeTime));
         if (_currentlyShowing.data.freezeTimeWhileShowing)
             UnfreezeTime();
         
@@ -179,7 +180,7 @@ public class DynamicHintSystem : BaseSystem
         {
             int hintKey = _waitingToShow.Dequeue();
             
-            ActiveHint hintToShow = _activeFilteredHints[hintKey];
+            _activeFilteredHints.TryGetValue(hintKey, out ActiveHint hintToShow);
             _activeFilteredHints.Remove(hintKey);
             
             if (hintToShow == null)
