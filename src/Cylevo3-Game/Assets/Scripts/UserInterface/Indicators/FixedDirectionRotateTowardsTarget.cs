@@ -25,7 +25,7 @@ public class FixedDirectionRotateTowardsTarget : MonoBehaviour
         GameObject closestTarget = _target.GetClosestTarget(_rotationTarget, Single.MaxValue);
         
         Quaternion new_angle  = Quaternion.FromToRotation(_baseDirection, closestTarget.transform.position - _rotationTarget.position);
-        float angle_dif = new_angle.eulerAngles.z - _rotationTarget.transform.rotation.eulerAngles.z;
+        float angle_dif = Mathf.DeltaAngle(_rotationTarget.transform.rotation.eulerAngles.z, new_angle.eulerAngles.z);
         
         _rotationDirection = Mathf.Sign(angle_dif);
     }
