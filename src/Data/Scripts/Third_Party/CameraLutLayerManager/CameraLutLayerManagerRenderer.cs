@@ -917,15 +917,16 @@ public class CameraLutLayerManagerRenderer : MonoBehaviour
     {
         public float parallaxScale;
         public bool isInside;
+        public float deltaY;
 
         public override int GetHashCode()
         {
-            return unchecked(17 * 23 + parallaxScale.GetHashCode()) * 23 + isInside.GetHashCode();
+            return unchecked((unchecked(17 * 23 + parallaxScale.GetHashCode()) * 23 + isInside.GetHashCode()) * 23 + deltaY.GetHashCode());
         }
 
         public bool Equals(LayerCullingParameters other)
         {
-            return parallaxScale == other.parallaxScale && isInside == other.isInside;
+            return parallaxScale == other.parallaxScale && isInside == other.isInside && deltaY == other.deltaY;
         }
     }
 
@@ -942,7 +943,8 @@ public class CameraLutLayerManagerRenderer : MonoBehaviour
             LayerCullingParameters layerCullingParameters = new LayerCullingParameters()
             {
                 parallaxScale = cameraLutDefine._parallaxScale,
-                isInside = isInside
+                isInside = isInside,
+                deltaY = deltaY
             };
             if (cachedResults.TryGetValue(layerCullingParameters, out cullingResults))
             {
