@@ -46,11 +46,19 @@ public class ModifyNavigationDynamicallyMenu : MonoBehaviour
     { 
         if (_selectable is BaseButton)
         {
-            (_selectable as BaseButton).OnSelected += UpdateNavigation;
+            (_selectable as BaseButton).OnSelected -= UpdateNavigation;
         }
         else if (_selectable is MenuSlider)
         {
-            (_selectable as MenuSlider).OnSelected += UpdateNavigation;
+            (_selectable as MenuSlider).OnSelected -= UpdateNavigation;
+        }
+        else if (_selectable is BaseToggle)
+        {
+            (_selectable as BaseToggle).OnSelected -= UpdateNavigation;
+        }
+        else if (_selectable is MenuInputField)
+        {
+            (_selectable as MenuInputField).OnSelected -= UpdateNavigation;
         }
     }
 
