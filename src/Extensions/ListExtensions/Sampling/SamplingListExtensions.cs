@@ -35,8 +35,7 @@ namespace ListExtensions.Sampling
 			float totalSum = 0f;
 			foreach (float weight in weights)
 			{
-				int intVersion = (int)weight;
-				totalSum += intVersion;
+				totalSum += weight;
 			}
 
 			float randomValue = UnityEngine.Random.Range(0f, totalSum);
