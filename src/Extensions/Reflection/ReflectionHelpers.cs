@@ -24,6 +24,11 @@ namespace Reflection.Helpers
 
 		private static void GetAllFieldValuesRecursiveCall<TFieldType>(object instance, List<TFieldType> results)
 		{
+			GetAllFieldValuesRecursiveCall(instance, results, new HashSet<object>());
+		}
+
+		private static void GetAllFieldValuesRecursiveCall<TFieldType>(object instance, List<TFieldType> results, HashSet<object> visited)
+		{
 			if (instance == null)
 			{
 				return;
@@ -31,6 +36,10 @@ namespace Reflection.Helpers
 
 			Type searchForType = typeof(TFieldType);
 			Type instanceType = instance.GetType();
+			if (!instanceType.IsValueType && !visited.Add(instance))
+			{
+				return;
+			}
 			foreach (FieldInfo field in instanceType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
 				if (field.FieldType == searchForType)
@@ -42,7 +51,7 @@ namespace Reflection.Helpers
 					// Most "raw types" (value types) like ints are considered value types that are not classes and therefore
 					// leaf nodes of the underlying object tree. If an object is not a value type, then it must be a class
 					// or struct, in which case we recursively search it if it isn't a primitive type or something already being searched.
-					GetAllFieldValuesRecursiveCall(field.GetValue(instance), results);
+					GetAllFieldValuesRecursiveCall(field.GetValue(instance), results, visited);
 				}
 			}
 		}
@@ -92,6 +101,7 @@ namespace Reflection.Helpers
 				{
 					if (arrayElement == null)
 					{
+						index++;
 						continue;
 					}
 					string indexedArrayPath = string.Format("{0}[{1}]", arrayPath, index);
@@ -122,6 +132,7 @@ namespace Reflection.Helpers
 				{
 					if (element == null)
 					{
+						index++;
 						continue;
 					}
 					Type elementType = element.GetType();
