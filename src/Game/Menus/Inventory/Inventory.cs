@@ -487,7 +487,7 @@ public class Inventory : SerializableObject, IEnumerable<ItemData>
 
     public override void Deserialize(byte[] data)
     {
-        if (_setPropertiesFromData)
+        if (_setPropertiesFromData && _inventoryData != null)
         {
             _canTradeTo = _inventoryData.canTradeTo;
             _capacity = _inventoryData.capacity;
