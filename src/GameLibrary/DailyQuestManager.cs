@@ -125,7 +125,7 @@ public class DailyQuestManager : SerializableObject
         }
 
         // Add prioritized quest that have not been added yet and are not only to prioritize once
-        for (int i = potentialQuests.Count-1; i >= 0 && _activeQuests.Count < _nbDailyQuestsActiveAtOnce; i--)
+        for (int i = 0; i < potentialQuests.Count && _activeQuests.Count < _nbDailyQuestsActiveAtOnce; i++)
         {
             if(potentialQuests[i]._prioritize)
             {
@@ -133,6 +133,7 @@ public class DailyQuestManager : SerializableObject
                 {
                     AddQuestToActiveQuest(potentialQuests[i], true);
                     potentialQuests.RemoveAt(i);
+                    i--;
                 }
             }
         }
