@@ -49,6 +49,11 @@ public class ComplexLoadOnStart : MonoBehaviour
 		{
 			SaveManager.GetInstance().LoadUserInfo();
 		}
+		else
+		{
+			SaveManager.GetInstance().OptionsLoadingComplete += this.OptionLoadingComplete;
+			SaveManager.GetInstance().LoadOptionsFile();
+		}
 	}
 
 	private void OnDestroy()
