@@ -423,16 +423,22 @@ public class EventCondition
         {
             if (document.checkIfOpen)
             {
-                return GameUtil.DocumentManager.HasBeenOpened(document.document);
+                if (!GameUtil.DocumentManager.HasBeenOpened(document.document))
+                {
+                    return false;
+                }
             }
             else 
             {
-                return !GameUtil.DocumentManager.HasBeenOpened(document.document);
+                if (GameUtil.DocumentManager.HasBeenOpened(document.document))
+                {
+                    return false;
+                }
             }
             
         }
 
-        return false;
+        return _documentConditions.Count > 0;
     }
     #endregion
 
@@ -526,7 +532,7 @@ public class PositionCondition
         }
         else 
         {
-            Vector2 position = t.position + c.position; 
+            Vector2 position = t.position - c.position; 
             return (position.x >= minPosition.x && position.y >= minPosition.y && position.x <= maxPosition.x && position.y <= maxPosition.y);
         }
         
