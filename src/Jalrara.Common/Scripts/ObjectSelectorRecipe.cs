@@ -125,10 +125,11 @@ public class RecipeSelectorPiece : ObjectSelectorPiece<RecipeKnowledge> {
 			if (cookingPropertyDataEntry != null) {
 				if (cookingProperty == CookingProperty.ANYTHING || recipe.Status.Equals(KnowledgeStatus.DISCOVERED)) {
 					this._categorizedObjects[cookingPropertyDataEntry].Remove(recipe);
+					if (this._castedPropertySelector.selectedObject.property == cookingProperty) {
+						this._castedRecipeSelector.Remove(recipe);
+					}
 					if (this._categorizedObjects[cookingPropertyDataEntry].Count == 0) {
 						this._categorizedObjects.Remove(cookingPropertyDataEntry);
-					}
-					if (this._castedPropertySelector.selectedObject.property == cookingProperty) {
 						this._castedPropertySelector.Remove(cookingPropertyDataEntry);
 					}
 				}
