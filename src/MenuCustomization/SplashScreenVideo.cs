@@ -61,7 +61,7 @@ public class SplashScreenVideo : MonoBehaviour
             OnError.Invoke();
         }
 
-        if (et != MediaPlayerEvent.EventType.Closing)
+        if (et == MediaPlayerEvent.EventType.FinishedPlaying || et == MediaPlayerEvent.EventType.Error || et == MediaPlayerEvent.EventType.Stalled)
         {
             _mp.CloseVideo();
         }
