@@ -121,7 +121,7 @@ public class QuestManager : SerializableObject {
 
         for (int i = 0; i < _questNodes.Count; ++i)
         {
-            if (_questNodes[i] != null && _questStatus[_questNodes[i]] == QuestStatus.ACTIVE && _questNodes[i].isInitiated)
+            if (_questNodes[i] != null && _questNodes[i].isInitiated)
             {
                 _questNodes[i].Terminate(true);
                 _questNodes[i].QuestProgressChanged -= OnQuestProgressChanged;
@@ -912,7 +912,7 @@ public class QuestManager : SerializableObject {
         {
             if (_questDependencies.ContainsKey(requirement))
             {
-                _questDependencies.Remove(requirement);
+                _questDependencies[requirement].Remove(quest);
             }
         }
 
