@@ -491,9 +491,18 @@ public class SaveManager
     {
         LogExtensions.PlayerLog("INIT: Save game loaded...");
         saveSystem.LoadingComplete -= SaveGameLoaded;
-        CurrentSaveGame.ValidateSaveGame();
+        int loadedIndex = _currentIndex;
+        foreach (var item in _savedGames)
+        {
+            if (item.Value == saveSystem)
+            {
+                loadedIndex = item.Key;
+                break;
+            }
+        }
+        saveSystem.GetData().ValidateSaveGame();
         CurrentSaveGameChanged.SafeInvoke();
-        SaveGameLoadingComplete.Invoke(_currentIndex);
+        SaveGameLoadingComplete.Invoke(loadedIndex);
     }
 
     public void InitiateOptions()
