@@ -18,6 +18,11 @@ public class RotateTowardTargetOnEnable : MonoBehaviour
 
     void OnEnable()
     {
+        if (_rotationTarget == null)
+        {
+            _rotationTarget = this.transform;
+        }
+
         Vector3 targetPosition = _target.GetClosestTarget(this.transform, float.MaxValue).transform.position;
 
         Quaternion rotation = Quaternion.FromToRotation(_baseDirection, (Vector2)(targetPosition - this.transform.position));
