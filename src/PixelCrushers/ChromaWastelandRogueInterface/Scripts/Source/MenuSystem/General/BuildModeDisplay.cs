@@ -340,7 +340,7 @@ public class BuildModeDisplay : BaseDisplay<BoatComponentData>
             return false;
         }
 
-        if(IsSelectedItemFree())
+        if(data._isFirstOneFree && !GameUtil.BoatManager.HasBuildingBeenBuiltBefore(data.scene.Name))
         {
             return true;
         }
