@@ -43,6 +43,7 @@ public class FleeAStarPathfinder : AStarPathfinder {
         while(openSet.Count > 0) {
             for (int iteration = 0; iteration < _parameters.maxIterationsPerFrame && openSet.Count > 0; ++iteration) {
                 lastNode = openSet.DequeueMin();
+                if (closedSet.Contains(lastNode)) continue;
 
                 if(lastNode.surface == destinationNode.surface) {
                     pathFound = true;
@@ -81,6 +82,7 @@ public class FleeAStarPathfinder : AStarPathfinder {
                         neighborNode.totalEstimatedCost = newCost + Heuristic(neighborNode, destinationPosition);
                         neighborNode.connectionUsed = connection;
                         neighborNode.cameFrom = lastNode;
+                        openSet.Enqueue(neighborNode.totalEstimatedCost, neighborNode);
                     }
                 }
             }
