@@ -12,12 +12,17 @@ public static class ActionDelegateOverride
 
 		actionDelegate.Lock();
 		
-		foreach (var action in actionDelegate._actions)
+		try
 		{
-			if (action != null) action.Invoke();
+			foreach (var action in actionDelegate._actions)
+			{
+				if (action != null) action.Invoke();
+			}
 		}
-		
-		actionDelegate.Unlock();
+		finally
+		{
+			actionDelegate.Unlock();
+		}
 	}
 	
 	public static void SafeInvoke(this ActionDelegate<Action> actionDelegate)
@@ -53,12 +58,17 @@ public static class ActionDelegateOverride
 		
 		actionDelegate.Lock();
 		
-		foreach (var action in actionDelegate._actions)
+		try
 		{
-			if (action != null) action.Invoke(arg);
+			foreach (var action in actionDelegate._actions)
+			{
+				if (action != null) action.Invoke(arg);
+			}
 		}
-
-		actionDelegate.Unlock();
+		finally
+		{
+			actionDelegate.Unlock();
+		}
 	}
 
 	public static void Invoke<T1, T2>(this ActionDelegate<Action<T1, T2>> actionDelegate, T1 arg1, T2 arg2)
@@ -70,12 +80,17 @@ public static class ActionDelegateOverride
 		
 		actionDelegate.Lock();
 
-		foreach (var action in actionDelegate._actions)
+		try
 		{
-			if (action != null) action.Invoke(arg1, arg2);
+			foreach (var action in actionDelegate._actions)
+			{
+				if (action != null) action.Invoke(arg1, arg2);
+			}
 		}
-
-		actionDelegate.Unlock();
+		finally
+		{
+			actionDelegate.Unlock();
+		}
 	}
 
 	public static void Invoke<T1, T2, T3>(this ActionDelegate<Action<T1, T2, T3>> actionDelegate, T1 arg1, T2 arg2, T3 arg3)
@@ -87,12 +102,17 @@ public static class ActionDelegateOverride
 		
 		actionDelegate.Lock();
 
-		foreach (var action in actionDelegate._actions)
+		try
 		{
-			if (action != null) action.Invoke(arg1, arg2, arg3);
+			foreach (var action in actionDelegate._actions)
+			{
+				if (action != null) action.Invoke(arg1, arg2, arg3);
+			}
 		}
-
-		actionDelegate.Unlock();
+		finally
+		{
+			actionDelegate.Unlock();
+		}
 	}
 
 	public static void Invoke<T1, T2, T3, T4>(this ActionDelegate<Action<T1, T2, T3, T4>> actionDelegate, T1 arg1, T2 arg2, T3 arg3, T4 arg4)
@@ -104,12 +124,17 @@ public static class ActionDelegateOverride
 		
 		actionDelegate.Lock();
 
-		foreach (var action in actionDelegate._actions)
+		try
 		{
-			if (action != null) action.Invoke(arg1, arg2, arg3, arg4);
+			foreach (var action in actionDelegate._actions)
+			{
+				if (action != null) action.Invoke(arg1, arg2, arg3, arg4);
+			}
 		}
-
-		actionDelegate.Unlock();
+		finally
+		{
+			actionDelegate.Unlock();
+		}
 	}
 
 	public static float InvokeMultiply<T1>(this ActionDelegate<Func<T1, float>> actionDelegate, T1 arg1)
@@ -123,15 +148,20 @@ public static class ActionDelegateOverride
 		
 		actionDelegate.Lock();
 
-		foreach (var action in actionDelegate._actions)
+		try
 		{
-			if (action != null)
+			foreach (var action in actionDelegate._actions)
 			{
-				total *= action(arg1);
+				if (action != null)
+				{
+					total *= action(arg1);
+				}
 			}
 		}
-
-		actionDelegate.Unlock();
+		finally
+		{
+			actionDelegate.Unlock();
+		}
 
 		return total;
 	}
