@@ -14,7 +14,18 @@ public class ChangeTextStyleOnUnopenedBottle : MonoBehaviour
         cachedStackSelector = itemStackSelectorPiece as ObjectSelectorPiece<ItemStack>;
         UpdateToggles();
         cachedStackSelector.SelectedObjectChanged += UpdateToggles;
-        GameUtil.DocumentManager.DocumentOpened += (doc) => { UpdateToggles(); };
+        GameUtil.DocumentManager.DocumentOpened += OnDocumentOpened;
+    }
+
+    void OnDisable()
+    {
+        GameUtil.DocumentManager.DocumentOpened -= OnDocumentOpened;
+        cachedStackSelector.SelectedObjectChanged -= UpdateToggles;
+    }
+
+    private void OnDocumentOpened<T>(T doc)
+    {
+        UpdateToggles();
     }
 
     void UpdateToggles()
