@@ -18,6 +18,7 @@ public class AudioManager : MonoBehaviour
     private List<SoundObject> _soundObjects = new List<SoundObject>();
     private List<SoundObject> _stoppingLoops = new List<SoundObject>();
     private List<SoundObject> _fadingSounds = new List<SoundObject>();
+    private List<SoundObject> _pendingSounds = new List<SoundObject>();
     private Dictionary<AudioSound, List<AudioClip>> _soundRandomizer = new Dictionary<AudioSound, List<AudioClip>>();
     private Dictionary<AudioData, HighLowPassFilters> _audioDataFilters = new Dictionary<AudioData, HighLowPassFilters>();
     private Dictionary<AudioData, HighLowPassFilters> _audioDatalowPassFilters = new Dictionary<AudioData, HighLowPassFilters>();
@@ -435,11 +436,11 @@ public class AudioManager : MonoBehaviour
 
     IEnumerator ManagedLoopPlayback(SoundObject sound)
     {
-        introSource = GetAudioSourceFor(sound);
+        AudioSource introSource = this.introSource = GetAudioSourceFor(sound);
         introSource.clip = sound.audioSound.transitionIn.clip;
         introSource.volume = 0f;
 
-        outroSource = GetAudioSourceFor(sound);
+        AudioSource outroSource = this.outroSource = GetAudioSourceFor(sound);
         outroSource.clip = sound.audioSound.transitionOut.clip;
         outroSource.volume = 0f;
 
@@ -581,7 +582,7 @@ public class AudioManager : MonoBehaviour
                     }
                 }
 
-                while (outroSource != null && outroSource.clip && outroSource.time < outroSource.clip.length)
+                while (outroSource != null && outroSource.clip && GameUtil.RobustAudioSourceIsPlaying(outroSource) && outroSource.time < outroSource.clip.length)
                 {
                     yield return new WaitForFixedUpdate();
                 }
@@ -693,7 +694,7 @@ public class AudioManager : MonoBehaviour
 
             if (sound.volume > 0f && !isSoundPlaying)
             {
-                var newSound = _soundObjects.FirstOrDefault(a => !GameUtil.RobustAudioSourceIsPlaying(a.audioSource) && !_stoppingLoops.Contains(a) && !_fadingSounds.Contains(a));
+                var newSound = _soundObjects.FirstOrDefault(a => !GameUtil.RobustAudioSourceIsPlaying(a.audioSource) && !_stoppingLoops.Contains(a) && !_fadingSounds.Contains(a) && !_pendingSounds.Contains(a));
                 AudioData oldAudioData = null;
                 if (newSound == null)
                 {
@@ -764,7 +765,9 @@ public class AudioManager : MonoBehaviour
 
                 if (newSound.audioSound.delay > 0)
                 {
+                    _pendingSounds.Add(newSound);
                     yield return new WaitForSeconds(newSound.audioSound.delay);
+                    _pendingSounds.Remove(newSound);
                 }
 
                 TryPlaySound(newSound);
