@@ -84,7 +84,7 @@ public class AIController : BaseController
 	{
 		get
 		{
-			if(_waypointIndex < _pathToFollow.Count && _waypointIndex >= 0)
+			if(_pathToFollow != null && _waypointIndex < _pathToFollow.Count && _waypointIndex >= 0)
 			{
 				return _pathToFollow[_waypointIndex].position;
 			}
