@@ -277,8 +277,9 @@ public class BaseController : MonoBehaviour
 			StopCoroutine(_commandExecutionCoroutine);
 		_commandExecutionCoroutine = null;
 
+		if(commandsExecuting)
+			useVirtualInput = useVirtualInputBeforeCommand;
 		commandsExecuting = false;
-		useVirtualInput = useVirtualInputBeforeCommand;
 
 		activeCommandBlock = new CommandBlock();
 	}
@@ -292,6 +293,7 @@ public class BaseController : MonoBehaviour
 
 		_commandExecutionCoroutine = null;
 		commandsExecuting = false;
+		useVirtualInput = useVirtualInputBeforeCommand;
 
 		activeCommandBlock = new CommandBlock();
 	}
