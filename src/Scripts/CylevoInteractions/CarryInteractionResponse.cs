@@ -55,9 +55,9 @@ public class CarryInteractionResponse : SyncWithPlayerInteractionResponse
         _behavioursParent.SetActive(false);
         _character._behaviourManager._controller = _initialController;
         _isActive = false;
-        interactingCharacter.transform.position = new Vector3(_lerpTarget.position.x, interactingCharacter.transform.position.y - yOffset, interactingCharacter.transform.position.z);
+        interactingCharacter.transform.position = new Vector3(LerpTarget().x, interactingCharacter.transform.position.y - yOffset, interactingCharacter.transform.position.z);
 
-        Vector3 positionToFaceTo = new Vector3(_lerpTarget.position.x + _character._behaviourManager.lastActiveDirection.x * 10, interactingCharacter.transform.position.y, interactingCharacter.transform.position.z);
+        Vector3 positionToFaceTo = new Vector3(LerpTarget().x + _character._behaviourManager.lastActiveDirection.x * 10, interactingCharacter.transform.position.y, interactingCharacter.transform.position.z);
 
         interactingCharacter.FaceTowardsPosition(positionToFaceTo, false);
     }
