@@ -486,6 +486,7 @@ public class LoomMinigame : InteractionResponse
                 else
                 {
                     cyclesLeft = _parameters.cyclesPerThread;
+                    totalAccuracy = 0.0f;
                 }
 
                 // The cycle is complete, reward the player
