@@ -40,7 +40,7 @@ public class ParallaxZone : MonoBehaviour {
                 float startX = startPosition.x - activeAssets.emissionModule.distance;
                 float minX = Mathf.Min(layerOutProgress, startPosition.x);
                 float maxX = Mathf.Max(startX, layerInProgress);
-                float distance = activeAssets.transform.position.x - maxX;
+                float distance = minX - maxX;
 
                 if (minX > startX && maxX < startPosition.x) {
                     activeAssets.transform.position = new Vector3(Mathf.Min(layerOutProgress, startPosition.x), startPosition.y, startPosition.z);
