@@ -147,7 +147,8 @@ public class BugReportTool : BaseMenuAction
     {
         _errorText.text = "Saving game...\n";
         string saveFileName = Application.isEditor ? _editorSaveFileName : _saveFileName;
-        System.IO.File.Copy(Application.persistentDataPath + "/" + saveFileName + ".sav", Application.persistentDataPath + "/" + saveFileName + "-copy.sav", true);
+        if (System.IO.File.Exists(Application.persistentDataPath + "/" + saveFileName + ".sav"))
+            System.IO.File.Copy(Application.persistentDataPath + "/" + saveFileName + ".sav", Application.persistentDataPath + "/" + saveFileName + "-copy.sav", true);
         SaveManager.GetInstance().SaveGame(-1, false, true);
     }
 
@@ -167,7 +168,7 @@ public class BugReportTool : BaseMenuAction
     {
         int assignedUserIndex = _users.Values.ElementAt(_assignedUsersDropdown.value);
         int importanceLevelId = _importanceLevels.Values.ElementAt(_importanceLevelDropdown.value);
-        int boardId = 343935;
+        int boardId = _boardIds.Values.ElementAt(_boardIdDropdown.value);
 
         int[] assignedUserIds = assignedUserIndex != -1 ? new int[] { assignedUserIndex } : new int[] { };
 
