@@ -40,6 +40,8 @@ public class FollowTargetAgendaEntry : BaseAgendaEntry
     private bool _lastTimeTargetedSelf;
     private bool _targetMoving;
     private Vector3 _lastValidCharacterPosition;
+    private bool _hasLastValidCharacterPosition;
+    private UnityEngine.Object _cachedActiveTarget;
     private Vector2 _lastFollowVelocity = Vector2.right;
     private Collider2D[] _results = new Collider2D[20];
 
@@ -122,6 +124,7 @@ public class FollowTargetAgendaEntry : BaseAgendaEntry
                     if (result.OverlapPoint(startHeightPosition) && groundCheck.collider != null)
                     {
                         _lastValidCharacterPosition = new Vector2(groundCheck.point.x, currentPosition.y);
+                        _hasLastValidCharacterPosition = true;
                     }
 
                     isInDefinedZone = true;
@@ -132,13 +135,20 @@ public class FollowTargetAgendaEntry : BaseAgendaEntry
 
         if (_onlyFollowInDefinedZone && !isInDefinedZone)
         {
-            targetPosition = _lastValidCharacterPosition;
+            targetPosition = _hasLastValidCharacterPosition ? (Vector2)_lastValidCharacterPosition : (Vector2)currentPosition;
         }
 
         RaycastHit2D hit = Physics2D.Raycast(targetPosition, Vector2.down, _groundCheckRaycastHeight,LayerMask.GetMask("Navigation"));
         if (hit.collider != null)
         {
             targetPosition = hit.point + new Vector2(0, _targetGroundOffset);
+        }
+
+        if (_activeTarget != _cachedActiveTarget)
+        {
+            _cachedActiveTarget = _activeTarget;
+            _targetCharacter = null;
+            _targetRigidbody = null;
         }
 
         if (_activeTarget != null && _targetCharacter == null)
@@ -213,7 +223,10 @@ public class FollowTargetAgendaEntry : BaseAgendaEntry
             _breadcrumbs.teleportingEnabled = false;
         }
 
-        _owningCharacter._physicsManager.RemoveModifier(_inRangeModifier);
+        if (_owningCharacter != null && _owningCharacter._physicsManager != null)
+        {
+            _owningCharacter._physicsManager.RemoveModifier(_inRangeModifier);
+        }
 
         base.TerminateInternal();
     }
