@@ -234,7 +234,7 @@ public class MovingObjectCollectible : MonoBehaviour
                 {
                     Collect(collision.transform);
                 }
-                else
+                else if (PlayerCatTransform != null)
                 {
                     DoBadReaction(PlayerCatTransform);
                 }
