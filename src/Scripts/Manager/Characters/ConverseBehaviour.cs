@@ -83,7 +83,7 @@ public class ConverseBehaviour : IdleBehaviour
         base.ExecuteInternal();
         _direction = (_lastActiveDirection = (_manager.behaviourTarget - _rbProxy.position).normalized);
 
-        if (!_playTransitionAnimationAfterTurn || (_waitingForTurn && _turnDone))
+        if (!_playTransitionAnimationAfterTurn || !_waitingForTurn || _turnDone)
         {
             if (_conversationManager.conversationAnimationOverride != "")
             {
