@@ -24,7 +24,7 @@ public class ChangeMapMouseControlMenuAction : BaseMenuAction
 	protected override void Start()
 	{
 		base.Start();
-		_enabled = SaveManager.GetInstance().GetSaveOptions.mapMouseControlEnabled == MapMouseControlEnabled.DISABLED || SaveManager.GetInstance().GetSaveOptions.mapMouseControlEnabled == MapMouseControlEnabled.ENABLED;
+		_enabled = SaveManager.GetInstance().GetSaveOptions.mapMouseControlEnabled == MapMouseControlEnabled.APPLICATION_DEFAULT || SaveManager.GetInstance().GetSaveOptions.mapMouseControlEnabled == MapMouseControlEnabled.ENABLED;
 		UpdateText();
 	}
 
