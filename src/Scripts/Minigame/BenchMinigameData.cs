@@ -216,8 +216,14 @@ public class BenchMinigameData : ScriptableObject
 					int absLower = Mathf.Abs(y - pointLower);
 					int absUpper = Mathf.Abs(y - pointUpper);
 
+					if (absLower <= curveThickness)
+						color = new Color(boundsColor.r, boundsColor.g, boundsColor.b, boundsColor.a * (float)(curveThickness - absLower) / (float)curveThickness);
+
+					if (absUpper <= curveThickness)
+						color = new Color(boundsColor.r, boundsColor.g, boundsColor.b, boundsColor.a * (float)(curveThickness - absUpper) / (float)curveThickness);
+
 					if (absBase <= curveThickness)
-						color = new Color(1f, 0.92f, 0.016f, (float)(curveThickness - absBase) / (float)curveThickness);
+						color = new Color(baseColor.r, baseColor.g, baseColor.b, baseColor.a * (float)(curveThickness - absBase) / (float)curveThickness);
 
 					result.SetPixel(x, y, color);
 				}
