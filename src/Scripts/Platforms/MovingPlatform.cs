@@ -214,7 +214,8 @@ public class MovingPlatform : MonoBehaviour
         {
             foreach (var affectObject in _affectObjects.Keys)
             {
-                affectObject.GetComponent<PhysicsManager>().movingPlatformForce = Vector2.zero;
+                PhysicsManager physicsManager = affectObject != null ? affectObject.GetComponent<PhysicsManager>() : null;
+                if (physicsManager != null) physicsManager.movingPlatformForce = Vector2.zero;
             }
             
             _affectObjects.Clear();
