@@ -81,7 +81,7 @@ public class MovingTornado : MonoBehaviour
         if (Vector2.Distance(transform.position, _randomPoint) < 10)
         {
             _randomPoint = new Vector2(Random.Range(_bottomLeft.position.x, _topRight.position.x),
-                                                  Random.Range(_bottomLeft.position.y, 15f));
+                                                  Random.Range(_bottomLeft.position.y, _bottomLeft.position.y + MaxYPositionVariation));
         }
     }
 
