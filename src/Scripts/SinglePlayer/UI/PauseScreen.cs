@@ -70,6 +70,7 @@ public class PauseScreen : MonoBehaviour
 		if (_instance != this && _instance != null)
 		{
 			DestroyImmediate(gameObject);
+			return;
 		}
 
 		if (_instance == null)
