@@ -239,6 +239,7 @@ public class PlayerAssignation : MonoBehaviour
         {
             _player1InputText.gameObject.SetActive(false);
             _player1AssignedText.text = controllerName;
+            _player1AssignedText.gameObject.SetActive(true);
             _player1Icon.color = new Color(_player1Icon.color.r, _player1Icon.color.g, _player1Icon.color.b, 1);
             if (_canContinueAfter1PlayerJoined)
             {
@@ -264,6 +265,7 @@ public class PlayerAssignation : MonoBehaviour
         {
             _player2InputText.gameObject.SetActive(false);
             _player2AssignedText.text = controllerName;
+            _player2AssignedText.gameObject.SetActive(true);
             _player2Icon.color = new Color(_player2Icon.color.r, _player2Icon.color.g, _player2Icon.color.b, 1);
             if (!_canContinueAfter1PlayerJoined)
             {
