@@ -57,7 +57,7 @@ public class MemorySnapshot : MonoBehaviour
             _framesAverage = 0.0f;
             if(LevelTransitioner.GetInstance() == null)
             {
-                OnEnable();
+                return;
             }
             LevelTransitioner.GetInstance().LeavingLevel += OnLeaveLevel;
             LevelTransitioner.GetInstance().LevelReady += OnLevelLoaded;
