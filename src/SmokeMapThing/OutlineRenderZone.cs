@@ -186,7 +186,7 @@ public class OutlineRenderZone : MonoBehaviour
         commandBuffer.SetRenderTarget(tempBuffer);
         commandBuffer.ClearRenderTarget(true, true, Color.clear, 1);
 
-        if (OutlinableToDraw == null && OutlinableToDraw.outlineTheseRenderers != null && OutlinableToDraw.outlineTheseRenderers.Length != 0)
+        if (OutlinableToDraw == null || OutlinableToDraw.outlineTheseRenderers == null || OutlinableToDraw.outlineTheseRenderers.Length == 0)
             return;
 
         commandBuffer.SetViewProjectionMatrices(_camera.worldToCameraMatrix, _camera.projectionMatrix);
