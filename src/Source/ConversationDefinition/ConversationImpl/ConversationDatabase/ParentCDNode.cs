@@ -47,9 +47,13 @@ public class ParentCDNode : CDNode
                     if ((int)conversations[i].conversation.priority > highestPriority
                         || conversations[i].conversation.subpriority < lowestSubpriority)
                     {
-                        validConversationsNb += conversations[i].Resolve(properties, output, parameters);
-                        highestPriority = (int)conversations[i].conversation.priority;
-                        lowestSubpriority = conversations[i].conversation.subpriority;
+                        int addedNb = conversations[i].Resolve(properties, output, parameters);
+                        validConversationsNb += addedNb;
+                        if (addedNb > 0)
+                        {
+                            highestPriority = (int)conversations[i].conversation.priority;
+                            lowestSubpriority = conversations[i].conversation.subpriority;
+                        }
                     }
                 }
             }
