@@ -73,7 +73,7 @@ public class Outlinable : MonoBehaviour
 
     void Awake()
     {
-        if (outlineRenderersParents.Length == 0) { return; }
+        if (outlineRenderersParents.Length == 0 && _rendererTarget == null) { return; }
         List<Renderer> outlineThese = new List<Renderer>();
         for (int i = 0; i < outlineRenderersParents.Length; i++)
         {
