@@ -332,6 +332,7 @@ public class CraftingResponse : InteractionResponse
     {
 		interactingCharacter._animator.AnimationCompleted -= OnAnimationCompletedCallback;
 		_technical.tradeHandler.TradeEnded -= OnTradeEndedCallback;
+		_technical.tradeHandler.TradeCommited -= OnTradeCommitedCallback;
         if (_technical.tradeHandler.running)
         {
             _technical.tradeHandler.CancelTrade();
