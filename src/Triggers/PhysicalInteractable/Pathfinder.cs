@@ -146,6 +146,8 @@ public class Pathfinder : MonoBehaviour
                     {
                         point = Vector2.Lerp(GetWorldPoint(edgeCollider, i), GetWorldPoint(edgeCollider, i - 1), UnityEngine.Random.value);
                     }
+                    else
+                        continue;
 
                     if (GameUtil.BoatManager.IsPointInConstructibleZone(point))
                     {
@@ -159,6 +161,7 @@ public class Pathfinder : MonoBehaviour
             }
         }
 
+        points.Sort((a, b) => Vector2.Distance(b, target).CompareTo(Vector2.Distance(a, target)));
         return points;
     }
 
@@ -167,12 +170,13 @@ public class Pathfinder : MonoBehaviour
         _gameGraph.Clear();
 
         var size = Vector3.one * 1000 * 250;
-        int hits = Physics2D.OverlapBoxNonAlloc(Vector2.zero, size, 0, _touchingColliders,
+        var worldColliders = Physics2D.OverlapBoxAll(Vector2.zero, size, 0,
             1 << (int)Layers.Type.EDGE_COLLIDER);
+        int hits = worldColliders.Length;
 
         for (int i = 0; i < hits; i++)
         {
-            var edgeCollider = _touchingColliders[i] as EdgeCollider2D;
+            var edgeCollider = worldColliders[i] as EdgeCollider2D;
             if (edgeCollider != null)
             {
                 GetSurfaceContacts(edgeCollider);
@@ -432,11 +436,14 @@ public class Pathfinder : MonoBehaviour
 
             var endCollider = endRaycast.collider as EdgeCollider2D;
 
-            if (startingCollider == null || endCollider == null)
+            if (startingCollider == null)
             {
                 callback.Invoke(false, null);
                 yield break;
             }
+
+            if (endCollider == null)
+                continue;
 
             List<Path> possiblePaths = new List<Path>();
 
@@ -900,8 +907,11 @@ public class Pathfinder : MonoBehaviour
 
         // check that result is within A range
         float epsilon = 0.00001f;
-        if (intersection.x >= (Mathf.Min(A1.x, A2.x) - epsilon) &&
-            intersection.x <= (Mathf.Max(A2.x, A1.x) + epsilon))
+        if (Mathf.Abs(A2.x - A1.x) >= Mathf.Abs(A2.y - A1.y) ?
+            intersection.x >= (Mathf.Min(A1.x, A2.x) - epsilon) &&
+            intersection.x <= (Mathf.Max(A2.x, A1.x) + epsilon) :
+            intersection.y >= (Mathf.Min(A1.y, A2.y) - epsilon) &&
+            intersection.y <= (Mathf.Max(A2.y, A1.y) + epsilon))
         {
             found = true;
         }

@@ -470,6 +470,9 @@ namespace UnityEngine
         public static int OverlapBoxNonAlloc(Vector2 point, Vector2 size, float angle, Collider2D[] results, int layerMask = DefaultRaycastLayers) =>
             Fill(Overlapping(BoxShape(point, size, angle), MaskFilter(layerMask)), results);
 
+        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) =>
+            Overlapping(BoxShape(point, size, angle), MaskFilter(layerMask)).ToArray();
+
         public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers) =>
             OverlapBox((pointA + pointB) / 2f, new Vector2(Mathf.Abs(pointA.x - pointB.x), Mathf.Abs(pointA.y - pointB.y)), 0f, layerMask);
 
