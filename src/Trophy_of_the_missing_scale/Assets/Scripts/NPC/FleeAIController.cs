@@ -132,7 +132,8 @@ public class FleeAIController : NPCController
         base.OnEnable();
 
         _wayPointAccuracy = _parameters.waypointAccuracy;
-        _savedPathfinder = _components.pathfinder;
+        if (_savedPathfinder == null || _components.pathfinder != _nonFleeAStarPathfinder)
+            _savedPathfinder = _components.pathfinder;
         _calculateNewPath = true;
 
         _pointsOnSurface = GameUtil.PathfinderManager.globalNavigationGraph.GetPointsOnEachSurface();
@@ -140,7 +141,7 @@ public class FleeAIController : NPCController
         _filter = new ContactFilter2D();
         _filter.SetLayerMask(GameUtil.GetLayerMaskFromLayer(13));
 
-        if (!DoFleeBehaviour)
+        if (!DoFleeBehaviour && _components.pathfinder != _nonFleeAStarPathfinder)
         {
             _components.pathfinder = _savedPathfinder;
         }
@@ -174,7 +175,7 @@ public class FleeAIController : NPCController
                     _components.pathfinder = _savedPathfinder;
                     OnDisable();
                     OnEnable();
-                    StartCoroutine("Flee");
+                    yield break;
                 }
 
 
@@ -224,7 +225,8 @@ public class FleeAIController : NPCController
                                     Debug.DrawRay(waypoints[i].position, waypoints[i + 1].position - waypoints[i].position, Color.red);
                                     if (!_calculateNewPath)
                                     {
-                                        _fleeTarget.transform.position = transform.position;
+                                        if (_fleeTarget != null)
+                                            _fleeTarget.transform.position = transform.position;
                                         _targetPositions.RemoveAll(p => Vector2.Distance(p, waypoints[waypoints.Count - 1].position) < 1.0f);
                                     }
 
@@ -246,7 +248,8 @@ public class FleeAIController : NPCController
                         _fleeingObject.transform.position = new Vector2(_fleeingObject.transform.position.x, GameUtil.BoatManager.CurrentBoat.ConstructibleBotLeft.y + 1);
                     else
                         _fleeingObject.transform.position = GameUtil.BoatManager.CurrentBoat.ConstructibleBotLeft + new Vector2(0, 1);
-                    _fleeTarget.transform.position = _fleeingObject.transform.position;
+                    if (_fleeTarget != null)
+                        _fleeTarget.transform.position = _fleeingObject.transform.position;
                 }
 
                 if(_fleeingObject.transform.position.x < GameUtil.BoatManager.CurrentBoat.ConstructibleBotLeft.x || _fleeingObject.transform.position.x > GameUtil.BoatManager.CurrentBoat.ConstructibleTopRight.x)
@@ -294,7 +297,7 @@ public class FleeAIController : NPCController
                     _components.pathfinder = _nonFleeAStarPathfinder;
                     OnDisable();
                     OnEnable();
-                    StartCoroutine("Flee");
+                    yield break;
                 }
             }
 
