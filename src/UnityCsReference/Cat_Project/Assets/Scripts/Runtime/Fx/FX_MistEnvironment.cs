@@ -123,6 +123,11 @@ public class FX_MistEnvironment : MonoBehaviour
 
     public void DisableWhenOpacityIsZero(bool state) {
         _keepEnabledWhenOpacityIsZero = !state;
+        if (_onState == false) {
+            foreach (MistSpriteElement element in _spriteList) {
+                element.sprite.enabled = true;
+            }
+        }
         _onState = true;
     }
 
