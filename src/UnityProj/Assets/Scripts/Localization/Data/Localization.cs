@@ -117,6 +117,9 @@ public class Localization : MonoBehaviour {
       return;
     }
     LocaleInfo info = LocaleInfo.Parse(dirPath);
+    if (info != null) {
+      info.code = locale;
+    }
     AvailableLocales.Add(locale);
     _localeDatabase[locale] = info;
   }
@@ -370,6 +373,7 @@ public class Localization : MonoBehaviour {
     // We just don't add rush if you're actively rushing something, no need to edit the keydb then
     if (updateStatus && Settings.HasMasterLocale && locale == Settings.MasterLocale.ToLower() && (keyInfo.status == TranslationStatus.Revised || keyInfo.status == TranslationStatus.ReadyForRevision) && hasChanged) {
       SetTranslationStatus(key, TranslationStatus.Rush);
+      keyInfo.status = TranslationStatus.Rush;
     }
     if (updateKeyDB) {
       _keyDatabase[keyInfo.id] = keyInfo;
@@ -411,7 +415,10 @@ public class Localization : MonoBehaviour {
     foreach (string locale in AvailableLocales) {
       TranslationFile file = null;
       if (sourceFile != null) {
-        file = new TranslationFile(sourceFile.filepath.Replace(CurrentLocale, locale));
+        string localePrefix = CurrentRoot + "/" + CurrentLocale;
+        file = new TranslationFile(sourceFile.filepath.StartsWith(localePrefix) ?
+          CurrentRoot + "/" + locale + sourceFile.filepath.Substring(localePrefix.Length) :
+          sourceFile.filepath.Replace(CurrentLocale, locale));
       } else {
         file = new TranslationFile(GetFileFromKeyName(keyInfo.name, locale));
       }
@@ -902,6 +909,9 @@ public class Localization : MonoBehaviour {
           TranslationEntry foundEntry = tfile.Find(id);
           if (foundEntry != null) {
             entries[locale] = foundEntry;
+            if (foundEntry.version > version) {
+              version = foundEntry.version;
+            }
             tfile.entries.Remove(foundEntry);
           }
         }
@@ -1320,6 +1330,9 @@ public class Localization : MonoBehaviour {
     _keyLookup.Clear();
     while ((data = input.ReadLine()) != null) {
       KeyInfo info = KeyInfo.FromDataString(data);
+      if (info.name == null) {
+        continue;
+      }
       if (_keyLookup.ContainsKey(info.name)) {
         Debug.LogError(string.Format("Duplicate key name! Failed to load key! This is likely due to a version control error!\nKey: {0}, IDs: ({1}, {2})", 
         info.name, info.id, _keyLookup[info.name]));
