@@ -23,6 +23,11 @@ public class FX_ScrollingMaterialController : MonoBehaviour
 		UpdateMaterialProperties();
 	}
 
+	void Update()
+	{
+		UpdateMaterialProperties();
+	}
+
 	private void UpdateMaterialProperties()
 	{
 		_ren.GetPropertyBlock( _matPropBlock );
