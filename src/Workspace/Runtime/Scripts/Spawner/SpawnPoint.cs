@@ -22,6 +22,7 @@ public class SpawnPoint : MonoBehaviour, IComparable
         return (
             transform.position == otherSP.transform.position &&
             _type.type == otherSP._type.type &&
+            _type.spiritType == otherSP._type.spiritType &&
             _priority == otherSP._priority);
     }
 
