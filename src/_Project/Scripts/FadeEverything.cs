@@ -213,11 +213,11 @@ public class FadeEverything : SequentiableBehaviour
         foreach (Image s in _images)
         {
             Graphic g = s;
-            Color finalColor = g.canvasRenderer.GetColor();
+            Color finalColor = g.color;
             finalColor.a = GetFinalAlpha(finalColor);
             _finalColors.Add(finalColor);
 
-            Color initialColor = g.canvasRenderer.GetColor();
+            Color initialColor = g.color;
             initialColor.a = GetInitialAlpha(initialColor);
             _initialColors.Add(initialColor);
         }
