@@ -25,7 +25,11 @@ public class FollowSplineObjectOnTarget : MonoBehaviour
 		q.Enqueue(_iterationStep);
 		q.Enqueue(-_iterationStep);
 
-		Vector2 targetPosition = _target.GetClosestTarget(transform).transform.position;
+		var closestTarget = _target.GetClosestTarget(transform);
+		if(closestTarget == null)
+			return;
+
+		Vector2 targetPosition = closestTarget.transform.position;
 
 		float closestDist = Mathf.Abs(Vector2.SqrMagnitude((Vector2)transform.position - targetPosition));
 
