@@ -64,7 +64,7 @@ public class MapResourcesDisplay : UIFocusPiece
         {
             if (mapInfoEnumerator.Current.infoType == MapInfoType.RACCOON_SHOP) 
             {
-                mapInfoEnumerator.MoveNext();
+                continue;
             }
             var itemInfo = MapInfoLink.GetInfoLinkData(mapInfoEnumerator.Current);
             List<float> progressess = new List<float>();
