@@ -34,7 +34,10 @@ public class AnimationSpeedModifier : MonoBehaviour
             {
                 clip.fps *= _speedModifier;
             }
-            _animator.ClipFps = _animator.CurrentClip.fps;
+            if ( _animator.CurrentClip != null )
+            {
+                _animator.ClipFps = _animator.CurrentClip.fps;
+            }
         }
     }
 
@@ -54,7 +57,10 @@ public class AnimationSpeedModifier : MonoBehaviour
             {
                 clip.fps /= _speedModifier;
             }
-            _animator.ClipFps = _animator.CurrentClip.fps;
+            if ( _animator.CurrentClip != null )
+            {
+                _animator.ClipFps = _animator.CurrentClip.fps;
+            }
         }
     }
 }
