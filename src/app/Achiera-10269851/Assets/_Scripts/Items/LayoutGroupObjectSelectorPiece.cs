@@ -43,14 +43,17 @@ public class LayoutGroupObjectSelectorPiece<T> : ObjectSelectorPiece<T>
 
     private void Select(int index)
     {
-        if(selectedObject != null)
+        if(selectedObject != null && _itemLookup.ContainsKey(selectedObject))
             _itemLookup[selectedObject].SetState(SelectablePiece.SelectionState.Normal, false);
+
+        if (_items.Count == 0)
+            return;
 
         index = Mathf.Clamp(index, 0, _items.Count - 1);
 
         currentIndex   = index;
         selectedObject = _items[index];
-        selectedPiece  = _itemLookup[selectedObject];
+        selectedPiece  = selectedObject != null ? _itemLookup[selectedObject] : null;
 
         if (selectedObject != null)
             _itemLookup[selectedObject].SetState(SelectablePiece.SelectionState.Hovered, false);
@@ -215,7 +218,8 @@ public class LayoutGroupObjectSelectorPiece<T> : ObjectSelectorPiece<T>
     {
         foreach(T item in _items)
         {
-            _itemLookup[item].EnableSelectable();
+            if (item != null)
+                _itemLookup[item].EnableSelectable();
         }
     }
 
@@ -223,7 +227,8 @@ public class LayoutGroupObjectSelectorPiece<T> : ObjectSelectorPiece<T>
     {
         foreach (T item in _items)
         {
-            _itemLookup[item].DisableSelectable();
+            if (item != null)
+                _itemLookup[item].DisableSelectable();
         }
     }
 
