@@ -60,7 +60,7 @@ public class PlayerCookingTradeUI : SimplePlayerTradeUI
             if (_tradedItems.Count > 0)
             {
                 ItemStack removeStack;
-                if ((removeStack = targetInventory.GetItemStack(selectedObject.Item)) != null)
+                if (selectedObject != null && (removeStack = targetInventory.GetItemStack(selectedObject.Item)) != null)
                 {
                     ActionDelegateOverride.Invoke<Inventory, ItemStack>(TradeItem, targetInventory, removeStack);
                 }
