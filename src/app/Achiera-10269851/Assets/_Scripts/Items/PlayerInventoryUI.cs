@@ -118,6 +118,7 @@ public class PlayerInventoryUI : BasePlayerInventoryDisplay
 
         if ((_controls.confirmSelect.GetInputPositive(activeController, true) || mouseDown) && 
             _castedItemStackSelector.focused && 
+            selectedObject != null &&
             selectedObject.Item != null &&
             selectedObject.Item is DocumentData)
         {
@@ -154,7 +155,7 @@ public class PlayerInventoryUI : BasePlayerInventoryDisplay
 
     private void ShowHideDocumentPrompt()
     {
-        if (selectedObject.Item != null && selectedObject.Item is DocumentData)
+        if (selectedObject != null && selectedObject.Item != null && selectedObject.Item is DocumentData)
             _components.selectConfirmPrompt.Show();
         else
             _components.selectConfirmPrompt.Hide();
