@@ -16,11 +16,11 @@ public class ActivityLog : MonoBehaviour
         {
             return;
         }
-        if (!_displayedMessages.Contains(message))
+        if (!_displayedMessages.Remove(message))
         {
-            _displayedMessages.Add(message);
             message.Removed += MessageRemoved;
         }
+        _displayedMessages.Add(message);
         message.transform.SetParent(_messageContainer != null ? _messageContainer : transform, false);
         message.transform.SetAsLastSibling();
         message.gameObject.SetActive(true);
