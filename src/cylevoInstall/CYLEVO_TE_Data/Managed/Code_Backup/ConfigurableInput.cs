@@ -276,8 +276,12 @@ public class ConfigurableInput
 			}
 			return false;
 		}
-		if (GetInput(controller) > 0f & triggerCooldown)
+		if (GetInput(controller) > 0f)
 		{
+			if (!triggerCooldown)
+			{
+				return true;
+			}
 			if (CanRegisterGlobalCooldownTime())
 			{
 				_lastGlobalInputs[controller] = new LastGlobalInputDefine(this);
