@@ -404,6 +404,14 @@ public class ActivityTests : System.IDisposable
         Assert.Equal(BaseMulticharacterActivity.ActivityState.Ended, saw.state);
         Assert.False(playerSide.running);
         Assert.DoesNotContain(player, saw.interactingCharacters);
+
+        // A site without an emergency lerp: a cancel still plays the exit and ends the activity.
+        saw.toggleEmergencyLerp = null;
+        playerSide.InteractStart(player, null);
+        catSide.InteractStart(cat, null);
+        playerSide.InteractCancel();
+        EngineHost.Run(0.5f);
+        Assert.Equal(BaseMulticharacterActivity.ActivityState.Ended, saw.state);
         Assert.Empty(_errors);
     }
 
