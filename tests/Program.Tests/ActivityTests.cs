@@ -175,6 +175,18 @@ public class ActivityTests : System.IDisposable
         EngineHost.Run(4f);
 
         Assert.True(carrot.activeSelf && !sprout.activeSelf);
+
+        // Watered twice in a row, each watering ends with its animation.
+        var water = new tk2dSpriteAnimationClip { name = "Water", wrapMode = tk2dSpriteAnimationClip.WrapMode.Once, fps = 10f };
+        water.frames = new[] { new tk2dSpriteAnimationFrame(), new tk2dSpriteAnimationFrame() };
+        grower._wateringResponse._wateringAnimationName = water.name;
+        Character waterer = Person(new GameObject("Waterer"), water);
+        for (int i = 0; i < 2; i++)
+        {
+            grower._wateringResponse.InteractStart(waterer, null);
+            EngineHost.Run(0.5f);
+            Assert.False(grower._wateringResponse.running);
+        }
         Assert.Empty(_errors);
     }
 
