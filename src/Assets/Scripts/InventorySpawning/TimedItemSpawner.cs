@@ -25,7 +25,10 @@ public class TimedItemSpawner : ItemSpawner
             var spawnTime = GameUtil.GetCurrentTime(_timeMode) + _spawnPeriod.random;
             yield return new WaitUntil(() => GameUtil.GetCurrentTime(_timeMode) >= spawnTime);
             var items = _itemCreator.GetItemDatas();
-            SpawnGroup(items);
+            if (items != null)
+            {
+                SpawnGroup(items);
+            }
         }
     }
 }
