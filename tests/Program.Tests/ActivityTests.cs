@@ -113,6 +113,15 @@ public class ActivityTests : System.IDisposable
         Assert.Equal(2, parts.outputInventory.GetItemCount(ingot));
         Assert.True(parts.oreContainer.IsEmpty());
         Assert.Equal(1, parts.coalContainer.GetItemCount(coal));
+
+        // Ore taken out while it melts cancels that melt; ore put back in melts anew (its load sequence hides once played).
+        parts.coalContainer.AddItem(coal, 2);
+        parts.loadOreSequence.gameObject.SetActive(false);
+        parts.oreContainer.AddItem(ore, 2);
+        parts.oreContainer.RemoveItem(ore, 2);
+        parts.loadOreSequence.gameObject.SetActive(false);
+        parts.oreContainer.AddItem(ore, 2);
+        Assert.True(transformer.activeTransformation.running);
         Assert.Empty(_errors);
     }
 
