@@ -49,7 +49,7 @@ public class LootSelectionTable : ItemCreator
         foreach (var item in content)
         {
             var items = item.item.GetAllCurrentlyPossibleItems();
-            for (int i = 0; i < items.Count; i++)
+            for (int i = 0; items != null && i < items.Count; i++)
             {
                 if (!ret.Contains(items[i]))
                 {
