@@ -309,6 +309,31 @@ public class ActivityTests : System.IDisposable
         Assert.Empty(_errors);
     }
 
+    // A sale of 2 glim off (its multiplier left as the inspector shows a new sale) makes the lamp cost 3, not nothing.
+    [Fact]
+    public void ShopSaleTakesItsReductionOffThePrice()
+    {
+        NewRun.StartGame();
+        EngineHost.Step();
+        ItemData lamp = Item("Lamp", 5);
+        var (shop, buyer) = Shop("SaleShop", lamp, 3);
+        var sale = new GameObject("Sale");
+        sale.SetActive(false);
+        var applySale = sale.AddComponent<ApplySaleWhileEnabled>();
+        applySale.purchaseTradeHandler = shop.GetComponent<PurchaseTradeHandler>();
+        applySale.sale.flatReduction = 2;
+        sale.SetActive(true);
+        GameUtil.CurrencyManager.SetCurrencyNoEvents(12);
+
+        shop.InteractStart(buyer, null);
+        EngineHost.Run(0.3f);
+        PressOnce(buyer, InputType.ACTION_ACCEPT);
+
+        Assert.Equal(1, buyer._inventory.GetItemCount(lamp));
+        Assert.Equal(9, GameUtil.CurrencyManager.currency);
+        Assert.Empty(_errors);
+    }
+
     [Fact]
     public void ContainerStacksNoMoreThanItsMaxStackSize()
     {
