@@ -154,11 +154,12 @@ public class MeteorSpawner : BaseEventSpawner
             if (meteorPositions.Count > 0)
             {
                 _onMeteorSpawn.Invoke();
-                for (int i = 0; i < nbObjectsToSpawnAtOnce; ++i)
+                for (int i = 0; i < nbObjectsToSpawnAtOnce && meteorPositions.Count > 0; ++i)
                 {
                     int index = Random.Range(0, meteorPositions.Count);
                     _previousSpawnPositions.Add(meteorPositions[index]);
                     StartCoroutine(SpawnMeteor(meteorPositions[index]));
+                    meteorPositions.RemoveAt(index);
                     yield return new WaitForSeconds(UnityEngine.Random.Range(0.1f, 0.3f));
                 }
 
