@@ -143,12 +143,13 @@ public class PeekabooSpawner : BaseEventSpawner
 
             if (peekabooPositions.Count > 0)
             {
-                for (int k = 0; k < nbObjectsToSpawnAtOnce; k++)
+                for (int k = 0; k < nbObjectsToSpawnAtOnce && peekabooPositions.Count > 0; k++)
                 {
                     int decision = UnityEngine.Random.Range(0, peekabooPositions.Count);
                     _previousSpawnPositions.Add(peekabooPositions[decision]);
 
                     StartCoroutine(SpawnPeekaboo(peekabooPositions[decision]));
+                    peekabooPositions.RemoveAt(decision);
                     
                     yield return new WaitForSeconds(
                         Mathf.Lerp(_params.startTimeBetweenSpawns,
