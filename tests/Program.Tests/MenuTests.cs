@@ -558,4 +558,27 @@ public class MenuTests : System.IDisposable
         Assert.True(GameUtil.Input.IsEnabled(0));
         Assert.Empty(_exceptions);
     }
+
+    // A hint that freezes the game while shown, hidden again before its freeze comes due, leaves the game running.
+    [Fact]
+    public void HintHiddenBeforeItsFreezeComesDueLeavesTheGameRunning()
+    {
+        NewRun.StartGame();
+        var hint = ScriptableObject.CreateInstance<HintData>();
+        hint.type = HintType.FISHING_BOBBER_MISSED;
+        hint.freezeTimeWhileShowing = true;
+        GameUtil.DataManager._hintDataLookupTable._datas.Add(hint);
+        DynamicHintSystem hints = GameUtil.DynamicHintSystem;
+        hints._screenSpaceText = UI("HintText", hints.transform).AddComponent<TextMeshProUGUI>();
+        hints._screenSpaceFadeIn = UI("HintFadeIn", hints.transform).AddComponent<FadeEverything>();
+        hints._screenSpaceFadeOut = UI("HintFadeOut", hints.transform).AddComponent<FadeEverything>();
+
+        hints.ActivateHint(hint.type);
+        EngineHost.Step(2);
+        hints.HideHint(hint.type);
+        EngineHost.Run(1f);
+
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(_exceptions);
+    }
 }
