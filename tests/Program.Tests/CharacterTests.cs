@@ -166,6 +166,26 @@ public class CharacterTests
     }
 
     [Fact]
+    public void PlayerWalkedByACommandBlockTakesHerOwnInputBackWhenItEnds()
+    {
+        BehaviourManager manager = StartOnGround();
+        BaseController controller = GameUtil.PlayerCharacter._controller;
+        Transform player = GameUtil.PlayerCharacter.transform;
+        var block = new BaseController.CommandBlock { commands = new List<BaseController.Command> { new BaseController.Command { duration = 0.3f, inputDirection = Vector2.right } } };
+
+        controller.ExecuteCommands(block);
+        EngineHost.Run(0.8f);
+        Assert.False(controller.commandsExecuting);
+        Assert.False(controller.useVirtualInput);
+
+        float x = player.position.x;
+        ReInput.Host.SetAxis(0, (int)InputType.HORIZONTAL, -1f);
+        EngineHost.Run(0.5f);
+        Assert.IsType<PlayerMoveBehaviour>(manager._lastBehaviour);
+        Assert.True(player.position.x < x - 0.2f);
+    }
+
+    [Fact]
     public void PlayerInteractsAndTheResponseRunsToItsEnd()
     {
         BehaviourManager manager = StartOnGround();
