@@ -1595,7 +1595,7 @@ public class CameraLutLayerManagerRenderer : MonoBehaviour
                 for (int i = 0; i < layerManager._cameraLutDefines.Count; i++)
                 {
 
-                    // We need to regenerate the materials since the sorting layer id hash is stored on the materials. #195
+                    // We need to regenerate the materials since the sorting layer id hash is stored on the materials.
                     var cameraLutDefine = layerManager._cameraLutDefines[i];
 
                     if (cameraLutDefine._reflectionMaterialInstance == null) cameraLutDefine._reflectionMaterialInstance = new Material(layerManager._altBlitMaterial);
