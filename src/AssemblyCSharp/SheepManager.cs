@@ -66,18 +66,18 @@ public class SheepManager : SerializableObject
 
 	public void AddSheepToBoat(AnimalStateManager sheep)
 	{
-		bool flag = false;
+		bool alreadyOnBoat = false;
 		foreach (AnimalParams item in _sheepOnBoat)
 		{
 			if (item.id == sheep._animalID)
 			{
 				sheep._sheepTimeCooldownEnabler.Save();
 				item.SetValues(sheep._state.hunger, sheep._state.GetStatusFlags(), sheep._sheepTimeCooldownEnabler.CooldownSave, sheep.GetComponent<SerializationID>().GetSubID());
-				flag = true;
+				alreadyOnBoat = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!alreadyOnBoat)
 		{
 			_sheepOnBoat.Add(new AnimalParams(sheep._animalID, sheep._state.hunger, sheep._state.GetStatusFlags(), sheep._sheepTimeCooldownEnabler.CooldownSave, sheep.GetComponent<SerializationID>().GetSubID()));
 		}
@@ -108,49 +108,49 @@ public class SheepManager : SerializableObject
 				UnityEngine.Object.Destroy(animalStateManager.gameObject);
 			}
 		}
-		int num = 0;
+		int nextSortingOrder = 0;
 		foreach (AnimalParams item in _sheepOnBoat)
 		{
 			if (item.statusFlags.Contains(StatusFlag.FOLLOW_END_OF_BULL_QUEST) && !item.statusFlags.Contains(StatusFlag.IN_ISLAND_ENCLOSURE))
 			{
 				item.statusFlags.Remove(StatusFlag.FOLLOW_END_OF_BULL_QUEST);
 			}
-			AnimalStateManager animalStateManager2 = null;
+			AnimalStateManager loadedSheep = null;
 			if (item.statusFlags.Contains(StatusFlag.ON_BOARD) && !item.statusFlags.Contains(StatusFlag.IN_ISLAND_ENCLOSURE))
 			{
 				try
 				{
-					animalStateManager2 = InstantiateSheep(item, new Vector2(0f, 15f), base.transform);
+					loadedSheep = InstantiateSheep(item, new Vector2(0f, 15f), base.transform);
 				}
 				catch
 				{
 					Debug.Log("Error when loading a sheep");
 				}
 			}
-			if (animalStateManager2 != null)
+			if (loadedSheep != null)
 			{
-				RenderingLayerMaskUpdater.SetupFor(animalStateManager2.gameObject);
-				animalStateManager2.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = num++;
+				RenderingLayerMaskUpdater.SetupFor(loadedSheep.gameObject);
+				loadedSheep.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = nextSortingOrder++;
 			}
 		}
 	}
 
 	public AnimalStateManager InstantiateSheep(AnimalParams sheepParams, Vector2 spawnPoint, Transform objectParent, bool checkDisabledGameObjects = true)
 	{
-		bool flag = true;
+		bool noExistingSheep = true;
 		AnimalStateManager animalStateManager = null;
 		AnimalStateManager[] componentsInChildren = objectParent.GetComponentsInChildren<AnimalStateManager>(checkDisabledGameObjects);
-		foreach (AnimalStateManager animalStateManager2 in componentsInChildren)
+		foreach (AnimalStateManager existingSheep in componentsInChildren)
 		{
-			if (animalStateManager2._animalID == sheepParams.id)
+			if (existingSheep._animalID == sheepParams.id)
 			{
-				animalStateManager = animalStateManager2;
+				animalStateManager = existingSheep;
 				animalStateManager.transform.position = spawnPoint;
-				flag = false;
+				noExistingSheep = false;
 				break;
 			}
 		}
-		if (flag)
+		if (noExistingSheep)
 		{
 			GameObject obj = UnityEngine.Object.Instantiate(_sheepPrefab, spawnPoint, Quaternion.identity, objectParent);
 			obj.GetComponent<SerializationID>().SetSubID(sheepParams.serializationId);

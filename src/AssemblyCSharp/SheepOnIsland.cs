@@ -41,16 +41,16 @@ public class SheepOnIsland : MonoBehaviour
 
 	public void InstanciateSheep()
 	{
-		int num = 0;
+		int nextSortingOrder = 0;
 		float xOffset = _xOffsetBetweenMultipleSheep;
 		foreach (AnimalParams item in GameUtil.SheepManager.GetSheepOnBoat())
 		{
 			AnimalStateManager animalStateManager = null;
 			if (item.statusFlags.Contains(StatusFlag.IN_ISLAND_ENCLOSURE))
 			{
-				Vector2 vector = _enclosureTargets.GetChild(UnityEngine.Random.Range(0, _enclosureTargets.childCount)).position;
-				vector = new Vector2(vector.x, vector.y + 10f);
-				animalStateManager = GameUtil.SheepManager.InstantiateSheep(item, vector, _sheepParent, checkDisabledGameObjects: false);
+				Vector2 enclosurePoint = _enclosureTargets.GetChild(UnityEngine.Random.Range(0, _enclosureTargets.childCount)).position;
+				enclosurePoint = new Vector2(enclosurePoint.x, enclosurePoint.y + 10f);
+				animalStateManager = GameUtil.SheepManager.InstantiateSheep(item, enclosurePoint, _sheepParent, checkDisabledGameObjects: false);
 			}
 			else if (_instanciateSheepFromBoatCondition.Evaluate() && item.statusFlags.Contains(StatusFlag.ON_BOARD) && item.statusFlags.Contains(StatusFlag.FOLLOW_AFTER_FED) && !item.statusFlags.Contains(StatusFlag.IN_ISLAND_ENCLOSURE))
 			{
@@ -63,7 +63,7 @@ public class SheepOnIsland : MonoBehaviour
 			if (animalStateManager != null)
 			{
 				RenderingLayerMaskUpdater.SetupFor(animalStateManager.gameObject);
-				animalStateManager.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = num++;
+				animalStateManager.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = nextSortingOrder++;
 			}
 		}
 	}
@@ -72,11 +72,11 @@ public class SheepOnIsland : MonoBehaviour
 	{
 		if (!(collision.attachedRigidbody == null))
 		{
-			Character component = collision.attachedRigidbody.GetComponent<Character>();
-			if (!(component == null) && component.GetComponent<AnimalStateManager>() != null)
+			Character character = collision.attachedRigidbody.GetComponent<Character>();
+			if (!(character == null) && character.GetComponent<AnimalStateManager>() != null)
 			{
-				AnimalStateManager component2 = component.GetComponent<AnimalStateManager>();
-				AddSheepToEnclosure(component2);
+				AnimalStateManager sheep = character.GetComponent<AnimalStateManager>();
+				AddSheepToEnclosure(sheep);
 			}
 		}
 	}
