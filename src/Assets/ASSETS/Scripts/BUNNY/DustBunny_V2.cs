@@ -67,26 +67,26 @@ public class DustBunny_V2 : MonoBehaviour
 
     void Update()
     {
-        Vector2 player;
+        Vector2 playerPosition;
         float distance = 0;
 
         if (GameUtil.CoopMode)
         {
-            player = Vector2.Distance(GameUtil.PlayerObject.transform.position, transform.position) > Vector2.Distance(GameUtil.CatObject.transform.position, transform.position) ? GameUtil.CatObject.transform.position : GameUtil.PlayerObject.transform.position;
+            playerPosition = Vector2.Distance(GameUtil.PlayerObject.transform.position, transform.position) > Vector2.Distance(GameUtil.CatObject.transform.position, transform.position) ? GameUtil.CatObject.transform.position : GameUtil.PlayerObject.transform.position;
         }
         else
         {
             if (_catController._playerId == 0)
             {
-                player = GameUtil.CatObject.transform.position;
+                playerPosition = GameUtil.CatObject.transform.position;
             }
             else
             {
-                player = GameUtil.PlayerObject.transform.position;
+                playerPosition = GameUtil.PlayerObject.transform.position;
             }
         }
 
-        distance = Vector2.Distance(player, transform.position);
+        distance = Vector2.Distance(playerPosition, transform.position);
 
         if (!_blockColorLerping)
         {
@@ -101,7 +101,7 @@ public class DustBunny_V2 : MonoBehaviour
             _sprite.color = Color.Lerp(_sprite.color, _colorGoal, Time.deltaTime * 5f);
         }
 
-        Vector2 VectorBetweenPlayerAndBunny = transform.position - (Vector3)player;
+        Vector2 VectorBetweenPlayerAndBunny = transform.position - (Vector3)playerPosition;
 
 
         _fleeGeneralGoal = (Vector2)transform.position + (VectorBetweenPlayerAndBunny.normalized * _jumpDistanceSuggestion);
@@ -388,25 +388,25 @@ public class DustBunny_V2 : MonoBehaviour
 
     List<Vector2> RemovePointsThatAreTooCloseTogether(List<Vector2> list)
     {
-        List<Vector2> indexToRemove = new List<Vector2>(16);
+        List<Vector2> pointsToRemove = new List<Vector2>(16);
         for (int i = 0; i < list.Count; i++)
         {
-            if (!indexToRemove.Contains(list[i]))
+            if (!pointsToRemove.Contains(list[i]))
             {
                 for (int y = i + 1; y < list.Count; y++)
                 {
-                    if (!indexToRemove.Contains(list[y]))
+                    if (!pointsToRemove.Contains(list[y]))
                     {
                         if (Vector2.Distance(list[i], list[y]) <= _pruneJumpPointsDistance)
                         {
-                            indexToRemove.Add(list[y]);
+                            pointsToRemove.Add(list[y]);
                         }
                     }
                 }
             }
         }
 
-        foreach (var item in indexToRemove)
+        foreach (var item in pointsToRemove)
         {
             list.Remove(item);
         }
