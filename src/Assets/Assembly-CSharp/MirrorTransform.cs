@@ -22,7 +22,7 @@ public class MirrorTransform : MonoBehaviour
     if (!this._scale)
       return;
     this.transform.localScale = this._target.localScale;
-    if (!((Object) this._sprite != (Object) null))
+    if (!(this._sprite != null))
       return;
     this.transform.localScale = new Vector3(this.transform.localScale.x * this._sprite.scale.x, this.transform.localScale.y * this._sprite.scale.y, this.transform.localScale.z * this._sprite.scale.z);
   }

@@ -35,7 +35,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
   {
     get
     {
-      return !((Object) this.currentMinigameRecipe == (Object) null) ? GameUtil.GetCurrentTime(TimeMode.GAME_TIME) - this._data.heatingTimeStart : 0.0f;
+      return !(this.currentMinigameRecipe == null) ? GameUtil.GetCurrentTime(TimeMode.GAME_TIME) - this._data.heatingTimeStart : 0.0f;
     }
   }
 
@@ -43,7 +43,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
   {
     get
     {
-      return !((Object) this.currentMinigameRecipe == (Object) null) ? this.currentMinigameRecipe.heatingTime - this.heatingTimeElapsed : 0.0f;
+      return !(this.currentMinigameRecipe == null) ? this.currentMinigameRecipe.heatingTime - this.heatingTimeElapsed : 0.0f;
     }
   }
 
@@ -51,7 +51,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
   {
     get
     {
-      return (Object) this.currentMinigameRecipe != (Object) null && (double) this.heatingTimeRemaining > 0.0;
+      return this.currentMinigameRecipe != null && (double) this.heatingTimeRemaining > 0.0;
     }
   }
 
@@ -99,7 +99,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
   {
     while (true)
     {
-      if ((Object) this.currentMinigameRecipe != (Object) null && (Object) this._components.timerDial != (Object) null && this.isHeating)
+      if (this.currentMinigameRecipe != null && this._components.timerDial != null && this.isHeating)
       {
         this._components.timerDial.localEulerAngles = new Vector3(0.0f, 0.0f, this.heatingTimeElapsed / this.currentMinigameRecipe.heatingTime * 360f);
         yield return (object) null;
@@ -107,16 +107,16 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
       else
         break;
     }
-    if ((Object) this._components.timerDial != (Object) null)
+    if (this._components.timerDial != null)
       this._components.timerDial.localEulerAngles = new Vector3(0.0f, 0.0f, 0.0f);
   }
 
   private void UpdateWarmingTimer()
   {
     WorkstationRecipe recipe = this._parameters.recipeTable.GetRecipe(this._components.itemContainer);
-    if (!((Object) recipe == (Object) this.currentMinigameRecipe))
+    if (!(recipe == this.currentMinigameRecipe))
     {
-      if ((Object) recipe != (Object) null)
+      if (recipe != null)
         this._data.heatingTimeStart = GameUtil.GetCurrentTime(TimeMode.GAME_TIME);
       this.currentMinigameRecipe = recipe;
       this.StartCoroutine(this.TimerCoroutine());
@@ -131,7 +131,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     }
     else
     {
-      if (this.running && (Object) this.currentMinigameRecipe != (Object) null)
+      if (this.running && this.currentMinigameRecipe != null)
       {
         if ((double) this.forgeProgress >= (double) this.currentMinigameRecipe.craftSuccessfulValue)
           this._everlight.color = Color.Lerp(this._everlight.color, this._everlightStartColor, Time.deltaTime * 0.2f);
@@ -148,7 +148,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
   {
     if (this.running)
       this.SetToggle(this._toggles.togglesWhileHammering);
-    else if ((Object) this.currentMinigameRecipe == (Object) null)
+    else if (this.currentMinigameRecipe == null)
       this.SetToggle(this._toggles.togglesWhileIdle);
     else if (this.isHeating)
       this.SetToggle(this._toggles.togglesWhileHeatingUp);
@@ -172,7 +172,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     if (this._components.screenShakes != null && this._components.screenShakes.Count > 0)
     {
       PlayerController controller = this.interactingCharacter._controller as PlayerController;
-      if ((Object) controller != (Object) null)
+      if (controller != null)
       {
         foreach (ScreenShake screenShake in this._components.screenShakes)
           screenShake.PlayerIdForRumble = controller._playerId;
@@ -184,7 +184,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     this.forgeProgress = 0.0f;
     this._moveBar = false;
     this.currentMinigameRecipe = this._parameters.recipeTable.GetRecipe(this._components.itemContainer);
-    if ((Object) this.currentMinigameRecipe == (Object) null)
+    if (this.currentMinigameRecipe == null)
     {
       this.InteractEnd();
     }
@@ -208,7 +208,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     this._components.blobSprite.sprite = this._components.blobSprites[0];
     this._components.blob.transform.position = (Vector3) this._barStartPosition;
     this._moveBar = false;
-    if ((Object) this._everlight != (Object) null)
+    if (this._everlight != null)
       this._everlightStartColor = this._everlight.color;
     this._components.stateMachine.SetTrigger("Reset");
     this._components.stateMachine.enabled = false;
@@ -253,7 +253,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
 
   public void HitHammer(float swingTime)
   {
-    if ((Object) this.currentMinigameRecipe == (Object) null)
+    if (this.currentMinigameRecipe == null)
       return;
     WorkstationMinigame.HammerHit hammerHit = (WorkstationMinigame.HammerHit) null;
     foreach (WorkstationMinigame.HammerHit hammerHit1 in this._parameters.damagePerSwingTime)
@@ -300,28 +300,28 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     this.strain = 0.0f;
     this.UpdateProgressIndicators();
     this.currentMinigameRecipe = this._parameters.recipeTable.GetRecipe(this._components.itemContainer);
-    if (!((Object) this.currentMinigameRecipe != (Object) null))
+    if (!(this.currentMinigameRecipe != null))
       return;
     this._components.blob.SetActive(true);
   }
 
   public void UpdateProgressIndicators()
   {
-    if ((Object) this._components.optionalHitsProgressIndicator != (Object) null)
+    if (this._components.optionalHitsProgressIndicator != null)
     {
-      if ((Object) this.currentMinigameRecipe == (Object) null)
+      if (this.currentMinigameRecipe == null)
         this._components.optionalHitsProgressIndicator.SetProgress(0.0f);
       else
         this._components.optionalHitsProgressIndicator.SetProgress(Mathf.Clamp01(this.forgeProgress / this.currentMinigameRecipe.craftSuccessfulValue));
     }
-    if ((Object) this._components.optionalStrainProgressIndicator != (Object) null)
+    if (this._components.optionalStrainProgressIndicator != null)
     {
-      if ((Object) this.currentMinigameRecipe == (Object) null)
+      if (this.currentMinigameRecipe == null)
         this._components.optionalStrainProgressIndicator.SetProgress(0.0f);
       else
         this._components.optionalStrainProgressIndicator.SetProgress(Mathf.Clamp01(this.strain / this._parameters.maxHammerStrain));
     }
-    if (!((Object) this.currentMinigameRecipe != (Object) null))
+    if (!(this.currentMinigameRecipe != null))
       return;
     int index = Mathf.RoundToInt(Mathf.Clamp(this.forgeProgress * (float) this._components.blobSprites.Count / this.currentMinigameRecipe.craftSuccessfulValue, 0.0f, (float) (this._components.blobSprites.Count - 1)));
     if ((double) this.forgeProgress < (double) this.currentMinigameRecipe.craftSuccessfulValue && index == this._components.blobSprites.Count - 1)
