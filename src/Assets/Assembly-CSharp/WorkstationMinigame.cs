@@ -51,7 +51,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
   {
     get
     {
-      return this.currentMinigameRecipe != null && (double) this.heatingTimeRemaining > 0.0;
+      return this.currentMinigameRecipe != null && this.heatingTimeRemaining > 0.0f;
     }
   }
 
@@ -102,7 +102,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
       if (this.currentMinigameRecipe != null && this._components.timerDial != null && this.isHeating)
       {
         this._components.timerDial.localEulerAngles = new Vector3(0.0f, 0.0f, this.heatingTimeElapsed / this.currentMinigameRecipe.heatingTime * 360f);
-        yield return (object) null;
+        yield return null;
       }
       else
         break;
@@ -133,7 +133,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     {
       if (this.running && this.currentMinigameRecipe != null)
       {
-        if ((double) this.forgeProgress >= (double) this.currentMinigameRecipe.craftSuccessfulValue)
+        if (this.forgeProgress >= this.currentMinigameRecipe.craftSuccessfulValue)
           this._everlight.color = Color.Lerp(this._everlight.color, this._everlightStartColor, Time.deltaTime * 0.2f);
         else
           this._everlight.color = Color.Lerp(this._everlight.color, Color.red, Mathf.Clamp01(this.strain / this._parameters.maxHammerStrain));
@@ -255,7 +255,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
   {
     if (this.currentMinigameRecipe == null)
       return;
-    WorkstationMinigame.HammerHit hammerHit = (WorkstationMinigame.HammerHit) null;
+    WorkstationMinigame.HammerHit hammerHit = null;
     foreach (WorkstationMinigame.HammerHit hammerHit1 in this._parameters.damagePerSwingTime)
     {
       if ((double) swingTime > (double) hammerHit1.swingTimePercentage * (double) this.swingDuration)
@@ -263,7 +263,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     }
     this.forgeProgress += hammerHit.damage;
     this.strain += hammerHit.strain * this.currentMinigameRecipe.strainMultiplier;
-    if ((double) this.strain >= (double) this._parameters.maxHammerStrain)
+    if (this.strain >= this._parameters.maxHammerStrain)
       this.strain = this._parameters.maxHammerStrain;
     this._components.screenShake.gameObject.SetActive(false);
     this._components.screenShake.gameObject.SetActive(true);
@@ -274,7 +274,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
   public void RegenerateStrain()
   {
     this.strain -= this._parameters.strainRegeneration;
-    if ((double) this.strain < 0.0)
+    if (this.strain < 0.0f)
       this.strain = 0.0f;
     this.UpdateProgressIndicators();
   }
@@ -324,7 +324,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     if (!(this.currentMinigameRecipe != null))
       return;
     int index = Mathf.RoundToInt(Mathf.Clamp(this.forgeProgress * (float) this._components.blobSprites.Count / this.currentMinigameRecipe.craftSuccessfulValue, 0.0f, (float) (this._components.blobSprites.Count - 1)));
-    if ((double) this.forgeProgress < (double) this.currentMinigameRecipe.craftSuccessfulValue && index == this._components.blobSprites.Count - 1)
+    if (this.forgeProgress < this.currentMinigameRecipe.craftSuccessfulValue && index == this._components.blobSprites.Count - 1)
       index = this._components.blobSprites.Count - 2;
     this._components.blobSprite.sprite = this._components.blobSprites[index];
   }
@@ -363,7 +363,7 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
         if (this._data.itemsInContainer[index] != string.Empty)
           collection.Add(GameUtil.DataManager.GetItemData(this._data.itemsInContainer[index]));
         else
-          collection.Add((ItemData) null);
+          collection.Add(null);
       }
     }
     this.currentMinigameRecipe = this._parameters.recipeTable.GetRecipe((IEnumerable<ItemData>) collection);
