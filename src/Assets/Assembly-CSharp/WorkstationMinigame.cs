@@ -256,10 +256,10 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     if (this.currentMinigameRecipe == null)
       return;
     WorkstationMinigame.HammerHit hammerHit = null;
-    foreach (WorkstationMinigame.HammerHit hammerHit1 in this._parameters.damagePerSwingTime)
+    foreach (WorkstationMinigame.HammerHit candidateHit in this._parameters.damagePerSwingTime)
     {
-      if ((double) swingTime > (double) hammerHit1.swingTimePercentage * (double) this.swingDuration)
-        hammerHit = hammerHit1;
+      if ((double) swingTime > (double) candidateHit.swingTimePercentage * (double) this.swingDuration)
+        hammerHit = candidateHit;
     }
     this.forgeProgress += hammerHit.damage;
     this.strain += hammerHit.strain * this.currentMinigameRecipe.strainMultiplier;
@@ -288,8 +288,8 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     if (this._isUpgraded && itemDatas.Count > 0)
     {
       ItemData itemData = itemDatas[0];
-      int num = (int) ((float) itemDatas.Count * (float) this._parameters.upgradeYieldMultiplier) - itemDatas.Count;
-      for (int index = 0; index < num; ++index)
+      int extraItemCount = (int) ((float) itemDatas.Count * (float) this._parameters.upgradeYieldMultiplier) - itemDatas.Count;
+      for (int index = 0; index < extraItemCount; ++index)
         itemDatas.Add(itemData);
     }
     this._components.itemSpawner.SpawnGroup(itemDatas);
@@ -333,20 +333,20 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
   {
     if (this._data == null)
       this._data = new WorkstationMinigame.SaveData();
-    List<string> stringList = new List<string>();
+    List<string> itemNames = new List<string>();
     foreach (ItemStack stack in this._components.itemContainer.GetItems())
     {
       if (stack == null)
       {
-        stringList.Add(string.Empty);
+        itemNames.Add(string.Empty);
       }
       else
       {
         StringBuilder stringBuilder = new StringBuilder(stack.Item.name);
-        stringList.Add(stringBuilder.ToString());
+        itemNames.Add(stringBuilder.ToString());
       }
     }
-    this._data.itemsInContainer = stringList;
+    this._data.itemsInContainer = itemNames;
     return DataSerializer.Serialize<WorkstationMinigame.SaveData>(this._data);
   }
 
@@ -355,18 +355,18 @@ public class WorkstationMinigame : InteractionResponse, ISerializable
     this._data = DataSerializer.Deserialize<WorkstationMinigame.SaveData>(data);
     if (this._data == null)
       this._data = new WorkstationMinigame.SaveData();
-    List<ItemData> collection = new List<ItemData>();
+    List<ItemData> containerItems = new List<ItemData>();
     if (this._data.itemsInContainer != null)
     {
       for (int index = 0; index < this._data.itemsInContainer.Count; ++index)
       {
         if (this._data.itemsInContainer[index] != string.Empty)
-          collection.Add(GameUtil.DataManager.GetItemData(this._data.itemsInContainer[index]));
+          containerItems.Add(GameUtil.DataManager.GetItemData(this._data.itemsInContainer[index]));
         else
-          collection.Add(null);
+          containerItems.Add(null);
       }
     }
-    this.currentMinigameRecipe = this._parameters.recipeTable.GetRecipe((IEnumerable<ItemData>) collection);
+    this.currentMinigameRecipe = this._parameters.recipeTable.GetRecipe((IEnumerable<ItemData>) containerItems);
   }
 
   public void NewSerializable()
