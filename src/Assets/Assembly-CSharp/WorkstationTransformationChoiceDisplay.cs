@@ -39,7 +39,7 @@ public class WorkstationTransformationChoiceDisplay : UIFocusPiece
     if ((double) Time.realtimeSinceStartup < (double) this.realTimeOpened + 0.17000000178813934 + 0.20000000298023224)
       return;
     string identifier = "StartMenu";
-    if (this._controls.back.GetInputPositive(this.activeController, true) || (UnityEngine.Object) LevelTransitioner.GetInstance().CurrentLevel == (UnityEngine.Object) null || LevelTransitioner.GetInstance().CurrentLevel.IsLevel(in identifier))
+    if (this._controls.back.GetInputPositive(this.activeController, true) || LevelTransitioner.GetInstance().CurrentLevel == null || LevelTransitioner.GetInstance().CurrentLevel.IsLevel(in identifier))
     {
       AudioManager.PlaySound("UI", this._closeSound);
       this.Hide();
@@ -47,14 +47,14 @@ public class WorkstationTransformationChoiceDisplay : UIFocusPiece
     }
     bool flag = false;
     if (Input.GetMouseButtonDown(0))
-      flag = (UnityEngine.Object) this.activeController.GetMousedOverComponent<SelectableWorkstationTransformationPiece>(this._mouseRaycaster) != (UnityEngine.Object) null;
+      flag = this.activeController.GetMousedOverComponent<SelectableWorkstationTransformationPiece>(this._mouseRaycaster) != null;
     if (!this.visible || !(this._controls.confirm.GetInputPositive(this.activeController, true) | flag) || this._castedSelector.selectedObject == null)
       return;
     if (this._castedSelector.selectedObject.CanCraft((IEnumerable<ItemData>) GameUtil.MainInventory))
     {
       foreach (ItemData itemData in this._castedSelector.selectedObject.itemsToCollect)
         GameUtil.MainInventory.RemoveItem(itemData, 1, false);
-      if ((UnityEngine.Object) this._recipeTable != (UnityEngine.Object) null)
+      if (this._recipeTable != null)
         this._castedSelector.Set(this.GetTransformationsList(this._recipeTable));
       this.TransformationChosen(this._castedSelector.selectedObject.itemsToCollect);
       this.Hide();
@@ -65,7 +65,7 @@ public class WorkstationTransformationChoiceDisplay : UIFocusPiece
 
   protected override void OnShown()
   {
-    if (!((UnityEngine.Object) this._recipeTable != (UnityEngine.Object) null))
+    if (!(this._recipeTable != null))
       return;
     this._castedSelector.Set(this.GetTransformationsList(this._recipeTable));
   }
@@ -85,7 +85,7 @@ public class WorkstationTransformationChoiceDisplay : UIFocusPiece
   protected override void OnHidden()
   {
     base.OnHidden();
-    if (!((UnityEngine.Object) this._promptController != (UnityEngine.Object) null))
+    if (!(this._promptController != null))
       return;
     this._promptController.ResetSettings();
   }
