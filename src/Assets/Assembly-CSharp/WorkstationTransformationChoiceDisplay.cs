@@ -45,10 +45,10 @@ public class WorkstationTransformationChoiceDisplay : UIFocusPiece
       this.Hide();
       return;
     }
-    bool flag = false;
+    bool clickedTransformation = false;
     if (Input.GetMouseButtonDown(0))
-      flag = this.activeController.GetMousedOverComponent<SelectableWorkstationTransformationPiece>(this._mouseRaycaster) != null;
-    if (!this.visible || !(this._controls.confirm.GetInputPositive(this.activeController, true) | flag) || this._castedSelector.selectedObject == null)
+      clickedTransformation = this.activeController.GetMousedOverComponent<SelectableWorkstationTransformationPiece>(this._mouseRaycaster) != null;
+    if (!this.visible || !(this._controls.confirm.GetInputPositive(this.activeController, true) | clickedTransformation) || this._castedSelector.selectedObject == null)
       return;
     if (this._castedSelector.selectedObject.CanCraft((IEnumerable<ItemData>) GameUtil.MainInventory))
     {
@@ -92,14 +92,14 @@ public class WorkstationTransformationChoiceDisplay : UIFocusPiece
 
   protected override void OnFocused()
   {
-    InputPromptControllerPiece.InputPromptSetting setting1 = new InputPromptControllerPiece.InputPromptSetting();
-    setting1.visible = true;
-    setting1.promptText = (string) this._controls.backPrompt;
-    this._promptController.SetSettings(this._controls.back.inputType, setting1);
-    InputPromptControllerPiece.InputPromptSetting setting2 = new InputPromptControllerPiece.InputPromptSetting();
-    setting2.visible = true;
-    setting2.promptText = (string) this._controls.confirmPrompt;
-    this._promptController.SetSettings(this._controls.confirm.inputType, setting2);
+    InputPromptControllerPiece.InputPromptSetting backPromptSetting = new InputPromptControllerPiece.InputPromptSetting();
+    backPromptSetting.visible = true;
+    backPromptSetting.promptText = (string) this._controls.backPrompt;
+    this._promptController.SetSettings(this._controls.back.inputType, backPromptSetting);
+    InputPromptControllerPiece.InputPromptSetting confirmPromptSetting = new InputPromptControllerPiece.InputPromptSetting();
+    confirmPromptSetting.visible = true;
+    confirmPromptSetting.promptText = (string) this._controls.confirmPrompt;
+    this._promptController.SetSettings(this._controls.confirm.inputType, confirmPromptSetting);
     base.OnFocused();
     this._castedSelector.Focus(this.activeController);
     this._promptController.Focus(this.activeController);
