@@ -57,7 +57,7 @@ public class CommentManager : MonoBehaviour, IIndependentBubbleController
 	{
 		_autoCommentCollider = gameObject.AddComponent<CircleCollider2D>();
 		_autoCommentCollider.radius = AUTO_COMMENT_DISTANCE;
-		_autoCommentCollider.gameObject.layer = 27;
+		_autoCommentCollider.gameObject.layer = (int)LayerType.COLLIDE_CHARACTERS_ONLY;
 		_autoCommentCollider.isTrigger = true;
 	}
 
@@ -115,9 +115,9 @@ public class CommentManager : MonoBehaviour, IIndependentBubbleController
 
 	private void OnNextConversationChanged()
 	{
-		if ((bool)_conversationManager.currentNextConversation && _conversationManager.currentNextConversation._commentType != 0)
+		if ((bool)_conversationManager.currentNextConversation && _conversationManager.currentNextConversation._commentType != CommentType.NONE)
 		{
-			_autoCommentCollider.radius = ((!(_conversationManager.currentNextConversation._commentRadiusOverride <= 0f)) ? _conversationManager.currentNextConversation._commentRadiusOverride : 10f);
+			_autoCommentCollider.radius = ((!(_conversationManager.currentNextConversation._commentRadiusOverride <= 0f)) ? _conversationManager.currentNextConversation._commentRadiusOverride : AUTO_COMMENT_DISTANCE);
 		}
 	}
 
@@ -183,7 +183,7 @@ public class CommentManager : MonoBehaviour, IIndependentBubbleController
 		{
 			flag = true;
 		}
-		else if (currentNextConversation._commentType != 0)
+		else if (currentNextConversation._commentType != CommentType.NONE)
 		{
 			Character componentInParent = other.transform.GetComponentInParent<Character>();
 			if (currentNextConversation._commentType == CommentType.ON_MAIN_PLAYER_CLOSE)
