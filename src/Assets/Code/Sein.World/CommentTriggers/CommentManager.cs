@@ -134,12 +134,12 @@ public class CommentManager : MonoBehaviour, IIndependentBubbleController
 			{
 				continue;
 			}
-			bool flag = true;
+			bool requirementsMet = true;
 			if (commentTriggerDefine._requiredInfo != string.Empty)
 			{
 				if (!(param is GenericGameEventParams) || (param as GenericGameEventParams).info != commentTriggerDefine._requiredInfo)
 				{
-					flag = false;
+					requirementsMet = false;
 				}
 			}
 			else if (commentTriggerDefine._craftedItemFilter != null)
@@ -149,12 +149,12 @@ public class CommentManager : MonoBehaviour, IIndependentBubbleController
 				{
 					if (!commentTriggerDefine._craftedItemFilter.Pass(new ItemStack(item, 1)))
 					{
-						flag = false;
+						requirementsMet = false;
 						break;
 					}
 				}
 			}
-			if (flag)
+			if (requirementsMet)
 			{
 				Conversation conversation = (commentTriggerDefine._useManualConversation ? commentTriggerDefine._manualConversation : _conversationManager.QuerySpecificConversation(commentTriggerDefine._conversationQuery));
 				if (conversation == null || conversation.dialogueLines.Count <= 0)
@@ -174,39 +174,39 @@ public class CommentManager : MonoBehaviour, IIndependentBubbleController
 			return;
 		}
 		Conversation currentNextConversation = _conversationManager.currentNextConversation;
-		bool flag = false;
+		bool shouldComment = false;
 		if (currentNextConversation == null)
 		{
 			return;
 		}
 		if (currentNextConversation._commentType == CommentType.ON_ANYONE_CLOSE)
 		{
-			flag = true;
+			shouldComment = true;
 		}
 		else if (currentNextConversation._commentType != CommentType.NONE)
 		{
-			Character componentInParent = other.transform.GetComponentInParent<Character>();
+			Character character = other.transform.GetComponentInParent<Character>();
 			if (currentNextConversation._commentType == CommentType.ON_MAIN_PLAYER_CLOSE)
 			{
-				if (componentInParent != null && componentInParent._characterType == CharacterType.Player && (!currentNextConversation._onlyCommentWhenSpiritNotMoving || (currentNextConversation._onlyCommentWhenSpiritNotMoving && (_conversationManager._behaviourManager == null || _conversationManager._behaviourManager.physicsManager.currentVelocity == Vector2.zero))))
+				if (character != null && character._characterType == CharacterType.Player && (!currentNextConversation._onlyCommentWhenSpiritNotMoving || (currentNextConversation._onlyCommentWhenSpiritNotMoving && (_conversationManager._behaviourManager == null || _conversationManager._behaviourManager.physicsManager.currentVelocity == Vector2.zero))))
 				{
-					flag = true;
+					shouldComment = true;
 				}
 			}
 			else if (currentNextConversation._commentType == CommentType.ON_NPC_CLOSE)
 			{
-				if (componentInParent != null && componentInParent._characterType == CharacterType.NPC)
+				if (character != null && character._characterType == CharacterType.NPC)
 				{
-					flag = true;
+					shouldComment = true;
 				}
 			}
-			else if (currentNextConversation._commentType == CommentType.ON_ANY_PLAYER_CLOSE && componentInParent != null && (componentInParent._characterType == CharacterType.Player || componentInParent._characterType == CharacterType.AdditionalPlayer) && (!currentNextConversation._onlyCommentWhenSpiritNotMoving || (currentNextConversation._onlyCommentWhenSpiritNotMoving && (_conversationManager._behaviourManager == null || _conversationManager._behaviourManager.physicsManager.currentVelocity == Vector2.zero))))
+			else if (currentNextConversation._commentType == CommentType.ON_ANY_PLAYER_CLOSE && character != null && (character._characterType == CharacterType.Player || character._characterType == CharacterType.AdditionalPlayer) && (!currentNextConversation._onlyCommentWhenSpiritNotMoving || (currentNextConversation._onlyCommentWhenSpiritNotMoving && (_conversationManager._behaviourManager == null || _conversationManager._behaviourManager.physicsManager.currentVelocity == Vector2.zero))))
 			{
-				flag = true;
+				shouldComment = true;
 			}
 		}
 		
-		if (currentNextConversation != null && flag) {
+		if (currentNextConversation != null && shouldComment) {
             if ((string)currentNextConversation._commentText != _lastAutoCommentText || Time.time - _lastAutoCommentTime > SAME_COMMENT_COOLDOWN) {
                 _commentCoroutine = StartCoroutine(CreateComment(currentNextConversation, (string)currentNextConversation._commentText, null, (currentNextConversation._commentDurationOverride <= 0f) ? AUTO_COMMENT_DURATION : currentNextConversation._commentDurationOverride, currentNextConversation._commentBubbleOverride));
             }
