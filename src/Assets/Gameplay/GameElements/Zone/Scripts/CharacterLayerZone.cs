@@ -207,7 +207,7 @@ public class CharacterLayerZone : MonoBehaviour
         }
 
         if (_neverIgnorePassthrough) {
-            _ignoreCollidersWhileInZone.RemoveAll(p => p.gameObject.layer == 12);
+            _ignoreCollidersWhileInZone.RemoveAll(p => p.gameObject.layer == (int)LayerType.PASSTHROUGH);
         }
     }
 }
