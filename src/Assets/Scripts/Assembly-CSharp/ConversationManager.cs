@@ -161,7 +161,7 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 
 	private void Start()
 	{
-		_lastNextConversationUpdateTime = Time.time - UnityEngine.Random.value * 1f;
+		_lastNextConversationUpdateTime = Time.time - UnityEngine.Random.value * NEXT_CONVERSATION_UPDATE_TIME;
 	}
 
 	private void OnEnable()
@@ -454,17 +454,17 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 		{
 			if (!_useIdleNeutral)
 			{
-				_listenerAnimOverride = "Idle_Passive";
+				_listenerAnimOverride = STELLA_IDLE_PASSIVE;
 			}
 			else if (_useIdleNeutral)
 			{
 				if (_playNeutralExpression)
 				{
-					_listenerAnimOverride = "Expression_Idle_Neutral";
+					_listenerAnimOverride = STELLA_EXPRESSION_IDLE_NEUTRAL;
 				}
 				else
 				{
-					_listenerAnimOverride = "Idle_Passive_Neutral";
+					_listenerAnimOverride = STELLA_IDLE_NEUTRAL;
 				}
 			}
 			nextClip = _interactingCharacter._animator.GetClipByName(_listenerAnimOverride);
@@ -751,9 +751,9 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 		text = text.Substring(Math.Max(effectEnd, Math.Max(soundEnd, animEnd)) + 1);
 		if (_listenerAnimOverride == "" && _useIdleNeutral)
 		{
-			_listenerAnimOverride = "Idle_Passive_Neutral";
+			_listenerAnimOverride = STELLA_IDLE_NEUTRAL;
 		}
-		else if (_listenerAnimOverride == "Expression_Idle_Neutral" && _listenerAnimOverride != previousListenerAnim && previousListenerAnim.StartsWith("Expression") && !previousListenerAnim.EndsWith("_to_Idle"))
+		else if (_listenerAnimOverride == STELLA_EXPRESSION_IDLE_NEUTRAL && _listenerAnimOverride != previousListenerAnim && previousListenerAnim.StartsWith("Expression") && !previousListenerAnim.EndsWith("_to_Idle"))
 		{
 			_listenerAnimOverride = previousListenerAnim + "_to_Idle";
 			_useIdleNeutral = true;
@@ -774,7 +774,7 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 			}
 			else
 			{
-				clipByName = ((!_useIdleNeutral) ? _interactingCharacter._animator.GetClipByName("Idle_Passive") : _interactingCharacter._animator.GetClipByName("Idle_Passive_Neutral"));
+				clipByName = ((!_useIdleNeutral) ? _interactingCharacter._animator.GetClipByName(STELLA_IDLE_PASSIVE) : _interactingCharacter._animator.GetClipByName(STELLA_IDLE_NEUTRAL));
 				if (clipByName != null)
 				{
 					_interactingCharacter._animator.Play(clipByName);
