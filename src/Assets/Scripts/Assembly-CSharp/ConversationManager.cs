@@ -832,7 +832,7 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 					destinationVertices[vertexIndex + 2] = sourceVertices[vertexIndex + 2] - center;
 					destinationVertices[vertexIndex + 3] = sourceVertices[vertexIndex + 3] - center;
 					anim.angle = Mathf.SmoothStep(-anim.angleRange, anim.angleRange, Mathf.PingPong((float)loopCount / 25f * anim.speed, 1f));
-					Matrix4x4 matrix = Matrix4x4.TRS(intensity * new Vector3(UnityEngine.Random.Range(0f - GameConst.CONVERSATION_SHAKE_AMPLITUDE_X, GameConst.CONVERSATION_SHAKE_AMPLITUDE_X), UnityEngine.Random.Range(0f - GameConst.CONVERSATION_SHAKE_AMPLITUDE_Y, GameConst.CONVERSATION_SHAKE_AMPLITUDE_Y), 0f), Quaternion.Euler(0f, 0f, anim.angle), Vector3.one);
+					Matrix4x4 matrix = Matrix4x4.TRS(intensity * new Vector3(UnityEngine.Random.Range(-GameConst.CONVERSATION_SHAKE_AMPLITUDE_X, GameConst.CONVERSATION_SHAKE_AMPLITUDE_X), UnityEngine.Random.Range(-GameConst.CONVERSATION_SHAKE_AMPLITUDE_Y, GameConst.CONVERSATION_SHAKE_AMPLITUDE_Y), 0f), Quaternion.Euler(0f, 0f, anim.angle), Vector3.one);
 					destinationVertices[vertexIndex] = matrix.MultiplyPoint3x4(destinationVertices[vertexIndex]);
 					destinationVertices[vertexIndex + 1] = matrix.MultiplyPoint3x4(destinationVertices[vertexIndex + 1]);
 					destinationVertices[vertexIndex + 2] = matrix.MultiplyPoint3x4(destinationVertices[vertexIndex + 2]);
