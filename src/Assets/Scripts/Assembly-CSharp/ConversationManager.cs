@@ -128,12 +128,12 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 
 	private void Reset()
 	{
-		Rigidbody2D componentInParent = GetComponentInParent<Rigidbody2D>();
-		if ((bool)componentInParent)
+		Rigidbody2D parentBody = GetComponentInParent<Rigidbody2D>();
+		if ((bool)parentBody)
 		{
-			_behaviourManager = componentInParent.GetComponentInChildren<BehaviourManager>();
-			_spiritManager = componentInParent.GetComponentInChildren<SpiritManager>();
-			_audioManager = componentInParent.GetComponentInChildren<AudioManager>();
+			_behaviourManager = parentBody.GetComponentInChildren<BehaviourManager>();
+			_spiritManager = parentBody.GetComponentInChildren<SpiritManager>();
+			_audioManager = parentBody.GetComponentInChildren<AudioManager>();
 		}
 		_cylevoController = _behaviourManager._controller as NPCController;
 	}
@@ -142,13 +142,13 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 	{
 		if (_spiritManager == null)
 		{
-			Rigidbody2D componentInParent = GetComponentInParent<Rigidbody2D>();
-			if ((bool)componentInParent)
+			Rigidbody2D parentBody = GetComponentInParent<Rigidbody2D>();
+			if ((bool)parentBody)
 			{
-				SpiritManager componentInChildren = componentInParent.GetComponentInChildren<SpiritManager>();
-				if (componentInChildren != _spiritManager)
+				SpiritManager spiritManager = parentBody.GetComponentInChildren<SpiritManager>();
+				if (spiritManager != _spiritManager)
 				{
-					_spiritManager = componentInChildren;
+					_spiritManager = spiritManager;
 				}
 			}
 		}
@@ -682,12 +682,12 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 			return null;
 		}
 		string result = "";
-		string text = ((conversation.dialogueLines.Count <= index) ? "" : GameUtil.CylevoTextParser.Parse(conversation.dialogueLines[index]));
-		int animStart = text.IndexOf('{');
+		string line = ((conversation.dialogueLines.Count <= index) ? "" : GameUtil.CylevoTextParser.Parse(conversation.dialogueLines[index]));
+		int animStart = line.IndexOf('{');
 		if (animStart >= 0)
 		{
-			int animEnd = text.IndexOf('}');
-			result = text.Substring(animStart + 1, animEnd - animStart - 1).Split('|')[0];
+			int animEnd = line.IndexOf('}');
+			result = line.Substring(animStart + 1, animEnd - animStart - 1).Split('|')[0];
 		}
 		return result;
 	}
@@ -701,27 +701,27 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 		_autoProgress = false;
 		_useIdleNeutral = conversation._useIdleNeutral;
 		_playNeutralExpression = false;
-		string text = ((conversation.dialogueLines.Count <= index) ? "" : GameUtil.CylevoTextParser.Parse(conversation.dialogueLines[index]));
-		int effectStart = text.IndexOf('[');
+		string line = ((conversation.dialogueLines.Count <= index) ? "" : GameUtil.CylevoTextParser.Parse(conversation.dialogueLines[index]));
+		int effectStart = line.IndexOf('[');
 		int effectEnd = -1;
 		if (effectStart >= 0)
 		{
-			effectEnd = text.IndexOf(']');
-			string[] effectIds = text.Substring(effectStart + 1, effectEnd - effectStart - 1).Split(new char[1] { ',' });
+			effectEnd = line.IndexOf(']');
+			string[] effectIds = line.Substring(effectStart + 1, effectEnd - effectStart - 1).Split(new char[1] { ',' });
 			foreach (string effectId in effectIds)
 			{
 				conversation.ApplyConversationEffect(effectId, GetSpiritType());
 				_unplayedNonFlowEffectIds.Remove(effectId);
 			}
 		}
-		int animStart = text.IndexOf('{');
+		int animStart = line.IndexOf('{');
 		int animEnd = -1;
 		string previousListenerAnim = "";
 		_conversationAnimOverride = "";
 		if (animStart >= 0)
 		{
-			animEnd = text.IndexOf('}');
-			string[] animNames = text.Substring(animStart + 1, animEnd - animStart - 1).Split('|');
+			animEnd = line.IndexOf('}');
+			string[] animNames = line.Substring(animStart + 1, animEnd - animStart - 1).Split('|');
 			_conversationAnimOverride = animNames[0];
 			if (animNames.Length > 1 && !string.IsNullOrEmpty(animNames[1]))
 			{
@@ -729,14 +729,14 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 				_listenerAnimOverride = animNames[1];
 			}
 		}
-		int soundStart = text.IndexOf('(');
+		int soundStart = line.IndexOf('(');
 		int soundEnd = -1;
 		if (soundStart >= 0)
 		{
-			soundEnd = text.IndexOf(')');
+			soundEnd = line.IndexOf(')');
 			if (_audioManager != null && soundEnd - soundStart > 1)
 			{
-				string[] soundNames = text.Substring(soundStart + 1, soundEnd - soundStart - 1).Split('|');
+				string[] soundNames = line.Substring(soundStart + 1, soundEnd - soundStart - 1).Split('|');
 				foreach (string soundName in soundNames)
 				{
 					_audioManager.PlaySound(soundName);
@@ -748,7 +748,7 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 			_audioManager.PlaySound(string.IsNullOrEmpty(_overrideDefaultSound) ? conversation.defaultSound : _overrideDefaultSound);
 			_lastTimePlayedDefaultSound = Time.time;
 		}
-		text = text.Substring(Math.Max(effectEnd, Math.Max(soundEnd, animEnd)) + 1);
+		line = line.Substring(Math.Max(effectEnd, Math.Max(soundEnd, animEnd)) + 1);
 		if (_listenerAnimOverride == "" && _useIdleNeutral)
 		{
 			_listenerAnimOverride = STELLA_IDLE_NEUTRAL;
@@ -767,21 +767,21 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 		}
 		if (_listenerAnimOverride != "" && _listenerAnimOverride != previousListenerAnim)
 		{
-			tk2dSpriteAnimationClip clipByName = _interactingCharacter._animator.GetClipByName(_listenerAnimOverride);
-			if (clipByName != null)
+			tk2dSpriteAnimationClip listenerClip = _interactingCharacter._animator.GetClipByName(_listenerAnimOverride);
+			if (listenerClip != null)
 			{
-				_interactingCharacter._animator.Play(clipByName);
+				_interactingCharacter._animator.Play(listenerClip);
 			}
 			else
 			{
-				clipByName = ((!_useIdleNeutral) ? _interactingCharacter._animator.GetClipByName(STELLA_IDLE_PASSIVE) : _interactingCharacter._animator.GetClipByName(STELLA_IDLE_NEUTRAL));
-				if (clipByName != null)
+				listenerClip = ((!_useIdleNeutral) ? _interactingCharacter._animator.GetClipByName(STELLA_IDLE_PASSIVE) : _interactingCharacter._animator.GetClipByName(STELLA_IDLE_NEUTRAL));
+				if (listenerClip != null)
 				{
-					_interactingCharacter._animator.Play(clipByName);
+					_interactingCharacter._animator.Play(listenerClip);
 				}
 			}
 		}
-		bubble._text.text = text;
+		bubble._text.text = line;
 	}
 
 	public Conversation QuerySpecificConversation(string query, bool forceAlwaysAtPosition = false)
@@ -918,7 +918,7 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 		bubble._text.UpdateVertexData(TMP_VertexDataUpdateFlags.Colors32);
 		float charDelay = ((!(overrideScrollSpeed > 0f)) ? (_speedUpScrolling ? (1f / GameConst.FAST_CONVERSATION_SPEED) : (1f / GameConst.CONVERSATION_SPEED)) : (1f / overrideScrollSpeed));
 		float nextCharacterTime = Time.time + charDelay;
-		string text = bubble._text.GetParsedText();
+		string parsedText = bubble._text.GetParsedText();
 		StopTextShake();
 		for (int j = 0; j < textInfo.linkCount; j++)
 		{
@@ -935,12 +935,12 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 		}
 		while (bubble != null)
 		{
-			if (index >= text.Length)
+			if (index >= parsedText.Length)
 			{
 				_isWaitingForInput = true;
 				break;
 			}
-			if (text[index] != ' ')
+			if (parsedText[index] != ' ')
 			{
 				while (Time.time < nextCharacterTime)
 				{
@@ -996,10 +996,10 @@ public class ConversationManager : MonoBehaviour, ITimeSlicedClass
 		if (_listenerAnimOverride.StartsWith("Expression") && !_listenerAnimOverride.EndsWith("_to_Idle") && _playedExpressionAnimation)
 		{
 			_listenerAnimOverride += "_to_Idle";
-			tk2dSpriteAnimationClip clipByName = _interactingCharacter._animator.GetClipByName(_listenerAnimOverride);
-			if (clipByName != null)
+			tk2dSpriteAnimationClip listenerClip = _interactingCharacter._animator.GetClipByName(_listenerAnimOverride);
+			if (listenerClip != null)
 			{
-				_interactingCharacter._animator.Play(clipByName);
+				_interactingCharacter._animator.Play(listenerClip);
 			}
 		}
 		_listenerAnimOverride = "";
