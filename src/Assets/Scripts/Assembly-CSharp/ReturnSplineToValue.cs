@@ -31,20 +31,20 @@ public class ReturnSplineToValue : MonoBehaviour
 
 	private void Update()
 	{
-		float num = _targetEndValue - _splineFollower.progress;
+		float remainingProgress = _targetEndValue - _splineFollower.progress;
 		if (_loopingBack)
 		{
-			_splineFollower.progress += Mathf.Max(Mathf.Sign(num) * Time.deltaTime * _usedSpeed, num);
+			_splineFollower.progress += Mathf.Max(Mathf.Sign(remainingProgress) * Time.deltaTime * _usedSpeed, remainingProgress);
 		}
 		else
 		{
-			_splineFollower.progress += Mathf.Min(Mathf.Sign(num) * Time.deltaTime * _usedSpeed, num);
+			_splineFollower.progress += Mathf.Min(Mathf.Sign(remainingProgress) * Time.deltaTime * _usedSpeed, remainingProgress);
 		}
-		if (_enableWhenComplete != null && num == 0f)
+		if (_enableWhenComplete != null && remainingProgress == 0f)
 		{
 			_enableWhenComplete.SetActive(value: true);
 		}
-		if (!_loop || num != 0f)
+		if (!_loop || remainingProgress != 0f)
 		{
 			return;
 		}

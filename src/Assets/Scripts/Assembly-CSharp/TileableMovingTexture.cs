@@ -56,8 +56,8 @@ public class TileableMovingTexture : MonoBehaviour
 		{
 			return;
 		}
-		CameraLutLayerManager component = GameUtil.ExplorationCamera.GetComponent<CameraLutLayerManager>();
-		foreach (CameraLutLayerManager.CameraLutDefine item in component._cameraLutDefines.FindAll((CameraLutLayerManager.CameraLutDefine p) => p._reflectionLayerType == _layer))
+		CameraLutLayerManager lutLayerManager = GameUtil.ExplorationCamera.GetComponent<CameraLutLayerManager>();
+		foreach (CameraLutLayerManager.CameraLutDefine item in lutLayerManager._cameraLutDefines.FindAll((CameraLutLayerManager.CameraLutDefine p) => p._reflectionLayerType == _layer))
 		{
 			_pivot = item._reflectionPivot;
 		}
@@ -66,12 +66,12 @@ public class TileableMovingTexture : MonoBehaviour
 	private void LateUpdate()
 	{
 		UpdateReferences();
-		Vector2 vector = ((_pivot != null) ? _pivot.transform.position : base.transform.position);
-		float num = (_lockedZoom ? _lockedZoomValue : _camera.ZoomFactor);
+		Vector2 pivotPosition = ((_pivot != null) ? _pivot.transform.position : base.transform.position);
+		float zoom = (_lockedZoom ? _lockedZoomValue : _camera.ZoomFactor);
 		_renderer.GetPropertyBlock(_propertyBlock);
-		_propertyBlock.SetFloat(_offsetXId, -vector.x * num * 0.05f);
-		_propertyBlock.SetFloat(_offsetYId, -vector.y * num * 0.05f * _camera.ScreenCamera.aspect);
-		_propertyBlock.SetFloat(_scaleId, Mathf.Lerp(1f, num, _zoomFactor) * _scaleMultiplier);
+		_propertyBlock.SetFloat(_offsetXId, -pivotPosition.x * zoom * 0.05f);
+		_propertyBlock.SetFloat(_offsetYId, -pivotPosition.y * zoom * 0.05f * _camera.ScreenCamera.aspect);
+		_propertyBlock.SetFloat(_scaleId, Mathf.Lerp(1f, zoom, _zoomFactor) * _scaleMultiplier);
 		_renderer.SetPropertyBlock(_propertyBlock);
 	}
 }
