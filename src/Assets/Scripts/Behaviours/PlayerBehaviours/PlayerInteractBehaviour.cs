@@ -211,7 +211,7 @@ public class PlayerInteractBehaviour : BaseBehaviour
 			Interaction component = collider2D.GetComponent<Interaction>();
 			if (!(component == null) && component.enabled && controller.CanInteractWith(component) && component.InteractionReachable(_manager._character))
 			{
-				Collider2D collider2D2 = Physics2D.OverlapArea(_rbProxy.position, collider2D.bounds.center, (int)GameUtil.GetLayerMaskFromLayer((int)LayerType.TALL_OBJECTS));
+				Collider2D collider2D2 = Physics2D.OverlapArea(_rbProxy.position, collider2D.bounds.center, GameUtil.GetLayerMaskFromLayer((int)LayerType.TALL_OBJECTS));
 				if (!(collider2D2 != null) || Physics2D.GetIgnoreCollision(_manager.physicsManager._bodyCollider, collider2D2) || !(collider2D2.GetComponentInParent<Zipline>() == null))
 				{
 					float num2 = collider2D.bounds.center.x - _rbProxy.position.x;
