@@ -109,11 +109,11 @@ public class PlayerInteractBehaviour : BaseBehaviour
 		}
 		else if (!_manager._lastBehaviour || !_exludeFromPlayingIdle.Contains(_manager._lastBehaviour._animation))
 		{
-			tk2dSpriteAnimationClip clipById2 = _animator.GetClipById(_animation.clipId);
-			if ((_animator.CurrentClip != clipById2) & (clipById2 != null))
+			tk2dSpriteAnimationClip clipById = _animator.GetClipById(_animation.clipId);
+			if ((_animator.CurrentClip != clipById) & (clipById != null))
 			{
 				StopAllSoundLoops();
-				_animator.PlayFromFrame(clipById2, 0);
+				_animator.PlayFromFrame(clipById, 0);
 			}
 		}
 		if (!_isTransitionAnim)
@@ -202,50 +202,50 @@ public class PlayerInteractBehaviour : BaseBehaviour
 			_forcedInteraction = true;
 			return true;
 		}
-		int currentlyTouchingColliders = _manager.physicsManager.GetCurrentlyTouchingColliders(LayerType.INTERACTABLE, true, _currentlyTouching);
-		float num = float.MaxValue;
-		Interaction interaction = null;
-		for (int i = 0; i < currentlyTouchingColliders; i++)
+		int touchingCount = _manager.physicsManager.GetCurrentlyTouchingColliders(LayerType.INTERACTABLE, true, _currentlyTouching);
+		float closestDistance = float.MaxValue;
+		Interaction closestInteraction = null;
+		for (int i = 0; i < touchingCount; i++)
 		{
-			Collider2D collider2D = _currentlyTouching[i];
-			Interaction component = collider2D.GetComponent<Interaction>();
-			if (!(component == null) && component.enabled && controller.CanInteractWith(component) && component.InteractionReachable(_manager._character))
+			Collider2D touchingCollider = _currentlyTouching[i];
+			Interaction candidate = touchingCollider.GetComponent<Interaction>();
+			if (!(candidate == null) && candidate.enabled && controller.CanInteractWith(candidate) && candidate.InteractionReachable(_manager._character))
 			{
-				Collider2D collider2D2 = Physics2D.OverlapArea(_rbProxy.position, collider2D.bounds.center, GameUtil.GetLayerMaskFromLayer((int)LayerType.TALL_OBJECTS));
-				if (!(collider2D2 != null) || Physics2D.GetIgnoreCollision(_manager.physicsManager._bodyCollider, collider2D2) || !(collider2D2.GetComponentInParent<Zipline>() == null))
+				Collider2D blockingCollider = Physics2D.OverlapArea(_rbProxy.position, touchingCollider.bounds.center, GameUtil.GetLayerMaskFromLayer((int)LayerType.TALL_OBJECTS));
+				if (!(blockingCollider != null) || Physics2D.GetIgnoreCollision(_manager.physicsManager._bodyCollider, blockingCollider) || !(blockingCollider.GetComponentInParent<Zipline>() == null))
 				{
-					float num2 = collider2D.bounds.center.x - _rbProxy.position.x;
-					if (Mathf.Sign(num2) != Mathf.Sign(_manager.lastActiveDirection.x))
+					float distance = touchingCollider.bounds.center.x - _rbProxy.position.x;
+					if (Mathf.Sign(distance) != Mathf.Sign(_manager.lastActiveDirection.x))
 					{
-						num2 = num2 / collider2D.bounds.size.x * 1000f;
+						distance = distance / touchingCollider.bounds.size.x * 1000f;
 					}
-					if (component._isLessPrioritized)
+					if (candidate._isLessPrioritized)
 					{
-						num2 *= component._distanceMultiplier;
+						distance *= candidate._distanceMultiplier;
 					}
-					num2 = Mathf.Abs(num2);
-					if (num2 < num)
+					distance = Mathf.Abs(distance);
+					if (distance < closestDistance)
 					{
-						num = num2;
-						interaction = component;
+						closestDistance = distance;
+						closestInteraction = candidate;
 					}
 				}
 			}
 		}
-		if (interaction == null)
+		if (closestInteraction == null)
 		{
 			return false;
 		}
 		if (_manager._character._outlineRenderZone != null && !_isExecuting)
 		{
-			Outlinable outlinable = interaction.GetComponent<Outlinable>();
+			Outlinable outlinable = closestInteraction.GetComponent<Outlinable>();
 			_manager._character._outlineRenderZone.SetOutlinableToDraw(outlinable);
 		}
-		if (!interaction.AttemptInteraction(_manager._character))
+		if (!closestInteraction.AttemptInteraction(_manager._character))
 		{
 			return false;
 		}
-		_activeInteraction = interaction;
+		_activeInteraction = closestInteraction;
 		return true;
 	}
 
