@@ -104,7 +104,7 @@ public class PlayerLadderBehaviour : BaseBehaviour
         }
 		if (_manager.pathfindingWaypoint != null && _manager.pathfindingWaypoint != _endOfLadderWaypoint && (_manager.pathfindingWaypoint != _lastFailedTest || flag2))
 		{
-			int num4 = Physics2D.RaycastNonAlloc(_manager.pathfindingWaypoint.position, Vector2.up, resultsBuffer, 1f, 2048);
+			int num4 = Physics2D.RaycastNonAlloc(_manager.pathfindingWaypoint.position, Vector2.up, resultsBuffer, 1f, 1 << (int)LayerType.LADDER);
 			bool flag3 = false;
 			for (int j = 0; j < num4; j++)
 			{
@@ -150,7 +150,7 @@ public class PlayerLadderBehaviour : BaseBehaviour
 				}
 				if (_endOfLadderWaypoint != null)
 				{
-					RaycastHit2D raycastHit2D = Physics2D.Raycast(_endOfLadderWaypoint.position, Vector2.down, 5f, 5136);
+					RaycastHit2D raycastHit2D = Physics2D.Raycast(_endOfLadderWaypoint.position, Vector2.down, 5f, (1 << (int)LayerType.WATER) | (1 << (int)LayerType.LEVEL_BOUND) | (1 << (int)LayerType.PASSTHROUGH));
 					if (raycastHit2D.collider != null)
 					{
 						groundContactPoint = raycastHit2D;
