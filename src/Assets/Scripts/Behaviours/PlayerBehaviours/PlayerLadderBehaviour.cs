@@ -90,7 +90,7 @@ public class PlayerLadderBehaviour : BaseBehaviour
 		Collider2D collider2D = null;
 		for (int i = 0; i < num; i++)
 		{
-			float num3 = (flag ? ladderColliders[i].bounds.max.y : (0f - ladderColliders[i].bounds.min.y));
+			float num3 = (flag ? ladderColliders[i].bounds.max.y : -ladderColliders[i].bounds.min.y);
 			if (num3 > num2)
 			{
 				num2 = num3;
