@@ -58,9 +58,9 @@ public class PlayerLadderBehaviour : BaseBehaviour
 		_manager.physicsManager.isFlying = true;
 		_manager.AddBehaviourFlag(BehaviourFlag.ON_LADDER);
 		_manager.TriggerBehaviourEvent(BehaviourEventType.PLAYER_REFRESH_DOUBLE_JUMP);
-		float num = Time.timeSinceLevelLoad - _lastExecutionTime;
+		float timeSinceLastExecution = Time.timeSinceLevelLoad - _lastExecutionTime;
 		AnimationOverride animationOverride = null;
-		if (num > 0.05f && (bool)_manager._lastBehaviour)
+		if (timeSinceLastExecution > 0.05f && (bool)_manager._lastBehaviour)
 		{
 			animationOverride = _inAnimationOverrides.Find((AnimationOverride p) => p.fromAnimation == _manager._lastBehaviour._animation);
 		}
@@ -84,37 +84,37 @@ public class PlayerLadderBehaviour : BaseBehaviour
 	protected override void ExecuteInternal()
 	{
 		_lastActiveDirection = (_direction = controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL));
-		bool flag = _direction.y >= 0f;
-		int num = _manager.physicsManager.GetCurrentlyTouchingColliders(LayerType.LADDER, includeTriggers: true, ladderColliders);
-		float num2 = float.MinValue;
-		Collider2D collider2D = null;
-		for (int i = 0; i < num; i++)
+		bool climbingUp = _direction.y >= 0f;
+		int ladderCount = _manager.physicsManager.GetCurrentlyTouchingColliders(LayerType.LADDER, includeTriggers: true, ladderColliders);
+		float bestExtent = float.MinValue;
+		Collider2D ladderCollider = null;
+		for (int i = 0; i < ladderCount; i++)
 		{
-			float num3 = (flag ? ladderColliders[i].bounds.max.y : -ladderColliders[i].bounds.min.y);
-			if (num3 > num2)
+			float extent = (climbingUp ? ladderColliders[i].bounds.max.y : -ladderColliders[i].bounds.min.y);
+			if (extent > bestExtent)
 			{
-				num2 = num3;
-				collider2D = ladderColliders[i];
+				bestExtent = extent;
+				ladderCollider = ladderColliders[i];
 			}
 		}
-		bool flag2 = false;
-        if (collider2D != null && collider2D != lastLadderCollider)
+		bool changedLadder = false;
+        if (ladderCollider != null && ladderCollider != lastLadderCollider)
         {
-			flag2 = true;
+			changedLadder = true;
         }
-		if (_manager.pathfindingWaypoint != null && _manager.pathfindingWaypoint != _endOfLadderWaypoint && (_manager.pathfindingWaypoint != _lastFailedTest || flag2))
+		if (_manager.pathfindingWaypoint != null && _manager.pathfindingWaypoint != _endOfLadderWaypoint && (_manager.pathfindingWaypoint != _lastFailedTest || changedLadder))
 		{
-			int num4 = Physics2D.RaycastNonAlloc(_manager.pathfindingWaypoint.position, Vector2.up, resultsBuffer, 1f, 1 << (int)LayerType.LADDER);
-			bool flag3 = false;
-			for (int j = 0; j < num4; j++)
+			int hitCount = Physics2D.RaycastNonAlloc(_manager.pathfindingWaypoint.position, Vector2.up, resultsBuffer, 1f, 1 << (int)LayerType.LADDER);
+			bool waypointReachesLadder = false;
+			for (int j = 0; j < hitCount; j++)
 			{
-				if (resultsBuffer[j].collider == collider2D)
+				if (resultsBuffer[j].collider == ladderCollider)
 				{
-					flag3 = true;
+					waypointReachesLadder = true;
 					break;
 				}
 			}
-			if (flag3)
+			if (waypointReachesLadder)
 			{
 				_endOfLadderWaypoint = _manager.pathfindingWaypoint;
 			}
@@ -123,14 +123,14 @@ public class PlayerLadderBehaviour : BaseBehaviour
 				_lastFailedTest = _manager.pathfindingWaypoint;
 			}
 		}
-		if (collider2D != null)
+		if (ladderCollider != null)
 		{
-			Vector2 target = new Vector2(collider2D.bounds.center.x, _rbProxy.position.y);
-			bool flag4 = _isAI && _manager._controller.GetActionStart(InputType.INTERACT_OPEN_DOOR);
-			if (Mathf.Abs(controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x) > 0.6f | flag4)
+			Vector2 target = new Vector2(ladderCollider.bounds.center.x, _rbProxy.position.y);
+			bool aiRequestsExit = _isAI && _manager._controller.GetActionStart(InputType.INTERACT_OPEN_DOOR);
+			if (Mathf.Abs(controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x) > 0.6f | aiRequestsExit)
 			{
 				_platformManager._automaticPassthrough = false;
-				float y = _manager.physicsManager._bodyCollider.bounds.min.y;
+				float feetY = _manager.physicsManager._bodyCollider.bounds.min.y;
 				RaycastHit2D groundContactPoint = _manager.physicsManager.GetGroundContactPoint(0.2f, 4f);
 				RaycastHit2D groundContactPoint2 = _manager.physicsManager.GetGroundContactPoint(4f, 0.2f);
 				if (groundContactPoint2.collider != null)
@@ -141,8 +141,8 @@ public class PlayerLadderBehaviour : BaseBehaviour
 					}
 					else
 					{
-						float num5 = Mathf.Abs(groundContactPoint.point.y - y);
-						if (Mathf.Abs(groundContactPoint2.point.y - y) < num5)
+						float currentGroundDistance = Mathf.Abs(groundContactPoint.point.y - feetY);
+						if (Mathf.Abs(groundContactPoint2.point.y - feetY) < currentGroundDistance)
 						{
 							groundContactPoint = groundContactPoint2;
 						}
@@ -150,23 +150,23 @@ public class PlayerLadderBehaviour : BaseBehaviour
 				}
 				if (_endOfLadderWaypoint != null)
 				{
-					RaycastHit2D raycastHit2D = Physics2D.Raycast(_endOfLadderWaypoint.position, Vector2.down, 5f, (1 << (int)LayerType.WATER) | (1 << (int)LayerType.LEVEL_BOUND) | (1 << (int)LayerType.PASSTHROUGH));
-					if (raycastHit2D.collider != null)
+					RaycastHit2D groundBelowWaypoint = Physics2D.Raycast(_endOfLadderWaypoint.position, Vector2.down, 5f, (1 << (int)LayerType.WATER) | (1 << (int)LayerType.LEVEL_BOUND) | (1 << (int)LayerType.PASSTHROUGH));
+					if (groundBelowWaypoint.collider != null)
 					{
-						groundContactPoint = raycastHit2D;
+						groundContactPoint = groundBelowWaypoint;
 					}
 				}
 				if (groundContactPoint.collider != null)
 				{
-					Vector2 vector = _rbProxy.position + (groundContactPoint.point.y - y + 0.05f) * Vector2.up;
-					Vector2 vector2 = _rbProxy.position - vector;
-					if (vector2.magnitude > (float)_animationAdjustSpeed * Time.deltaTime)
+					Vector2 standPosition = _rbProxy.position + (groundContactPoint.point.y - feetY + 0.05f) * Vector2.up;
+					Vector2 offset = _rbProxy.position - standPosition;
+					if (offset.magnitude > (float)_animationAdjustSpeed * Time.deltaTime)
 					{
-						_rbProxy.position = Vector2.MoveTowards(_rbProxy.position, vector, (float)_animationAdjustSpeed * Time.deltaTime);
+						_rbProxy.position = Vector2.MoveTowards(_rbProxy.position, standPosition, (float)_animationAdjustSpeed * Time.deltaTime);
 					}
 					else
 					{
-						_rbProxy.position = vector;
+						_rbProxy.position = standPosition;
 						_platformManager.DisablePassthrough(groundContactPoint.collider);
 						_manager.physicsManager.CheckGroundedEvent(forceGrounded: true);
 						Terminate();
@@ -175,10 +175,10 @@ public class PlayerLadderBehaviour : BaseBehaviour
 			}
 			else
 			{
-				_platformManager._automaticPassthrough = _manager.physicsManager._bodyCollider.bounds.min.y - collider2D.bounds.min.y > 0.5f;
+				_platformManager._automaticPassthrough = _manager.physicsManager._bodyCollider.bounds.min.y - ladderCollider.bounds.min.y > 0.5f;
 			}
-			float y2 = (_manager._controller.IsPlayerControlled() ? _manager.physicsManager._bodyCollider.bounds.max.y : _manager.physicsManager._bodyCollider.bounds.center.y);
-			if (controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y >= 0.6f && collider2D.bounds.max.y > y2)
+			float climbReferenceY = (_manager._controller.IsPlayerControlled() ? _manager.physicsManager._bodyCollider.bounds.max.y : _manager.physicsManager._bodyCollider.bounds.center.y);
+			if (controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y >= 0.6f && ladderCollider.bounds.max.y > climbReferenceY)
 			{
 				if (!_isTransitionAnim)
 				{
@@ -202,7 +202,7 @@ public class PlayerLadderBehaviour : BaseBehaviour
 			}
 			else if (controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y <= -0.6f)
 			{
-				if (_manager.physicsManager.isGrounded && _manager.physicsManager._bodyCollider.bounds.min.y - collider2D.bounds.min.y < 0.5f || controller.GetActionStart(InputType.JUMP))
+				if (_manager.physicsManager.isGrounded && _manager.physicsManager._bodyCollider.bounds.min.y - ladderCollider.bounds.min.y < 0.5f || controller.GetActionStart(InputType.JUMP))
 				{
 					Terminate();
 				}
@@ -211,7 +211,7 @@ public class PlayerLadderBehaviour : BaseBehaviour
 					if (!_isTransitionAnim)
 					{
 						_animation = ((_optionalSlideAnimation.clipId == -1) ? _climbLeftAnimation : _optionalSlideAnimation);
-						if (collider2D.CompareTag("PreventLadderSliding"))
+						if (ladderCollider.CompareTag("PreventLadderSliding"))
 						{
 							_animation = _climbLeftAnimation;
 						}
@@ -266,17 +266,17 @@ public class PlayerLadderBehaviour : BaseBehaviour
 	{
 		if (_manager.physicsManager.IsTouching(LayerType.LADDER, true))
 		{
-			int currentlyTouchingColliders = _manager.physicsManager.GetCurrentlyTouchingColliders(LayerType.LADDER, includeTriggers: true, ladderColliders);
-			for (int i = 0; i < currentlyTouchingColliders; i++)
+			int ladderCount = _manager.physicsManager.GetCurrentlyTouchingColliders(LayerType.LADDER, includeTriggers: true, ladderColliders);
+			for (int i = 0; i < ladderCount; i++)
 			{
-				Collider2D collider2D = ladderColliders[i];
-				if ((bool)collider2D)
+				Collider2D ladderCollider = ladderColliders[i];
+				if ((bool)ladderCollider)
 				{
-					if (controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y >= 0.6f && collider2D.bounds.max.y > _manager.physicsManager._bodyCollider.bounds.max.y + 0.9f)
+					if (controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y >= 0.6f && ladderCollider.bounds.max.y > _manager.physicsManager._bodyCollider.bounds.max.y + 0.9f)
 					{
 						return true;
 					}
-					if (controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y <= -0.6f && _manager.physicsManager.isGrounded && collider2D.bounds.min.y < _manager.physicsManager._bodyCollider.bounds.min.y - 1f)
+					if (controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y <= -0.6f && _manager.physicsManager.isGrounded && ladderCollider.bounds.min.y < _manager.physicsManager._bodyCollider.bounds.min.y - 1f)
 					{
 						return true;
 					}
