@@ -25,20 +25,20 @@ public class PlayerLadderJumpBehaviour : PlayerJumpBehaviour
 
 	protected override void SetInitialSpeed()
 	{
-		float x = controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
-		float num = Mathf.Sign(x) * (float)_sidewaySpeed * _maxInitialSideSpeedRatio;
-		float num2 = (float)_jumpSpeed / _rbProxy.gravityScale;
-		if (x == 0f)
+		float horizontalInput = controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
+		float sideSpeed = Mathf.Sign(horizontalInput) * (float)_sidewaySpeed * _maxInitialSideSpeedRatio;
+		float verticalSpeed = (float)_jumpSpeed / _rbProxy.gravityScale;
+		if (horizontalInput == 0f)
 		{
-			_manager.physicsManager.ApplyInternalImpulse(new Vector2(_rbProxy.velocity.x, num2), ignoreExternalForce: false);
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(_rbProxy.velocity.x, verticalSpeed), ignoreExternalForce: false);
 		}
-		else if (Mathf.Sign(x) != Mathf.Sign(_rbProxy.velocity.x))
+		else if (Mathf.Sign(horizontalInput) != Mathf.Sign(_rbProxy.velocity.x))
 		{
-			_manager.physicsManager.ApplyInternalImpulse(new Vector2(num, num2), ignoreExternalForce: false);
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(sideSpeed, verticalSpeed), ignoreExternalForce: false);
 		}
 		else
 		{
-			_manager.physicsManager.ApplyInternalImpulse(new Vector2(Mathf.Max(Mathf.Abs(num), Mathf.Abs(_rbProxy.velocity.x)) * Mathf.Sign(x), num2), ignoreExternalForce: false);
+			_manager.physicsManager.ApplyInternalImpulse(new Vector2(Mathf.Max(Mathf.Abs(sideSpeed), Mathf.Abs(_rbProxy.velocity.x)) * Mathf.Sign(horizontalInput), verticalSpeed), ignoreExternalForce: false);
 		}
 	}
 
