@@ -354,7 +354,7 @@ public class BoatManager : BaseSystem
             var tempScene = SceneManager.GetSceneByName(sceneName);
             foreach(var obj in tempScene.GetRootGameObjects().ToList())
             {
-                LaddersOnBoat.AddRange(obj.GetComponentsInChildren<Collider2D>().ToList().FindAll(p => p.gameObject.layer == 11));
+                LaddersOnBoat.AddRange(obj.GetComponentsInChildren<Collider2D>().ToList().FindAll(p => p.gameObject.layer == (int)LayerType.LADDER));
             }
         }
     }
