@@ -159,11 +159,11 @@ public class BoatManager : BaseSystem
     public List<T> GetBoatComponents<T>() where T : BoatComponent
     {
         var toReturn = new List<T>();
-        foreach (var keyValue in _activeComponents)
+        foreach (var component in _activeComponents)
         {
-            if (keyValue is T && BoatScenes.ContainsKey(keyValue.IDComponent.GetSubID()))
+            if (component is T && BoatScenes.ContainsKey(component.IDComponent.GetSubID()))
             {
-                toReturn.Add(keyValue as T);
+                toReturn.Add(component as T);
             }
         }
 
