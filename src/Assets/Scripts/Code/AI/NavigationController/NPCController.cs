@@ -127,7 +127,7 @@ public class NPCController : BaseController, BasePathfinder.IAgent {
 		Vector2 fixedPositionRaw = new Vector2(center, feetPosition);
 		// Raycast to get the surface we are on
 		RaycastHit2D hit = Physics2D.BoxCast(fixedPositionRaw, new Vector2(.25f, .001f), 0, Vector2.up,
-			castDistanceFromFeet, 16384);
+			castDistanceFromFeet, 1 << (int)LayerType.NAVIGATION);
 		if (hit.collider != null) {
 			fixedPositionRaw = hit.point;
 			lastCachedNavCollider = hit.collider;
@@ -213,7 +213,7 @@ public class NPCController : BaseController, BasePathfinder.IAgent {
 		targetCurrentPosition.y += .5f;
 		// Raycast to get the surface our agenda's target is on
 		int hitCount = Physics2D.BoxCastNonAlloc(targetCurrentPosition, new Vector2(.25f, .001f), 0, Vector2.down, _hitBuffer,
-			agendaTargetToNavCastRange, 16384);
+			agendaTargetToNavCastRange, 1 << (int)LayerType.NAVIGATION);
 		RaycastHit2D foot = new RaycastHit2D();
 		for (int i = 0; i < hitCount; i++) {
 			// Pretend ignore vertical surfaces, they don't make the good destinations
@@ -516,7 +516,7 @@ public class NPCController : BaseController, BasePathfinder.IAgent {
         } while (Mathf.Sign(moveDirection.x) == Mathf.Sign(position.x - CurrentPositionOnGraph().x));
         if (((Vector2) (position - CurrentPositionOnGraph())).magnitude <= _parameters.waypointAccuracy && movingToward) {
 	        ContactFilter2D filter = new ContactFilter2D();
-	        filter.SetLayerMask(5120);
+	        filter.SetLayerMask((1 << (int)LayerType.LEVEL_BOUND) | (1 << (int)LayerType.PASSTHROUGH));
 	        filter.useTriggers = false;
 	        RaycastHit2D bestHit = new RaycastHit2D();
 	        if (Physics2D.Raycast((Vector2) position + new Vector2(0, .01f), Vector2.down, filter, _hitBuffer, .5f) > 0) {
@@ -598,7 +598,7 @@ public class NPCController : BaseController, BasePathfinder.IAgent {
 			currentlyFollowing.Forward();
 
 			ContactFilter2D filter = new ContactFilter2D();
-			filter.SetLayerMask(5120);
+			filter.SetLayerMask((1 << (int)LayerType.LEVEL_BOUND) | (1 << (int)LayerType.PASSTHROUGH));
 			filter.useTriggers = false;
 			RaycastHit2D upperChange = new RaycastHit2D();
 			RaycastHit2D lowerChange = new RaycastHit2D();
@@ -730,8 +730,8 @@ public class NPCController : BaseController, BasePathfinder.IAgent {
 		Vector2 deltaFeet = ladderDestination - feet;
 		if (deltaFeet.y >= 0)
 		{
-			RaycastHit2D passthrough = Physics2D.Raycast(ladderDestination, Vector2.down, 3, 4096);
-			RaycastHit2D ladder = Physics2D.Raycast(ladderDestination, Vector2.down, 3, 2048);
+			RaycastHit2D passthrough = Physics2D.Raycast(ladderDestination, Vector2.down, 3, 1 << (int)LayerType.PASSTHROUGH);
+			RaycastHit2D ladder = Physics2D.Raycast(ladderDestination, Vector2.down, 3, 1 << (int)LayerType.LADDER);
 			if (passthrough.collider != null)
 			{
 				while (_components.physicsManager._bodyCollider.bounds.min.y <= passthrough.point.y)
