@@ -119,7 +119,7 @@ public class ConversationBubble : MonoBehaviour {
 
         // if needed change the scale of the new bubble to the player's options setting
         if (SaveManager.GetInstance().GetSaveOptions.hasSavedGameOptions) {
-            ChangeBubbleScale( _transformToApplySavedScale, Mathf.Clamp(SaveManager.GetInstance().GetSaveOptions.textBubbleScale, (float)0.9, (float)1.4));
+            ChangeBubbleScale( _transformToApplySavedScale, Mathf.Clamp(SaveManager.GetInstance().GetSaveOptions.textBubbleScale, 0.9f, 1.4f));
         }
 
     }
@@ -296,7 +296,7 @@ public class ConversationBubble : MonoBehaviour {
         }
 
         // Project the angle out onto the arc
-        Vector2 pos = _dynamicModule.attachmentArc.ProjectPoint((Vector2)(new Vector2(Mathf.Cos(deg * Mathf.Deg2Rad), Mathf.Sin(deg * Mathf.Deg2Rad)) + (Vector2)_dynamicModule.attachmentArc.transform.position));
+        Vector2 pos = _dynamicModule.attachmentArc.ProjectPoint(new Vector2(Mathf.Cos(deg * Mathf.Deg2Rad), Mathf.Sin(deg * Mathf.Deg2Rad)) + (Vector2)_dynamicModule.attachmentArc.transform.position);
 
         // Project it towards the camera of the relative caller and adjust to canvas
         pos = GameUtil.ExplorationCamera.ScreenCamera.WorldToViewportPoint(pos);
