@@ -194,8 +194,8 @@ public class ConversationBubble : MonoBehaviour {
 
             // Match target location but do it as a viewport positioning
             Vector3 apparentLocation = _anchoredToTalker.position + relativeTargetLocation;
-            Vector3 plroc = GameUtil.ExplorationCamera.ScreenCamera.WorldToViewportPoint(apparentLocation);
-            Vector3 worldLocationInUICam = GameUtil.UICamera.ViewportToWorldPoint(plroc);
+            Vector3 viewportLocation = GameUtil.ExplorationCamera.ScreenCamera.WorldToViewportPoint(apparentLocation);
+            Vector3 worldLocationInUICam = GameUtil.UICamera.ViewportToWorldPoint(viewportLocation);
             worldLocationInUICam.z = -1000;
 
             // Find the projection into UI
@@ -307,21 +307,21 @@ public class ConversationBubble : MonoBehaviour {
 
         float boundaryMagnitude = Mathf.Max(_boundary.bounds.extents.x, _boundary.bounds.extents.y) + .01f;
         Vector2 toOriginDir = new Vector2(Mathf.Cos(Mathf.Deg2Rad * deg), Mathf.Sin(Mathf.Deg2Rad * deg));
-        int hit = Physics2D.RaycastNonAlloc(_boundary.bounds.center - (Vector3)toOriginDir * boundaryMagnitude, toOriginDir, _hits, boundaryMagnitude, _dynamicModule.avoidOverlapLayers);
-        RaycastHit2D iscurr = new RaycastHit2D();
-        bool containsCurr = false;
-        for (int i = 0; i < hit; i++) {
+        int hitCount = Physics2D.RaycastNonAlloc(_boundary.bounds.center - (Vector3)toOriginDir * boundaryMagnitude, toOriginDir, _hits, boundaryMagnitude, _dynamicModule.avoidOverlapLayers);
+        RaycastHit2D boundaryHit = new RaycastHit2D();
+        bool hitBoundary = false;
+        for (int i = 0; i < hitCount; i++) {
             if (_hits[i].collider == _boundary) {
-                iscurr = _hits[i];
-                containsCurr = true;
+                boundaryHit = _hits[i];
+                hitBoundary = true;
             }
         }
 
-        if (!containsCurr) {
+        if (!hitBoundary) {
             return;
         }
 
-        Vector2 diff = (Vector2)_bubbleContainer.position - iscurr.point;
+        Vector2 diff = (Vector2)_bubbleContainer.position - boundaryHit.point;
         Vector3 newPos = pos + diff;
         newPos.z = _bubbleContainer.position.z;
         _bubbleContainer.position = newPos;
