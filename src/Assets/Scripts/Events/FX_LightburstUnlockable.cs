@@ -10,7 +10,7 @@ public class FX_LightburstUnlockable : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D collision)
     {
-        if (_lockState && collision.gameObject.layer == 30)
+        if (_lockState && collision.gameObject.layer == (int)LayerType.PLAYER_COLLECT)
         {
             _lockState = false;
             _onUnlock.Invoke();

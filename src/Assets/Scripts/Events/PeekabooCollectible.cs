@@ -78,12 +78,12 @@ public class PeekabooCollectible : MonoBehaviour
 
         if (_onlyCollideWithExpandEverlight)
         {
-            if (collision.gameObject.layer == 30)
+            if (collision.gameObject.layer == (int)LayerType.PLAYER_COLLECT)
             {
                 return true;
             }
         }
-        else if (isCharacter || collision.gameObject.layer == 30)
+        else if (isCharacter || collision.gameObject.layer == (int)LayerType.PLAYER_COLLECT)
         {
             return true;
         }
