@@ -24,7 +24,7 @@ public class OneWayPlatformManager : MonoBehaviour
     private void Reset()
     {
         _contactFilter.useLayerMask = true;
-        _contactFilter.SetLayerMask(4096);
+        _contactFilter.SetLayerMask(1 << (int)LayerType.PASSTHROUGH);
     }
 
     protected virtual void Awake()
@@ -63,11 +63,11 @@ public class OneWayPlatformManager : MonoBehaviour
         else
         {
             // find platforms from scratch.
-            int contacts = 4096;
+            int contacts = 1 << (int)LayerType.PASSTHROUGH;
 
             if (_ignoreAllLevelBound)
             {
-                contacts |= 1024;
+                contacts |= 1 << (int)LayerType.LEVEL_BOUND;
             }
 
             int overlapCount = Physics2D.OverlapCircleNonAlloc(_physicsManager.position, 50, _overlapingColliders, contacts);
@@ -118,7 +118,7 @@ public class OneWayPlatformManager : MonoBehaviour
 
         ContactFilter2D filter = new ContactFilter2D();
         filter.useLayerMask = true;
-        filter.layerMask = 5120;
+        filter.layerMask = (1 << (int)LayerType.LEVEL_BOUND) | (1 << (int)LayerType.PASSTHROUGH);
 
         int overlapCount = _physicsManager._bodyCollider.OverlapCollider(filter, _overlapingColliders);
 
