@@ -63,14 +63,14 @@ public class OneWayPlatformManager : MonoBehaviour
         else
         {
             // find platforms from scratch.
-            int contacts = 1 << (int)LayerType.PASSTHROUGH;
+            int platformLayerMask = 1 << (int)LayerType.PASSTHROUGH;
 
             if (_ignoreAllLevelBound)
             {
-                contacts |= 1 << (int)LayerType.LEVEL_BOUND;
+                platformLayerMask |= 1 << (int)LayerType.LEVEL_BOUND;
             }
 
-            int overlapCount = Physics2D.OverlapCircleNonAlloc(_physicsManager.position, 50, _overlapingColliders, contacts);
+            int overlapCount = Physics2D.OverlapCircleNonAlloc(_physicsManager.position, 50, _overlapingColliders, platformLayerMask);
 
 
             for (int i = 0; i < overlapCount; i++)
