@@ -46,7 +46,7 @@ public class DynamicDropDownNode : MonoBehaviour, NavigationGraph.IExternalSurfa
                 var grnd = src.collider.gameObject;
                 grnd.layer = LayerMask.NameToLayer("Ignore Raycast");
                 RaycastHit2D dest = Physics2D.Raycast(transform.position, Vector2.down, maxDropDistance, GameUtil.layerGround);
-                grnd.layer = 14;
+                grnd.layer = (int)LayerType.NAVIGATION;
 
                 if (dest.collider == connection.destination.collider)
                 {
@@ -87,7 +87,7 @@ public class DynamicDropDownNode : MonoBehaviour, NavigationGraph.IExternalSurfa
 
         RaycastHit2D theirDestination = Physics2D.Raycast(transform.position, Vector2.down, maxDropDistance, GameUtil.layerGround);
 
-        theirSource.collider.gameObject.layer = 14;
+        theirSource.collider.gameObject.layer = (int)LayerType.NAVIGATION;
 
         if (theirDestination.collider == null)
         {
