@@ -43,10 +43,10 @@ public class DynamicDropDownNode : MonoBehaviour, NavigationGraph.IExternalSurfa
             {
                 connection.sourcePoint = src.point;
 
-                var grnd = src.collider.gameObject;
-                grnd.layer = LayerMask.NameToLayer("Ignore Raycast");
+                var ground = src.collider.gameObject;
+                ground.layer = LayerMask.NameToLayer("Ignore Raycast");
                 RaycastHit2D dest = Physics2D.Raycast(transform.position, Vector2.down, maxDropDistance, GameUtil.layerGround);
-                grnd.layer = (int)LayerType.NAVIGATION;
+                ground.layer = (int)LayerType.NAVIGATION;
 
                 if (dest.collider == connection.destination.collider)
                 {
