@@ -144,7 +144,7 @@ public class PhysicsManager : MonoBehaviour
 
     private void OnEnable()
     {
-        this._afterPhysicsUpdate = (UnityEngine.Object)this.GetComponent<Character>() != (UnityEngine.Object)null;
+        this._afterPhysicsUpdate = this.GetComponent<Character>() != null;
         if(!this._afterPhysicsUpdate)
         {
             return;
@@ -234,7 +234,7 @@ public class PhysicsManager : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if((UnityEngine.Object)this._bodyCollider == (UnityEngine.Object)null)
+        if(this._bodyCollider == null)
         {
             if((this._rigidBody.constraints & RigidbodyConstraints2D.FreezePositionY) != RigidbodyConstraints2D.None)
             {
@@ -248,7 +248,7 @@ public class PhysicsManager : MonoBehaviour
             {
                 this._rigidBody.transform.position = new Vector3(this._rigidBody.transform.position.x, this._rigidBody.transform.position.y, targetZ);
                 RenderingLayerMaskUpdater component = this.GetComponent<RenderingLayerMaskUpdater>();
-                if((bool)((UnityEngine.Object)component))
+                if((bool)component)
                 {
                     component.isDirty = true;
                 }
@@ -373,7 +373,7 @@ public class PhysicsManager : MonoBehaviour
             return;
         }
         this._modifiers.Add(modifier);
-        if(!((UnityEngine.Object)this._rigidBody != (UnityEngine.Object)null))
+        if(!(this._rigidBody != null))
         {
             return;
         }
@@ -433,7 +433,7 @@ public class PhysicsManager : MonoBehaviour
         for(int index = 0; index < overlap; ++index)
         {
             T component = this._tempOverlapResults[index].GetComponent<T>();
-            if((UnityEngine.Object)component != (UnityEngine.Object)null)
+            if(component != null)
             {
                 return component;
             }
@@ -457,7 +457,7 @@ public class PhysicsManager : MonoBehaviour
 
     public RaycastHit2D GetContactPoint(float maxDistance, float allowedGroundOverlap, int layerMask, bool useTriggers = true, bool includeIgnoredColliders = false, float widthOverride = -1f, Collider2D requiredContact = null)
     {
-        this._tempLayerContactFilter.useTriggers = requiredContact == (UnityEngine.Object)null ? useTriggers : requiredContact.isTrigger;
+        this._tempLayerContactFilter.useTriggers = requiredContact == null ? useTriggers : requiredContact.isTrigger;
         this._tempLayerContactFilter.SetLayerMask((LayerMask)layerMask);
         if((double)maxDistance < 0.00999999977648258 && this._bodyCollider.GetContacts(this._tempLayerContactFilter, this._tempOverlapResults) == 0)
         {
@@ -466,7 +466,7 @@ public class PhysicsManager : MonoBehaviour
         int num1 = this._bodyCollider.Cast(Vector2.down, this._tempLayerContactFilter, this._tempRaycastHits, maxDistance);
         for(int index1 = 0; index1 < num1; ++index1)
         {
-            if(!((UnityEngine.Object)requiredContact != (UnityEngine.Object)null && (UnityEngine.Object)this._tempRaycastHits[index1].collider != (UnityEngine.Object)requiredContact))
+            if(!(requiredContact != null && this._tempRaycastHits[index1].collider != requiredContact))
             {
                 if(includeIgnoredColliders || !Physics2D.GetIgnoreCollision(this._tempRaycastHits[index1].collider, this._bodyCollider))
                 {
@@ -477,7 +477,7 @@ public class PhysicsManager : MonoBehaviour
                         int num2 = Physics2D.BoxCastNonAlloc((Vector2) this._bodyCollider.bounds.center + Vector2.up * (this._bodyCollider.bounds.extents.y + allowedGroundOverlap), new Vector2(x, 0.1f), 0.0f, Vector2.down, this._tempRaycastHits, this._bodyCollider.bounds.size.y + maxDistance + allowedGroundOverlap + 1f, layerMask);
                         for(int index2 = 0; index2 < num2; ++index2)
                         {
-                            if((UnityEngine.Object)this._tempRaycastHits[index2].collider == (UnityEngine.Object)raycastHit2D.collider && (double)this._tempRaycastHits[index2].normal.y > 0.0)
+                            if(this._tempRaycastHits[index2].collider == raycastHit2D.collider && (double)this._tempRaycastHits[index2].normal.y > 0.0)
                             {
                                 return this._tempRaycastHits[index2];
                             }
@@ -533,7 +533,7 @@ public class PhysicsManager : MonoBehaviour
     public Vector2 GetGroundNormal(Collider2D requiredCollider = null, bool includeIgnoredColliders = false, float maxDistance = 10f, float widthOverride = -1f)
     {
         RaycastHit2D contactPoint = this.GetGroundContactPoint(maxDistance, 1f, includeIgnoredColliders, widthOverride, requiredCollider);
-        if(contactPoint.collider == (UnityEngine.Object) null)
+        if(contactPoint.collider == null)
         {
             return Vector2.zero;
         }
