@@ -163,7 +163,7 @@ public class PhysicsManager : MonoBehaviour
 
     private void OnCollisionEnter2D(Collision2D coll)
     {
-        if((double)Mathf.Abs(coll.contacts[0].normal.x) <= 0.899999976158142 || (!this.isGrounded || coll.collider.isTrigger))
+        if(Mathf.Abs(coll.contacts[0].normal.x) <= 0.9f || (!this.isGrounded || coll.collider.isTrigger))
         {
             return;
         }
@@ -195,7 +195,7 @@ public class PhysicsManager : MonoBehaviour
     {
         while(true)
         {
-            yield return (object)this._waitForFixedUpdate;
+            yield return this._waitForFixedUpdate;
             this._lastExternalForce = this._externalForce + this._movingPlatformForce;
             Vector2 newVelocity = new Vector2(Mathf.Abs(this._prePhysicsVelocity.x) < Mathf.Abs(this._rigidBody.velocity.x) ? this._prePhysicsVelocity.x : this._rigidBody.velocity.x, Mathf.Max(this._rigidBody.velocity.y, this._prePhysicsVelocity.y));
             if(((double)this._rigidBody.velocity.y <= 0.0 || (double)this._rigidBody.velocity.y - (double)this._prePhysicsVelocity.y < -2.0) && (double)this._prePhysicsVelocity.y > 0.0)
@@ -244,7 +244,7 @@ public class PhysicsManager : MonoBehaviour
         else
         {
             float targetZ = this._zLayerOverrides.Count > 0 ? this._zLayerOverrides[0]._zoneZLayer : 0.0f;
-            if((double)targetZ != (double)this._rigidBody.transform.position.z)
+            if(targetZ != this._rigidBody.transform.position.z)
             {
                 this._rigidBody.transform.position = new Vector3(this._rigidBody.transform.position.x, this._rigidBody.transform.position.y, targetZ);
                 RenderingLayerMaskUpdater component = this.GetComponent<RenderingLayerMaskUpdater>();
@@ -253,7 +253,7 @@ public class PhysicsManager : MonoBehaviour
                     component.isDirty = true;
                 }
             }
-            if((double)this._rigidBody.gravityScale != 0.0 && !this.isFlying && !this.isGrounded)
+            if(this._rigidBody.gravityScale != 0.0f && !this.isFlying && !this.isGrounded)
             {
                 this._rigidBody.velocity = new Vector2(this._rigidBody.velocity.x, this._rigidBody.velocity.y - Time.fixedDeltaTime * GameConst.WORLD_GRAVITY * this._rigidBody.gravityScale);
             }
@@ -311,7 +311,7 @@ public class PhysicsManager : MonoBehaviour
         float num = float.MaxValue;
         foreach(PhysicsModifier modifier in this._modifiers)
         {
-            if((double)modifier._maxSpeedChange > 0.0)
+            if(modifier._maxSpeedChange > 0.0f)
             {
                 num = Mathf.Min(modifier._maxSpeedChange, num);
             }
@@ -459,7 +459,7 @@ public class PhysicsManager : MonoBehaviour
     {
         this._tempLayerContactFilter.useTriggers = requiredContact == null ? useTriggers : requiredContact.isTrigger;
         this._tempLayerContactFilter.SetLayerMask((LayerMask)layerMask);
-        if((double)maxDistance < 0.00999999977648258 && this._bodyCollider.GetContacts(this._tempLayerContactFilter, this._tempOverlapResults) == 0)
+        if(maxDistance < 0.01f && this._bodyCollider.GetContacts(this._tempLayerContactFilter, this._tempOverlapResults) == 0)
         {
             return new RaycastHit2D();
         }
@@ -473,11 +473,11 @@ public class PhysicsManager : MonoBehaviour
                     if((double)this._bodyCollider.bounds.min.y - (double)this._tempRaycastHits[index1].point.y >= -(double)allowedGroundOverlap)
                     {
                         RaycastHit2D raycastHit2D = this._tempRaycastHits[index1];
-                        float x = (double)widthOverride > -1.0 ? widthOverride : this._bodyCollider.bounds.size.x;
+                        float x = widthOverride > -1f ? widthOverride : this._bodyCollider.bounds.size.x;
                         int num2 = Physics2D.BoxCastNonAlloc((Vector2) this._bodyCollider.bounds.center + Vector2.up * (this._bodyCollider.bounds.extents.y + allowedGroundOverlap), new Vector2(x, 0.1f), 0.0f, Vector2.down, this._tempRaycastHits, this._bodyCollider.bounds.size.y + maxDistance + allowedGroundOverlap + 1f, layerMask);
                         for(int index2 = 0; index2 < num2; ++index2)
                         {
-                            if(this._tempRaycastHits[index2].collider == raycastHit2D.collider && (double)this._tempRaycastHits[index2].normal.y > 0.0)
+                            if(this._tempRaycastHits[index2].collider == raycastHit2D.collider && this._tempRaycastHits[index2].normal.y > 0.0f)
                             {
                                 return this._tempRaycastHits[index2];
                             }
@@ -652,13 +652,13 @@ public class PhysicsManager : MonoBehaviour
     public void AddZLayerOverride(CharacterLayerZone zLayerOverride)
     {
         this._zLayerOverrides.Add(zLayerOverride);
-        this._zLayerOverrides.Sort((Comparison<CharacterLayerZone>)((a, b) => b.GetZonePriority().CompareTo(a.GetZonePriority())));
+        this._zLayerOverrides.Sort((a, b) => b.GetZonePriority().CompareTo(a.GetZonePriority()));
     }
 
     public void RemoveZLayerOverride(CharacterLayerZone zLayerOverride)
     {
         this._zLayerOverrides.Remove(zLayerOverride);
-        this._zLayerOverrides.Sort((Comparison<CharacterLayerZone>)((a, b) => b.GetZonePriority().CompareTo(a.GetZonePriority())));
+        this._zLayerOverrides.Sort((a, b) => b.GetZonePriority().CompareTo(a.GetZonePriority()));
     }
 
     public void ClearZLayerOverride()
