@@ -95,7 +95,7 @@ public class PhysicsManager : MonoBehaviour
     {
         float angle = 30f;
         ContactFilter2D tempFilter = new ContactFilter2D();
-        tempFilter.layerMask = (LayerMask)5120;
+        tempFilter.layerMask = (LayerMask)((1 << (int)LayerType.LEVEL_BOUND) | (1 << (int)LayerType.PASSTHROUGH));
         tempFilter.useLayerMask = true;
         tempFilter.useNormalAngle = true;
         tempFilter.SetNormalAngle(20f, 160f);
@@ -103,7 +103,7 @@ public class PhysicsManager : MonoBehaviour
         {
             this._groundContactFilter = tempFilter;
         }
-        tempFilter.layerMask = (LayerMask)1024;
+        tempFilter.layerMask = (LayerMask)(1 << (int)LayerType.LEVEL_BOUND);
         tempFilter.useLayerMask = true;
         tempFilter.useNormalAngle = true;
         tempFilter.SetNormalAngle(180f - angle, 180f + angle);
@@ -492,12 +492,12 @@ public class PhysicsManager : MonoBehaviour
 
     public RaycastHit2D GetPassthroughContactPoint(float maxDistance, float allowedGroundOverlap, bool includeIgnoredColliders = false, float widthOverride = -1f, Collider2D requiredGround = null)
     {
-        return this.GetContactPoint(maxDistance, allowedGroundOverlap, 4096, false, includeIgnoredColliders, widthOverride, requiredGround);
+        return this.GetContactPoint(maxDistance, allowedGroundOverlap, 1 << (int)LayerType.PASSTHROUGH, false, includeIgnoredColliders, widthOverride, requiredGround);
     }
 
     public RaycastHit2D GetGroundContactPoint(float maxDistance, float allowedGroundOverlap, bool includeIgnoredColliders = false, float widthOverride = -1f, Collider2D requiredGround = null)
     {
-        return this.GetContactPoint(maxDistance, allowedGroundOverlap, GameUtil.GetLayerMaskFromLayer(15), false, includeIgnoredColliders, widthOverride, requiredGround);
+        return this.GetContactPoint(maxDistance, allowedGroundOverlap, GameUtil.GetLayerMaskFromLayer((int)LayerType.COLLIDE_ENVIRONMENT), false, includeIgnoredColliders, widthOverride, requiredGround);
     }
 
     public RaycastHit2D GetGroundContactPoint(float maxDistance, float allowedGroundOverlap, Collider2D requiredGround)
@@ -517,7 +517,7 @@ public class PhysicsManager : MonoBehaviour
     public bool IsOnGroundSlope(float minAngle, float maxAngle)
     {
         this._tempLayerContactFilter.useTriggers = false;
-        this._tempLayerContactFilter.SetLayerMask((LayerMask)GameUtil.GetLayerMaskFromLayer(15));
+        this._tempLayerContactFilter.SetLayerMask((LayerMask)GameUtil.GetLayerMaskFromLayer((int)LayerType.COLLIDE_ENVIRONMENT));
         this._tempLayerContactFilter.useNormalAngle = true;
         this._tempLayerContactFilter.SetNormalAngle(minAngle, maxAngle);
         bool flag = this._bodyCollider.GetContacts(this._tempLayerContactFilter, this._tempOverlapResults) != 0;
@@ -572,7 +572,7 @@ public class PhysicsManager : MonoBehaviour
         {
             ContactFilter2D groundContactFilter = this._groundContactFilter;
             groundContactFilter.useLayerMask = true;
-            groundContactFilter.layerMask = (LayerMask)4096;
+            groundContactFilter.layerMask = (LayerMask)(1 << (int)LayerType.PASSTHROUGH);
             return this._bodyCollider.IsTouching(groundContactFilter);
         }
     }
