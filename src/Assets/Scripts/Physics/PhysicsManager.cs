@@ -172,8 +172,8 @@ public class PhysicsManager : MonoBehaviour
 
     public void CheckGroundedEvent(bool forceGrounded = false)
     {
-        bool flag = forceGrounded || this._bodyCollider.IsTouching(this._groundContactFilter);
-        if(flag && !this._isGrounded)
+        bool touchingGround = forceGrounded || this._bodyCollider.IsTouching(this._groundContactFilter);
+        if(touchingGround && !this._isGrounded)
         {
             if(this.ReachedGround != null)
             {
@@ -183,7 +183,7 @@ public class PhysicsManager : MonoBehaviour
         }
         else
         {
-            if(!(!flag & this._isGrounded))
+            if(!(!touchingGround & this._isGrounded))
             {
                 return;
             }
@@ -205,17 +205,17 @@ public class PhysicsManager : MonoBehaviour
             this._rigidBody.velocity = newVelocity;
             if(this._snapToGround)
             {
-                int num = this._bodyCollider.Cast(Vector2.down, this._groundContactFilter, this._tempRaycastHits, 0.5f);
-                bool flag = false;
-                for(int index = 0; index < num; ++index)
+                int hitCount = this._bodyCollider.Cast(Vector2.down, this._groundContactFilter, this._tempRaycastHits, 0.5f);
+                bool hitGround = false;
+                for(int index = 0; index < hitCount; ++index)
                 {
                     if(!Physics2D.GetIgnoreCollision(this._bodyCollider, this._tempRaycastHits[index].collider))
                     {
-                        flag = true;
+                        hitGround = true;
                         break;
                     }
                 }
-                if(flag)
+                if(hitGround)
                 {
                     this._rigidBody.velocity -= new Vector2(0.0f, (0.1f + this._tempRaycastHits[0].distance) / Time.deltaTime);
                     this.CheckGroundedEvent(true);
@@ -247,10 +247,10 @@ public class PhysicsManager : MonoBehaviour
             if(targetZ != this._rigidBody.transform.position.z)
             {
                 this._rigidBody.transform.position = new Vector3(this._rigidBody.transform.position.x, this._rigidBody.transform.position.y, targetZ);
-                RenderingLayerMaskUpdater component = this.GetComponent<RenderingLayerMaskUpdater>();
-                if((bool)component)
+                RenderingLayerMaskUpdater maskUpdater = this.GetComponent<RenderingLayerMaskUpdater>();
+                if((bool)maskUpdater)
                 {
-                    component.isDirty = true;
+                    maskUpdater.isDirty = true;
                 }
             }
             if(this._rigidBody.gravityScale != 0.0f && !this.isFlying && !this.isGrounded)
@@ -308,21 +308,21 @@ public class PhysicsManager : MonoBehaviour
     private Vector2 RestrictVelocityChange(Vector2 velocity)
     {
         this._isSliding = false;
-        float num = float.MaxValue;
+        float maxSpeedChange = float.MaxValue;
         foreach(PhysicsModifier modifier in this._modifiers)
         {
             if(modifier._maxSpeedChange > 0.0f)
             {
-                num = Mathf.Min(modifier._maxSpeedChange, num);
+                maxSpeedChange = Mathf.Min(modifier._maxSpeedChange, maxSpeedChange);
             }
         }
-        if(num != float.MaxValue)
+        if(maxSpeedChange != float.MaxValue)
         {
-            num *= Time.deltaTime;
-            Vector2 vector2 = velocity - this._rigidBody.velocity;
-            if((double)vector2.sqrMagnitude > (double)num * (double)num)
+            maxSpeedChange *= Time.deltaTime;
+            Vector2 velocityChange = velocity - this._rigidBody.velocity;
+            if((double)velocityChange.sqrMagnitude > (double)maxSpeedChange * (double)maxSpeedChange)
             {
-                velocity = this._rigidBody.velocity + vector2.normalized * num;
+                velocity = this._rigidBody.velocity + velocityChange.normalized * maxSpeedChange;
                 this._isSliding = true;
             }
         }
@@ -333,7 +333,7 @@ public class PhysicsManager : MonoBehaviour
     {
         this._targetVelocity = impulse;
         float magnitude = impulse.magnitude;
-        float num = 1f;
+        float impulseModifier = 1f;
         foreach(PhysicsModifier modifier in this._modifiers)
         {
             if(this.isFlying)
@@ -344,9 +344,9 @@ public class PhysicsManager : MonoBehaviour
             {
                 impulse.x *= modifier._internalImpulseModifier;
             }
-            num *= modifier._internalImpulseModifier;
+            impulseModifier *= modifier._internalImpulseModifier;
         }
-        float max = magnitude * num;
+        float max = magnitude * impulseModifier;
         this._rigidBody.velocity = Vector2.ClampMagnitude(impulse, max);
         if(ignoreExternalForce)
         {
@@ -387,16 +387,16 @@ public class PhysicsManager : MonoBehaviour
 
     private int SmartBodyColliderOverlap(LayerType layerType, ContactFilter2D filter, Collider2D[] results)
     {
-        int num = 0;
+        int colliderCount = 0;
         if(Physics2D.GetIgnoreLayerCollision((int) layerType, this._bodyCollider.gameObject.layer))
         {
-            num = this._bodyCollider.OverlapCollider(filter, results);
+            colliderCount = this._bodyCollider.OverlapCollider(filter, results);
         }
         else
         {
-            num = this._bodyCollider.GetContacts(filter, results);
+            colliderCount = this._bodyCollider.GetContacts(filter, results);
         }
-        return num;
+        return colliderCount;
     }
 
     public bool IsTouching(LayerType layerType, bool includeTriggers = true)
@@ -463,8 +463,8 @@ public class PhysicsManager : MonoBehaviour
         {
             return new RaycastHit2D();
         }
-        int num1 = this._bodyCollider.Cast(Vector2.down, this._tempLayerContactFilter, this._tempRaycastHits, maxDistance);
-        for(int index1 = 0; index1 < num1; ++index1)
+        int hitCount = this._bodyCollider.Cast(Vector2.down, this._tempLayerContactFilter, this._tempRaycastHits, maxDistance);
+        for(int index1 = 0; index1 < hitCount; ++index1)
         {
             if(!(requiredContact != null && this._tempRaycastHits[index1].collider != requiredContact))
             {
@@ -472,17 +472,17 @@ public class PhysicsManager : MonoBehaviour
                 {
                     if((double)this._bodyCollider.bounds.min.y - (double)this._tempRaycastHits[index1].point.y >= -(double)allowedGroundOverlap)
                     {
-                        RaycastHit2D raycastHit2D = this._tempRaycastHits[index1];
-                        float x = widthOverride > -1f ? widthOverride : this._bodyCollider.bounds.size.x;
-                        int num2 = Physics2D.BoxCastNonAlloc((Vector2) this._bodyCollider.bounds.center + Vector2.up * (this._bodyCollider.bounds.extents.y + allowedGroundOverlap), new Vector2(x, 0.1f), 0.0f, Vector2.down, this._tempRaycastHits, this._bodyCollider.bounds.size.y + maxDistance + allowedGroundOverlap + 1f, layerMask);
-                        for(int index2 = 0; index2 < num2; ++index2)
+                        RaycastHit2D groundHit = this._tempRaycastHits[index1];
+                        float castWidth = widthOverride > -1f ? widthOverride : this._bodyCollider.bounds.size.x;
+                        int boxHitCount = Physics2D.BoxCastNonAlloc((Vector2) this._bodyCollider.bounds.center + Vector2.up * (this._bodyCollider.bounds.extents.y + allowedGroundOverlap), new Vector2(castWidth, 0.1f), 0.0f, Vector2.down, this._tempRaycastHits, this._bodyCollider.bounds.size.y + maxDistance + allowedGroundOverlap + 1f, layerMask);
+                        for(int index2 = 0; index2 < boxHitCount; ++index2)
                         {
-                            if(this._tempRaycastHits[index2].collider == raycastHit2D.collider && this._tempRaycastHits[index2].normal.y > 0.0f)
+                            if(this._tempRaycastHits[index2].collider == groundHit.collider && this._tempRaycastHits[index2].normal.y > 0.0f)
                             {
                                 return this._tempRaycastHits[index2];
                             }
                         }
-                        return raycastHit2D;
+                        return groundHit;
                     }
                 }
             }
@@ -520,14 +520,14 @@ public class PhysicsManager : MonoBehaviour
         this._tempLayerContactFilter.SetLayerMask((LayerMask)GameUtil.GetLayerMaskFromLayer((int)LayerType.COLLIDE_ENVIRONMENT));
         this._tempLayerContactFilter.useNormalAngle = true;
         this._tempLayerContactFilter.SetNormalAngle(minAngle, maxAngle);
-        bool flag = this._bodyCollider.GetContacts(this._tempLayerContactFilter, this._tempOverlapResults) != 0;
-        if(!flag)
+        bool onSlope = this._bodyCollider.GetContacts(this._tempLayerContactFilter, this._tempOverlapResults) != 0;
+        if(!onSlope)
         {
             this._tempLayerContactFilter.SetNormalAngle(minAngle + 90f, maxAngle + 90f);
-            flag = this._bodyCollider.GetContacts(this._tempLayerContactFilter, this._tempOverlapResults) != 0;
+            onSlope = this._bodyCollider.GetContacts(this._tempLayerContactFilter, this._tempOverlapResults) != 0;
         }
         this._tempLayerContactFilter.useNormalAngle = false;
-        return flag;
+        return onSlope;
     }
 
     public Vector2 GetGroundNormal(Collider2D requiredCollider = null, bool includeIgnoredColliders = false, float maxDistance = 10f, float widthOverride = -1f)
@@ -544,12 +544,12 @@ public class PhysicsManager : MonoBehaviour
     {
         get
         {
-            float num = 1f;
+            float speedModifier = 1f;
             foreach(PhysicsModifier modifier in this._modifiers)
             {
-                num *= modifier._speedModifier;
+                speedModifier *= modifier._speedModifier;
             }
-            return num;
+            return speedModifier;
         }
     }
     public bool isGroundSliding
@@ -619,8 +619,8 @@ public class PhysicsManager : MonoBehaviour
         }
         set
         {
-            Vector2 vector2 = value + ((Vector2) this._rigidBody.transform.position - this.feetPosition);
-            this._rigidBody.transform.position = new Vector3(vector2.x, vector2.y, this._rigidBody.transform.position.z);
+            Vector2 newPosition = value + ((Vector2) this._rigidBody.transform.position - this.feetPosition);
+            this._rigidBody.transform.position = new Vector3(newPosition.x, newPosition.y, this._rigidBody.transform.position.z);
         }
     }
     public Vector2 currentVelocity
