@@ -17,7 +17,7 @@ public class PlayerOneWayPlatformManager : OneWayPlatformManager
     protected override void FixedUpdate()
     {
         bool flag = false;
-        if((UnityEngine.Object)this._playerBehaviourManager._lastBehaviour != (UnityEngine.Object)null)
+        if(this._playerBehaviourManager._lastBehaviour != null)
         {
             if(this._playerBehaviourManager._lastBehaviour._priority > this._dropdownPriority)
             {
@@ -29,7 +29,7 @@ public class PlayerOneWayPlatformManager : OneWayPlatformManager
             }
         }
         this._ignoreAllPassthrough = this._automaticPassthrough;
-        if(!this._ignoreAllPassthrough & flag && ((UnityEngine.Object)this._playerBehaviourManager._controller != (UnityEngine.Object)null && (double)this._playerBehaviourManager._controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y <= -0.699999988079071 && this._playerBehaviourManager._controller.GetAction(InputType.JUMP)))
+        if(!this._ignoreAllPassthrough & flag && (this._playerBehaviourManager._controller != null && this._playerBehaviourManager._controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y <= -0.7f && this._playerBehaviourManager._controller.GetAction(InputType.JUMP)))
         {
             this._ignoreAllPassthrough = true;
         }
