@@ -16,20 +16,20 @@ public class PlayerOneWayPlatformManager : OneWayPlatformManager
 
     protected override void FixedUpdate()
     {
-        bool flag = false;
+        bool dropdownAllowed = false;
         if(this._playerBehaviourManager._lastBehaviour != null)
         {
             if(this._playerBehaviourManager._lastBehaviour._priority > this._dropdownPriority)
             {
-                flag = true;
+                dropdownAllowed = true;
             }
             else if(this._playerBehaviourManager._lastBehaviour._priority == this._dropdownPriority && this._playerBehaviourManager._lastBehaviour._subPriority > this._dropdownSubPriority)
             {
-                flag = true;
+                dropdownAllowed = true;
             }
         }
         this._ignoreAllPassthrough = this._automaticPassthrough;
-        if(!this._ignoreAllPassthrough & flag && (this._playerBehaviourManager._controller != null && this._playerBehaviourManager._controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y <= -0.7f && this._playerBehaviourManager._controller.GetAction(InputType.JUMP)))
+        if(!this._ignoreAllPassthrough & dropdownAllowed && (this._playerBehaviourManager._controller != null && this._playerBehaviourManager._controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).y <= -0.7f && this._playerBehaviourManager._controller.GetAction(InputType.JUMP)))
         {
             this._ignoreAllPassthrough = true;
         }
