@@ -30,18 +30,18 @@ public class RotateToMatchVelocity : MonoBehaviour
 
     public void UpdateRotation()
     {
-        if((UnityEngine.Object)this._rigidbody == (UnityEngine.Object)null)
+        if(this._rigidbody == null)
         {
             this._rigidbody = this.GetComponentInParent<Rigidbody2D>();
         }
         Quaternion quaternion = Quaternion.identity;
         if(this._rigidbody.velocity != Vector2.zero)
         {
-            if((UnityEngine.Object)this._sprite != (UnityEngine.Object)null && this._inverseRotationWhenOpposed)
+            if(this._sprite != null && this._inverseRotationWhenOpposed)
             {
-                if((double)Vector2.Dot(this._rigidbody.velocity, this._baseDirection) < 0.0)
+                if(Vector2.Dot(this._rigidbody.velocity, this._baseDirection) < 0f)
                 {
-                    quaternion = Quaternion.FromToRotation((Vector3) (-this._baseDirection), (Vector3) this._rigidbody.velocity);
+                    quaternion = Quaternion.FromToRotation(-this._baseDirection, this._rigidbody.velocity);
                     if(this._flipWhenDirectionOpposed)
                     {
                         this._sprite.FlipX = true;
@@ -49,7 +49,7 @@ public class RotateToMatchVelocity : MonoBehaviour
                 }
                 else
                 {
-                    quaternion = Quaternion.FromToRotation((Vector3) this._baseDirection, (Vector3) this._rigidbody.velocity);
+                    quaternion = Quaternion.FromToRotation(this._baseDirection, this._rigidbody.velocity);
                     if(this._flipWhenDirectionOpposed)
                     {
                         this._sprite.FlipX = false;
@@ -58,7 +58,7 @@ public class RotateToMatchVelocity : MonoBehaviour
             }
             else
             {
-                quaternion = Quaternion.FromToRotation((Vector3) this._baseDirection, (Vector3) this._rigidbody.velocity);
+                quaternion = Quaternion.FromToRotation(this._baseDirection, this._rigidbody.velocity);
             }
             if(this._onlyRotateSprite)
             {
@@ -78,13 +78,13 @@ public class RotateToMatchVelocity : MonoBehaviour
 
     private void OnDisable()
     {
-        if((UnityEngine.Object)this._sprite != (UnityEngine.Object)null && this._onlyRotateSprite)
+        if(this._sprite != null && this._onlyRotateSprite)
         {
             this._sprite.transform.rotation = Quaternion.identity;
         }
         else
         {
-            if(!((UnityEngine.Object)this._rigidbody != (UnityEngine.Object)null))
+            if(this._rigidbody == null)
             {
                 return;
             }
