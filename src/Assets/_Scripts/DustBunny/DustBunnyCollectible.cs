@@ -86,7 +86,7 @@ public class DustBunnyCollectible : MonoBehaviour
         if (!_collected)
         {
             Character character = collision.transform.root.GetComponentInChildren<Character>();
-            if ((character != null && character.gameObject.tag == "Player") || collision.gameObject.layer == 30)
+            if ((character != null && character.gameObject.tag == "Player") || collision.gameObject.layer == (int)LayerType.PLAYER_COLLECT)
             {
                 _collected = true;
                 StartCoroutine(Collect(collision.transform));

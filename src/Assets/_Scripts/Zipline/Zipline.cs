@@ -57,7 +57,7 @@ public class Zipline : MonoBehaviour
 		_contactFilter.NoFilter();
 		_contactFilter.useTriggers = true;
 
-		_filter.SetLayerMask(GameUtil.GetLayerMaskFromLayer(10));
+		_filter.SetLayerMask(GameUtil.GetLayerMaskFromLayer((int)LayerType.LEVEL_BOUND));
 		_filter.useLayerMask = true;
 		_filter.useTriggers = true;
 	}

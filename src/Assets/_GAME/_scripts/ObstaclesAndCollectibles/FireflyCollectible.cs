@@ -299,7 +299,7 @@ public class FireflyCollectible : MonoBehaviour {
             Character _characterComponent = collision.transform.root.GetComponentInChildren<Character>();
 
             if ((_characterComponent != null && _characterComponent.gameObject.tag == "Player") 
-                    || collision.gameObject.layer == 30 ) {
+                    || collision.gameObject.layer == (int)LayerType.PLAYER_COLLECT ) {
                 _collected = true;
 
                 if (_pointer != null) {

@@ -44,7 +44,7 @@ public class JumperAIController : AIController
 
             if (_toWaypoint.y < -3 && _toWaypoint.y > -800)
             {
-                if (Physics2D.Raycast(_physicsManager.feetPosition + Vector2.down, Vector2.down, 100, 16384).collider != null)
+                if (Physics2D.Raycast(_physicsManager.feetPosition + Vector2.down, Vector2.down, 100, 1 << (int)LayerType.NAVIGATION).collider != null)
                 {
                     _platformManager._automaticPassthrough = true;
                 }

@@ -32,7 +32,7 @@ public class PlantGrowthMultiplier
                     origin.y -= 1000f;
                 }
 
-                int hitCount = Physics2D.RaycastNonAlloc(origin, Vector2.up, _hits, 200f, GameUtil.GetLayerMaskFromLayer(20));
+                int hitCount = Physics2D.RaycastNonAlloc(origin, Vector2.up, _hits, 200f, GameUtil.GetLayerMaskFromLayer((int)LayerType.COLLIDE_BUILDING_ONLY));
                 for (int i = 0; i < hitCount; i++)
                 {
                     //Ignore the structure the plant stands on
