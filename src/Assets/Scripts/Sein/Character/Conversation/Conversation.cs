@@ -183,7 +183,7 @@ public class Conversation : ScriptableObject
 	{
 		get
 		{
-			UpdateTextList((string)locText);
+			UpdateTextList(locText);
 			return texts;
 		}
 		set
@@ -323,7 +323,7 @@ public class Conversation : ScriptableObject
 			}
 			if (conversationEffect.addConversationTimer)
 			{
-				GameUtil.EventManager.FireEvent(GameEventType.START_CONVERSATION_DELAY, new ConversationDelayEventParams(this, (float)conversationEffect.timeToWait, conversationEffect.autoProgressAfterWait));
+				GameUtil.EventManager.FireEvent(GameEventType.START_CONVERSATION_DELAY, new ConversationDelayEventParams(this, conversationEffect.timeToWait, conversationEffect.autoProgressAfterWait));
 			}
 			if (conversationEffect.blockEvent != 0)
 			{
@@ -334,10 +334,10 @@ public class Conversation : ScriptableObject
 			{
 				Inventory inventoryBySpiritType = GameUtil.GetInventoryBySpiritType(conversationEffect.transferItemFromInventory);
 				Inventory inventoryBySpiritType2 = GameUtil.GetInventoryBySpiritType(conversationEffect.transferItemToInventory);
-				if ((bool)inventoryBySpiritType)
+				if (inventoryBySpiritType != null)
 				{
 					List<ItemStack> filteredItems = inventoryBySpiritType.GetFilteredItems(conversationEffect.transferFilter);
-					if ((bool)inventoryBySpiritType2)
+					if (inventoryBySpiritType2 != null)
 					{
 						inventoryBySpiritType2.AddItems(filteredItems);
 						if (inventoryBySpiritType2 == GameUtil.MainInventory)
