@@ -241,7 +241,7 @@ public class Conversation : ScriptableObject
 	{
 		if (!isInterrupted)
 		{
-			if (occurance != 0)
+			if (occurance != ConversationOccurance.ALWAYS)
 			{
 				SaveManager.GetInstance().CurrentSaveGame.SavePlayedConversation(this);
 			}
@@ -261,27 +261,27 @@ public class Conversation : ScriptableObject
 			{
 				continue;
 			}
-			if (conversationEffect.rememberOccurance && this.occurance != 0)
+			if (conversationEffect.rememberOccurance && this.occurance != ConversationOccurance.ALWAYS)
 			{
 				SaveManager.GetInstance().CurrentSaveGame.SavePlayedConversation(this);
 			}
-			if (conversationEffect.addGameFlag != 0)
+			if (conversationEffect.addGameFlag != GameFlag.NONE)
 			{
 				GameFlagManager.GetInstance().AddFlag(conversationEffect.addGameFlag, conversationEffect.isTempFlag);
 			}
-			if (conversationEffect.removeGameFlag != 0)
+			if (conversationEffect.removeGameFlag != GameFlag.NONE)
 			{
 				GameFlagManager.GetInstance().RemoveFlag(conversationEffect.removeGameFlag);
 			}
-			if (conversationEffect.addStatusFlag.flag != 0 && conversationEffect.addStatusFlag.spirit != 0)
+			if (conversationEffect.addStatusFlag.flag != StatusFlag.NONE && conversationEffect.addStatusFlag.spirit != SpiritType.NONE)
 			{
 				SpiritsStateManager.GetInstance().AddFlag(conversationEffect.addStatusFlag.spirit, conversationEffect.addStatusFlag.flag);
 			}
-			if (conversationEffect.removeStatusFlag.flag != 0 && conversationEffect.removeStatusFlag.spirit != 0)
+			if (conversationEffect.removeStatusFlag.flag != StatusFlag.NONE && conversationEffect.removeStatusFlag.spirit != SpiritType.NONE)
 			{
 				SpiritsStateManager.GetInstance().RemoveFlag(conversationEffect.removeStatusFlag.spirit, conversationEffect.removeStatusFlag.flag);
 			}
-			if (conversationEffect.fireEvent != 0)
+			if (conversationEffect.fireEvent != GameEventType.NONE)
 			{
 				GameUtil.EventManager.FireEvent(conversationEffect.fireEvent, new GenericGameEventParams(conversationEffect.eventInfo));
 			}
@@ -325,12 +325,12 @@ public class Conversation : ScriptableObject
 			{
 				GameUtil.EventManager.FireEvent(GameEventType.START_CONVERSATION_DELAY, new ConversationDelayEventParams(this, conversationEffect.timeToWait, conversationEffect.autoProgressAfterWait));
 			}
-			if (conversationEffect.blockEvent != 0)
+			if (conversationEffect.blockEvent != GameEventType.NONE)
 			{
 				GameUtil.EventManager.FireEvent(GameEventType.START_CONVERSATION_EVENT_BLOCK, new ConversationEventBlockParam(this, conversationEffect.blockEvent, conversationEffect.blockEventInfo, conversationEffect.autoProgressWhenUnblocked));
 			}
 			
-			if (conversationEffect.transferItemFromInventory != 0)
+			if (conversationEffect.transferItemFromInventory != SpiritType.NONE)
 			{
 				Inventory inventoryBySpiritType = GameUtil.GetInventoryBySpiritType(conversationEffect.transferItemFromInventory);
 				Inventory inventoryBySpiritType2 = GameUtil.GetInventoryBySpiritType(conversationEffect.transferItemToInventory);
@@ -354,7 +354,7 @@ public class Conversation : ScriptableObject
 					}
 				}
 			}
-			if (!_doNotChangeLookAtIfUndefined || conversationEffect._changeLookAt != 0)
+			if (!_doNotChangeLookAtIfUndefined || conversationEffect._changeLookAt != CharacterLookAt.UNDEFINED)
 			{
 				_activeLookAt = conversationEffect._changeLookAt;
 			}
