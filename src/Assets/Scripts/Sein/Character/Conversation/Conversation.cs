@@ -214,16 +214,16 @@ public class Conversation : ScriptableObject
 	public void UpdateTextList(string src)
 	{
 		texts.Clear();
-		string[] array = src.Split('\n');
-		foreach (string text in array)
+		string[] lines = src.Split('\n');
+		foreach (string line in lines)
 		{
-			if (text.Length == 1 && text == "…")
+			if (line.Length == 1 && line == "…")
 			{
-				texts.Add(text + " ");
+				texts.Add(line + " ");
 			}
-			else if (text != "" && !string.IsNullOrEmpty(text) && text.Length > 1)
+			else if (line != "" && !string.IsNullOrEmpty(line) && line.Length > 1)
 			{
-				texts.Add(text);
+				texts.Add(line);
 			}
 		}
 	}
@@ -332,15 +332,15 @@ public class Conversation : ScriptableObject
 			
 			if (conversationEffect.transferItemFromInventory != SpiritType.NONE)
 			{
-				Inventory inventoryBySpiritType = GameUtil.GetInventoryBySpiritType(conversationEffect.transferItemFromInventory);
-				Inventory inventoryBySpiritType2 = GameUtil.GetInventoryBySpiritType(conversationEffect.transferItemToInventory);
-				if (inventoryBySpiritType != null)
+				Inventory sourceInventory = GameUtil.GetInventoryBySpiritType(conversationEffect.transferItemFromInventory);
+				Inventory targetInventory = GameUtil.GetInventoryBySpiritType(conversationEffect.transferItemToInventory);
+				if (sourceInventory != null)
 				{
-					List<ItemStack> filteredItems = inventoryBySpiritType.GetFilteredItems(conversationEffect.transferFilter);
-					if (inventoryBySpiritType2 != null)
+					List<ItemStack> filteredItems = sourceInventory.GetFilteredItems(conversationEffect.transferFilter);
+					if (targetInventory != null)
 					{
-						inventoryBySpiritType2.AddItems(filteredItems);
-						if (inventoryBySpiritType2 == GameUtil.MainInventory)
+						targetInventory.AddItems(filteredItems);
+						if (targetInventory == GameUtil.MainInventory)
 						{
 							foreach (ItemStack item in filteredItems)
 							{
@@ -348,9 +348,9 @@ public class Conversation : ScriptableObject
 							}
 						}
 					}
-					foreach (ItemStack item2 in filteredItems)
+					foreach (ItemStack item in filteredItems)
 					{
-						inventoryBySpiritType.RemoveStack(item2);
+						sourceInventory.RemoveStack(item);
 					}
 				}
 			}
@@ -371,26 +371,26 @@ public class Conversation : ScriptableObject
 
 	public HashSet<string> GetAllNonFlowEventIds()
 	{
-		HashSet<string> hashSet = new HashSet<string>();
+		HashSet<string> eventIds = new HashSet<string>();
 		foreach (ConversationEffect conversationEffect in conversationEffects)
 		{
-			if (!hashSet.Contains(conversationEffect.id))
+			if (!eventIds.Contains(conversationEffect.id))
 			{
-				hashSet.Add(conversationEffect.id);
+				eventIds.Add(conversationEffect.id);
 			}
 		}
-		hashSet.Remove("begin");
-		hashSet.Remove("end");
-		hashSet.Remove("clean");
+		eventIds.Remove("begin");
+		eventIds.Remove("end");
+		eventIds.Remove("clean");
 		if (!string.IsNullOrEmpty(_yesAnswer.effectId))
 		{
-			hashSet.Remove(_yesAnswer.effectId);
+			eventIds.Remove(_yesAnswer.effectId);
 		}
 		if (!string.IsNullOrEmpty(_noAnswer.effectId))
 		{
-			hashSet.Remove(_noAnswer.effectId);
+			eventIds.Remove(_noAnswer.effectId);
 		}
-		return hashSet;
+		return eventIds;
 	}
 
 	private bool ChainConversationCanOccur(Conversation conversation)
@@ -423,21 +423,21 @@ public class Conversation : ScriptableObject
 			}
 			return _chainConversation;
 		}
-		List<Conversation> list = new List<Conversation>();
+		List<Conversation> candidates = new List<Conversation>();
 		if (ChainConversationCanOccur(_chainConversation))
 		{
-			list.Add(_chainConversation);
+			candidates.Add(_chainConversation);
 		}
 		for (int j = 0; j < _conditionalChainConversations.Count; j++)
 		{
 			if (ChainConversationCanOccur(_conditionalChainConversations[j].conversation) && _conditionalChainConversations[j].condition.Evaluate())
 			{
-				list.Add(_conditionalChainConversations[j].conversation);
+				candidates.Add(_conditionalChainConversations[j].conversation);
 			}
 		}
-		if (list.Count > 0)
+		if (candidates.Count > 0)
 		{
-			return list[Random.Range(0, list.Count)];
+			return candidates[Random.Range(0, candidates.Count)];
 		}
 		return null;
 	}
