@@ -98,28 +98,28 @@ public class ColorBlendWithFlagCounter : MonoBehaviour, IFlagListener
 
 	private void CheckFlags()
 	{
-		float num = 0f;
+		float setFlagRatio = 0f;
 		foreach (SearchableGameFlag observedFlag in _observedFlags)
 		{
 			if (GameFlagManager.GetInstance().HasFlag(observedFlag))
 			{
-				num += 1f;
+				setFlagRatio += 1f;
 			}
 		}
-		num = ((_observedFlags.Count != 0) ? (num / (float)_observedFlags.Count) : 0f);
-		Color b = Color.Lerp(_fromColor, _toColor, num);
+		setFlagRatio = ((_observedFlags.Count != 0) ? (setFlagRatio / (float)_observedFlags.Count) : 0f);
+		Color blendedColor = Color.Lerp(_fromColor, _toColor, setFlagRatio);
 		_meshFilters = _meshFilters.Where((MeshFilter p) => p.GetComponent<tk2dBaseSprite>() == null && p.GetComponent<TextMeshPro>() == null && p.mesh.colors.Length != 0).ToArray();
 		if (!_onlyBlendMaterial)
 		{
 			tk2dBaseSprite[] tk2dBaseSprites = _tk2dBaseSprites;
 			foreach (tk2dBaseSprite tk2dBaseSprite in tk2dBaseSprites)
 			{
-				tk2dBaseSprite.color = RestrictColorChange(tk2dBaseSprite.color, b);
+				tk2dBaseSprite.color = RestrictColorChange(tk2dBaseSprite.color, blendedColor);
 			}
 			SpriteRenderer[] spriteRenderers = _spriteRenderers;
 			foreach (SpriteRenderer spriteRenderer in spriteRenderers)
 			{
-				spriteRenderer.color = RestrictColorChange(spriteRenderer.color, b);
+				spriteRenderer.color = RestrictColorChange(spriteRenderer.color, blendedColor);
 			}
 			MeshFilter[] meshFilters = _meshFilters;
 			foreach (MeshFilter meshFilter in meshFilters)
@@ -128,41 +128,41 @@ public class ColorBlendWithFlagCounter : MonoBehaviour, IFlagListener
 				if (mesh != null)
 				{
 					Vector3[] vertices = mesh.vertices;
-					Color32[] array = mesh.colors32;
+					Color32[] vertexColors = mesh.colors32;
 					for (int k = 0; k < vertices.Length; k++)
 					{
-						array[k] = RestrictColorChange(array[k], b);
+						vertexColors[k] = RestrictColorChange(vertexColors[k], blendedColor);
 					}
-					mesh.colors32 = array;
+					mesh.colors32 = vertexColors;
 				}
 			}
 			TextMesh[] textMeshes = _textMeshes;
 			foreach (TextMesh textMesh in textMeshes)
 			{
-				textMesh.color = RestrictColorChange(textMesh.color, b);
+				textMesh.color = RestrictColorChange(textMesh.color, blendedColor);
 			}
 			TextMeshPro[] textMeshesPro = _textMeshesPro;
 			foreach (TextMeshPro textMeshPro in textMeshesPro)
 			{
-				textMeshPro.color = RestrictColorChange(textMeshPro.color, b);
+				textMeshPro.color = RestrictColorChange(textMeshPro.color, blendedColor);
 			}
 			Text[] texts = _texts;
 			foreach (Text text in texts)
 			{
-				text.canvasRenderer.SetColor(RestrictColorChange(text.canvasRenderer.GetColor(), b));
+				text.canvasRenderer.SetColor(RestrictColorChange(text.canvasRenderer.GetColor(), blendedColor));
 			}
 			Image[] images = _images;
 			foreach (Image image in images)
 			{
-				image.canvasRenderer.SetColor(RestrictColorChange(image.canvasRenderer.GetColor(), b));
+				image.canvasRenderer.SetColor(RestrictColorChange(image.canvasRenderer.GetColor(), blendedColor));
 			}
 		}
 		else
 		{
 			tk2dBaseSprite[] tk2dBaseSprites = _tk2dBaseSprites;
-			foreach (tk2dBaseSprite tk2dBaseSprite2 in tk2dBaseSprites)
+			foreach (tk2dBaseSprite tk2dBaseSprite in tk2dBaseSprites)
 			{
-				tk2dBaseSprite2.CachedRenderer.material.SetColor("_ColorMult", RestrictColorChange(tk2dBaseSprite2.color, b));
+				tk2dBaseSprite.CachedRenderer.material.SetColor("_ColorMult", RestrictColorChange(tk2dBaseSprite.color, blendedColor));
 			}
 		}
 	}
