@@ -106,23 +106,20 @@ public class ColorBlendWithFlagCounter : MonoBehaviour, IFlagListener
 				setFlagRatio += 1f;
 			}
 		}
-		setFlagRatio = ((_observedFlags.Count != 0) ? (setFlagRatio / (float)_observedFlags.Count) : 0f);
+		setFlagRatio = ((_observedFlags.Count != 0) ? (setFlagRatio / _observedFlags.Count) : 0f);
 		Color blendedColor = Color.Lerp(_fromColor, _toColor, setFlagRatio);
 		_meshFilters = _meshFilters.Where((MeshFilter p) => p.GetComponent<tk2dBaseSprite>() == null && p.GetComponent<TextMeshPro>() == null && p.mesh.colors.Length != 0).ToArray();
 		if (!_onlyBlendMaterial)
 		{
-			tk2dBaseSprite[] tk2dBaseSprites = _tk2dBaseSprites;
-			foreach (tk2dBaseSprite tk2dBaseSprite in tk2dBaseSprites)
+			foreach (tk2dBaseSprite tk2dBaseSprite in _tk2dBaseSprites)
 			{
 				tk2dBaseSprite.color = RestrictColorChange(tk2dBaseSprite.color, blendedColor);
 			}
-			SpriteRenderer[] spriteRenderers = _spriteRenderers;
-			foreach (SpriteRenderer spriteRenderer in spriteRenderers)
+			foreach (SpriteRenderer spriteRenderer in _spriteRenderers)
 			{
 				spriteRenderer.color = RestrictColorChange(spriteRenderer.color, blendedColor);
 			}
-			MeshFilter[] meshFilters = _meshFilters;
-			foreach (MeshFilter meshFilter in meshFilters)
+			foreach (MeshFilter meshFilter in _meshFilters)
 			{
 				Mesh mesh = meshFilter.mesh;
 				if (mesh != null)
@@ -136,31 +133,26 @@ public class ColorBlendWithFlagCounter : MonoBehaviour, IFlagListener
 					mesh.colors32 = vertexColors;
 				}
 			}
-			TextMesh[] textMeshes = _textMeshes;
-			foreach (TextMesh textMesh in textMeshes)
+			foreach (TextMesh textMesh in _textMeshes)
 			{
 				textMesh.color = RestrictColorChange(textMesh.color, blendedColor);
 			}
-			TextMeshPro[] textMeshesPro = _textMeshesPro;
-			foreach (TextMeshPro textMeshPro in textMeshesPro)
+			foreach (TextMeshPro textMeshPro in _textMeshesPro)
 			{
 				textMeshPro.color = RestrictColorChange(textMeshPro.color, blendedColor);
 			}
-			Text[] texts = _texts;
-			foreach (Text text in texts)
+			foreach (Text text in _texts)
 			{
 				text.canvasRenderer.SetColor(RestrictColorChange(text.canvasRenderer.GetColor(), blendedColor));
 			}
-			Image[] images = _images;
-			foreach (Image image in images)
+			foreach (Image image in _images)
 			{
 				image.canvasRenderer.SetColor(RestrictColorChange(image.canvasRenderer.GetColor(), blendedColor));
 			}
 		}
 		else
 		{
-			tk2dBaseSprite[] tk2dBaseSprites = _tk2dBaseSprites;
-			foreach (tk2dBaseSprite tk2dBaseSprite in tk2dBaseSprites)
+			foreach (tk2dBaseSprite tk2dBaseSprite in _tk2dBaseSprites)
 			{
 				tk2dBaseSprite.CachedRenderer.material.SetColor("_ColorMult", RestrictColorChange(tk2dBaseSprite.color, blendedColor));
 			}
