@@ -30,9 +30,9 @@ public class RecipeBookDisplay : InteractionResponse {
 			recipes.RemoveAll((RecipeKnowledge a) => a._stages[0].output.properties.Contains(ItemProperty.DLC1));
 		}
 		recipes.Sort(delegate (RecipeKnowledge a, RecipeKnowledge b) {
-			int num = RecipeBookDisplay.GetSortingValue(a._stages[0].output);
-			int value = RecipeBookDisplay.GetSortingValue(b._stages[0].output);
-			return num.CompareTo(value);
+			int sortingValueA = RecipeBookDisplay.GetSortingValue(a._stages[0].output);
+			int sortingValueB = RecipeBookDisplay.GetSortingValue(b._stages[0].output);
+			return sortingValueA.CompareTo(sortingValueB);
 		});
 		this._castedSelector.Set(recipes);
 		this._castedSelector.EnableAll();
@@ -44,10 +44,10 @@ public class RecipeBookDisplay : InteractionResponse {
 	}
 
 	public static int GetSortingValue(ItemData item) {
-		int num = item.glimValue;
+		int sortingValue = item.glimValue;
 		if (!item.properties.Contains(ItemProperty.EDIBLE) || item.properties.Contains(ItemProperty.DISGUSTING)) {
-			num += 1000000;
+			sortingValue += 1000000;
 		}
-		return num;
+		return sortingValue;
 	}
 }
