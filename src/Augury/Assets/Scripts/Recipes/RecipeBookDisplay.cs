@@ -25,8 +25,7 @@ public class RecipeBookDisplay : InteractionResponse {
 		this._recipeSelector.Show();
 		this._recipeSelector.Focus(base.interactingCharacter._controller);
 		List<RecipeKnowledge> recipes = new List<RecipeKnowledge>(this._recipeTable._recipes);
-		bool flag = !GameFlagManager.GetInstance().HasFlag(GameFlag.UNLOCK_DLC1);
-		if (flag) {
+		if (!GameFlagManager.GetInstance().HasFlag(GameFlag.UNLOCK_DLC1)) {
 			recipes.RemoveAll((RecipeKnowledge a) => a._stages[0].output.properties.Contains(ItemProperty.DLC1));
 		}
 		recipes.Sort(delegate (RecipeKnowledge a, RecipeKnowledge b) {
