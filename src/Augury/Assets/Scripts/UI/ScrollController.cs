@@ -18,18 +18,18 @@ public class ScrollController : MonoBehaviour {
 
 	private void Update() {
 		if (base.gameObject.activeSelf) {
-			float num = 0f;
-			float y = this._controller.GetRawDirection(InputType.HORIZONTAL, InputType.VERTICAL).y;
-			if (y != 0f) {
-				num = -y * this._scrollRect.scrollSensitivity * Time.deltaTime * this._scrollingSpeedMultiplier;
+			float scrollDelta = 0f;
+			float inputY = this._controller.GetRawDirection(InputType.HORIZONTAL, InputType.VERTICAL).y;
+			if (inputY != 0f) {
+				scrollDelta = -inputY * this._scrollRect.scrollSensitivity * Time.deltaTime * this._scrollingSpeedMultiplier;
 			}
-			float y2 = Input.mouseScrollDelta.y;
-			if (y2 != 0f) {
-				num = -y2 * this._scrollRect.scrollSensitivity * Time.deltaTime * this._scrollingSpeedMultiplier;
+			float mouseScrollY = Input.mouseScrollDelta.y;
+			if (mouseScrollY != 0f) {
+				scrollDelta = -mouseScrollY * this._scrollRect.scrollSensitivity * Time.deltaTime * this._scrollingSpeedMultiplier;
 			}
-			if (num != 0f) {
-				float num2 = (this._scrollRect.content.anchoredPosition.y + num) / (this._scrollRect.content.rect.height - this._scrollRect.viewport.rect.height);
-				this._scrollRect.verticalScrollbar.value = Mathf.Clamp(1f - num2, 0f, 1f);
+			if (scrollDelta != 0f) {
+				float scrollProgress = (this._scrollRect.content.anchoredPosition.y + scrollDelta) / (this._scrollRect.content.rect.height - this._scrollRect.viewport.rect.height);
+				this._scrollRect.verticalScrollbar.value = Mathf.Clamp(1f - scrollProgress, 0f, 1f);
 			}
 			if (this._scrollRect.verticalScrollbar.value <= 0.01) {
 				this._scrollRect.verticalScrollbar.value = 0.011f;
