@@ -108,16 +108,16 @@ public class ApplyControllersAssignationMenuAction : BaseMenuAction
       foreach (Rewired.Player player in Rewired.ReInput.players.Players)
         player.controllers.ClearAllControllers();
       Dictionary<int, ControllersManager.ControllerType> currentAssignation = GameUtil.ControllersManager.GetCurrentAssignation();
-      Dictionary<int, ControllersManager.ControllerType> dictionary = new Dictionary<int, ControllersManager.ControllerType>();
+      Dictionary<int, ControllersManager.ControllerType> unboundAssignations = new Dictionary<int, ControllersManager.ControllerType>();
       List<Rewired.Joystick> unassignedJoysticks = GameUtil.ControllersManager.GetUnassignedJoysticks();
       List<SaveOptions.PlayerControllersBinding> playersControllersBinding = SaveManager.GetInstance().GetSaveOptions._playersControllersBinding;
-      int num = 0;
+      int unassignedPlayerCount = 0;
       foreach (KeyValuePair<int, ControllersManager.ControllerType> keyValuePair in currentAssignation)
       {
         if (keyValuePair.Value == ControllersManager.ControllerType.NONE)
-          ++num;
+          ++unassignedPlayerCount;
       }
-      if (num >= 2)
+      if (unassignedPlayerCount >= 2)
         currentAssignation[0] = ControllersManager.ControllerType.KEYBOARD;
       foreach (KeyValuePair<int, ControllersManager.ControllerType> entry in currentAssignation)
       {
@@ -125,7 +125,7 @@ public class ApplyControllersAssignationMenuAction : BaseMenuAction
         SaveOptions.PlayerControllersBinding binding = playersControllersBinding.Find(p => p._playerId == item.Key);
         if (binding == null)
         {
-          dictionary.Add(item.Key, item.Value);
+          unboundAssignations.Add(item.Key, item.Value);
         }
         else
         {
@@ -156,12 +156,12 @@ public class ApplyControllersAssignationMenuAction : BaseMenuAction
                 unassignedJoysticks.Remove(joystick);
                 break;
               }
-              dictionary.Add(item.Key, item.Value);
+              unboundAssignations.Add(item.Key, item.Value);
               break;
           }
         }
       }
-      foreach (KeyValuePair<int, ControllersManager.ControllerType> keyValuePair in dictionary)
+      foreach (KeyValuePair<int, ControllersManager.ControllerType> keyValuePair in unboundAssignations)
       {
         Rewired.Joystick joystick = unassignedJoysticks.Count == 0 ? null : unassignedJoysticks[0];
         switch (keyValuePair.Value)
