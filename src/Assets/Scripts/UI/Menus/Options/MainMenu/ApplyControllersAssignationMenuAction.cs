@@ -191,7 +191,6 @@ public class ApplyControllersAssignationMenuAction : BaseMenuAction
         playerControllersBinding._joystick = player.controllers.joystickCount > 0 ? player.controllers.Joysticks[0].hardwareTypeGuid : System.Guid.Empty;
         if (player.id == 0 && _resetKeyboard)
         {
-          _ = playerControllersBinding._joystick;
           playerControllersBinding._hasKeyboard = false;
           _resetKeyboard = false;
         }
