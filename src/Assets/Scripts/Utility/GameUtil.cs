@@ -342,9 +342,9 @@ public class GameUtil {
 
     public static GameEventManager EventManager { get => _eventManager; set => _eventManager = value; }
 
-    private static ZoneTextManager _showTitleText;
+    private static ZoneTextManager _zoneTextManager;
 
-    public static ZoneTextManager ZoneTextManager { get => _showTitleText; set => _showTitleText = value; }
+    public static ZoneTextManager ZoneTextManager { get => _zoneTextManager; set => _zoneTextManager = value; }
 
     private static VoiceoverManager _voiceoverManager;
 
