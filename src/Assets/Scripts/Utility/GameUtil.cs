@@ -1009,9 +1009,9 @@ public class GameUtil {
 
     public static void ReplaceGlyphs(int playerId, TMP_Text textMeshPro, string text) {
         Rewired.Joystick joystick = ReInput.players.GetPlayer(playerId).controllers.joystickCount == 0 ? null : ReInput.players.GetPlayer(playerId).controllers.Joysticks[0];
-        bool hasMoreSearches = false;
+        bool allTagsReplaced = false;
 
-        while (!hasMoreSearches) {
+        while (!allTagsReplaced) {
             string keyCommandName = Regex.Match(text, @"\$([^$]*)\$").Groups[1].Value;
 
             if (!string.IsNullOrEmpty(keyCommandName)) {
@@ -1049,7 +1049,7 @@ public class GameUtil {
                     text = text.Replace("$" + keyCommandName + "$", GlyphsManager.GetKeyName(playerId, keyCommandName));
                 }
             } else {
-                hasMoreSearches = true;
+                allTagsReplaced = true;
             }
         }
         textMeshPro.text = text;
@@ -1061,9 +1061,9 @@ public class GameUtil {
             joystick = controller as Joystick;
         }
 
-        bool hasMoreSearches = false;
+        bool allTagsReplaced = false;
 
-        while (!hasMoreSearches) {
+        while (!allTagsReplaced) {
             string keyCommandName = Regex.Match(text, @"\$([^$]*)\$").Groups[1].Value;
 
             if (!string.IsNullOrEmpty(keyCommandName)) {
@@ -1099,7 +1099,7 @@ public class GameUtil {
                     text = text.Replace("$" + keyCommandName + "$", GlyphsManager.GetKeyName(playerId, keyCommandName));
                 }
             } else {
-                hasMoreSearches = true;
+                allTagsReplaced = true;
             }
         }
         textMeshPro.text = text;
