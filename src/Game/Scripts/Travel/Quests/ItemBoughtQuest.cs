@@ -74,13 +74,13 @@ public class ItemBoughtQuest : BaseQuest
         bool validItem = false;
         for (int i = 0; i < p.items.Count; ++i)
         {
-            ItemData id = p.items[i];
-            if (_questSetup.useSpecificItems && _questSetup.validItems.Contains(id))
+            ItemData item = p.items[i];
+            if (_questSetup.useSpecificItems && _questSetup.validItems.Contains(item))
             {
                 _questSetup.currentCount++;
                 validItem = true;
             }
-            else if (!_questSetup.useSpecificItems && id.properties.Any(prop => _questSetup.itemProperties.Contains(prop)))
+            else if (!_questSetup.useSpecificItems && item.properties.Any(prop => _questSetup.itemProperties.Contains(prop)))
             {
                 _questSetup.currentCount++;
                 validItem = true;

@@ -87,18 +87,18 @@ public class ItemCraftingQuest : BaseQuest
         bool validItem = false;
         for (int i = 0; i < p.items.Count; ++i)
         {
-            ItemData id = p.items[i];
-            if (_questSetup.useSpecificItems && _questSetup.validItems.Contains(id))
+            ItemData item = p.items[i];
+            if (_questSetup.useSpecificItems && _questSetup.validItems.Contains(item))
             {
                 _questSetup.currentCount++;
                 validItem = true;
             }
             else if (!_questSetup.useSpecificItems &&
-                id.properties.Any(prop => _questSetup.itemProperties.Contains(prop))
-                && !id.properties.Any(prop => _questSetup.excludedItemProperties.Contains(prop)))
+                item.properties.Any(prop => _questSetup.itemProperties.Contains(prop))
+                && !item.properties.Any(prop => _questSetup.excludedItemProperties.Contains(prop)))
             {
                 if (_questSetup.categories == null || _questSetup.categories.Count == 0
-                || _questSetup.categories.Contains(id.GetCategory()))
+                || _questSetup.categories.Contains(item.GetCategory()))
                 {
                     _questSetup.currentCount++;
                     validItem = true;

@@ -66,9 +66,9 @@ public class MainInventoryCountQuest : BaseQuest
         {
             if (_questSetup.useSpecificItems)
             {
-                foreach (ItemData id in _questSetup.validItems)
+                foreach (ItemData item in _questSetup.validItems)
                 {
-                    if (GameUtil.MainInventory.HasItem(id))
+                    if (GameUtil.MainInventory.HasItem(item))
                         count++;
                 }
             }
@@ -85,9 +85,9 @@ public class MainInventoryCountQuest : BaseQuest
         {
             if (_questSetup.useSpecificItems)
             {
-                foreach (ItemData id in _questSetup.validItems)
+                foreach (ItemData item in _questSetup.validItems)
                 {
-                    count += GameUtil.MainInventory.GetItemCount(id);
+                    count += GameUtil.MainInventory.GetItemCount(item);
                 }
             }
             else if (_questSetup.useFilter)
