@@ -49,10 +49,10 @@ public class ItemGiftQuest : BaseQuest
             _currentItem.ItemGiven -= OnItemGiven;
         }
         _steps.Sort((a, b) => { return b.count.CompareTo(a.count); });
-        var item = _steps.Find(p => p.count <= _currentCount + 1);
-        if (item != null)
+        var step = _steps.Find(p => p.count <= _currentCount + 1);
+        if (step != null)
         {
-            _currentItem = item.item;
+            _currentItem = step.item;
             _spiritState.AddSpecialItemReaction(_currentItem);
             _currentItem.ItemGiven += OnItemGiven;
         }
