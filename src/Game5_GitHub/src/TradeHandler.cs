@@ -280,16 +280,16 @@ public abstract class TradeHandler : MonoBehaviour
     public void SetPrompts()
     {
         if(overrideCommitPrompt)
-            OverrideCommitText((string)locOverrideCommitText);
+            OverrideCommitText(locOverrideCommitText);
         
         if (overrideTradePrompt)
-            OverrideTradeText((string)locOverrideTradeText);
+            OverrideTradeText(locOverrideTradeText);
         
         if (overrideTargetWindowTitle)
-            OverrideTargetWindowTitle((string)locOverrideTargetWindowTitleText);
+            OverrideTargetWindowTitle(locOverrideTargetWindowTitleText);
         
         if (overrideCategoryTitle)
-            OverrideCategoryTitle((string)locOverrideCategoryTitleText);
+            OverrideCategoryTitle(locOverrideCategoryTitleText);
     }
     #endregion
 }
