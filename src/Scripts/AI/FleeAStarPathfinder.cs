@@ -8,7 +8,7 @@ public class FleeAStarPathfinder : AStarPathfinder {
     private ContactFilter2D _filter;
     private void Awake() {
         _filter = new ContactFilter2D();
-        _filter.SetLayerMask(GameUtil.GetLayerMaskFromLayer(13));
+        _filter.SetLayerMask(GameUtil.GetLayerMaskFromLayer((int)LayerType.COLLIDE_PLAYER_ONLY));
     }
 
     protected override IEnumerator Search(BasePathfinder.IAgent agent, List<BasePathfinder.Waypoint> waypoints) {
@@ -20,18 +20,18 @@ public class FleeAStarPathfinder : AStarPathfinder {
         HashSet<SearchNode> closedSet = new HashSet<SearchNode>();
         PriorityQueue<float, SearchNode> openSet = new PriorityQueue<float, SearchNode>();
 
-        RaycastHit2D anyHit = Physics2D.CircleCast(startPosition, 0.5f, Vector2.zero, 0f, 16384);
+        RaycastHit2D anyHit = Physics2D.CircleCast(startPosition, 0.5f, Vector2.zero, 0f, 1 << (int)LayerType.NAVIGATION);
         RaycastHit2D startHit = Physics2D.Raycast(startPosition, anyHit.point - (Vector2)startPosition,
-            0.5f, 16384);
+            0.5f, 1 << (int)LayerType.NAVIGATION);
         NavigationGraph.Surface startSurface = graph.GetSurfaceFromCollider(startHit.collider);
         if (startSurface == null) yield break;
         SearchNode startNode = new SearchNode(startHit.point, startSurface, null, null);
         startNode.costSoFar = 0f;
         startNode.totalEstimatedCost = Heuristic(startNode, destinationPosition);
 
-        anyHit = Physics2D.CircleCast(destinationPosition, 0.5f, Vector2.zero, 0f, 16384);
+        anyHit = Physics2D.CircleCast(destinationPosition, 0.5f, Vector2.zero, 0f, 1 << (int)LayerType.NAVIGATION);
         RaycastHit2D destinationHit = Physics2D.Raycast(destinationPosition, anyHit.point - (Vector2)destinationPosition,
-            0.5f, 16384);
+            0.5f, 1 << (int)LayerType.NAVIGATION);
         NavigationGraph.Surface destinationSurface = graph.GetSurfaceFromCollider(destinationHit.collider);
         if (destinationSurface == null) yield break;
         SearchNode destinationNode = new SearchNode(destinationHit.point, destinationSurface, null, null);

@@ -9,12 +9,12 @@ public class FlyingPathfinder : Pathfinder {
 
         List<SurfaceConnection> connections = new List<SurfaceConnection>();
 
-        int overlapCount = Physics2D.OverlapBoxNonAlloc(surface.bounds.center, Vector3.one * 800f, 0f, _touchingColliders, 16384);
+        int overlapCount = Physics2D.OverlapBoxNonAlloc(surface.bounds.center, Vector3.one * 800f, 0f, _touchingColliders, 1 << (int)Layers.Type.EDGE_COLLIDER);
         for (int index = 0; index < overlapCount; ++index) {
             EdgeCollider2D touching = _touchingColliders[index] as EdgeCollider2D;
             if (touching != surface) {
                 Vector2 direction = touching.bounds.center - surface.bounds.center;
-                RaycastHit2D hit = Physics2D.Raycast(surface.bounds.center, direction.normalized, direction.magnitude, 1024);
+                RaycastHit2D hit = Physics2D.Raycast(surface.bounds.center, direction.normalized, direction.magnitude, 1 << (int)LayerType.LEVEL_BOUND);
                 if (hit.collider == null) {
                     SurfaceConnection connection = new SurfaceConnection();
                     connection.otherSurface = touching;

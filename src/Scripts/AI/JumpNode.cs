@@ -13,7 +13,7 @@ public class JumpNode : MonoBehaviour, NavigationGraph.IExternalSurfaceConnectio
     void Update() {
         if(updateConnectionPositions && connection != null) {
             if (cachedStartLocation != jumpStartLocation.position) {
-                RaycastHit2D sourceHit = RaycastNearPoint(jumpStartLocation.position, 16384);
+                RaycastHit2D sourceHit = RaycastNearPoint(jumpStartLocation.position, 1 << (int)LayerType.NAVIGATION);
                 if (sourceHit.collider == connection.source.collider) {
                     connection.sourcePoint = sourceHit.point;
                 }
@@ -23,7 +23,7 @@ public class JumpNode : MonoBehaviour, NavigationGraph.IExternalSurfaceConnectio
                 cachedStartLocation = jumpStartLocation.position;
             }
             if (cachedGoalLocation != jumpGoalLocation.position) {
-                RaycastHit2D destinationHit = RaycastNearPoint(jumpGoalLocation.position, 16384);
+                RaycastHit2D destinationHit = RaycastNearPoint(jumpGoalLocation.position, 1 << (int)LayerType.NAVIGATION);
                 if (destinationHit.collider == connection.destination.collider) {
                     connection.destinationPoint = destinationHit.point;
                 }
@@ -54,8 +54,8 @@ public class JumpNode : MonoBehaviour, NavigationGraph.IExternalSurfaceConnectio
     }
 
     public NavigationGraph.SurfaceConnection RegenerateConnection(NavigationGraph graph) {
-        RaycastHit2D sourceHit = RaycastNearPoint(jumpStartLocation.position, 16384);
-        RaycastHit2D destinationHit = RaycastNearPoint(jumpGoalLocation.position, 16384);
+        RaycastHit2D sourceHit = RaycastNearPoint(jumpStartLocation.position, 1 << (int)LayerType.NAVIGATION);
+        RaycastHit2D destinationHit = RaycastNearPoint(jumpGoalLocation.position, 1 << (int)LayerType.NAVIGATION);
 
         NavigationGraph.Surface sourceSurface = graph.GetSurfaceFromCollider(sourceHit.collider);
         if (sourceSurface == null) return null;
