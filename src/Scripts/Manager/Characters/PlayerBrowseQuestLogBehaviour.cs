@@ -32,17 +32,16 @@ public class PlayerBrowseQuestLogBehaviour : BaseBehaviour
 
     public override bool CanExecute()
     {
-        bool valueOrDefault;
+        bool outsideStartMenu;
         if (LevelTransitioner.GetInstance().CurrentLevel != null)
         {
             LevelSettings currentLevel = LevelTransitioner.GetInstance().CurrentLevel;
-            string str = "StartMenu";
-            valueOrDefault = !currentLevel.IsLevel(in str);
+            string startMenuName = "StartMenu";
+            outsideStartMenu = !currentLevel.IsLevel(in startMenuName);
         }
         else
-            valueOrDefault = false;
-        bool flag = valueOrDefault;
-        return (base.CanExecute() && _manager.physicsManager.isGrounded && !_display.visible && flag && !GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_STELLA_USING_MAP)) && _open.GetInputPositive(controller)
+            outsideStartMenu = false;
+        return (base.CanExecute() && _manager.physicsManager.isGrounded && !_display.visible && outsideStartMenu && !GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_STELLA_USING_MAP)) && _open.GetInputPositive(controller)
             ? true
             : false;
     }
