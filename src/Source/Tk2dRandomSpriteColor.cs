@@ -34,8 +34,8 @@ public class Tk2dRandomSpriteColor : MonoBehaviour
 			}
 			else
 			{
-				float num = ((!_smoothCurve) ? UnityEngine.Random.value : Mathf.SmoothStep(0f, 1f, UnityEngine.Random.value));
-				_sprite.color = Color.Lerp(_color1, _color2, num);
+				float blendAmount = ((!_smoothCurve) ? UnityEngine.Random.value : Mathf.SmoothStep(0f, 1f, UnityEngine.Random.value));
+				_sprite.color = Color.Lerp(_color1, _color2, blendAmount);
 			}
 			_sprite.UpdateRootBaseColor();
 		}

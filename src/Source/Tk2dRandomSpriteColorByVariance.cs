@@ -30,8 +30,8 @@ public class Tk2dRandomSpriteColorByVariance : MonoBehaviour
 		}
 		else
 		{
-			float num = ((!_smoothCurve) ? UnityEngine.Random.value : Mathf.SmoothStep(0f, 1f, UnityEngine.Random.value));
-			_sprite.color = new Color(_sprite.color.r * Mathf.Lerp(1f - _variance, 1f + _variance, num), _sprite.color.g * Mathf.Lerp(1f - _variance, 1f + _variance, num), _sprite.color.b * Mathf.Lerp(1f - _variance, 1f + _variance, num), _sprite.color.a);
+			float blendAmount = ((!_smoothCurve) ? UnityEngine.Random.value : Mathf.SmoothStep(0f, 1f, UnityEngine.Random.value));
+			_sprite.color = new Color(_sprite.color.r * Mathf.Lerp(1f - _variance, 1f + _variance, blendAmount), _sprite.color.g * Mathf.Lerp(1f - _variance, 1f + _variance, blendAmount), _sprite.color.b * Mathf.Lerp(1f - _variance, 1f + _variance, blendAmount), _sprite.color.a);
 		}
 		_sprite.UpdateRootBaseColor();
 	}
