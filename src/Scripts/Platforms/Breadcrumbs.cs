@@ -159,7 +159,7 @@ public class Breadcrumbs : MonoBehaviour
     {
         while (true)
         {
-            RaycastHit2D hit = Physics2D.Raycast(_targetTransform.position, Vector2.down, _maxDistanceFromSolidGround, 16384);
+            RaycastHit2D hit = Physics2D.Raycast(_targetTransform.position, Vector2.down, _maxDistanceFromSolidGround, 1 << (int)LayerType.NAVIGATION);
 
             if (hit.collider != null)
             {
