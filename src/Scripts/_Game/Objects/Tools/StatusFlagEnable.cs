@@ -101,12 +101,12 @@ public class StatusFlagEnable : ObjectEnabler, IStatusFlagListener
 
     private void CheckFlags()
     {
-        bool atLeastOneRequiredPassed = true; //Has to well..everything has to be true.
+        bool allRequiredPassed = true; //Has to well..everything has to be true.
         foreach (var flag in _requiredComplete)
         {
             if (!SpiritsStateManager.GetInstance().HasFlag(_spirit, flag))
             {
-                atLeastOneRequiredPassed = false;
+                allRequiredPassed = false;
             }
         }
 
@@ -114,7 +114,7 @@ public class StatusFlagEnable : ObjectEnabler, IStatusFlagListener
         {
             if (SpiritsStateManager.GetInstance().HasFlag(_spirit, flag))
             {
-                atLeastOneRequiredPassed = false;
+                allRequiredPassed = false;
             }
         }
 
@@ -123,7 +123,7 @@ public class StatusFlagEnable : ObjectEnabler, IStatusFlagListener
         {
             if(obj != null)
             {
-                obj.SetActive(atLeastOneRequiredPassed);
+                obj.SetActive(allRequiredPassed);
             }
         }
 
@@ -132,7 +132,7 @@ public class StatusFlagEnable : ObjectEnabler, IStatusFlagListener
         {
             if(obj != null)
             {
-                obj.SetActive(!atLeastOneRequiredPassed);
+                obj.SetActive(!allRequiredPassed);
             }
         }
     }
