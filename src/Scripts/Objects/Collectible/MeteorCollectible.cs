@@ -206,7 +206,7 @@ public class MeteorCollectible : MonoBehaviour
         {
             Character PlayerCatTransform = collision.transform.root.GetComponentInChildren<Character>();
 
-            if (PlayerCatTransform != null && PlayerCatTransform.gameObject.tag == "Player" || collision.gameObject.layer == 30)
+            if (PlayerCatTransform != null && PlayerCatTransform.gameObject.tag == "Player" || collision.gameObject.layer == (int)LayerType.PLAYER_COLLECT)
             {
                 _collected = true;
                 StartCoroutine(Collect(collision.transform));
