@@ -224,9 +224,9 @@ public class MovingObjectCollectible : MonoBehaviour
     {
         if (!_collected)
         {
-            Character PlayerCatTransform = collision.transform.root.GetComponentInChildren<Character>();
+            Character touchingCharacter = collision.transform.root.GetComponentInChildren<Character>();
 
-            if (PlayerCatTransform != null && PlayerCatTransform.gameObject.tag == "Player" || collision.gameObject.layer == (int)LayerType.PLAYER_COLLECT)
+            if (touchingCharacter != null && touchingCharacter.gameObject.tag == "Player" || collision.gameObject.layer == (int)LayerType.PLAYER_COLLECT)
             {
                 _collected = true;
 
@@ -234,9 +234,9 @@ public class MovingObjectCollectible : MonoBehaviour
                 {
                     Collect(collision.transform);
                 }
-                else if (PlayerCatTransform != null)
+                else if (touchingCharacter != null)
                 {
-                    DoBadReaction(PlayerCatTransform);
+                    DoBadReaction(touchingCharacter);
                 }
             }
         }

@@ -204,9 +204,9 @@ public class MeteorCollectible : MonoBehaviour
     {
         if (!_collected && _collectable)
         {
-            Character PlayerCatTransform = collision.transform.root.GetComponentInChildren<Character>();
+            Character touchingCharacter = collision.transform.root.GetComponentInChildren<Character>();
 
-            if (PlayerCatTransform != null && PlayerCatTransform.gameObject.tag == "Player" || collision.gameObject.layer == (int)LayerType.PLAYER_COLLECT)
+            if (touchingCharacter != null && touchingCharacter.gameObject.tag == "Player" || collision.gameObject.layer == (int)LayerType.PLAYER_COLLECT)
             {
                 _collected = true;
                 StartCoroutine(Collect(collision.transform));
