@@ -88,16 +88,16 @@ public class CylevoActivityLog : ActivityLog
         }
         if (this._activeItemMessages.ContainsKey(item))
         {
-            ItemCollectActivityMessage itemCollectActivityMessage = this._activeItemMessages[item];
-            itemCollectActivityMessage.SetDisplay(item, itemCollectActivityMessage.currentCount + quantity);
-            itemCollectActivityMessage.RefreshExpiry();
+            ItemCollectActivityMessage activeMessage = this._activeItemMessages[item];
+            activeMessage.SetDisplay(item, activeMessage.currentCount + quantity);
+            activeMessage.RefreshExpiry();
             return;
         }
-        ItemCollectActivityMessage itemCollectActivityMessage2 = UnityEngine.Object.Instantiate<ItemCollectActivityMessage>(this._itemCollectMessagePrefab);
-        itemCollectActivityMessage2.SetDisplay(item, quantity);
-        itemCollectActivityMessage2.Expired += new System.Action<ActivityLogMessage>(this.MessageExpiredCallback);
-        this._activeItemMessages[item] = itemCollectActivityMessage2;
-        this.DisplayMessage(itemCollectActivityMessage2);
+        ItemCollectActivityMessage newMessage = UnityEngine.Object.Instantiate<ItemCollectActivityMessage>(this._itemCollectMessagePrefab);
+        newMessage.SetDisplay(item, quantity);
+        newMessage.Expired += new System.Action<ActivityLogMessage>(this.MessageExpiredCallback);
+        this._activeItemMessages[item] = newMessage;
+        this.DisplayMessage(newMessage);
     }
 
     private void QuestStartedCallback(IGameEventParams eventParams)
