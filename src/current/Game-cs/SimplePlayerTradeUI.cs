@@ -251,46 +251,46 @@ public class SimplePlayerTradeUI : BasePlayerTradeUI
             this._castedTargetStackSelector.Clear();
             return;
         }
-        ItemStack[] source = null;
-        source = new ItemStack[this.targetInventory._capacity];
+        ItemStack[] targetSlots = null;
+        targetSlots = new ItemStack[this.targetInventory._capacity];
         System.Collections.Generic.List<ItemStack> rawItemSlots = this.targetInventory.GetRawItemSlots();
-        int num = 0;
-        while (num < rawItemSlots.Count && num < source.Length)
+        int slotIndex = 0;
+        while (slotIndex < rawItemSlots.Count && slotIndex < targetSlots.Length)
         {
-            source[num] = rawItemSlots[num];
-            num++;
+            targetSlots[slotIndex] = rawItemSlots[slotIndex];
+            slotIndex++;
         }
-        this._castedTargetStackSelector.Set(source);
+        this._castedTargetStackSelector.Set(targetSlots);
     }
 
     private void SetBackPrompt()
     {
-        InputPromptControllerPiece.InputPromptSetting item = new InputPromptControllerPiece.InputPromptSetting
+        InputPromptControllerPiece.InputPromptSetting promptSetting = new InputPromptControllerPiece.InputPromptSetting
         {
             visible = true,
             promptText = this._tradedItems.Count > 0 ? this._controls.locUndoPrompt : this._controls.locClosePrompt
         };
-        this._promptController.SetSettings(this._controls.back.inputType, item);
+        this._promptController.SetSettings(this._controls.back.inputType, promptSetting);
     }
 
     private void SetTradePrompt(string textOverride = null)
     {
-        InputPromptControllerPiece.InputPromptSetting item = new InputPromptControllerPiece.InputPromptSetting
+        InputPromptControllerPiece.InputPromptSetting promptSetting = new InputPromptControllerPiece.InputPromptSetting
         {
             visible = true,
             promptText = ((textOverride == null) ? this._controls.locDefaultMovePrompt : textOverride)
         };
-        this._promptController.SetSettings(this._controls.moveItem.inputType, item);
+        this._promptController.SetSettings(this._controls.moveItem.inputType, promptSetting);
     }
 
     private void SetCommitPrompt(string textOverride = null)
     {
-        InputPromptControllerPiece.InputPromptSetting item = new InputPromptControllerPiece.InputPromptSetting
+        InputPromptControllerPiece.InputPromptSetting promptSetting = new InputPromptControllerPiece.InputPromptSetting
         {
             visible = true,
             promptText = ((textOverride == null) ? this._controls.locDefaultCommitPrompt : textOverride)
         };
-        this._promptController.SetSettings(this._controls.commitTrade.inputType, item);
+        this._promptController.SetSettings(this._controls.commitTrade.inputType, promptSetting);
     }
 
     public override void OverrideTradeText(string textOverride)
