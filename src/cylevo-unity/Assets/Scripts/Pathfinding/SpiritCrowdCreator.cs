@@ -28,7 +28,7 @@ public class SpiritCrowdCreator : MonoBehaviour
     void Awake()
     {
         _filter = new ContactFilter2D();
-        _filter.layerMask = 16384;
+        _filter.layerMask = 1 << (int)LayerType.NAVIGATION;
         _filter.useLayerMask = true;
         _filter.useTriggers = false;
         _filter.useDepth = false;
