@@ -163,24 +163,24 @@ public class DragonManager : MonoBehaviour
 
 	public DragonPatternDefinition SelectNewEvent(float desiredDifficulty, float toleratedDifficultyVariance)
 	{
-		List<DragonPatternDefinition> list = new List<DragonPatternDefinition>();
-		float num = toleratedDifficultyVariance;
+		List<DragonPatternDefinition> candidates = new List<DragonPatternDefinition>();
+		float variance = toleratedDifficultyVariance;
 		if (_allEvents.Count == 1)
 		{
-			list.Add(_allEvents[0]);
+			candidates.Add(_allEvents[0]);
 		}
-		while (list.Count < 1)
+		while (candidates.Count < 1)
 		{
 			foreach (DragonPatternDefinition allEvent in _allEvents)
 			{
-				if (allEvent != _lastEventDefinition && allEvent._difficulty < desiredDifficulty + num && allEvent._difficulty > desiredDifficulty - num)
+				if (allEvent != _lastEventDefinition && allEvent._difficulty < desiredDifficulty + variance && allEvent._difficulty > desiredDifficulty - variance)
 				{
-					list.Add(allEvent);
+					candidates.Add(allEvent);
 				}
 			}
-			num += 0.05f;
+			variance += 0.05f;
 		}
-		return list[UnityEngine.Random.Range(0, list.Count)];
+		return candidates[UnityEngine.Random.Range(0, candidates.Count)];
 	}
 
 	public void TryTailAttack()
