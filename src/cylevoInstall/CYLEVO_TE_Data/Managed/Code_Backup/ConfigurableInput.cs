@@ -116,7 +116,7 @@ public class ConfigurableInput
 
 	public float GetInput(BaseController controller)
 	{
-		float num = 0f;
+		float inputValue = 0f;
 		if (type == Type.Action)
 		{
 			switch (activeTime)
@@ -124,31 +124,31 @@ public class ConfigurableInput
 			case ActionType.FirstFrameDown:
 				if (controller.GetActionStart(action))
 				{
-					num = 1f;
+					inputValue = 1f;
 				}
 				break;
 			case ActionType.AnyFrameDown:
 				if (controller.GetAction(action))
 				{
-					num = 1f;
+					inputValue = 1f;
 				}
 				break;
 			case ActionType.FirstFrameUp:
 				if (controller.GetActionStop(action))
 				{
-					num = 1f;
+					inputValue = 1f;
 				}
 				break;
 			case ActionType.AnyFrameUp:
 				if (!controller.GetAction(action))
 				{
-					num = 1f;
+					inputValue = 1f;
 				}
 				break;
 			case ActionType.FullPress:
 				if (controller.GetActionStop(action))
 				{
-					num = 1f;
+					inputValue = 1f;
 				}
 				break;
 			}
@@ -160,16 +160,16 @@ public class ConfigurableInput
 				switch (direction)
 				{
 				case AxisDirection.Up:
-					num = controller.GetRawDirection(InputType.VERTICAL, InputType.VERTICAL).y;
+					inputValue = controller.GetRawDirection(InputType.VERTICAL, InputType.VERTICAL).y;
 					break;
 				case AxisDirection.Down:
-					num = 0f - controller.GetRawDirection(InputType.VERTICAL, InputType.VERTICAL).y;
+					inputValue = 0f - controller.GetRawDirection(InputType.VERTICAL, InputType.VERTICAL).y;
 					break;
 				case AxisDirection.Right:
-					num = controller.GetRawDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
+					inputValue = controller.GetRawDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
 					break;
 				case AxisDirection.Left:
-					num = 0f - controller.GetRawDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
+					inputValue = 0f - controller.GetRawDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
 					break;
 				}
 			}
@@ -178,21 +178,21 @@ public class ConfigurableInput
 				switch (direction)
 				{
 				case AxisDirection.Up:
-					num = controller.GetNormalizedDirection(InputType.VERTICAL, InputType.VERTICAL).y;
+					inputValue = controller.GetNormalizedDirection(InputType.VERTICAL, InputType.VERTICAL).y;
 					break;
 				case AxisDirection.Down:
-					num = 0f - controller.GetNormalizedDirection(InputType.VERTICAL, InputType.VERTICAL).y;
+					inputValue = 0f - controller.GetNormalizedDirection(InputType.VERTICAL, InputType.VERTICAL).y;
 					break;
 				case AxisDirection.Right:
-					num = controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
+					inputValue = controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
 					break;
 				case AxisDirection.Left:
-					num = 0f - controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
+					inputValue = 0f - controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
 					break;
 				}
 			}
 		}
-		return num;
+		return inputValue;
 	}
 
 	public int GetInputInt(BaseController controller)
