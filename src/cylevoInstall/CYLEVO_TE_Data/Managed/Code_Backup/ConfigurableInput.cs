@@ -163,13 +163,13 @@ public class ConfigurableInput
 					inputValue = controller.GetRawDirection(InputType.VERTICAL, InputType.VERTICAL).y;
 					break;
 				case AxisDirection.Down:
-					inputValue = 0f - controller.GetRawDirection(InputType.VERTICAL, InputType.VERTICAL).y;
+					inputValue = -controller.GetRawDirection(InputType.VERTICAL, InputType.VERTICAL).y;
 					break;
 				case AxisDirection.Right:
 					inputValue = controller.GetRawDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
 					break;
 				case AxisDirection.Left:
-					inputValue = 0f - controller.GetRawDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
+					inputValue = -controller.GetRawDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
 					break;
 				}
 			}
@@ -181,13 +181,13 @@ public class ConfigurableInput
 					inputValue = controller.GetNormalizedDirection(InputType.VERTICAL, InputType.VERTICAL).y;
 					break;
 				case AxisDirection.Down:
-					inputValue = 0f - controller.GetNormalizedDirection(InputType.VERTICAL, InputType.VERTICAL).y;
+					inputValue = -controller.GetNormalizedDirection(InputType.VERTICAL, InputType.VERTICAL).y;
 					break;
 				case AxisDirection.Right:
 					inputValue = controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
 					break;
 				case AxisDirection.Left:
-					inputValue = 0f - controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
+					inputValue = -controller.GetNormalizedDirection(InputType.HORIZONTAL, InputType.VERTICAL).x;
 					break;
 				}
 			}
