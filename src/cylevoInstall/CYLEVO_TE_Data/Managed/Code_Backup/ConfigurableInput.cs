@@ -214,21 +214,21 @@ public class ConfigurableInput
 		switch (cooldownType)
 		{
 		case CooldownType.GlobalButtonAction:
-			if (Time.unscaledTime - _lastGlobalInputs[controller].timeStamp < 0.17f)
+			if (Time.unscaledTime - _lastGlobalInputs[controller].timeStamp < GameConst.TIME_BETWEEN_UI_INPUTS)
 			{
 				qualified = false;
 				return false;
 			}
 			break;
 		case CooldownType.Local:
-			if (Time.unscaledTime - lastLocalInputTime < 0.17f)
+			if (Time.unscaledTime - lastLocalInputTime < GameConst.TIME_BETWEEN_UI_INPUTS)
 			{
 				qualified = false;
 				return false;
 			}
 			break;
 		case CooldownType.Repeating:
-			if (Time.unscaledTime - lastLocalInputTime < 0.17f && _lastGlobalInputs[controller].input == this)
+			if (Time.unscaledTime - lastLocalInputTime < GameConst.TIME_BETWEEN_UI_INPUTS && _lastGlobalInputs[controller].input == this)
 			{
 				qualified = false;
 				return false;
@@ -240,7 +240,7 @@ public class ConfigurableInput
 				qualified = false;
 				return false;
 			}
-			if (_sharedInputCooldowns.ContainsKey(lockObject) && Time.unscaledTime - _sharedInputCooldowns[lockObject] < 0.17f)
+			if (_sharedInputCooldowns.ContainsKey(lockObject) && Time.unscaledTime - _sharedInputCooldowns[lockObject] < GameConst.TIME_BETWEEN_UI_INPUTS)
 			{
 				qualified = false;
 				return false;
@@ -313,19 +313,19 @@ public class ConfigurableInput
 		switch (cooldownType)
 		{
 		case CooldownType.GlobalButtonAction:
-			if (Time.unscaledTime - _lastGlobalInputs[controller].timeStamp < 0.17f)
+			if (Time.unscaledTime - _lastGlobalInputs[controller].timeStamp < GameConst.TIME_BETWEEN_UI_INPUTS)
 			{
 				return false;
 			}
 			break;
 		case CooldownType.Local:
-			if (Time.unscaledTime - lastLocalInputTime < 0.17f)
+			if (Time.unscaledTime - lastLocalInputTime < GameConst.TIME_BETWEEN_UI_INPUTS)
 			{
 				return false;
 			}
 			break;
 		case CooldownType.Repeating:
-			if (Time.unscaledTime - lastLocalInputTime < 0.17f && _lastGlobalInputs[controller].input == this)
+			if (Time.unscaledTime - lastLocalInputTime < GameConst.TIME_BETWEEN_UI_INPUTS && _lastGlobalInputs[controller].input == this)
 			{
 				return false;
 			}
@@ -335,7 +335,7 @@ public class ConfigurableInput
 			{
 				return false;
 			}
-			if (_sharedInputCooldowns.ContainsKey(lockObject) && Time.unscaledTime - _sharedInputCooldowns[lockObject] < 0.17f)
+			if (_sharedInputCooldowns.ContainsKey(lockObject) && Time.unscaledTime - _sharedInputCooldowns[lockObject] < GameConst.TIME_BETWEEN_UI_INPUTS)
 			{
 				return false;
 			}
