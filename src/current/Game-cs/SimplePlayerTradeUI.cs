@@ -152,7 +152,7 @@ public class SimplePlayerTradeUI : BasePlayerTradeUI
     protected override void UpdateFocused()
     {
         base.UpdateFocused();
-        if (UnityEngine.Time.realtimeSinceStartup < this.realTimeOpened + 0.17f)
+        if (UnityEngine.Time.realtimeSinceStartup < this.realTimeOpened + GameConst.TIME_BETWEEN_UI_INPUTS)
         {
             return;
         }
