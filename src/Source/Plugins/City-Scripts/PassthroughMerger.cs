@@ -106,7 +106,7 @@ public class PassthroughMerger : MonoBehaviour
 
         foreach (var collider in allColliders)
         {
-            if (collider.gameObject.layer == 12 && collider.isActiveAndEnabled)
+            if (collider.gameObject.layer == (int)LayerType.PASSTHROUGH && collider.isActiveAndEnabled)
             {
                 float angle = Mathf.Abs(Mathf.DeltaAngle(collider.transform.eulerAngles.z, 0f));
                 if (angle <= _maxColliderAngleDeg)
@@ -186,7 +186,7 @@ public class PassthroughMerger : MonoBehaviour
         Vector2 localSize = collider.transform.TransformVector(collider.size); // convert to another var so we don't modify the actual size
         localSize.x += 2f * _horizontalExtendedRange;  // add more x range to account for non perfect overlaps
 
-        int results = Physics2D.OverlapBoxNonAlloc((Vector2)collider.transform.position + collider.offset, localSize, collider.transform.eulerAngles.z, _overlapBuffer, 4096);
+        int results = Physics2D.OverlapBoxNonAlloc((Vector2)collider.transform.position + collider.offset, localSize, collider.transform.eulerAngles.z, _overlapBuffer, 1 << (int)LayerType.PASSTHROUGH);
         List<BoxCollider2D> neighbors = new List<BoxCollider2D>();
 
         for (int i = 0; i < results; i++)
@@ -213,7 +213,7 @@ public class PassthroughMerger : MonoBehaviour
         var go = new GameObject("Merged Collider");
         go.transform.parent = _spawnedCollidersContainer;
         go.transform.position = Vector3.zero;
-        go.layer = 12;
+        go.layer = (int)LayerType.PASSTHROUGH;
 
         PolygonCollider2D mergedCollider = go.AddComponent<PolygonCollider2D>();
 
