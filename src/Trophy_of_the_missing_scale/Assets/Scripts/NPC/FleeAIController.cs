@@ -139,7 +139,7 @@ public class FleeAIController : NPCController
         _pointsOnSurface = GameUtil.PathfinderManager.globalNavigationGraph.GetPointsOnEachSurface();
         _targetPositions = new List<Vector2>(_pointsOnSurface);
         _filter = new ContactFilter2D();
-        _filter.SetLayerMask(GameUtil.GetLayerMaskFromLayer(13));
+        _filter.SetLayerMask(GameUtil.GetLayerMaskFromLayer((int)LayerType.COLLIDE_PLAYER_ONLY));
 
         if (!DoFleeBehaviour && _components.pathfinder != _nonFleeAStarPathfinder)
         {
@@ -426,13 +426,13 @@ public class FleeAIController : NPCController
         if (_wanderPoints.Count < 2)
         {
             _parameters.waypointAccuracy = 1f;
-            RaycastHit2D raycastHitPosition = Physics2D.CircleCast(_fleeTarget.transform.position, 0.5f, Vector2.down, 10f, 1 << 14);
+            RaycastHit2D raycastHitPosition = Physics2D.CircleCast(_fleeTarget.transform.position, 0.5f, Vector2.down, 10f, 1 << (int)LayerType.NAVIGATION);
             if (raycastHitPosition.collider != null)
             {
                 Vector2 tempPos = _fleeTarget.transform.position;
                 tempPos.x += 5.0f;
 
-                RaycastHit2D raycastHit = Physics2D.CircleCast(tempPos, 0.5f, Vector2.down, 10f, 1 << 14);
+                RaycastHit2D raycastHit = Physics2D.CircleCast(tempPos, 0.5f, Vector2.down, 10f, 1 << (int)LayerType.NAVIGATION);
                 if (raycastHit.collider != null)
                 {
                     if (!_wanderPoints.Contains(raycastHit.point))
@@ -442,7 +442,7 @@ public class FleeAIController : NPCController
                 {
                     tempPos = _fleeTarget.transform.position;
                     tempPos.x -= 5.0f;
-                    raycastHit = Physics2D.CircleCast(tempPos, 0.5f, Vector2.down, 10f, 1 << 14);
+                    raycastHit = Physics2D.CircleCast(tempPos, 0.5f, Vector2.down, 10f, 1 << (int)LayerType.NAVIGATION);
                     if (raycastHit.collider != null && !_wanderPoints.Contains(raycastHit.point))
                     {
                         _wanderPoints.Add(raycastHit.point);
