@@ -96,7 +96,7 @@ public static class DataSerializer
                 Write(writer, pair[1], entry.Value, references);
             }
         }
-        else if (GetGeneric(actual, typeof(ICollection<>)) is Type[] item)
+        else if (GetGeneric(actual, typeof(ICollection<>)) is Type[] elementTypes)
         {
             List<object> items = new List<object>();
             foreach (object element in (IEnumerable)value)
@@ -106,7 +106,7 @@ public static class DataSerializer
             writer.Write(items.Count);
             foreach (object element in items)
             {
-                Write(writer, item[0], element, references);
+                Write(writer, elementTypes[0], element, references);
             }
         }
         else
@@ -174,12 +174,12 @@ public static class DataSerializer
                 dictionary[key] = Read(reader, pair[1], references);
             }
         }
-        else if (GetGeneric(type, typeof(ICollection<>)) is Type[] item)
+        else if (GetGeneric(type, typeof(ICollection<>)) is Type[] elementTypes)
         {
-            MethodInfo add = typeof(ICollection<>).MakeGenericType(item).GetMethod("Add");
+            MethodInfo add = typeof(ICollection<>).MakeGenericType(elementTypes).GetMethod("Add");
             for (int i = reader.ReadInt32(); i > 0; i--)
             {
-                add.Invoke(value, new[] { Read(reader, item[0], references) });
+                add.Invoke(value, new[] { Read(reader, elementTypes[0], references) });
             }
         }
         else
