@@ -84,7 +84,7 @@ public class EventCondition
 
     public bool Evaluate()
     {
-        bool flag = true;
+        bool allConditionsMet = true;
 
         // Initialize Condition
         if (!_isInitialized)
@@ -104,63 +104,63 @@ public class EventCondition
         // Check All Conditions
         if (_checkFlags)
         {
-            flag &= EvaluateFlags();
+            allConditionsMet &= EvaluateFlags();
         }
         if (_checkTime)
         {
-            flag &= EvaluateTime();
+            allConditionsMet &= EvaluateTime();
         }
         if (_checkResources)
         {
-            flag &= EvaluateResources();
+            allConditionsMet &= EvaluateResources();
         }
         if (_checkBuildingPresence)
         {
-            flag &= EvaluateBuildingsPresence();
+            allConditionsMet &= EvaluateBuildingsPresence();
         }
         if (_checkBuildingOccupation)
         {
-            flag &= EvaluateBuildingsOccupation();
+            allConditionsMet &= EvaluateBuildingsOccupation();
         }
         if (_checkSpiritStatus)
         {
-            flag &= EvaluateSpiritStatusConditions();
+            allConditionsMet &= EvaluateSpiritStatusConditions();
         }
         if (_checkBoatStatus)
         {
-            flag &= EvaluateBoatStatus();
+            allConditionsMet &= EvaluateBoatStatus();
         }
         if (_checkQuestStatus)
         {
-            flag &= EvaluateQuestStatus();
+            allConditionsMet &= EvaluateQuestStatus();
         }
         if (_checkTargetPosition)
         {
-            flag &= EvaluatePositions();
+            allConditionsMet &= EvaluatePositions();
         }
         if (_checkOutfit)
         {
-            flag &= EvaluateOutfits();
+            allConditionsMet &= EvaluateOutfits();
         }
         if (_checkDocumentStatus)
         {
-            flag &= EvaluateDocumentStatuses();
+            allConditionsMet &= EvaluateDocumentStatuses();
         }
         if (_checkSpiritMood)
         {
-            flag &= EvaluateSpiritMoods();
+            allConditionsMet &= EvaluateSpiritMoods();
         }
         if (_checkPlayerGlims)
         {
-            flag &= EvaluateGlims();
+            allConditionsMet &= EvaluateGlims();
         }
         if (_checkMoodBuffs)
         {
-            flag &= EvaluateMoodBuffs();
+            allConditionsMet &= EvaluateMoodBuffs();
         }
 
         // Return Result
-        return flag;
+        return allConditionsMet;
     }
 
     private bool EvaluateQuestStatus()
