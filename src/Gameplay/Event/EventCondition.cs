@@ -522,17 +522,17 @@ public class PositionCondition
 
     public bool Evaluate() 
     {
-        Transform t = target.GetTarget().transform;
-        Transform c = referencePoint.GetClosestTarget(t, float.MaxValue).transform;
+        Transform targetTransform = target.GetTarget().transform;
+        Transform referenceTransform = referencePoint.GetClosestTarget(targetTransform, float.MaxValue).transform;
 
         if (checkDistance)
         {
-            float distance = Vector2.Distance(t.position, c.position);
+            float distance = Vector2.Distance(targetTransform.position, referenceTransform.position);
             return distance >= distanceRange.x && distance <= distanceRange.y;
         }
         else 
         {
-            Vector2 position = t.position - c.position; 
+            Vector2 position = targetTransform.position - referenceTransform.position; 
             return (position.x >= minPosition.x && position.y >= minPosition.y && position.x <= maxPosition.x && position.y <= maxPosition.y);
         }
         
