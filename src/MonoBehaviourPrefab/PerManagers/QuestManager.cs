@@ -202,19 +202,19 @@ public class QuestManager : SerializableObject {
 
     public float GetPercentOfQuestsCompleted(SaveGame savegame = null)
     {
-        int num;
+        int completedQuests;
         if (savegame != null)
         {
-            num = savegame.QuestsCompleted;
+            completedQuests = savegame.QuestsCompleted;
 
         }
         else
         {
-            num = SaveManager.GetInstance().CurrentSaveGame.QuestsCompleted;
+            completedQuests = SaveManager.GetInstance().CurrentSaveGame.QuestsCompleted;
 
         }
-        int num2 = this._trackQuestProgressData.GetTotalNumberQuests();
-        return Mathf.Min(100f, (float)(num * 100 / num2));
+        int totalQuests = this._trackQuestProgressData.GetTotalNumberQuests();
+        return Mathf.Min(100f, (float)(completedQuests * 100 / totalQuests));
     }
 
     public QuestStatus GetQuestStatus (BaseQuest quest)
@@ -235,15 +235,15 @@ public class QuestManager : SerializableObject {
 
     public int GetNumberOfCompletedQuests()
     {
-        int num = 0;
+        int completedCount = 0;
         foreach (QuestStatus questStatus in this._questStatus.Values)
         {
             if (questStatus == QuestStatus.COMPLETE)
             {
-                num++;
+                completedCount++;
             }
         }
-        return num;
+        return completedCount;
     }
 
     public int GetTotalNumberOfSpiritQuests(bool onlyGetCompletedQuests = false)
