@@ -255,7 +255,7 @@ public class QuestManager : SerializableObject {
         {
             SpiritType spirit = currentSpirits[i];
 
-            if ((int)spirit >= 50)
+            if ((int)spirit >= (int)SpiritType.PASSENGER_TRESHOLD)
             {
                 continue;
             }
