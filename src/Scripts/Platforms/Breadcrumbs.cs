@@ -93,8 +93,8 @@ public class Breadcrumbs : MonoBehaviour
         cameraMin -= _offscreenMargins;
         cameraMax += _offscreenMargins;
 
-        if (position.y > 800)	// Fix a transform bug which concerns any Character on a MovingLift,
-            position.y -= 1000;	// and considers their telaport target to be the MovingLift.
+        if (position.y > GameConst.INSIDE_OFFSET_CHECK)	// Fix a transform bug which concerns any Character on a MovingLift,
+            position.y -= GameConst.INSIDE_OFFSET;	// and considers their telaport target to be the MovingLift.
 
         return !(position.x > cameraMax.x || position.x < cameraMin.x || position.y > cameraMax.y || position.y < cameraMin.y);
     }
