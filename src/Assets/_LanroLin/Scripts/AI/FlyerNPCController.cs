@@ -113,7 +113,7 @@ public class FlyerNPCController : NPCController
 
         if (currentlyFollowing.next == null || (currentlyFollowing.next.incomingConnection != null && currentlyFollowing.next.incomingConnection.type == NavigationGraph.SurfaceConnection.Type.Teleport))
         {
-            var hit2D = Physics2D.Raycast(((Vector2)currentlyFollowing.current.position) + new Vector2(0, 0.01f), Vector2.down, 1.0f, 5120);
+            var hit2D = Physics2D.Raycast(((Vector2)currentlyFollowing.current.position) + new Vector2(0, 0.01f), Vector2.down, 1.0f, (1 << (int)LayerType.LEVEL_BOUND) | (1 << (int)LayerType.PASSTHROUGH));
             if (hit2D.collider != null)
             {
                 _components.physicsManager.feetPosition = hit2D.point;
