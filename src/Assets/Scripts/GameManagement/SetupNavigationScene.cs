@@ -158,21 +158,21 @@ public class SetupNavigationScene : MonoBehaviour, IAdditionalLoader
 
             if (GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_DID_FAST_TRAVEL))
             {
-                sceneToKeepLoaded = scenesToLoad.Find(p => (p.Item2.Equals("Event_FastTravel") || (UnityEngine.Object)p.Item1 == (UnityEngine.Object)loadedScene.Item1) && p.Item2 == loadedScene.Item2.name);
-                if ((UnityEngine.Object)sceneToKeepLoaded.Item1 != (UnityEngine.Object)null && sceneToKeepLoaded.Item2.Equals("Event_FastTravel"))
+                sceneToKeepLoaded = scenesToLoad.Find(p => (p.Item2.Equals("Event_FastTravel") || p.Item1 == loadedScene.Item1) && p.Item2 == loadedScene.Item2.name);
+                if (sceneToKeepLoaded.Item1 != null && sceneToKeepLoaded.Item2.Equals("Event_FastTravel"))
                 {
                     usedFastTravelSceneLoaded = sceneToKeepLoaded;
                 }
-                if ((UnityEngine.Object)loadedScene.Item1 != (UnityEngine.Object)_nodeToUseToLoadParallax) {
+                if (loadedScene.Item1 != _nodeToUseToLoadParallax) {
                     sceneToKeepLoaded = (null, "");
                 }
             }
             else 
             {
-                sceneToKeepLoaded = scenesToLoad.Find(p => (UnityEngine.Object)p.Item1 == (UnityEngine.Object)loadedScene.Item1 && p.Item2 == loadedScene.Item2.name);
+                sceneToKeepLoaded = scenesToLoad.Find(p => p.Item1 == loadedScene.Item1 && p.Item2 == loadedScene.Item2.name);
             }
 
-            if ((UnityEngine.Object)sceneToKeepLoaded.Item1 != (UnityEngine.Object)null)
+            if (sceneToKeepLoaded.Item1 != null)
             {
                 if (GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_DID_FAST_TRAVEL)) {
                     _loadedFastTravelScene = loadedScene;
