@@ -8,7 +8,7 @@ public class AddStatusFlag : MonoBehaviour
   private void Reset()
   {
     SpiritManager componentInParent = this.GetComponentInParent<SpiritManager>();
-    if (!(bool) (Object) componentInParent)
+    if (!componentInParent)
       return;
     this._spirit = componentInParent._type;
   }

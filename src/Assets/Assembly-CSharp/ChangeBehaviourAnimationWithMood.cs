@@ -40,7 +40,7 @@ public class ChangeBehaviourAnimationWithMood : MonoBehaviour
         this._behaviour._animation = moodToAnimation.animation;
         break;
       }
-      if ((bool) (Object) this._behaviour._manager && this._behaviour._manager._character._agenda.activeEntry != null && !string.IsNullOrEmpty(this._behaviour._manager._character._agenda.activeEntry.GetAnimationName()))
+      if (this._behaviour._manager && this._behaviour._manager._character._agenda.activeEntry != null && !string.IsNullOrEmpty(this._behaviour._manager._character._agenda.activeEntry.GetAnimationName()))
       {
         this._overrideAnimation.clipId = this._behaviour._manager._animator.Library.GetClipIdByName(this._behaviour._manager._character._agenda.activeEntry.GetAnimationName());
         this._behaviour._animation = this._overrideAnimation.clipId != -1 ? this._overrideAnimation : this._baseAnimation;

@@ -198,15 +198,15 @@ public class SetupNavigationScene : MonoBehaviour, IAdditionalLoader
 
         entriesToBeRemoved.Clear();
 
-        if ((UnityEngine.Object)_loadedFastTravelScene.Item1 != (UnityEngine.Object)null)
+        if (_loadedFastTravelScene.Item1 != null)
         {
             PrepareSceneLoaded(_loadedFastTravelScene.Item2);
             if (GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_DID_FAST_TRAVEL))
             {
                 entriesToBeRemoved.Add(_loadedFastTravelScene.Item1);
-                if ((UnityEngine.Object)usedFastTravelSceneLoaded.Item1 != (UnityEngine.Object)null)
+                if (usedFastTravelSceneLoaded.Item1 != null)
                 {
-                    if (!_loadedScenes.Any(p => (UnityEngine.Object)p.Item1 == (UnityEngine.Object)usedFastTravelSceneLoaded.Item1))
+                    if (!_loadedScenes.Any(p => p.Item1 == usedFastTravelSceneLoaded.Item1))
                     {
                         _loadedScenes.Add((usedFastTravelSceneLoaded.Item1, _loadedFastTravelScene.Item2));
                     }

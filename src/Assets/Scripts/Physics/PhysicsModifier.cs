@@ -11,7 +11,7 @@ public class PhysicsModifier : MonoBehaviour
 
     protected virtual void OnEnable()
     {
-        if((UnityEngine.Object)this._physicsManager == (UnityEngine.Object)null)
+        if(this._physicsManager == null)
         {
             this._physicsManager = this.GetComponentInParent<PhysicsManager>();
         }
@@ -20,7 +20,7 @@ public class PhysicsModifier : MonoBehaviour
 
     protected virtual void OnDisable()
     {
-        if(!((UnityEngine.Object)this._physicsManager != (UnityEngine.Object)null))
+        if(!(this._physicsManager != null))
         {
             return;
         }

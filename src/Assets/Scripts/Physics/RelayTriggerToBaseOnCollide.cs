@@ -12,7 +12,7 @@ public class RelayTriggerToBaseOnCollide : MonoBehaviour
     private void Start()
     {
         this._isStarted = true;
-        if(!((UnityEngine.Object)this._relayTarget != (UnityEngine.Object)null))
+        if(!(this._relayTarget != null))
         {
             return;
         }
@@ -21,7 +21,7 @@ public class RelayTriggerToBaseOnCollide : MonoBehaviour
 
     protected virtual void OnTriggerEnter2D(Collider2D other)
     {
-        if((UnityEngine.Object)this._relayTarget == (UnityEngine.Object)null || !this._isStarted)
+        if(this._relayTarget == null || !this._isStarted)
         {
             this._delayedCollision.Add(other);
         }
@@ -36,7 +36,7 @@ public class RelayTriggerToBaseOnCollide : MonoBehaviour
 
     protected virtual void OnTriggerStay2D(Collider2D other)
     {
-        if((UnityEngine.Object)this._relayTarget == (UnityEngine.Object)null)
+        if(this._relayTarget == null)
         {
             return;
         }
@@ -48,7 +48,7 @@ public class RelayTriggerToBaseOnCollide : MonoBehaviour
 
     protected virtual void OnTriggerExit2D(Collider2D other)
     {
-        if((UnityEngine.Object)this._relayTarget == (UnityEngine.Object)null)
+        if(this._relayTarget == null)
         {
             return;
         }
