@@ -165,18 +165,18 @@ public class NavMap : MonoBehaviour, IBoatStopper
 		_savedZoomFactor = _mapCamera.ZoomFactor;
 		if (GameUtil.NavSystem.HasNavMap())
 		{
-			GameObject[] rootGameObjects = ((Component)this).gameObject.scene.GetRootGameObjects();
+			GameObject[] rootGameObjects = gameObject.scene.GetRootGameObjects();
 			foreach (GameObject rootObject in rootGameObjects)
 			{
 				UnityEngine.Object.Destroy(rootObject);
 			}
-			SceneManager.UnloadSceneAsync(((Component)this).gameObject.scene);
+			SceneManager.UnloadSceneAsync(gameObject.scene);
 		}
 		else
 		{
-			_destinations = ((Component)_destinationHolder).GetComponentsInChildren<NavDestination>(true);
+			_destinations = _destinationHolder.GetComponentsInChildren<NavDestination>(true);
 			GameUtil.NavSystem.RegisterNavMap(this);
-			((Component)_mapCamera).transform.position = new Vector3(((Component)_destinationHolder).transform.position.x, ((Component)_destinationHolder).transform.position.y, ((Component)_mapCamera).transform.localPosition.z);
+			_mapCamera.transform.position = new Vector3(_destinationHolder.transform.position.x, _destinationHolder.transform.position.y, _mapCamera.transform.localPosition.z);
 			GameUtil.MapCamera = _mapCamera;
 			_mapCamera.ScreenCamera.Render();
 		}
@@ -205,7 +205,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 
 	public bool IsDestroyed()
 	{
-		if ((UnityEngine.Object)((Component)this).gameObject == (UnityEngine.Object)null && (object)((Component)this).gameObject != null)
+		if (gameObject == null && (object)gameObject != null)
 		{
 			return true;
 		}
@@ -330,7 +330,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 						_mapInfoDisplay.Deactivate();
 						_mapInfoDisplayEvents.Deactivate();
 						_navTrajectoryPath.ConfirmPath();
-						Vector2 holderPosition = ((Component)_destinationHolder).transform.position;
+						Vector2 holderPosition = _destinationHolder.transform.position;
 						List<ValueTuple<int, NavTravelNode>> travelNodes = new List<ValueTuple<int, NavTravelNode>>();
 						List<ValueTuple<float, float>> segments = new List<ValueTuple<float, float>>();
 						_totalPathLength = 0f;
@@ -434,7 +434,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 							NavTravelNode lastNode = travelNodes[travelNodes.Count - 1].Item2;
 							if (lastNode.type == NavTravelNodeType.DESTINATION_CLOSE && lastNode.progress >= 1f)
 							{
-								destination = (Vector2)lastNode.destination.transform.position - (Vector2)((Component)_destinationHolder).transform.position;
+								destination = (Vector2)lastNode.destination.transform.position - (Vector2)_destinationHolder.transform.position;
 							}
 						}
 						GameUtil.NavSystem.destination = destination;
@@ -474,10 +474,10 @@ public class NavMap : MonoBehaviour, IBoatStopper
 					bool foundFastTravelPoint = false;
 					foreach (Collider2D overlap in overlaps)
 					{
-						if (!((UnityEngine.Object)overlap == (UnityEngine.Object)null))
+						if (!(overlap == null))
 						{
-							NavObject navObject = ((Component)overlap).gameObject.GetComponentInParent<NavObject>();
-							if ((UnityEngine.Object)navObject != (UnityEngine.Object)null && ((Component)navObject).gameObject.CompareTag("FastTravelPoint") && Vector2.Distance(((Component)navObject).transform.position, _boatIcon.position) > _minDistanceBoatFastTravelPoint && IsPositionVisible(((Component)navObject).transform.position))
+							NavObject navObject = overlap.gameObject.GetComponentInParent<NavObject>();
+							if (navObject != null && navObject.gameObject.CompareTag("FastTravelPoint") && Vector2.Distance(navObject.transform.position, _boatIcon.position) > _minDistanceBoatFastTravelPoint && IsPositionVisible(navObject.transform.position))
 							{
 								foundFastTravelPoint = true;
 							}
@@ -531,12 +531,12 @@ public class NavMap : MonoBehaviour, IBoatStopper
 				}
 				Vector2 cursorPosition = Vector2.MoveTowards(_cursor.transform.localPosition, defaultPosition, _cursorSpeed.Evaluate(100f) * Time.deltaTime);
 				_cursor.transform.localPosition = new Vector3(cursorPosition.x, cursorPosition.y, _cursor.transform.localPosition.z);
-				Vector2 cameraTarget = defaultPosition + (Vector2)((Component)_destinationHolder).transform.position;
-				Vector2 cameraPosition = Vector2.MoveTowards(((Component)_mapCamera).transform.position, cameraTarget, _cursorSpeed.Evaluate(100f) * Time.deltaTime);
+				Vector2 cameraTarget = defaultPosition + (Vector2)_destinationHolder.transform.position;
+				Vector2 cameraPosition = Vector2.MoveTowards(_mapCamera.transform.position, cameraTarget, _cursorSpeed.Evaluate(100f) * Time.deltaTime);
 				Vector2 halfExtents = new Vector2(0.5f * _mapCamera.ScreenExtents.width, 0.5f * _mapCamera.ScreenExtents.height);
 				cameraPosition.x = Mathf.Clamp(cameraPosition.x, _bottomLeftCorner.position.x + halfExtents.x, _topRightCorner.position.x - halfExtents.x);
 				cameraPosition.y = Mathf.Clamp(cameraPosition.y, _bottomLeftCorner.position.y + halfExtents.y, _topRightCorner.position.y - halfExtents.y);
-				((Component)_mapCamera).transform.position = new Vector3(cameraPosition.x, cameraPosition.y, ((Component)_mapCamera).transform.localPosition.z);
+				_mapCamera.transform.position = new Vector3(cameraPosition.x, cameraPosition.y, _mapCamera.transform.localPosition.z);
 			}
 			if (_inputCouroutine != null)
 			{
@@ -610,13 +610,13 @@ public class NavMap : MonoBehaviour, IBoatStopper
 		_cursorSpeed.keys = keys;
 		_cursor.transform.position = cursorPosition;
 		MapFXController.UpdateCrosshair();
-		_xLabel.text = Mathf.RoundToInt((cursorPosition.x - ((Component)_destinationHolder).transform.position.x) * 10f).ToString("0");
-		_yLabel.text = Mathf.RoundToInt((cursorPosition.y - ((Component)_destinationHolder).transform.position.y) * 10f).ToString("0");
-		Vector3 cameraPosition = new Vector3(Mathf.SmoothDamp(((Component)_mapCamera).transform.position.x, _cursor.transform.position.x, ref _velX, _mapCameraSpeed), Mathf.SmoothDamp(((Component)_mapCamera).transform.position.y, _cursor.transform.position.y, ref _velY, _mapCameraSpeed), ((Component)_mapCamera).transform.position.z);
+		_xLabel.text = Mathf.RoundToInt((cursorPosition.x - _destinationHolder.transform.position.x) * 10f).ToString("0");
+		_yLabel.text = Mathf.RoundToInt((cursorPosition.y - _destinationHolder.transform.position.y) * 10f).ToString("0");
+		Vector3 cameraPosition = new Vector3(Mathf.SmoothDamp(_mapCamera.transform.position.x, _cursor.transform.position.x, ref _velX, _mapCameraSpeed), Mathf.SmoothDamp(_mapCamera.transform.position.y, _cursor.transform.position.y, ref _velY, _mapCameraSpeed), _mapCamera.transform.position.z);
 		Vector2 halfExtents = new Vector2(0.5f * _mapCamera.ScreenExtents.width, 0.5f * _mapCamera.ScreenExtents.height);
 		cameraPosition.x = Mathf.Clamp(cameraPosition.x, _bottomLeftCorner.position.x + halfExtents.x, _topRightCorner.position.x - halfExtents.x);
 		cameraPosition.y = Mathf.Clamp(cameraPosition.y, _bottomLeftCorner.position.y + halfExtents.y, _topRightCorner.position.y - halfExtents.y);
-		((Component)_mapCamera).transform.position = cameraPosition;
+		_mapCamera.transform.position = cameraPosition;
 	}
 
 	private IEnumerator HandleSelectionChange()
@@ -711,18 +711,18 @@ public class NavMap : MonoBehaviour, IBoatStopper
 				{
 					if (mapInfoElement.GetMapInfo()._isEvent)
 					{
-						if (((Component)_mapInfoDisplay).gameObject.activeInHierarchy)
+						if (_mapInfoDisplay.gameObject.activeInHierarchy)
 						{
-							((Component)_mapInfoDisplay).gameObject.SetActive(false);
+							_mapInfoDisplay.gameObject.SetActive(false);
 						}
 						_mapInfoDisplayEvents.UpdateDisplay(mapInfoElement, (mapInfoElement.GetSnapTransform() != null) ? mapInfoElement.GetSnapTransform() : _cursor.transform, _mapCamera.ZoomFactor);
 						mapInfoElement.Select();
 					}
 					else
 					{
-						if (((Component)_mapInfoDisplayEvents).gameObject.activeInHierarchy)
+						if (_mapInfoDisplayEvents.gameObject.activeInHierarchy)
 						{
-							((Component)_mapInfoDisplayEvents).gameObject.SetActive(false);
+							_mapInfoDisplayEvents.gameObject.SetActive(false);
 						}
 						_mapInfoDisplay.UpdateDisplay(mapInfoElement, (mapInfoElement.GetSnapTransform() != null) ? mapInfoElement.GetSnapTransform() : _cursor.transform, _mapCamera.ZoomFactor);
 						mapInfoElement.Select();
@@ -731,13 +731,13 @@ public class NavMap : MonoBehaviour, IBoatStopper
 			}
 			else
 			{
-				if (((Component)_mapInfoDisplay).gameObject.activeInHierarchy)
+				if (_mapInfoDisplay.gameObject.activeInHierarchy)
 				{
-					((Component)_mapInfoDisplay).gameObject.SetActive(false);
+					_mapInfoDisplay.gameObject.SetActive(false);
 				}
-				if (((Component)_mapInfoDisplayEvents).gameObject.activeInHierarchy)
+				if (_mapInfoDisplayEvents.gameObject.activeInHierarchy)
 				{
-					((Component)_mapInfoDisplayEvents).gameObject.SetActive(false);
+					_mapInfoDisplayEvents.gameObject.SetActive(false);
 				}
 			}
 			lastMapInfoElement = mapInfoElement;
@@ -779,7 +779,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 			yield return null;
 			_canvasGroup.alpha += _fadeRate * Time.deltaTime;
 		}
-		((Behaviour)GameUtil.ExplorationCamera.ScreenCamera).enabled = false;
+		GameUtil.ExplorationCamera.ScreenCamera.enabled = false;
 		GameUtil.EventManager.FireEvent(GameEventType.MAP_COMPLETELY_OPENED, null);
 		if (!GameUtil.CoopMode && !GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_STELLA_FAST_TRAVEL_MAP))
 		{
@@ -793,12 +793,12 @@ public class NavMap : MonoBehaviour, IBoatStopper
 			NPCController npcController = GameUtil.CatCharacter._controller.GetComponentInChildren<NPCController>();
 			if ((object)npcController == null)
 			{
-				UnityEngine.Debug.LogError("This line has failed because we changed the fundamental structure of the cat", ((Component)this).gameObject);
+				UnityEngine.Debug.LogError("This line has failed because we changed the fundamental structure of the cat", gameObject);
 			}
 			else
 			{
-				((Behaviour)npcController).enabled = false;
-				((Behaviour)npcController).enabled = true;
+				npcController.enabled = false;
+				npcController.enabled = true;
 			}
 		}
 		_destinationWhenMapOpened = GameUtil.NavSystem.destination;
@@ -815,7 +815,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 	{
 		foreach (NavDestination destination in _destinations)
 		{
-			if (!destination.HasVisibility(NavVisibility.REVEALED) && IsPositionVisible(((Component)destination).transform.position))
+			if (!destination.HasVisibility(NavVisibility.REVEALED) && IsPositionVisible(destination.transform.position))
 			{
 				destination.AddVisibility(NavVisibility.REVEALED, true, false);
 			}
@@ -835,7 +835,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 		{
 			yield return null;
 		}
-		((Behaviour)GameUtil.ExplorationCamera.ScreenCamera).enabled = true;
+		GameUtil.ExplorationCamera.ScreenCamera.enabled = true;
 		while (_canvasGroup.alpha != 0f)
 		{
 			yield return null;
@@ -843,8 +843,8 @@ public class NavMap : MonoBehaviour, IBoatStopper
 		}
 		_mapCamera.ZoomFactor = _savedZoomFactor;
 		_exitMapCoroutine = null;
-		((Component)_mapInfoDisplay).gameObject.SetActive(false);
-		((Component)_mapInfoDisplayEvents).gameObject.SetActive(false);
+		_mapInfoDisplay.gameObject.SetActive(false);
+		_mapInfoDisplayEvents.gameObject.SetActive(false);
 		GameUtil.EventManager.FireEvent(GameEventType.MAP_CLOSED, null);
 		_promptControllerPiece.UnFocus();
 		GameUtil.RemoveTempFlag(GameFlag.TEMP_STELLA_NAVIGATION_MAP_VISIBLE);
@@ -854,8 +854,8 @@ public class NavMap : MonoBehaviour, IBoatStopper
 	{
 		_navTrajectoryPath.ClearAllNavLines();
 		_waypoints.Clear();
-		start += (Vector2)((Component)_destinationHolder).transform.position;
-		end += (Vector2)((Component)_destinationHolder).transform.position;
+		start += (Vector2)_destinationHolder.transform.position;
+		end += (Vector2)_destinationHolder.transform.position;
 		CalculateNavTravelNodes(start, end, navTravelNodes);
 	}
 
@@ -991,7 +991,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 		}
 		foreach (Collider2D zone in _selectableZone)
 		{
-			if (((Component)zone).gameObject.activeInHierarchy && zone.OverlapPoint(_cursor.transform.position))
+			if (zone.gameObject.activeInHierarchy && zone.OverlapPoint(_cursor.transform.position))
 			{
 				return true;
 			}
@@ -1034,7 +1034,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 		float closestDistance = float.MaxValue;
 		for (int i = 0; i < _destinations.Length; i++)
 		{
-			float distance = Vector2.Distance(position, _destinations[i].transform.position - ((Component)_destinationHolder).transform.position);
+			float distance = Vector2.Distance(position, _destinations[i].transform.position - _destinationHolder.transform.position);
 			if (distance < closestDistance && (!specifyVisibility || _destinations[i]._state.visibility >= navVisibility))
 			{
 				result = _destinations[i];
@@ -1046,7 +1046,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 
 	public void UpdateBoatTriggers()
 	{
-		Vector2 point = GameUtil.NavSystem.boatPosition + (Vector2)((Component)_destinationHolder).transform.position;
+		Vector2 point = GameUtil.NavSystem.boatPosition + (Vector2)_destinationHolder.transform.position;
 		int count = Physics2D.OverlapPointNonAlloc(point, _overlapResults, NavTriggerLayerMask);
 		HashSet<INavBoatTrigger> activeTriggers = new HashSet<INavBoatTrigger>();
 		HashSet<INavBoatTrigger> detectedTriggers = new HashSet<INavBoatTrigger>();
