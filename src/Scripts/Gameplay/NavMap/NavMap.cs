@@ -636,7 +636,7 @@ public class NavMap : MonoBehaviour, IBoatStopper
 			{
 				preventOpeningInfo = false;
 				mapInfoElement = bestTrigger;
-				if (mapInfoElement != null && mapInfoElement.IsSnapping() && (!GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_STELLA_FAST_TRAVEL_MAP) || ((Component)mapInfoElement.GetSnapTransform()).gameObject.CompareTag("FastTravelPoint")))
+				if (mapInfoElement != null && mapInfoElement.IsSnapping() && (!GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_STELLA_FAST_TRAVEL_MAP) || mapInfoElement.GetSnapTransform().gameObject.CompareTag("FastTravelPoint")))
 				{
 					lastSnapTime = Time.time;
 					Vector2 targetPosition = mapInfoElement.GetSnapTransform().position;
