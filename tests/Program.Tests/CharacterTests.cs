@@ -227,6 +227,9 @@ public class CharacterTests
         bubble._bubbleContainer = bubble._anchoredToTalker = bubble.transform;
         bubble._activation = new GameObject("Open");
         bubble._deactivation = new GameObject("Close");
+        var closing = bubble._deactivation.AddComponent<SequenceDelay>(); // its close animation
+        closing._sequenceDelay = 0.5f;
+        closing._timeMode = TimeMode.GAME_TIME;
         bubble._boundary = bubble.gameObject.AddComponent<BoxCollider2D>();
         var spirit = new GameObject("Spirit") { layer = (int)LayerType.INTERACTABLE };
         spirit.SetActive(false);
@@ -244,16 +247,54 @@ public class CharacterTests
         EngineHost.Run(0.3f);
 
         var shown = new List<string>();
+        var open = new List<bool>();
         for (int i = 0; i < 4; i++)
         {
             Press(InputType.INTERACT);
             EngineHost.Step(2);
             Press(InputType.INTERACT, false);
+            open.Add(Object.FindObjectOfType<ConversationBubble>() != null);
             EngineHost.Run(1f);
             shown.Add(talk.running ? Object.FindObjectOfType<ConversationBubble>()._text.text : null);
         }
 
         Assert.Equal(new[] { "Hello there", "A fine day", "Farewell", null }, shown);
+        Assert.Equal(new[] { true, true, true, true }, open); // the last bubble plays its close animation before it goes
+        Assert.Null(Object.FindObjectOfType<ConversationBubble>());
+        Assert.Null(GameUtil.PlayerCharacter._currentInteraction);
+    }
+
+    // A lever whose interaction plays its sequence, a step of which toggles its lamp; the interaction ends with the sequence.
+    [Fact]
+    public void LeverPlaysItsSequenceWhichTogglesItsLampThenEndsTheInteraction()
+    {
+        StartOnGround();
+        var lever = new GameObject("Lever") { layer = (int)LayerType.INTERACTABLE };
+        lever.SetActive(false);
+        lever.transform.position = new Vector3(0.5f, 2f, 0f);
+        lever.AddComponent<BoxCollider2D>().isTrigger = true;
+        var response = lever.AddComponent<PlaySequenceInteractionResponse>();
+        response._sequence = new GameObject("Sequence").AddComponent<PlaySequence>();
+        response._sequence.transform.SetParent(lever.transform);
+        var step = new GameObject("Toggle");
+        step.SetActive(false);
+        step.transform.SetParent(response._sequence.transform);
+        var lamp = new GameObject("Lamp");
+        lamp.SetActive(false);
+        var toggle = step.AddComponent<SequenceToggleOnEnable>();
+        toggle._gameObjects = new[] { lamp };
+        response._sequence._phases.Add(new PlaySequence.SequencePhase { _sequenceObjects = { toggle } });
+        lever.AddComponent<InputInteraction>();
+        lever.SetActive(true);
+        EngineHost.Run(0.3f);
+
+        Press(InputType.INTERACT);
+        EngineHost.Step(2);
+        Press(InputType.INTERACT, false);
+        EngineHost.Run(0.5f);
+
+        Assert.True(lamp.activeSelf);
+        Assert.False(response.running);
         Assert.Null(GameUtil.PlayerCharacter._currentInteraction);
     }
 

@@ -127,8 +127,8 @@ public class ConversationBubble : MonoBehaviour {
     // Close and destroy this bubble after a close animation
     public void Deactivate() {
         StopAllCoroutines();
-        StartCoroutine("DestroyAfterDeactivation");
         Hide();
+        StartCoroutine("DestroyAfterDeactivation");
     }
 
     // Destroy only after the close initiation happens (destroying while active can cause it to break or abruptly

@@ -27,6 +27,7 @@ public class SequenceToggleOnEnable : SequentiableBehaviour
             }
 
         }
+        EndSequence();
         if(_onlyToggleOnce)
         {
             enabled = false;
