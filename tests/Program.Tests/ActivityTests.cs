@@ -60,6 +60,7 @@ public class ActivityTests : System.IDisposable
         var indicator = Part<AnimatedProgressIndicator>(parent, name);
         var library = indicator.gameObject.AddComponent<tk2dSpriteAnimation>();
         library.clips = new[] { new tk2dSpriteAnimationClip { frames = new tk2dSpriteAnimationFrame[2] } };
+        indicator.gameObject.AddComponent<tk2dSprite>();
         indicator._animator = indicator.gameObject.AddComponent<tk2dSpriteAnimator>();
         indicator._animator.Library = library;
         indicator.gameObject.SetActive(true);
@@ -75,13 +76,18 @@ public class ActivityTests : System.IDisposable
         var melt = ScriptableObject.CreateInstance<SmelterMinigameData>();
         melt.ingotForged = ingot;
         melt.coalConsumed = 2;
-        melt.forgingHeatRange = new ValueRange(0f, 1f);
+        melt.forgingHeatRange = new ValueRange(0f, 0.5f);
         melt.meltingRate = 1f;
+        melt.bellowsHeatGainRate = 1f;
+        melt.timeBeforeMeltdown = 0f;
         ItemData ore = Item("Ore", 1, melt);
         ItemData coal = Item("Coal");
 
-        var smelter = new GameObject("Smelter");
+        var smelter = new GameObject("Smelter") { layer = (int)LayerType.INTERACTABLE };
         smelter.SetActive(false);
+        smelter.transform.position = new Vector3(0f, 2f, 0f); // where Stella stands on the floor
+        smelter.AddComponent<BoxCollider2D>().isTrigger = true;
+        smelter.AddComponent<InputInteraction>();
         var transformer = smelter.AddComponent<SmelterTransformer>();
         var parts = new SmelterTransformer.Components
         {
@@ -98,6 +104,8 @@ public class ActivityTests : System.IDisposable
         parts.oreContainer.gameObject.SetActive(true);
         parts.coalContainer.gameObject.SetActive(true);
         parts.outputInventory.gameObject.SetActive(true);
+        parts.smelterMinigame._parameters.pumpInput = Characters.Press(InputType.ACTION_ACCEPT);
+        parts.smelterMinigame.ventingLossRate = 1f;
         transformer._components = parts;
         smelter.SetActive(true);
         EngineHost.Step();
@@ -122,6 +130,22 @@ public class ActivityTests : System.IDisposable
         parts.loadOreSequence.gameObject.SetActive(false);
         parts.oreContainer.AddItem(ore, 2);
         Assert.True(transformer.activeTransformation.running);
+
+        // Stella pumps the bellows past the melt's heat and holds it there until it melts down; ore taken out meanwhile
+        // leaves the smelter empty once the meltdown has lost the progress.
+        foreach (InputType input in new[] { InputType.INTERACT, InputType.ACTION_ACCEPT })
+        {
+            ReInput.Host.SetButton(0, (int)input, true);
+            EngineHost.Step(2);
+            ReInput.Host.SetButton(0, (int)input, false);
+            EngineHost.Step(2);
+        }
+        EngineHost.Run(0.3f);
+        Assert.True(transformer.meltingDown);
+        parts.oreContainer.RemoveItem(ore, 2);
+        EngineHost.Run(1.5f);
+        Assert.False(transformer.meltingDown);
+        Assert.Null(transformer.activeTransformation);
         Assert.Empty(_errors);
     }
 

@@ -547,7 +547,10 @@ public class SmelterTransformer : MonoBehaviour, ISerializable
 				{
 					this._meltingDown = false;
 					this._timerStarted = false;
-					this.StartForging(_components.oreContainer.GetItems()[0].Item);
+					if (!this._components.oreContainer.IsEmpty())
+					{
+						this.StartForging(_components.oreContainer.GetItems()[0].Item);
+					}
 					this.UpdateToggles();
 				}
 				else
