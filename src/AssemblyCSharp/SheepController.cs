@@ -42,11 +42,11 @@ public class SheepController : MonoBehaviour
 	{
 		_sheepCharacter = _sheep.gameObject.GetComponent<Character>();
 		_animalStateManager = _sheepCharacter.GetComponent<AnimalStateManager>();
-		_animalStateManager.OnStatusFlagChanged += FlagChangedCallback;
 	}
 
 	public void OnEnable()
 	{
+		_animalStateManager.OnStatusFlagChanged += FlagChangedCallback;
 		_sheepCharacter._animator.AnimationCompleted += AnimationCompletedCallback;
 		_firstSheepPosition = _sheep.transform.position;
 		if (GameFlagManager.GetInstance().HasFlag(GameFlag.TEMP_STELLA_ON_BOAT) && _sheepCharacter._agenda.activeEntry != null)
