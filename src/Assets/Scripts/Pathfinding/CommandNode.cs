@@ -120,9 +120,9 @@ public class CommandNode : MonoBehaviour, NavigationGraph.IExternalSurfaceConnec
             return;
         }
 
+        commandBlock.commands.Clear();
         foreach (ControlNode.Command command in commands)
         {
-            commandBlock.commands.Clear();
             var cmd = new BaseController.Command();
             cmd.duration            = command.duration;
             cmd.input               = command.input;
