@@ -22,6 +22,14 @@ public class EnableTeleportersOnCondition : EnableGameObjectsOnCondition
         }
     }
 
+    protected override void OnDisable()
+    {
+        if (!_deactivateAfterEnable)
+        {
+            base.OnDisable();
+        }
+    }
+
     protected override bool Condition(int index)
     {
         return !(_currentTeleporterIndex == index);
