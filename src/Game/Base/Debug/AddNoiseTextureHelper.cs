@@ -50,9 +50,9 @@ public class AddNoiseTextureHelper : MonoBehaviour
                     {
                         sr.sharedMaterial = _originals[index].Item2;
                         (sr as SpriteRenderer).color = _originals[index].Item3;
+                        _originals.RemoveAt(index);
                     }
                     
-                    _originals.RemoveAt(index);
                     index -= 1;
                 }
             }
