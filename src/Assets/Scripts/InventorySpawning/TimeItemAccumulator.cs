@@ -28,11 +28,12 @@ public class TimeItemAccumulator : ItemAccumulator
         if (_continueExistingAccumulatorsFirst && _accumulators.Count > 0)
         {
             var itemsNoLongerInAccumList = new List<string>();
+            var possibleItems = _itemCreator.GetAllCurrentlyPossibleItems();
             foreach (var itemName in _accumulators.Keys)
             {
                 var itemData = GameUtil.DataManager.GetItemData(itemName);
 
-                if (!_itemCreator.GetItemDatas().Contains(itemData))
+                if (!possibleItems.Contains(itemData))
                 {
                     itemsNoLongerInAccumList.Add(itemName);
                 }
