@@ -260,6 +260,14 @@ public class GlyphsManager : MonoBehaviour
 			catch
 			{
 				Controller lastActiveController = ReInput.players.GetPlayer(player.id).controllers.GetLastActiveController();
+				if (lastActiveController == null)
+				{
+					return null;
+				}
+				if (lastActiveController.type == ControllerType.Keyboard || lastActiveController.type == ControllerType.Mouse)
+				{
+					return this.GetGlyphForController(player.id, inputType, axisRange, lastActiveController, testAxisContribution, axisContribution, mapCategory);
+				}
 				actionElementMap = player.controllers.maps.GetFirstElementMapWithAction(lastActiveController.type, (int)inputType, false);
 				return new Glyph(this._default.GetGlyph(actionElementMap.elementIdentifierId, axisRange), this._default.spriteAsset, actionElementMap.elementIdentifierId, "");
 			}
@@ -481,6 +489,14 @@ public class GlyphsManager : MonoBehaviour
 			catch
 			{
 				Controller lastActiveController = ReInput.players.GetPlayer(player.id).controllers.GetLastActiveController();
+				if (lastActiveController == null)
+				{
+					return null;
+				}
+				if (lastActiveController.type == ControllerType.Keyboard || lastActiveController.type == ControllerType.Mouse)
+				{
+					return this.GetGlyphForController(player.id, inputType, axisRange, lastActiveController, testAxisContribution, axisContribution, mapCategory);
+				}
 				actionElementMap = player.controllers.maps.GetFirstElementMapWithAction(lastActiveController.type, (int)inputType, false);
 				return new Glyph(this._default.GetGlyph(actionElementMap.elementIdentifierId, axisRange), this._default.spriteAsset, actionElementMap.elementIdentifierId, "");
 			}
