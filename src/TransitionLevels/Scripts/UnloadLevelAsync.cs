@@ -8,7 +8,7 @@ using Sirenix.OdinInspector;
 public class UnloadLevelAsync : MonoBehaviour
 {
     [Tooltip("These scenes will be kept, all others will be removed.")]
-    public List<Scene> _levelsToKeep = new List<Scene>();
+    public List<SceneField> _levelsToKeep = new List<SceneField>();
     [Tooltip("These objects will be enabled when loading is done.")]
     public GameObject[] _enableObjectsWhenUnloadingDone;
 
@@ -18,7 +18,7 @@ public class UnloadLevelAsync : MonoBehaviour
     {
         for (int i = 0; i < SceneManager.sceneCount; i++)
         {
-            if (!_levelsToKeep.Contains(SceneManager.GetSceneAt(i)))
+            if (!_levelsToKeep.Exists(p => p.Name == SceneManager.GetSceneAt(i).name))
             {
                 AsyncOperation op = SceneManager.UnloadSceneAsync(SceneManager.GetSceneAt(i));
                 asyncOperations.Add(op);
