@@ -624,11 +624,11 @@ public class WindowStateController : MonoBehaviour, IFlagListener
 
     private void OnTriggerExit()
     {
-        _isOccupied = false;
+        _isOccupied = System.Array.Exists(_occupancyTriggers, trigger => trigger._affectedRigidbodies.Count > 0);
 
         if (_syncToOtherController == false)
         {
-            if (_light._litWhenOccupied && _isLightOn == true)
+            if (_light._litWhenOccupied && _isLightOn == true && _isOccupied == false)
             {
                 ToggleLight(false);
             }
