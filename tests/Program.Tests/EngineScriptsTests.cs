@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Rewired;
 using UnityEngine;
 using Xunit;
@@ -44,6 +45,50 @@ public class EngineScriptsTests
         player.transform.position = new Vector3(5f, 0f, 0f);
         EngineHost.Step(3);
         Assert.True(lamp.activeSelf);
+    }
+
+    // A window lit while its room is occupied, the room covered by two overlapping triggers: a body going from one into
+    // the other keeps the light on until it has left both.
+    [Fact]
+    public void WindowLitWhileItsRoomIsOccupiedStaysLitUntilTheLastTriggerIsLeft()
+    {
+        NewRun.StartGame();
+        GameObject window = Scene("Window", typeof(WindowStateController));
+        var controller = window.GetComponent<WindowStateController>();
+        var glass = window.AddComponent<SpriteRenderer>();
+        var lightColor = ScriptableObject.CreateInstance<ColorData>();
+        lightColor.color = Color.white;
+        controller._light = new WindowStateController.LightController
+        {
+            _litWhenOccupied = true, _lightColor = lightColor, _lightSourceColor = lightColor,
+            _windowSprites = new[] { glass }, _lightSources = new GameObject[0], _timeRangeOverrides = new List<EventCondition>(),
+        };
+        controller._occluder = new WindowStateController.OccluderController();
+        controller._occupancyTriggers = new EventOnTrigger[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject room = Scene("Room" + i, typeof(BoxCollider2D), typeof(EventOnTrigger));
+            room.transform.position = new Vector3(i * 1.5f, 0f, 0f);
+            room.GetComponent<BoxCollider2D>().isTrigger = true;
+            room.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+            room.SetActive(true);
+            controller._occupancyTriggers[i] = room.GetComponent<EventOnTrigger>();
+        }
+        window.SetActive(true);
+        var body = new GameObject("Body", typeof(Rigidbody2D), typeof(CircleCollider2D));
+        body.GetComponent<Rigidbody2D>().gravityScale = 0f;
+        body.transform.position = new Vector3(5f, 0f, 0f);
+        EngineHost.Run(0.2f);
+        Assert.Equal(0f, glass.color.a);
+
+        var lit = new List<bool>();
+        foreach (float x in new[] { -0.5f, 1f, 2.2f, 5f })
+        {
+            body.transform.position = new Vector3(x, 0f, 0f);
+            EngineHost.Step(3);
+            lit.Add(glass.color.a > 0f);
+        }
+        Assert.Equal(new[] { true, true, true, false }, lit);
     }
 
     [Fact]
