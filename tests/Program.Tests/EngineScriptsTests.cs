@@ -91,6 +91,23 @@ public class EngineScriptsTests
         Assert.Equal(new[] { true, true, true, false }, lit);
     }
 
+    // Teleporters enabled show all but the current one, and stay shown once their switch has turned itself off again.
+    [Fact]
+    public void TeleportersEnabledShowAllButTheCurrentOneOnceTheirSwitchTurnsItselfOff()
+    {
+        GameObject group = Scene("Teleporters", typeof(EnableTeleportersOnCondition));
+        var teleporters = group.GetComponent<EnableTeleportersOnCondition>();
+        for (int i = 0; i < 3; i++)
+        {
+            teleporters._toggleObjects.Add(new GameObject("Teleporter" + i));
+        }
+        teleporters.currentTeleporterIndex = 1;
+        group.SetActive(true);
+
+        Assert.False(group.activeSelf);
+        Assert.Equal(new[] { true, false, true }, teleporters._toggleObjects.ConvertAll(teleporter => teleporter.activeSelf));
+    }
+
     [Fact]
     public void DelayedToggleFlipsItsObjectsOnceTheDelayHasPassed()
     {
