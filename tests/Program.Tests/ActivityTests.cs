@@ -146,6 +146,17 @@ public class ActivityTests : System.IDisposable
         EngineHost.Run(1.5f);
         Assert.False(transformer.meltingDown);
         Assert.Null(transformer.activeTransformation);
+
+        // Ore taken out while its load sequence still plays leaves nothing to melt once the sequence ends.
+        var loading = Part<SequenceDelay>(parts.loadOreSequence.gameObject, "Loading");
+        loading._sequenceDelay = 0.2f;
+        loading._timeMode = TimeMode.GAME_TIME;
+        parts.loadOreSequence._phases.Add(new PlaySequence.SequencePhase { _sequenceObjects = { loading } });
+        parts.loadOreSequence.gameObject.SetActive(false);
+        parts.oreContainer.AddItem(ore, 2);
+        parts.oreContainer.RemoveItem(ore, 2);
+        EngineHost.Run(0.5f);
+        Assert.Null(transformer.activeTransformation);
         Assert.Empty(_errors);
     }
 

@@ -327,7 +327,7 @@ public class SmelterTransformer : MonoBehaviour, ISerializable
 		if (sequence == this._components.loadOreSequence)
 		{
 			// allow the sequence to load the ore, then start forging
-			if (this.activeTransformation == null)
+			if (this.activeTransformation == null && !this._components.oreContainer.IsEmpty())
 			{
 				this.StartForging(_components.oreContainer.GetItems()[0].Item);
 			}
