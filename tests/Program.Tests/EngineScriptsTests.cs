@@ -61,7 +61,7 @@ public class EngineScriptsTests
         controller._light = new WindowStateController.LightController
         {
             _litWhenOccupied = true, _lightColor = lightColor, _lightSourceColor = lightColor,
-            _windowSprites = new[] { glass }, _lightSources = new GameObject[0], _timeRangeOverrides = new List<EventCondition>(),
+            _windowSprites = new[] { glass }, _lightSources = new GameObject[0],
         };
         controller._occluder = new WindowStateController.OccluderController();
         controller._occupancyTriggers = new EventOnTrigger[2];
